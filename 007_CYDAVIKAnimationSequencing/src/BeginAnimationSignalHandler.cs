@@ -1,0 +1,23 @@
+using System;
+using CYDAVIK.Core.TimelineTools.Handlers;
+
+
+namespace CYDAVIK.AnimationSequencing
+{
+    /// <summary>
+    /// A custom signal handler that is fired when a signal is reached named <see cref="SignalAssetNameString"/>.
+    /// </summary>
+    public class BeginAnimationSignalHandler : SignalHandler<Action>
+    {
+        /// <summary>
+        /// This is a mutable static, so changing it at runtime changes which signal asset name
+        /// every handler matches.
+        /// </summary>
+        public static string SignalAssetNameString = "BeginAnimationSignal";
+        
+        /// <summary>
+        /// The handler only reacts to a signal whose asset name is exactly this string.
+        /// </summary>
+        public override string SignalAssetName => SignalAssetNameString;
+    }
+}

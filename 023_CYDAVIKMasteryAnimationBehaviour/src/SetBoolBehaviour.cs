@@ -1,0 +1,26 @@
+using UnityEngine;
+
+namespace CYDAVIK.MasteryAnimationBehaviours
+{
+    /// <summary>
+    /// Sets a named bool parameter to Value each time a selected state or sub-machine event fires.
+    /// </summary>
+    public class SetBoolBehaviour : BaseBehaviour
+    {
+        [SerializeField] internal string m_name = "";
+        [SerializeField] internal bool m_value = true;
+
+        public string Name { get { return m_name; } set { m_name = value; } }
+        public bool Value { get { return m_value; } set { m_value = value; } }
+
+        protected override void StateMachineAction(Animator animator, int stateMachinePathHash, State state)
+        {
+            animator.SetBool(m_name, m_value);
+        }
+
+        protected override void StateAction(Animator animator, AnimatorStateInfo stateInfo, int layerIndex, State state)
+        {
+            animator.SetBool(m_name, m_value);
+        }
+    }
+}

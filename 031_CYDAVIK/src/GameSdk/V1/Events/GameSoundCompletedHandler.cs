@@ -1,0 +1,7 @@
+namespace CYDAVIK.GameSdk.V1.Events
+{
+	/// <summary>
+	/// Raised when a game sound finishes playing.
+	/// </summary>
+	public delegate void GameSoundCompletedHandler(object sender, GameSoundCompletedEventArgs e);
+}

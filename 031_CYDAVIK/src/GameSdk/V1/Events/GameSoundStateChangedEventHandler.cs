@@ -1,0 +1,7 @@
+namespace CYDAVIK.GameSdk.V1.Events
+{
+	/// <summary>
+	/// Raised when a game sound changes playback state.
+	/// </summary>
+	public delegate void GameSoundStateChangedEventHandler(object sender, GameSoundStateChangedEventArgs e);
+}

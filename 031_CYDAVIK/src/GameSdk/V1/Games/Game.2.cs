@@ -1,0 +1,26 @@
+namespace CYDAVIK.GameSdk.V1.Games
+{
+    using CYDAVIK.GameSdk.V1.Interfaces;
+
+    /// <summary>
+    /// Game whose settings are typed as T.
+    /// </summary>
+    public class Game<T> : Game, IGame<T> where T : IGameSettings
+    {
+        public T Settings { get; set; }
+
+        /// <summary>
+        /// Sealed so subclasses override the typed overload. The cast throws if the settings are
+        /// not a T. The base Setup is not called here.
+        /// </summary>
+        public sealed override void Setup(IGameSettings gameSettings)
+        {
+            Setup((T)gameSettings);
+        }
+
+        public virtual void Setup(T gameSettings)
+        {
+            Settings = gameSettings;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace CYDAVIK.Mastery.Reading.Activities
+{
+	/// <summary>
+	/// Kind of reading activity.
+	/// </summary>
+	public enum ActivityType
+	{
+		Book,
+		Game,
+		TBD
+	}
+}

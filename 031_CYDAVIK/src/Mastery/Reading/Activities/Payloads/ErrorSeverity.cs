@@ -1,0 +1,12 @@
+namespace CYDAVIK.Mastery.Reading.Activities.Payloads
+{
+    /// <summary>
+    /// Severity levels accepted by ReportError.
+    /// </summary>
+    public enum ErrorSeverity
+    {
+        CRITICAL,
+        ERROR,
+        WARNING
+    }
+}

@@ -1,0 +1,30 @@
+using CYDAVIK.GameSdk.V1.Interfaces;
+
+namespace CYDAVIK.GameSdk.Metadata
+{
+    /// <summary>
+    /// Reports activity 45116's ids as fixed strings, with code version "v9".
+    /// </summary>
+    public class CID_45116_GameVersionProvider : IGameVersionProvider
+    {
+        public string GetActivityId()
+        {
+            return "45116";
+        }
+
+        public string GetGameAssetsVersion()
+        {
+            return "v10";
+        }
+
+        public string GetSharedAssetsVersion()
+        {
+            return "v10";
+        }
+
+        public string GetGameCodeVersion()
+        {
+            return "v9";
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using CYDAVIK.GameSdk.V1.Interfaces;
+
+namespace CYDAVIK.GameSdk.Metadata
+{
+    /// <summary>
+    /// Reports activity 45117's ids as fixed strings, with code version "1.0".
+    /// </summary>
+    public class CID_45117_GameVersionProvider : IGameVersionProvider
+    {
+        public string GetActivityId()
+        {
+            return "45117";
+        }
+
+        public string GetGameAssetsVersion()
+        {
+            return "v10";
+        }
+
+        public string GetSharedAssetsVersion()
+        {
+            return "v10";
+        }
+
+        public string GetGameCodeVersion()
+        {
+            return "1.0";
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using CYDAVIK.GameSdk.V1.Interfaces;
+
+namespace CYDAVIK.GameSdk.Metadata
+{
+    /// <summary>
+    /// Reports activity 46967's ids as fixed strings, with code version "1.0".
+    /// </summary>
+    public class CID_46967_GameVersionProvider : IGameVersionProvider
+    {
+        public string GetActivityId()
+        {
+            return "46967";
+        }
+
+        public string GetGameAssetsVersion()
+        {
+            return "v10";
+        }
+
+        public string GetSharedAssetsVersion()
+        {
+            return "v10";
+        }
+
+        public string GetGameCodeVersion()
+        {
+            return "1.0";
+        }
+    }
+}

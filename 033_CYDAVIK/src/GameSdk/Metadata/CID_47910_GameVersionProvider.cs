@@ -1,0 +1,31 @@
+using CYDAVIK.GameSdk.V1.Interfaces;
+
+namespace CYDAVIK.GameSdk.Metadata
+{
+    /// <summary>
+    /// Fixed version data for activity 47910. The activity id string must match the class name
+    /// suffix and its folder.
+    /// </summary>
+    public class CID_47910_GameVersionProvider : IGameVersionProvider
+    {
+        public string GetActivityId()
+        {
+            return "47910";
+        }
+
+        public string GetGameAssetsVersion()
+        {
+            return "v10";
+        }
+
+        public string GetSharedAssetsVersion()
+        {
+            return "v10";
+        }
+
+        public string GetGameCodeVersion()
+        {
+            return "1.0";
+        }
+    }
+}

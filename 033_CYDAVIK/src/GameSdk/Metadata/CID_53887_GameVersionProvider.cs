@@ -1,0 +1,31 @@
+using CYDAVIK.GameSdk.V1.Interfaces;
+
+namespace CYDAVIK.GameSdk.Metadata
+{
+    /// <summary>
+    /// Fixed version data for activity 53887. The activity id matches the class name suffix, and
+    /// the code version is "1.0".
+    /// </summary>
+    public class CID_53887_GameVersionProvider : IGameVersionProvider
+    {
+        public string GetActivityId()
+        {
+            return "53887";
+        }
+
+        public string GetGameAssetsVersion()
+        {
+            return "v10";
+        }
+
+        public string GetSharedAssetsVersion()
+        {
+            return "v10";
+        }
+
+        public string GetGameCodeVersion()
+        {
+            return "1.0";
+        }
+    }
+}

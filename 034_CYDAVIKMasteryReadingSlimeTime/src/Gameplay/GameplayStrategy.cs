@@ -1,0 +1,8 @@
+namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
+{
+    internal enum GameplayStrategy
+    {
+        Demo,
+        PracticeFirst
+    }
+}

@@ -1,0 +1,15 @@
+using CYDAVIK.GameSdk.V1.Interfaces;
+
+namespace CYDAVIK.GameSdk.Metadata
+{
+    /// <summary>
+    /// Supplies the activity id and asset and code versions for activity 40978 as fixed values.
+    /// </summary>
+    public class CID_40978_GameVersionProvider : IGameVersionProvider
+    {
+        public string GetActivityId() => "40978";
+        public string GetGameAssetsVersion() => "v10";
+        public string GetSharedAssetsVersion() => "v10";
+        public string GetGameCodeVersion() => "1.0";
+    }
+}

@@ -1,0 +1,43 @@
+using CYDAVIK.SpruceMVC.Core;
+using CYDAVIK.Mastery.Reading.WordBird.WordTile;
+using UnityEngine;
+
+namespace CYDAVIK.Mastery.Reading.WordBird.HelpingHand
+{
+    /// <summary>
+    /// Passes calls through to the view. Enable also records the flag in the model.
+    /// </summary>
+    internal class HelpingHandController : Controller<IHelpingHandModel, IHelpingHandView>, IHelpingHandController
+    {
+        public void Enable(bool toEnable)
+        {
+            Model.IsEnabled = toEnable;
+            View.Show(toEnable);
+        }
+
+        public void HoverWorldPoint(Vector3 worldPoint, bool punch = false)
+        {
+            View.HoverWorldPoint(worldPoint, punch);
+        }
+
+        public void HoverWorldTransform(Transform worldTransform, bool punch = false, bool follow = false)
+        {
+            View.HoverWorldTransform(worldTransform, punch, follow);
+        }
+
+        public void DragFromTile(WordBirdTile tile, Vector3 toPosition)
+        {
+            View.DragFromTile(tile, toPosition);
+        }
+
+        public void Drag(Vector3 fromPosition, Vector3 toPosition, bool follow = false, Transform transformToFollow = null)
+        {
+            View.Drag(fromPosition, toPosition, follow, transformToFollow);
+        }
+
+        public void PunchScale(bool toPunch, int loops)
+        {
+            View.PunchScale(toPunch, loops);
+        }
+    }
+}

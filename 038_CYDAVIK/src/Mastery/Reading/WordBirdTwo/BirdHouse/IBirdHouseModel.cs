@@ -1,0 +1,17 @@
+using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
+using CYDAVIK.Mastery.Reading.WordBirdTwo.GameData;
+using CYDAVIK.Mastery.Reading.WordBirdTwo.Timeline;
+using JsonServices.Interfaces.V1;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
+{
+    /// <summary>
+    /// Exposes the view data that the bird house is built from.
+    /// </summary>
+    internal interface IBirdHouseModel
+    {
+        BirdHouseViewData ViewData { get; }
+    }
+}

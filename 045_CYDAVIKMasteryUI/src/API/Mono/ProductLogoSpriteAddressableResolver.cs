@@ -1,0 +1,10 @@
+namespace CYDAVIK.MasteryUI.API.Mono
+{
+    /// <summary>
+    /// Shows the product logo sprite.
+    /// </summary>
+    public class ProductLogoSpriteAddressableResolver : ProductSpriteAddressableResolver
+    {
+        protected override string AssetKey => "MasteryUIProduct_MasteryLogo";
+    }
+}

@@ -1,0 +1,16 @@
+using CYDAVIK.Reading.BlurtService.Shared;
+
+namespace CYDAVIK.Reading.BlurtService.Blurt_3D
+{
+    public class Blurt3dRandomExhaustivePicker : RandomExhaustivePicker<BlurtType3d>
+    {
+        #region Properties
+
+        /// <summary>
+        /// Marks Random as the placeholder the picker treats apart from the real types.
+        /// </summary>
+        protected override BlurtType3d GetRandomElement => BlurtType3d.Random;
+
+        #endregion
+    }
+}

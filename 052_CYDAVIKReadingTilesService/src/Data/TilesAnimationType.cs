@@ -1,0 +1,31 @@
+namespace CYDAVIK.Reading.TilesService.Data
+{
+    /// <summary>
+    /// Values are explicit hex numbers, so reordering members keeps their meaning. New members must
+    /// take an unused value because existing numbers must stay fixed. None is zero, the default for
+    /// an unset field.
+    /// </summary>
+    public enum TilesAnimationType
+    {
+        None                        = 0x00,
+        Idle                        = 0x01,
+        Tapped                      = 0x02,
+        TappedNoJump                = 0x03,
+        Attract                     = 0x04,
+        Dragging                    = 0x05,
+        Dropped                     = 0x06,
+        CorrectAnswer               = 0x07,
+        PersistentCorrectAnswer     = 0x08,
+        WrongAnswer                 = 0x09,
+        PersistentSelect            = 0x0a,
+        Flip                        = 0x0b,
+        FlipReturn                  = 0x0c,
+        SayWord                     = 0x0d,
+        DragDisabled                = 0x0e,
+        Still                       = 0x0f,
+        Morph                       = 0x10,
+        PersistentSelectNoJump      = 0x11,
+    }
+
+
+}

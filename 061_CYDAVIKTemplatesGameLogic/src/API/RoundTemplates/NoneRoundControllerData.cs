@@ -1,0 +1,6 @@
+namespace CYDAVIK.TemplatesGameLogic.API.RoundTemplates
+{
+    public sealed class NoneRoundControllerData
+    {
+    }
+}

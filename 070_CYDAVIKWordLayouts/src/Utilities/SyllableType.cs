@@ -1,0 +1,10 @@
+namespace CYDAVIK.WordLayouts.Utilities
+{
+    public enum SyllableType
+    {
+        None,
+        Consonant,
+        Vowel,
+        Special
+    }
+}

@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+
+namespace CYDAVIK.WordLayouts.Widgets.Elkonin
+{
+    public class LetterVOPair
+    {
+        [JsonProperty]
+        public string Letter;
+        [JsonProperty]
+        public string VOAddressableKey;
+    }
+}
