@@ -6,7 +6,7 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
-using CoroutineServices;
+using CYDAVIK.CoroutineServices.V1;
 using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.TwirlyWords

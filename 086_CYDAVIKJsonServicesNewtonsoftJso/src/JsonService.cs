@@ -1,12 +1,12 @@
-using CYDAVIK.JsonServices.V1.Exceptions;
+using CYDAVIK.Core.SerializationService.Json;
 using CYDAVIK.JsonServices.V1.Interfaces;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 using Newtonsoft.Json.Utility;
 using System;
-using JsonException = CYDAVIK.JsonServices.V1.Exceptions.JsonException;
-using JsonSerializationException = CYDAVIK.JsonServices.V1.Exceptions.JsonSerializationException;
+using JsonException = Newtonsoft.Json.JsonException;
+using JsonSerializationException = CYDAVIK.Core.SerializationService.Json.JsonSerializationException;
 
 namespace CYDAVIK.JsonServices.Newtonsoft.Json.V1.Core
 {

@@ -34,7 +34,7 @@ using CYDAVIK.TimeServices.Interfaces;
 using CYDAVIK.Mastery.Reading.Shared.V1.Blurts_Pooling;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Mastery.Reading.SlimeTime.Gameplay;
-using SpruceMVC.Unity;
+using CYDAVIK.SpruceMVC.Unity;
 
 namespace CYDAVIK.Mastery.Reading.SlimeTime.GameWorld
 {

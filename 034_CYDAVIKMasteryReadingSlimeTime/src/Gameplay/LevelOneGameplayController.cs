@@ -11,9 +11,9 @@ using CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
-using CoroutineServices.Helpers;
+using CYDAVIK.CoroutineServices.V1;
 using DG.Tweening;
-using LogServices.Interfaces;
+using CYDAVIK.LogServices.Interfaces.V1.Interfaces;
 using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay

@@ -3,7 +3,7 @@ using CYDAVIK.SpruceMVC.Unity.Core.Injection;
 using CYDAVIK.SpruceMVC.Core;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Mastery.Reading.SlimeTime.GameWorld;
-using CYDAVIK.Promises.Interfaces;
+using CYDAVIK.Promises.V1.Interfaces;
 using System.Collections.Generic;
 using CYDAVIK.Mastery.Reading.Shared.V1.Blurts;
 using CYDAVIK.Mastery.Reading.SlimeTime.Blurts;

@@ -1,6 +1,5 @@
 using CYDAVIK.Mastery.Reading.Shared.V1.Audio;
 using CYDAVIK.Mastery.Reading.Ui.Clickables;
-using CYDAVIK.Promises.V1.Implementations;
 using CYDAVIK.Promises.V1.Interfaces;
 using CYDAVIK.SpruceMVC.Interfaces;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using CYDAVIK.DialogueServices.V1.Interfaces;
 using CYDAVIK.GameSdk.V1.Implementations.Settings.EntityComponentSettings;
 using CYDAVIK.GameSdk.V1.Interfaces;
-using CYDAVIK.KrakenIoc.V1.Interfaces;
+using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using CYDAVIK.LogServices.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SFX;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.VoKeys;

@@ -3,7 +3,6 @@ using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Blurts;
 using CYDAVIK.Mastery.Reading.Shared.V1.Audio;
 using CYDAVIK.Promises.V1.Interfaces;
 using CYDAVIK.SpruceMVC.Interfaces;
-using CYDAVIK.SpruceMVC.Unity.Abstractions;
 using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.GoalBoxes

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Cards;
 using CYDAVIK.SpruceMVC.Interfaces;
-using CYDAVIK.SpruceMVC.Unity.Abstractions;
 using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.ScoreBoards

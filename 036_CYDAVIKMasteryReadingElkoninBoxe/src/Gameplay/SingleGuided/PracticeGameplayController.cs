@@ -17,7 +17,7 @@ using CYDAVIK.Mastery.Reading.Utilities;
 using static CYDAVIK.Mastery.Reading.Utilities.PromiseUtilities;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
-using KrakenIoc.Core.V1;
+using CYDAVIK.KrakenIoc.Core.V1;
 using UnityEngine; 
 
 namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided {

@@ -13,7 +13,7 @@ using CYDAVIK.CacheServices.V1.Exceptions;
 using CYDAVIK.CDNServices.V1.Payloads;
 using CYDAVIK.CDNServices.V1.Utility;
 using CYDAVIK.JsonServices.V1.Interfaces;
-using CYDAVIK.JsonServices.V1.Exceptions;
+using CYDAVIK.Core.SerializationService.Json;
 using CYDAVIK.LogServices.Interfaces.V1.Interfaces;
 using CYDAVIK.Promises.V1.Core;
 using UnityEngine;

@@ -3,8 +3,8 @@ namespace CYDAVIK.GameSdk.V1.Scenes
     using CYDAVIK.GameSdk.V1.Events;
     using Interfaces;
     using KrakenIoc.Core.V1.Interfaces;
-    using Promises.V1.Core;
-    using Promises.V1.Interfaces;
+    using CYDAVIK.Promises.V1.Core;
+    using CYDAVIK.Promises.V1.Interfaces;
     using UnityEngine;
 
     /// <summary>

@@ -7,7 +7,6 @@ using CYDAVIK.GameSdk.V1.Events;
 using CYDAVIK.GameSdk.V1.Interfaces;
 using CYDAVIK.JsonServices.V1.Interfaces;
 using CYDAVIK.KrakenIoc.Core.V1;
-using CYDAVIK.KrakenIoc.Core.V1.Attributes;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using CYDAVIK.LogServices.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.Activities;

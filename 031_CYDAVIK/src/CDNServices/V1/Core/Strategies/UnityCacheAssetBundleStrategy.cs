@@ -8,7 +8,7 @@ using CYDAVIK.CDNServices.V1.Interfaces;
 using CYDAVIK.CDNServices.V1.Payloads;
 using CYDAVIK.CoroutineServices.V1.Core;
 using CYDAVIK.CoroutineServices.V1.Interfaces;
-using CYDAVIK.JsonServices.V1.Core;
+using CYDAVIK.JsonServices.Newtonsoft.Json.V1.Core;
 using CYDAVIK.JsonServices.V1.Interfaces;
 using CYDAVIK.LogServices.Interfaces.V1.Interfaces;
 using CYDAVIK.Promises.V1.Core;

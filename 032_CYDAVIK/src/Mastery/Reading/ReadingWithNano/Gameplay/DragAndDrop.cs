@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using CYDAVIK.Mastery.Reading.Shared.V1.Analytics.Interfaces;
-using CoroutineServices;
+using CYDAVIK.CoroutineServices.V1;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

@@ -1,6 +1,5 @@
 using CYDAVIK.Mastery.Reading.SentenceShow.HelpingHand;
 using CYDAVIK.GameSdk.V1.Interfaces;
-using SpruceMVC.Views;
 
 namespace CYDAVIK.Mastery.Reading.SentenceShow.Gameplay
 {

@@ -5,8 +5,6 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Audio;
 using CYDAVIK.Mastery.Reading.Shared.V1.Coroutines;
 using CYDAVIK.Mastery.Reading.Shared.V1.Inactivity;
 using CYDAVIK.Mastery.Reading.SentenceShow.GameWorld;
-using MasteryGames.SpruceEngine;
-using SpruceMVC.Unity.Views;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

@@ -2,7 +2,6 @@ using CYDAVIK.GameSdk.V1.Factory;
 using CYDAVIK.GameSdk.V1.Interfaces;
 using CYDAVIK.GameSdk.V1.Scenes;
 using CYDAVIK.KrakenIoc.Core.V1;
-using CYDAVIK.SpruceMVC.Events;
 
 namespace CYDAVIK.Mastery.Reading.WordBird.Scenes
 {

@@ -1,7 +1,7 @@
 using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.GameData;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Timeline;
-using JsonServices.Interfaces.V1;
+using CYDAVIK.JsonServices.V1.Interfaces;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -29,7 +29,7 @@ using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
 using DG.Tweening;
-using SpruceMVC.Unity.KrakenIoc;
+using CYDAVIK.SpruceMVC.Unity.KrakenIoc;
 using UnityEngine;
 using UnityEngine.Rendering;
 using AmbientMode = UnityEngine.Rendering.AmbientMode;

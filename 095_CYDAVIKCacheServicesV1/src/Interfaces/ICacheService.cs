@@ -1,0 +1,20 @@
+using CYDAVIK.CacheServices.V1.Payloads;
+
+namespace CYDAVIK.CacheServices.V1.Interfaces
+{
+    /// <summary>
+    /// Files kept on the device by key; changes to the index are kept on disk by Save.
+    /// </summary>
+    public interface ICacheService
+    {
+        CacheFile GetCacheFile(string key);
+
+        /// <summary>
+        /// Null unless the file for the key is on disk and was stored with this checksum.
+        /// </summary>
+        CacheFile GetCacheFileWithChecksum(string key, string checksum);
+
+        void Remove(CacheFile cacheFile);
+        void Save();
+    }
+}
