@@ -48,8 +48,8 @@ namespace Zenject
         internal static SceneContext Run(IEnumerable<GameObject> roots)
         {
             List<GameObject> rootList = roots.ToList();
-            DiContainer projectContainer = ProjectContext.Instance.Container;
-            DiContainer parent = FirstContainer() ?? projectContainer;
+            ProjectContext project = ProjectContext.Instance; // also hooks later scene loads
+            DiContainer parent = FirstContainer() ?? project.Container;
             SceneContext context = rootList[0].AddComponent<SceneContext>();
             context.Container = new DiContainer(parent);
             _contexts.Add(context);
@@ -72,7 +72,7 @@ namespace Zenject
             return context;
         }
 
-        /// <summary>The container of the scene the object is in, else the first scene's, else none.</summary>
+        /// <summary>The container of the scene the object is in (null when that scene has none).</summary>
         internal static DiContainer ContainerFor(GameObject gameObject)
         {
             _contexts.RemoveAll(c => c == null);

@@ -325,7 +325,7 @@ namespace Zenject
 
         internal void QueueForInjectWhileInstalling(object instance)
         {
-            if (!_rootsResolved && instance != null)
+            if (!_rootsResolved && instance != null && !_injectQueue.Any(o => ReferenceEquals(o, instance)))
             {
                 _injectQueue.Add(instance);
             }
