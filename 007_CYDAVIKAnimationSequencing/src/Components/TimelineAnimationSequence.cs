@@ -7,6 +7,8 @@ using UnityEngine.Playables;
 
 namespace CYDAVIK.AnimationSequencing.Components
 {
+    using AnimationPlayState = CYDAVIK.AnimationSequencing.Managers.AnimationPlayState;
+
     /// <summary>
     /// The RequireComponent attributes keep all four handlers on the object, so the GetComponent
     /// calls in Start find them.

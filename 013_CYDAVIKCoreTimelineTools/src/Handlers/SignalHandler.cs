@@ -75,5 +75,13 @@ namespace CYDAVIK.Core.TimelineTools.Handlers
                 InvokeCallback(signalEmitter);
             }
         }
+
+        /// <summary>
+        /// Called for each matching signal; by default it invokes the listener with no arguments.
+        /// </summary>
+        protected virtual void InvokeCallback(SignalEmitter signalEmitter)
+        {
+            SignalListener?.DynamicInvoke();
+        }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using CYDAVIK.MasteryUtilities.TransformExtensions.Code;
+using CYDAVIK.MasteryUtilities.TransformExtensions;
 using CYDAVIK.Mastery.DragAndDrop.Code.Data.SchemaConfigData;
 using CYDAVIK.Mastery.DragAndDrop.Code.DragItem;
 using CYDAVIK.Mastery.DragAndDrop.Code.DropZone;
