@@ -13,7 +13,7 @@ using CYDAVIK.ApplicationFramework;
 using CYDAVIK.ApplicationStateLoader;
 using CYDAVIK.ApplicationStateLoader.Loading;
 using CYDAVIK.AudioService;
-using CYDAVIK.Core.Analytics.Client.Dispatcher.EventLogRequest;
+using static CYDAVIK.Core.Analytics.Client.Dispatcher.EventLogRequest;
 using CYDAVIK.MasteryAnalyticsService.Activity;
 using CYDAVIK.MasteryClientInfoConfiguration.ClientConfiguration.Runtime;
 using CYDAVIK.MasteryPopupService.Data;
@@ -364,7 +364,7 @@ namespace CYDAVIK.ActivityRemoteLoader.Loader
                 BodyText = ExitGameMsg,
                 HeaderText = ExitGameHeader,
                 CloseButtonAction = ExitApp,
-                PopupIconDefaultImage = GenericPopupConfigData.PopupIconImage.Warning,
+                PopupIconDefaultImage = GenericPopupConfigData.PopupIconImage.WARNING,
                 PopupButtonDataList = new List<GenericPopupConfigData.PopupButtonData>(),
                 PopupVoiceOverAddressableKey = ExitPopupVO
             };
@@ -373,7 +373,7 @@ namespace CYDAVIK.ActivityRemoteLoader.Loader
             var noButton = new GenericPopupConfigData.PopupButtonData
             {
                 ButtonAction = ExitApp,
-                ButtonColor = GenericPopupConfigData.PopupButtonData.PopupButtonColor.Blue,
+                ButtonColor = GenericPopupConfigData.PopupButtonData.PopupButtonColor.BLUE,
                 ButtonOverrideText = ExitNoButtonText,
                 ButtonVoiceOverAddressableKey = ExitNoButtonVO,
                 ButtonIcon = GenericPopupConfigData.PopupButtonData.PopupButtonIcon.X

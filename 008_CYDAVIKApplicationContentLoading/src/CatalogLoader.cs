@@ -76,7 +76,7 @@ namespace CYDAVIK.ApplicationContentLoading
         /// </summary>
         public async UniTask LoadCatalog(
             string path, 
-            bool sharedCatalog, 
+            bool sharedCatalog = false, 
             CancellationToken cancellationToken = default)
         {
             await _catalogLoader.LoadCatalog(path, sharedCatalog, cancellationToken);
@@ -88,7 +88,7 @@ namespace CYDAVIK.ApplicationContentLoading
 
         public async UniTask UnloadCatalog(
             string path,
-            bool sharedCatalog, 
+            bool sharedCatalog = false, 
             CancellationToken cancellationToken = default)
         {
             await _catalogLoader.UnloadCatalog(path, sharedCatalog, cancellationToken);

@@ -9,10 +9,9 @@ namespace CYDAVIK.Core.Mastery.Extensions.AsyncExtensions
     public static class AsyncExtensions
     {
         /// <summary>
-        /// Must be assigned before any PausableDelay call, because each call links its token into
-        /// the wait.
+        /// Each PausableDelay call links this token into the wait; cancelling it ends every wait.
         /// </summary>
-        public static CancellationTokenSource DisposalCancellationTokenSource;
+        public static CancellationTokenSource DisposalCancellationTokenSource = new CancellationTokenSource();
 
         private static bool _isPaused;
 
@@ -22,7 +21,7 @@ namespace CYDAVIK.Core.Mastery.Extensions.AsyncExtensions
         }
 
         public static async UniTask PausableDelay(
-            float seconds,
+            this float seconds,
             CancellationToken externalCancellationToken = default
         )
         {

@@ -152,10 +152,10 @@ namespace CYDAVIK.MasteryReadingHub
                 SendBiEvent();
                 _loadingScreenActions.DismissLoadingScreen(false).Forget();
                 
-                // Any status other than COMPLETE goes through the first-time sequences. The daily
+                // Any status other than Completed goes through the first-time sequences. The daily
                 // meter is hidden for those users and the welcome-back and meter animations are
                 // skipped.
-                if (_hubInfo.HubEventsInfo.FtueStatus != FtueStatus.COMPLETE)
+                if (_hubInfo.HubEventsInfo.FtueStatus != FtueStatus.Completed)
                 {
                     _dailyMeter.gameObject.SetActive(false);
                     await PlayFtueSequencesAsync(this.GetCancellationTokenOnDestroy());
@@ -369,11 +369,11 @@ namespace CYDAVIK.MasteryReadingHub
         {
             switch (_hubInfo.HubEventsInfo.FtueStatus)
             {
-                case FtueStatus.INTRO:
+                case FtueStatus.Intro:
                     await PlayTimelineAsync(_ftueIntroTimeline, cancellationToken);
                     await PlayTimelineAsync(_activitySelectionTimeline, cancellationToken);
                     break;
-                case FtueStatus.MIDROLL:
+                case FtueStatus.InProgress:
                     // Random.Range with int arguments excludes the upper bound, so any index from
                     // 0 to Count-1 can be picked. An empty list throws here.
                     await PlayTimelineAsync(_ftueMidRollTimelines[Random.Range(0, _ftueMidRollTimelines.Count)], cancellationToken);
@@ -381,7 +381,7 @@ namespace CYDAVIK.MasteryReadingHub
                     break;
                 // The outro goes straight to the selection loop without playing the
                 // activity-selection timeline first.
-                case FtueStatus.OUTRO:
+                case FtueStatus.Outro:
                     await PlayTimelineAsync(_ftueOutroTimeline, cancellationToken);
                     break;
             }

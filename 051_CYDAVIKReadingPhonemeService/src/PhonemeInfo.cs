@@ -39,6 +39,8 @@ namespace CYDAVIK.Reading.PhonemeService
         w, 
         y, yue,
         z,
+        NA, // no phoneme given (an empty phoneme text); has no table entry, like Other
+        Other, // no particular phoneme: a blurt animation with it shows the blurt's own phoneme
     }
     
     public static class PhonemeSettings

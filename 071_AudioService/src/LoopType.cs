@@ -14,5 +14,7 @@ public enum LoopType
     /// <summary>
     /// When a sound finishes playing completely, it's pitch and duration are preserved as when first played.
     /// </summary>
-    SetPitch = 2
+    SetPitch = 2,
+    PlayOneShot = NoLoop, // name the template services use
+    InfiniteLoop = SetPitch // name the book player uses
 }

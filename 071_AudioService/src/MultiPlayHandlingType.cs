@@ -14,5 +14,8 @@ public enum MultiPlayHandlingType
     /// <summary>
     /// When a sound is played, but that same Sound Config is already playing: running PlaySoundAsync with the same sound config is going to ignore the request to start the new instance but leave the currently playing instances untouched.
     /// </summary>
-    IgnoreMultiple = 2
+    IgnoreMultiple = 2,
+    ContinueUnique = IgnoreMultiple, // name the template services use
+    AlwaysPlay = PlayMultiple, // name the tiles service uses
+    DisableNewSound = IgnoreMultiple // name the book player uses
 }

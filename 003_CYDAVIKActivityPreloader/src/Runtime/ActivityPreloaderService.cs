@@ -121,7 +121,9 @@ namespace CYDAVIK.ActivityPreloader.Runtime
             {
                 foreach (var catalogURL in activitySettings.CatalogUrls)
                 {
-                    var locationMap = await Addressables.LoadContentCatalogAsync(catalogURL)
+                    // Relative catalog paths are joined to the remote base URL, as the remote loader does.
+                    var url = catalogURL.StartsWith("http") ? catalogURL : System.IO.Path.Combine(ActivityRemoteLoaderService.RemoteBaseUrl, catalogURL);
+                    var locationMap = await Addressables.LoadContentCatalogAsync(url)
                         .ToUniTask(cancellationToken: _cancellationToken.Token);
 
                     // Any locator that is not a location map counts as a failed catalog load.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using CYDAVIK.ActivityRemoteLoader.Loader.Data;
 using CYDAVIK.ActivityRemoteLoader.Loader.Exceptions;
-using CYDAVIK.Core.Analytics.Client.Dispatcher.EventLogRequest;
+using static CYDAVIK.Core.Analytics.Client.Dispatcher.EventLogRequest;
 using CYDAVIK.Core.ServiceClient;
 using CYDAVIK.MasteryUserSession.Interfaces;
 using Cysharp.Threading.Tasks;

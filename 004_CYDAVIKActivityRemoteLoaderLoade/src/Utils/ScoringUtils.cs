@@ -1,5 +1,5 @@
 using System.Linq;
-using CYDAVIK.Core.Analytics.Client.Dispatcher.EventLogRequest;
+using static CYDAVIK.Core.Analytics.Client.Dispatcher.EventLogRequest;
 using CYDAVIK.Core.Analytics.Events.Mastery.Activity;
 using CYDAVIK.MasteryAnalyticsService.Activity;
 

@@ -24,7 +24,7 @@ namespace CYDAVIK.ApplicationStateLoader.Loading
         /// <summary>
         /// Same as above but discards the instance, for callers outside this module.
         /// </summary>
-        public async UniTask ShowLoadingScreen(LoadingScreen loadingScreen)
+        public async UniTask ShowLoadingScreen(LoadingScreen loadingScreen = null)
         {
             await _loadingScreenController.ShowLoadingScreen(loadingScreen);
         }

@@ -1,10 +1,8 @@
-using CYDAVIK.MasteryAnalytics.Events.PersistentData;
 using Newtonsoft.Json.Linq;
 
 namespace CYDAVIK.MasteryAnalyticsService.Activity {
 using CYDAVIK.MasteryAnalyticsService.Application;
 using CYDAVIK.MasteryAnalyticsService.Video;
-using CYDAVIK.MasteryAnalytics.Events.PersistentData.JsonData;
 
 /// <summary>
 /// Contract for reporting one activity's lifecycle; the start call opens the activity that later

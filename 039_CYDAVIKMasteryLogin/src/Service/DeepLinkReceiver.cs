@@ -93,6 +93,8 @@ namespace CYDAVIK.MasteryLogin.Service
                     return StrategyMode.UnityStrategy;
                 // Desktop players and editors go through the plugin instead of Unity's deep link
                 // event.
+                case RuntimePlatform.LinuxPlayer:
+                case RuntimePlatform.LinuxEditor:
                 case RuntimePlatform.OSXEditor:
                 case RuntimePlatform.OSXPlayer:
                 case RuntimePlatform.WindowsPlayer:

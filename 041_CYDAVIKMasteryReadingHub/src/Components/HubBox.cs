@@ -81,7 +81,7 @@ namespace CYDAVIK.MasteryReadingHub.Components
         {
             try
             {
-                await _catalogLoader.LoadCatalog(CatalogUrl);
+                await _catalogLoader.LoadCatalog(CatalogUrl, false);
                 var texture = await _addressableLoader.LoadAssetAsync<Texture>(AddressableKey);
                 SetBoxArt(texture);
                 Interactable = true;
@@ -129,7 +129,7 @@ namespace CYDAVIK.MasteryReadingHub.Components
         private void OnDestroy()
         {
             _manipulative?.RemoveClickListener(OnManipulativeClick);
-            _catalogLoader.UnloadCatalog(CatalogUrl);
+            _catalogLoader.UnloadCatalog(CatalogUrl, false);
         }
     }
 }

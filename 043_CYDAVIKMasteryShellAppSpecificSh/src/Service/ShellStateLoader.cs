@@ -159,7 +159,7 @@ namespace CYDAVIK.MasteryShell.AppSpecific.Shell.Runtime.Service
 			await _stateLoaderActions.LoadState(actualStateConfiguration);
 			// The transition event is only sent once the state has finished loading, and the new
 			// state's name and identifier are recorded with this class as the referrer.
-			_masteryApplicationAnalyticsService.DispatchAreaTransitionEvent(actualStateConfiguration.name, actualStateConfiguration.Identifier, _referrer);
+			_masteryApplicationAnalyticsService.DispatchAreaTransitionEvent(actualStateConfiguration.Identifier, actualStateConfiguration.name, _referrer);
 		}
 
         public override async void RunApplication()

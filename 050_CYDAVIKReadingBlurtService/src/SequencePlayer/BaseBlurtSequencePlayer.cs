@@ -29,7 +29,7 @@ namespace CYDAVIK.Reading.BlurtService.SequencePlayer
         
         #region Protected Injected Services
 
-        [Inject] protected IAOFLAudioServiceRuntime _audioService;
+        [Inject] protected AudioService.AudioService _audioService;
         
         #endregion
 

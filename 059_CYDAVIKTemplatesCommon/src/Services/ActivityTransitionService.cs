@@ -325,7 +325,7 @@ namespace  CYDAVIK.TemplatesCommon.Services
             // The type is valid
             if (transitionType != null)
             {
-                bool implementsIAsset = transitionType.TypeImplementsInterface<IAnimationSequence>();
+                bool implementsIAsset = SystemTypeUtilities.TypeImplementsInterface<IAnimationSequence>(transitionType);
 
                 // The type implements IAnimationSequence! Store a sequence on the Factory!
                 if (implementsIAsset)

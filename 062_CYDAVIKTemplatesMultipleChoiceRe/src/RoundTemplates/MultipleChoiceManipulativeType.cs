@@ -1,5 +1,3 @@
-using CYDAVIK.TemplatesCommon.Widgets;
-
 namespace CYDAVIK.TemplatesMultipleChoiceReading.RoundTemplates
 {
     /// <summary>

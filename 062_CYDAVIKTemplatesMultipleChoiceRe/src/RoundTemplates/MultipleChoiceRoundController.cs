@@ -71,7 +71,7 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.RoundTemplates
             WorkspaceController.InputChange += OnInputChange;
 
             _templateCameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer(GetCameraLayerForInstantiation,
-                PhysicsRaycasterType.ThreeD);
+                PhysicsRaycasterType.Raycaster3D);
         }
 
         public override UniTask OnDeinit()
@@ -240,7 +240,7 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.RoundTemplates
                 // second copy.
                 _promptAudioSoundInstance = await _templatesAudioService.PlayAudio(RuntimeData.RoundData.PromptAudio,
                     new List<string>() { _runtimeDataService.RuntimeData.AddressableRoundLabel },
-                    MixerGroupNames.Ambient, MultiPlayHandlingType.Restart);
+                    MixerGroupNames.VO, MultiPlayHandlingType.Restart);
                 await _templatesAudioService.WaitUntilAudioIsDone(_promptAudioSoundInstance, cancellationToken);
             }
         }

@@ -283,13 +283,13 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.Widgets
         public override async UniTask OnHighlightCorrectAnswer()
         {
             await UniTask.WhenAll(_itemController.PlayCorrectAnswerAnimation(),
-                LoadAndPlayAudio(CorrectAnswerSfxKey, MixerGroupNames.Effects, true, false));
+                LoadAndPlayAudio(CorrectAnswerSfxKey, MixerGroupNames.SFX, true, false));
         }
 
         public override async UniTask OnHighlightWrongAnswer()
         {
             await UniTask.WhenAll(_itemController.PlayWrongAnswerAnimation(),
-                LoadAndPlayAudio(WrongAnswerSfxKey, MixerGroupNames.Effects, true, false));
+                LoadAndPlayAudio(WrongAnswerSfxKey, MixerGroupNames.SFX, true, false));
             
             // Image items keep their wrong-answer state; the other types return to neutral right
             // away.
@@ -334,7 +334,7 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.Widgets
             
             if (!string.IsNullOrEmpty(audioClipKey))
             {
-                var sfxSound = await _audioService.PlayAudio(audioClipKey, _roundLabels, MixerGroupNames.VoiceOver);
+                var sfxSound = await _audioService.PlayAudio(audioClipKey, _roundLabels, MixerGroupNames.VO);
                 _selectionSound = sfxSound;
                 _selectionSound.AddSoundCompleteListener(OnSelectionSoundCompleteOrStopped);
                 _selectionSound.AddSoundStoppedListener(OnSelectionSoundCompleteOrStopped);
@@ -423,8 +423,8 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.Widgets
             
             // Not awaited, so the highlight runs while the voice-over plays.
             ShowCorrectAnswer();
-            await LoadAndPlayAudio(waca, MixerGroupNames.VoiceOver, true, false);
-            await LoadAndPlayAudio(Data.CorrectAnswerFeedbackAudioAddressableKey, MixerGroupNames.VoiceOver, waitForAudioToFinish:true);
+            await LoadAndPlayAudio(waca, MixerGroupNames.VO, true, false);
+            await LoadAndPlayAudio(Data.CorrectAnswerFeedbackAudioAddressableKey, MixerGroupNames.VO, waitForAudioToFinish:true);
         }
 
         private async UniTask WrongAnswerFeedbackOne()
@@ -436,9 +436,9 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.Widgets
             
             if (GetWafbVoOne(out string vo))
             {
-                await LoadAndPlayAudio(vo, MixerGroupNames.VoiceOver, true, false);
+                await LoadAndPlayAudio(vo, MixerGroupNames.VO, true, false);
             }
-            await LoadAndPlayAudio(Data.WrongAnswerFeedbackOneAudioAddressableKey, MixerGroupNames.VoiceOver, waitForAudioToFinish:true);
+            await LoadAndPlayAudio(Data.WrongAnswerFeedbackOneAudioAddressableKey, MixerGroupNames.VO, waitForAudioToFinish:true);
         }
         
         private async UniTask WrongAnswerFeedbackTwo()
@@ -450,21 +450,21 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.Widgets
             
             if (GetWafbVoTwo(out string vo))
             {
-                await LoadAndPlayAudio(vo, MixerGroupNames.VoiceOver, true, false);
+                await LoadAndPlayAudio(vo, MixerGroupNames.VO, true, false);
             }
             // The fallback order for the second wrong-answer audio is: the selected option's own
             // key, then the round key, then the wrong-answer sfx.
             if (!string.IsNullOrEmpty(_selectedOption.MultipleChoiceOption.WrongAnswerFeedbackTwoAudioAddressableKey))
             {
-                await LoadAndPlayAudio(_selectedOption.MultipleChoiceOption.WrongAnswerFeedbackTwoAudioAddressableKey, MixerGroupNames.VoiceOver, true);
+                await LoadAndPlayAudio(_selectedOption.MultipleChoiceOption.WrongAnswerFeedbackTwoAudioAddressableKey, MixerGroupNames.VO, true);
             }
             else if (!string.IsNullOrEmpty(Data.WrongAnswerFeedbackTwoAudioAddressableKey))
             {
-                await LoadAndPlayAudio(Data.WrongAnswerFeedbackTwoAudioAddressableKey, MixerGroupNames.VoiceOver, waitForAudioToFinish:true);
+                await LoadAndPlayAudio(Data.WrongAnswerFeedbackTwoAudioAddressableKey, MixerGroupNames.VO, waitForAudioToFinish:true);
             }
             else
             {
-                await LoadAndPlayAudio(WrongAnswerSfxKey, MixerGroupNames.VoiceOver, true, false);
+                await LoadAndPlayAudio(WrongAnswerSfxKey, MixerGroupNames.VO, true, false);
             }
         }
 
@@ -477,13 +477,13 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.Widgets
 
             if (GetWafbVoThree(out string vo))
             {
-                await LoadAndPlayAudio(vo, MixerGroupNames.VoiceOver, true, false);
+                await LoadAndPlayAudio(vo, MixerGroupNames.VO, true, false);
             }
             // Animations are reset again here for every type, Image included, so the
             // correct-answer highlight starts from a neutral state.
             _itemController.ResetTheAnimations();
             ShowCorrectAnswer();
-            await LoadAndPlayAudio(Data.WrongAnswerFeedbackThreeAudioAddressableKey, MixerGroupNames.VoiceOver, waitForAudioToFinish:true);
+            await LoadAndPlayAudio(Data.WrongAnswerFeedbackThreeAudioAddressableKey, MixerGroupNames.VO, waitForAudioToFinish:true);
         }
     }
 }

@@ -13,6 +13,7 @@ namespace CYDAVIK.Core.Analytics.Client.Dispatcher
         private ServiceClient.ServiceClient _serviceClient;
         private string _requestUri;
         private string _profile;
+        private IEventDataFormatter _eventDataFormatter = new DefaultEventDataFormatter();
 
         public event EventHandler<EventLogRequestEventArgs> OnEventLogRequest;
 
@@ -52,7 +53,7 @@ namespace CYDAVIK.Core.Analytics.Client.Dispatcher
                 {
                     Type = data.EventType,
                     ClientContext = ClientContextCombined,
-                    Data = data,
+                    Data = _eventDataFormatter.GetEventData(sessionInfoProvider, data),
                     Timestamp = DateTimeOffset.Now.ToUnixTimeMilliseconds()
                 });
                 

@@ -14,6 +14,11 @@ namespace CYDAVIK.Reading.BlurtService.API.Installers
         {
             Container.Bind<IBlurtFactory>().To<BlurtFactory>().AsSingle().NonLazy();
             Container.Bind<IBlurtSequenceFactory>().To<BlurtSequenceFactory>().AsSingle().NonLazy();
+            // The sequence factory resolves a new player of each kind per sequence (a bare Bind is transient).
+            Container.Bind<BlurtSequencePlayerSeqmentedRead>();
+            Container.Bind<BlurtSequencePlayerElongatedRead>();
+            Container.Bind<BlurtSequencePlayerNormalRead>();
+            Container.Bind<BlurtSequencePlayerElongatedAndNormalRead>();
         }
     }
 }

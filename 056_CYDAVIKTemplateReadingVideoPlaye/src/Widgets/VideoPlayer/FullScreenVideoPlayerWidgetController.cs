@@ -63,9 +63,9 @@ namespace CYDAVIK.TemplateReadingVideoPlayer.Widgets.VideoPlayer
             if (Data.PlayOnRoundStart)
             {
                 // The file name without extension names the event, e.g. "lesson3.mp4" gives
-                // "lesson3".
+                // "lesson3". The player gives no duration before playing, so 0 is sent.
                 string eventName = Path.GetFileNameWithoutExtension(Data.VideoUrl);
-                _videoAnalyticsService.DispatchVideoStartAnalyticsEvent(eventName, eventName, Data.VideoUrl);
+                _videoAnalyticsService.DispatchVideoStartAnalyticsEvent(eventName, eventName, Data.VideoUrl, 0);
 
                 _videoPlayer.Play();
             }

@@ -7,7 +7,6 @@ using CYDAVIK.MasteryAnalyticsService.Activity;
 using CYDAVIK.TemplatesCommon.API.Constants;
 using CYDAVIK.TemplatesCommon.API.Events;
 using CYDAVIK.TemplatesCommon.API.Services;
-using CYDAVIK.TemplatesCommon.Constants;
 using CYDAVIK.TemplatesCommon.Services;
 using CYDAVIK.TemplatesFeedback.API;
 using CYDAVIK.TemplatesFeedback.API.Interfaces;
@@ -16,6 +15,7 @@ using CYDAVIK.TemplatesGameLogic.API.RoundTracker;
 using CYDAVIK.TemplatesGameLogic.API.Widgets;
 using CYDAVIK.TemplatesGameLogic.Interfaces;
 using CYDAVIK.TemplatesGameLogic.Utilities;
+using CYDAVIK.TemplatesRuntimeData.API.Data;
 using CYDAVIK.TemplatesRuntimeData.API.Services;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -376,9 +376,9 @@ namespace CYDAVIK.TemplatesGameLogic.API.RoundTemplates
             // The retry count picks which wrong-answer feedback plays.
             int wafType = RuntimeData.RetryCount;
             var wafRetryResult = await _wafService.PlayWAF(RuntimeData.RoundData.WAFData, wafType, false);
-            // If the feedback reports the correct state, the correct answer is shown and play
-            // moves to the next round instead of retrying.
-            if (wafRetryResult == WAFActionType.CorrectState)
+            // When the feedback says to move on (hints used up), the correct answer is shown and
+            // play moves to the next round instead of retrying.
+            if (wafRetryResult == WAFActionType.NextRound)
             {
                 await ShowCorrectAnswer();
                 NextRound.Invoke();
@@ -400,7 +400,7 @@ namespace CYDAVIK.TemplatesGameLogic.API.RoundTemplates
             await UniTask.Delay(preDelay);
             var handle = await _templatesAudioService.PlayAudio(
                 RuntimeData.RoundData.PromptAudio,
-                mixerGroupName: AudioSettingsConstants.AudioMixerVoGroupName);
+                group: AudioSettingsConstants.AudioMixerVoGroupName);
             // Cancelling the token ends the wait, for example when inactivity is stopped.
             await _templatesAudioService.WaitUntilAudioIsDone(handle, cancellationToken);
         }

@@ -34,8 +34,8 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.Widgets.ItemController
         protected override async UniTask<GameObject> SpawnAdditionalChildObject(
             MultipleChoiceOption multipleChoiceOption, Vector3 scale)
         {
-            // Every option uses the same Blurt_1 body; options differ only by phoneme and scale.
-            var blurtData = new BlurtData3D(BlurtType3d.Blurt_1);
+            // Every option uses the same body (the first blurt type); options differ only by phoneme and scale.
+            var blurtData = new BlurtData3D(BlurtType3d.Berry);
             blurtData.PhonemeType = multipleChoiceOption.PhonemeType;
             blurtData.Scale = scale;
 

@@ -60,13 +60,13 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.Widgets.ItemController
             // options skip it.
             if (!string.IsNullOrEmpty(option.MultipleChoiceOption.VoiceOverAudio))
             {
-                await tileScript.PlayAnimation(TilesAnimationType.Speaking);
+                await tileScript.PlayAnimation(TilesAnimationType.SayWord);
             }
             
             // The triumph loop waits until speaking ends, so the two never overlap.
             if (option.IsSelected)
             {
-                await tileScript.PlayAnimation(TilesAnimationType.TriumphLoop);
+                await tileScript.PlayAnimation(TilesAnimationType.PersistentSelect);
             }
         }
 
@@ -79,12 +79,12 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.Widgets.ItemController
 
         protected override async UniTask DoCorrectAnswerAction(MultipleChoiceInteractiveOption option)
         {
-            await PlayAnimation(option, TilesAnimationType.Celebration);
+            await PlayAnimation(option, TilesAnimationType.CorrectAnswer);
         }
 
         protected override async UniTask DoWrongAnswerAction(MultipleChoiceInteractiveOption option)
         {
-            await PlayAnimation(option, TilesAnimationType.Frustrated);
+            await PlayAnimation(option, TilesAnimationType.WrongAnswer);
         }
 
         protected override async UniTask DoShowCorrectAnswerAction(MultipleChoiceInteractiveOption option)
@@ -94,7 +94,7 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.Widgets.ItemController
             {
                 tileScript.OuterLineActive = true;
                 // The outline stays on only while the celebration plays and is cleared after it.
-                await PlayAnimation(option, TilesAnimationType.Celebration);
+                await PlayAnimation(option, TilesAnimationType.CorrectAnswer);
                 tileScript.OuterLineActive = false;
             }
         }
@@ -111,8 +111,8 @@ namespace CYDAVIK.TemplatesMultipleChoiceReading.Widgets.ItemController
                 //Ignore this animation if it would interrupt the celebration or frustration animations
                 if (animationType == TilesAnimationType.Idle)
                 {
-                    if (tileScript.CurrentAnimationType == TilesAnimationType.Celebration ||
-                        tileScript.CurrentAnimationType == TilesAnimationType.Frustrated)
+                    if (tileScript.CurrentAnimationType == TilesAnimationType.CorrectAnswer ||
+                        tileScript.CurrentAnimationType == TilesAnimationType.WrongAnswer)
                     {
                         return;
                     }

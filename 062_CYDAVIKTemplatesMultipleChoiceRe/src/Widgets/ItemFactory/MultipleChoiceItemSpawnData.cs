@@ -1,7 +1,5 @@
 using System;
-using CYDAVIK.TemplatesCommon.Providers;
 using CYDAVIK.TemplatesCommon.Services;
-using CYDAVIK.TemplatesCommon.Widgets.ItemFactory;
 using CYDAVIK.TemplatesMultipleChoiceReading.RoundTemplates;
 using Cysharp.Threading.Tasks;
 using UnityEngine;

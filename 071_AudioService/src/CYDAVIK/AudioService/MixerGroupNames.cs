@@ -30,6 +30,9 @@ namespace CYDAVIK.AudioService
         /// WARNING: The order of the mixer-groups should not change.
         /// </summary>
         PauseMenu = 6,
+        SFX = 7, VO = 8, // groups of the template activities
+        Tiles = 9, SpeechSounds = 10, AlphabetMasteryVoiceAudio = 11, // groups of the tiles and blurt services
+        FX = 12, MasteryVoice = 13, SoundFX = 14, TeacherAudio = 15, UI = 16, VoiceOver = 17, // groups of the book player
         
         /// <summary>
         /// These are set apart from the numbered groups at 100 and up, so the main list can grow

@@ -16,6 +16,15 @@ namespace CYDAVIK.AudioService
         ActivityLowBG,
         ActivityNoBG,
         Pause,
-        WrapUpScreen
+        WrapUpScreen,
+        Gameplay, // snapshot of the template activities
+        // The shell's start mix, the hub's silenced buses, the mix set once an activity is loaded, the wrap-up
+        // background mix.
+        LobbyCampus,
+        STOP_ALL_BUSES,
+        Default,
+        WrapUpScreenBackground,
+        // The book player's mixes.
+        MutedSFX, Normal, QuizBookmarkActivity, ReadingMode, StandardBookPlayback, TeachingMomentOn, UIFocus, UISpoken
     }
 }

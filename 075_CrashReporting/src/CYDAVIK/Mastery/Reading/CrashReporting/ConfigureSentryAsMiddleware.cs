@@ -28,7 +28,7 @@ namespace CYDAVIK.Mastery.Reading.CrashReporting
             transactionName.Append(request.method);
             transactionName.Append(" ");
             transactionName.Append(request.uri.AbsolutePath);
-            ITransaction transaction =
+            ITransactionTracer transaction =
                 SentrySdk.StartTransaction(new TransactionContext(transactionName.ToString(), "service client request"));
 
             SentryTraceHeader sentryTraceHeader = transaction.GetTraceHeader();

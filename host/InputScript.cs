@@ -1,0 +1,176 @@
+// The user's side: runs an input script, one command a line, ticking the frame loop between and printing each popup shown.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using ImaginationOverflow.UniversalDeepLinking;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    /// <summary>
+    /// Commands: wait &lt;seconds&gt;, waitfor &lt;object name or text&gt; (an active object of that name, a console line or a
+    /// text on screen; at most 30 seconds), tap &lt;object or sprite name&gt;, type &lt;object&gt; &lt;text&gt;, drag &lt;object&gt; &lt;target&gt;,
+    /// deeplink &lt;uri&gt;, quit. Empty lines and lines starting with # are skipped.
+    /// </summary>
+    internal sealed class InputScript
+    {
+        internal const float FrameTime = 1f / 30f;
+        internal const string Echo = "[host] > ";
+        private const double WaitForSeconds = 30;
+
+        private readonly ConsoleRecorder _console;
+        private readonly HashSet<GameObject> _shownPopups = new HashSet<GameObject>();
+        private int _mark;
+
+        internal InputScript(ConsoleRecorder console)
+        {
+            _console = console;
+        }
+
+        /// <summary>
+        /// 0 when every command did what it says (or the app quit), 1 at the first that could not.
+        /// </summary>
+        internal int Run(IEnumerable<string> lines)
+        {
+            foreach (string raw in lines)
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                if (EngineLoop.QuitRequested)
+                {
+                    break;
+                }
+                Console.WriteLine(Echo + line);
+                string error = Execute(line);
+                if (error != null)
+                {
+                    Console.WriteLine("[host] failed: " + line + " (" + error + ")");
+                    return 1;
+                }
+            }
+            Console.WriteLine(EngineLoop.QuitRequested ? "[host] the app quit" : "[host] end of script");
+            return 0;
+        }
+
+        // Null when done, else why not.
+        private string Execute(string line)
+        {
+            string[] words = line.Split(' ', 2);
+            string command = words[0];
+            string rest = words.Length > 1 ? words[1].Trim() : "";
+            if (command != "waitfor")
+            {
+                _mark = _console.LineCount;
+            }
+            switch (command)
+            {
+                case "wait":
+                    for (int frame = 0; frame < Math.Ceiling(float.Parse(rest, CultureInfo.InvariantCulture) / FrameTime) && !EngineLoop.QuitRequested; frame++)
+                    {
+                        Frame();
+                    }
+                    return null;
+                case "waitfor":
+                    return WaitFor(rest);
+                case "tap":
+                    return Find(rest, out GameObject tapped) ?? (UIInput.Click(tapped) ? Frame() : "nothing on " + rest + " takes a tap");
+                case "type":
+                {
+                    string[] parts = rest.Split(' ', 2);
+                    return Find(parts[0], out GameObject field)
+                        ?? (UIInput.Type(field, parts.Length > 1 ? parts[1] : "") ? Frame() : "no input field on " + parts[0] + " takes text");
+                }
+                case "drag":
+                {
+                    string[] parts = rest.Split(' ', 2);
+                    if (parts.Length < 2)
+                    {
+                        return "drag needs an object and a target";
+                    }
+                    return Find(parts[0], out GameObject item) ?? Find(parts[1].Trim(), out GameObject target)
+                        ?? (UIInput.Drag(item, target, UIInput.ScreenPositionOf(item), UIInput.ScreenPositionOf(target)) ? Frame() : "nothing on " + parts[0] + " takes a drag");
+                }
+                case "deeplink":
+                    // Unity's event (phones) and the deep-link plugin's (desktop players); the app listens to the one of its platform.
+                    Application.RaiseDeepLink(rest);
+                    DeepLinkManager.Instance.ActivateLink(rest);
+                    return Frame();
+                case "quit":
+                    EngineLoop.ApplicationQuit();
+                    return Frame();
+                default:
+                    return "unknown command " + command;
+            }
+        }
+
+        // By object name or path, else a button showing the sprite of that name (e.g. a picture password "picturePass_5").
+        private static string Find(string name, out GameObject found)
+        {
+            found = UIInput.FindByName(name)
+                ?? Object.FindObjectsOfType<Image>().FirstOrDefault(i => i.gameObject.activeInHierarchy && i.sprite != null && i.sprite.name == name)?.gameObject;
+            return found == null ? "no active object " + name : null;
+        }
+
+        // An active object of that name, a console line since the last command, or an active text showing it.
+        private string WaitFor(string what)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < WaitForSeconds)
+            {
+                if (UIInput.FindByName(what) != null || _console.Contains(what, _mark) || OnScreen(what))
+                {
+                    return null;
+                }
+                if (EngineLoop.QuitRequested)
+                {
+                    return "the app quit";
+                }
+                Frame();
+            }
+            return "not seen within " + WaitForSeconds + " s";
+        }
+
+        private static bool OnScreen(string text)
+        {
+            return Object.FindObjectsOfType<TMP_Text>().Any(t => t.gameObject.activeInHierarchy && t.text != null && t.text.Contains(text))
+                || Object.FindObjectsOfType<Text>().Any(t => t.gameObject.activeInHierarchy && t.text != null && t.text.Contains(text));
+        }
+
+        // One frame; the pause lets answers from the server stand-in come in between frames.
+        private string Frame()
+        {
+            EngineLoop.Tick(FrameTime);
+            Thread.Sleep(2);
+            ReportPopups();
+            return null;
+        }
+
+        // A popup is an active object with a component whose type says Popup (not its buttons or the service).
+        private void ReportPopups()
+        {
+            _shownPopups.RemoveWhere(popup => popup == null || !popup.activeInHierarchy);
+            foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
+            {
+                string type = behaviour.GetType().Name;
+                if (type.Contains("Popup") && !type.Contains("Button") && !type.Contains("Service")
+                    && behaviour.gameObject.activeInHierarchy && _shownPopups.Add(behaviour.gameObject))
+                {
+                    IEnumerable<string> texts = behaviour.GetComponentsInChildren<TMP_Text>().Select(t => t.text)
+                        .Concat(behaviour.GetComponentsInChildren<Text>().Select(t => t.text))
+                        .Where(t => !string.IsNullOrEmpty(t));
+                    Console.WriteLine("[host] popup " + behaviour.gameObject.name + (texts.Any() ? ": " + string.Join(" | ", texts) : ""));
+                }
+            }
+        }
+    }
+}

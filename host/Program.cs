@@ -1,0 +1,66 @@
+// The start: plays the engine's part and no more. Starts the server stand-in, builds the program's first scene, runs its
+// install, ticks frames and sends the input script's taps, typing and drags, printing what the app does.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Server;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    internal static class Program
+    {
+        private const string Usage = "usage: host shell <input script> [--keep-prefs] [--content-down]";
+
+        // Each program the host starts; the shell is the app.
+        private static readonly Dictionary<string, Action<string, bool>> _programs = new Dictionary<string, Action<string, bool>>
+        {
+            { "shell", ShellStart.Run },
+        };
+
+        private static int Main(string[] args)
+        {
+            string[] words = args.Where(a => !a.StartsWith("--")).ToArray();
+            if (words.Length < 2 || !_programs.TryGetValue(words[0], out Action<string, bool> start) || !File.Exists(words[1]))
+            {
+                Console.Error.WriteLine(Usage);
+                return 2;
+            }
+
+            // The device's saved values (PlayerPrefs) go to their own folder unless CYDAVIK_DATA names one.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("CYDAVIK_DATA")))
+            {
+                Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "cydavik-host");
+                Directory.CreateDirectory(Application.persistentDataPath);
+            }
+            ConsoleRecorder console = new ConsoleRecorder(Console.Out);
+            Console.SetOut(console);
+            using (BackendServer server = new BackendServer(Path.Combine(EngineLoop.AssetsRoot, "Server")))
+            {
+                Console.WriteLine("[host] server stand-in at " + server.Url);
+                // A new user each run unless asked to keep the device's saved values (e.g. the saved sign-in token).
+                if (!args.Contains("--keep-prefs"))
+                {
+                    PlayerPrefs.DeleteAll();
+                    PlayerPrefs.Save();
+                }
+                SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[host] scene " + scene.name + " loaded (" + mode + ")");
+
+                // The first frame puts the frame loop's SynchronizationContext on this thread before the app awaits anything.
+                EngineLoop.Tick(InputScript.FrameTime);
+                try
+                {
+                    start(server.Url, args.Contains("--content-down"));
+                }
+                catch (Exception exception)
+                {
+                    Console.WriteLine("[host] the start failed: " + exception.Message);
+                    return 1;
+                }
+                return new InputScript(console).Run(File.ReadAllLines(words[1]));
+            }
+        }
+    }
+}
