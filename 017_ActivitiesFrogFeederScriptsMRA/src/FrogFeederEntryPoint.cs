@@ -205,7 +205,7 @@ namespace Activities.FrogFeeder.Scripts.MRA
 
         private void ReplayPrompt()
         {
-            _game.PlayInstructions(replay: true);
+            _game.PlayInstructions(startInactiveTimer: true);
         }
 
         private async void DisplayBackPopup()
@@ -230,7 +230,7 @@ namespace Activities.FrogFeeder.Scripts.MRA
             // Only VO plays get a token that a later VO play can cancel; other mixer groups wait
             // with CancellationToken.None and are never interrupted by this.
             CancellationToken cancellationToken = shouldInterruptVo ? _cancellationTokenSource.Token : CancellationToken.None;
-            var audioPlayInstance = await _templatesAudioService.PlayAudio(voAddress, null, mixerGroupName, MultiPlayHandlingType.Cut);
+            var audioPlayInstance = await _templatesAudioService.PlayAudio(voAddress, null, mixerGroupName, MultiPlayHandlingType.Restart);
             await _templatesAudioService.WaitUntilAudioIsDone(audioPlayInstance, cancellationToken);
         }
 
@@ -238,9 +238,9 @@ namespace Activities.FrogFeeder.Scripts.MRA
         {
             bool shouldInterruptVo = PrepareVoToken(mixerGroupName);
             CancellationToken cancellationToken = shouldInterruptVo ? _cancellationTokenSource.Token : CancellationToken.None;
-            // Cut handling stops an earlier play of the same sound on this mixer group rather than
+            // Restart handling stops an earlier play of the same sound on this mixer group rather than
             // layering it.
-            var audioPlayInstance = _audioService.PlaySound(audioClip, mixerGroupName, MultiPlayHandlingType.Cut);
+            var audioPlayInstance = _audioService.PlaySound(audioClip, mixerGroupName, MultiPlayHandlingType.Restart);
             await _templatesAudioService.WaitUntilAudioIsDone(audioPlayInstance, cancellationToken);
         }
 

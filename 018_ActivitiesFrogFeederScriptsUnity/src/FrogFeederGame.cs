@@ -1,10 +1,8 @@
 using System;
 using System.Threading;
 using Activities.FrogFeeder.Scripts.Core;
-using CYDAVIK.AddressableLoadingFramework.Runtime;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using Services.Implementation;
 using UnityEngine;
 using UnityEngine.Playables;
 
@@ -454,6 +452,12 @@ namespace Activities.FrogFeeder.Scripts.Unity
             
             _animations.ContinueAfterWrongAnswer(_model.State.CurrentDefaultRoundIndex);
             _animations.ResetFrog(_model.State.CurrentDefaultRoundIndex);
+            // An empty list means every wrong option is used up: the final wrong-answer feedback plays.
+            if (highlightData.Count == 0)
+            {
+                await PlayAndAwaitVoWithDelay(_model.CurrentQuestionFinalWafbAddress, _voPauseDelayMs);
+            }
+
             // Each highlight stays on only while its own line plays, then 200 ms passes before the
             // next.
             foreach (var feedbackData in highlightData)

@@ -69,12 +69,12 @@ namespace Activities.FrogFeeder.Scripts.Unity
 
         public async UniTask PlayVo(string voAddress)
         {
-            await PlayAudio(voAddress, MixerGroupNames.Vo);
+            await PlayAudio(voAddress, MixerGroupNames.VO);
         }
 
         public async UniTask PlaySfx(string sfxAddress)
         {
-            await PlayAudio(sfxAddress, MixerGroupNames.Sfx);
+            await PlayAudio(sfxAddress, MixerGroupNames.SFX);
         }
 
         /// <summary>
