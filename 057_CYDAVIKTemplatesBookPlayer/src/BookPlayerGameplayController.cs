@@ -476,7 +476,7 @@ namespace CYDAVIK.TemplatesBookPlayer
                 {
                     // The rethrow surfaces in StartActivity, which is async void, after the page
                     // has already started.
-                    await _templatesAudioService.PlayAudio(_bookData.BackgroundMusicKey, mixerChannel: MixerGroupNames.SoundFX, type: MultiPlayHandlingType.DisableNewSound, loopType: LoopType.InfiniteLoop);
+                    await _templatesAudioService.PlayAudio(_bookData.BackgroundMusicKey, group: MixerGroupNames.SoundFX, multiPlayHandlingType: MultiPlayHandlingType.DisableNewSound, loopType: LoopType.InfiniteLoop);
                 }
                 catch (System.Exception e)
                 {

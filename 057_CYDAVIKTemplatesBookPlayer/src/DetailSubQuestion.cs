@@ -5,7 +5,7 @@ using CYDAVIK.AddressableLoadingFramework;
 using CYDAVIK.ApplicationStateLoader;
 using CYDAVIK.TemplatesCommon;
 using DG.Tweening;
-using CYDAVIKMasteryPopupService;
+using CYDAVIK.MasteryPopupService.Service;
 
 namespace CYDAVIK.TemplatesBookPlayer
 {

@@ -141,7 +141,7 @@ namespace CYDAVIK.TemplatesBookPlayer
             // The image and fade still apply when already cancelled; only the audio is skipped.
             if (!cancellationToken.IsCancellationRequested)
             {
-                await _audioService.PlayAudioUntilDone(_audioClip, token: cancellationToken);
+                await _audioService.PlayAudioUntilDone(_audioClip, cancellationToken: cancellationToken);
             }
         }
 
@@ -225,7 +225,7 @@ namespace CYDAVIK.TemplatesBookPlayer
             _button.interactable = false;
             // The audio task is not awaited, so interactable goes false and back to true in the
             // same frame.
-            _audioService.PlayAudioUntilDone(_audioClip, token: _audioCancellationSource.Token);
+            _audioService.PlayAudioUntilDone(_audioClip, cancellationToken: _audioCancellationSource.Token);
             _button.interactable = true;
             SetImage(_selectedImages);
         }

@@ -3,7 +3,7 @@ using System.Linq;
 using CYDAVIK.AudioService;
 using CYDAVIK.EventsFramework;
 using CYDAVIK.TemplatesBookPlayer.PageFeatures;
-using CYDAVIK.TemplatesCommon.Events;
+using CYDAVIK.TemplatesCommon.API.Events;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.AddressableAssets;

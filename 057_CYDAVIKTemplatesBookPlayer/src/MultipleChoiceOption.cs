@@ -143,7 +143,7 @@ namespace CYDAVIK.TemplatesBookPlayer
             _button.interactable = true;
         }
 
-        public async UniTask ToggleInteractivityIfInPlay(bool isInteractable, bool isVisible, float fadeTime = _defaultFadeTime)
+        public async UniTask ToggleInteractivityIfInPlay(bool isInteractable, bool isVisible = true, float fadeTime = _defaultFadeTime)
         {
             if (_isInPlay)
             {

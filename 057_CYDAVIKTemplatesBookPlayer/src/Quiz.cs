@@ -209,7 +209,7 @@ namespace CYDAVIK.TemplatesBookPlayer
 			base.ToggleInteractivity(isInteractive);
 		}
 
-		public void ToggleAnswerOptions(bool toShow)
+		public void ToggleAnswerOptions(bool toShow = true)
 		{
 			_currentQuestion?.ToggleAnswerOptions(toShow);
 

@@ -228,7 +228,7 @@ namespace CYDAVIK.TemplatesBookPlayer
                         break;
                 }
 
-                await AudioService.PlayAudioUntilDone(QuestionAudio, MixerGroupNames.SFX, cancelToken: StartSequenceCancellationToken.Token);
+                await AudioService.PlayAudioUntilDone(QuestionAudio, MixerGroupNames.SFX, cancellationToken: StartSequenceCancellationToken.Token);
                 
                 await UniTask.Delay(DelayHalfSecond);
 
@@ -495,6 +495,8 @@ namespace CYDAVIK.TemplatesBookPlayer
             ToggleButton(SharedReferences.ContinueButton, false, false);
         }
         
+        protected void ToggleButton(Button button, bool interactable) => ToggleButton(button, interactable, interactable);
+
         protected void ToggleButton(Button button, bool interactable, bool visible, float fadeTime = DurationQuarterSecond * 1.4f)
         {
             button.interactable = interactable;
@@ -522,7 +524,7 @@ namespace CYDAVIK.TemplatesBookPlayer
 
             AudioService.PlayAudio(SharedReferences.ClickSFX, MixerGroupNames.SFX);
 
-            await AudioService.PlayAudioUntilDone(QuestionAudio, MixerGroupNames.SFX, cancelToken:InstructionsCancellationToken.Token);
+            await AudioService.PlayAudioUntilDone(QuestionAudio, MixerGroupNames.SFX, cancellationToken: InstructionsCancellationToken.Token);
             
             SharedReferences.QuestionButton.interactable = true;
         }

@@ -119,7 +119,7 @@ namespace CYDAVIK.TemplatesBookPlayer
 
             if(_audioClip != null)
             {
-                await _audioService.PlayAudioUntilDone(_audioClip, MixerGroupNames.VoiceOver, _audioCancellationSource.Token);
+                await _audioService.PlayAudioUntilDone(_audioClip, MixerGroupNames.VoiceOver, cancellationToken: _audioCancellationSource.Token);
             }
 
             // Reached after the clip ends or after Interrupt cancels it, depending on how
@@ -281,7 +281,7 @@ namespace CYDAVIK.TemplatesBookPlayer
             {
                 // Not awaited, so the narration plays on while the code below resets the
                 // background straight away.
-                _audioService.PlayAudioUntilDone(_audioClip, MixerGroupNames.VoiceOver, _audioCancellationSource.Token);
+                _audioService.PlayAudioUntilDone(_audioClip, MixerGroupNames.VoiceOver, cancellationToken: _audioCancellationSource.Token);
             }
 
             SetImage(_defaultBackgroundStateImage, _defaultFadeTime);

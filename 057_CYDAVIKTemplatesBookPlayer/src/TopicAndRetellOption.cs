@@ -304,7 +304,7 @@ namespace CYDAVIK.TemplatesBookPlayer
         /// Does nothing once the option has been turned off, so options out of play keep their
         /// state.
         /// </summary>
-        public async UniTask ToggleInteractivityIfInPlay(bool isInteractable, bool visible, float fadeTime = 0.15f)
+        public async UniTask ToggleInteractivityIfInPlay(bool isInteractable, bool visible = true, float fadeTime = 0.15f)
         {
             if (_isInPlay)
             {

@@ -43,6 +43,7 @@ namespace CYDAVIK.TemplatesBookPlayer
         private readonly Vector2 _rightPanelOnScreenPos = Vector2.zero;
         
         private const float _maxQuestionTextWidth = 600f;
+        private const int PresentationDelay = DelayHalfSecond;
         
         private SubQuestion _currentSubQuestion;
         
@@ -92,7 +93,7 @@ namespace CYDAVIK.TemplatesBookPlayer
                 CanvasGroup.interactable = true;
                 CanvasGroup.blocksRaycasts = true;
 
-                ShiftFeaturesIfNecessary();
+                ShiftFeaturesIfNecessary(false);
 
                 await DismissModalIfOpen();
                 await SetTopUI(false);

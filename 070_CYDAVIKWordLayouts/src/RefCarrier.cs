@@ -1,6 +1,5 @@
 using CYDAVIK.Reading.BlurtService;
 using CYDAVIK.Reading.PhonemeService;
-using CYDAVIK.Reading.TilesService.Workspace;
 using CYDAVIK.WordLayouts.Widgets.WordLabeler;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;

@@ -1,4 +1,3 @@
-using CYDAVIK.Reading.TilesService.Workspace;
 using CYDAVIK.WordLayouts.Widgets.TimedWordID;
 using CYDAVIK.WordLayouts.Widgets.TimedWordID.Workspace;
 using Cysharp.Threading.Tasks;
@@ -9,7 +8,6 @@ using CYDAVIK.TemplatesGameLogic.API.Events;
 using System.Threading;
 using System.Diagnostics;
 using UnityEngine;
-using CYDAVIK.ApplicationEvents.EventChannels;
 
 namespace CYDAVIK.WordLayouts
 {

@@ -3,7 +3,6 @@ using CYDAVIK.AnimatedCharacters;
 using CYDAVIK.AnimatedCharacters.Resolvers.Mono;
 using CYDAVIK.AudioService;
 using CYDAVIK.CameraUtilities.API.Interfaces;
-using CYDAVIK.EventsFramework.Events;
 using CYDAVIK.TemplatesGameLogic.API.Events;
 using CYDAVIK.TemplatesGameLogic.API.RoundTemplates;
 using CYDAVIK.TemplatesGameLogic.API.Widgets;

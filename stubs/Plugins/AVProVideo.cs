@@ -1,7 +1,9 @@
-// Stand-in for RenderHeads AVPro Video (MediaPlayer): an opened media "plays" for its length (a URL counts as a
-// 1-second placeholder video) in frame-loop time and raises FinishedPlaying; opening raises the buffering events.
+// Stand-in for RenderHeads AVPro Video (MediaPlayer, DisplayUGUI): an opened media "plays" for its length (a URL
+// counts as a 1-second placeholder video) in frame-loop time and raises FinishedPlaying; opening raises the buffering
+// events, and after buffering it has its meta data and a first frame.
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace RenderHeads.Media.AVProVideo
 {
@@ -29,9 +31,124 @@ namespace RenderHeads.Media.AVProVideo
         }
     }
 
-    public class MediaPlayer : MonoBehaviour
+    public interface IMediaControl
+    {
+        bool HasMetaData();
+        bool CanPlay();
+        bool IsPaused();
+        double GetCurrentTime();
+        void SeekFast(double time);
+    }
+
+    public interface IMediaInfo
+    {
+        double GetDuration();
+    }
+
+    public interface ITextureProducer
+    {
+        int GetTextureCount();
+    }
+
+    public class MediaPath
+    {
+        public MediaPath(string path, MediaPathType pathType)
+        {
+            Path = path;
+            PathType = pathType;
+        }
+
+        public string Path { get; private set; }
+        public MediaPathType PathType { get; private set; }
+    }
+
+    public class DisplayUGUI : MaskableGraphic
+    {
+        public MediaPlayer CurrentMediaPlayer { get; set; }
+        public Texture DefaultTexture { get; set; }
+        public bool NoDefaultDisplay { get; set; } = true;
+        public ScaleMode ScaleMode { get; set; } = ScaleMode.ScaleToFit;
+    }
+
+    public class MediaPlayer : MonoBehaviour, IMediaControl, IMediaInfo, ITextureProducer
     {
         private const double PlaceholderLength = 1;
+
+        public class OptionsApple
+        {
+            public enum TextureFormat
+            {
+                BGRA,
+                YCbCr420
+            }
+
+            public TextureFormat textureFormat = TextureFormat.BGRA;
+        }
+
+        private readonly OptionsApple _optionsIOS = new OptionsApple();
+        private bool _paused;
+
+        public OptionsApple PlatformOptionsIOS
+        {
+            get { return _optionsIOS; }
+        }
+
+        public IMediaControl Control
+        {
+            get { return this; }
+        }
+
+        public IMediaInfo Info
+        {
+            get { return this; }
+        }
+
+        public ITextureProducer TextureProducer
+        {
+            get { return this; }
+        }
+
+        public MediaPath MediaPath { get; private set; } = new MediaPath(string.Empty, MediaPathType.AbsolutePathOrURL);
+
+        private bool IsOpened
+        {
+            get { return !string.IsNullOrEmpty(_path) && !_buffering; }
+        }
+
+        bool IMediaControl.HasMetaData()
+        {
+            return IsOpened;
+        }
+
+        bool IMediaControl.CanPlay()
+        {
+            return IsOpened;
+        }
+
+        bool IMediaControl.IsPaused()
+        {
+            return _paused;
+        }
+
+        double IMediaControl.GetCurrentTime()
+        {
+            return _time;
+        }
+
+        void IMediaControl.SeekFast(double time)
+        {
+            _time = time;
+        }
+
+        double IMediaInfo.GetDuration()
+        {
+            return string.IsNullOrEmpty(_path) ? 0 : PlaceholderLength;
+        }
+
+        int ITextureProducer.GetTextureCount()
+        {
+            return IsOpened ? 1 : 0;
+        }
 
         private readonly MediaPlayerEvent _events = new MediaPlayerEvent();
         private string _path;
@@ -47,8 +164,10 @@ namespace RenderHeads.Media.AVProVideo
         public bool OpenMedia(MediaPathType pathType, string path, bool autoPlay = true)
         {
             _path = path;
+            MediaPath = new MediaPath(path, pathType);
             _time = 0;
             _playing = false;
+            _paused = false;
             if (string.IsNullOrEmpty(path))
             {
                 _events.Invoke(this, MediaPlayerEvent.EventType.Error, ErrorCode.LoadFailed);
@@ -72,16 +191,19 @@ namespace RenderHeads.Media.AVProVideo
                 return;
             }
             _playing = true;
+            _paused = false;
         }
 
         public void Pause()
         {
+            _paused = _playing;
             _playing = false;
         }
 
         public void Stop()
         {
             _playing = false;
+            _paused = false;
         }
 
         public void Rewind(bool pause)

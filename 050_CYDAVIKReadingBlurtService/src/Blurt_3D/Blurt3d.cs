@@ -18,6 +18,19 @@ namespace CYDAVIK.Reading.BlurtService.Blurt_3D
         Punk = 7,
         Rasta = 8,
         Strawberry = 9,
+        BlurtType3dLayoutsNotTaxi = 10,
+        BlurtTypeA = 11,
+        Dot = 12,
+        EllipseArrowTailDown = 13,
+        EllipseArrowTailLeft = 14,
+        EllipseArrowTailRight = 15,
+        EllipseTailLeft = 16,
+        EllipseTailRight = 17,
+        ImageRightTailLeft = 18,
+        NormalBlurt = 19,
+        OutlinedDot = 20,
+        Standard = 21,
+        Whiteboard = 22,
     }
     
     public class Blurt3d : Shared.Blurt

@@ -26,6 +26,19 @@ namespace CYDAVIK.Reading.BlurtService.Blurt_3D
             { BlurtType3d.Punk, "BlurtShared_Punk" },
             { BlurtType3d.Rasta, "BlurtShared_Rasta" },
             { BlurtType3d.Strawberry, "BlurtShared_Strawberry" },
+            { BlurtType3d.BlurtType3dLayoutsNotTaxi, "BlurtShared_BlurtType3dLayoutsNotTaxi" },
+            { BlurtType3d.BlurtTypeA, "BlurtShared_BlurtTypeA" },
+            { BlurtType3d.Dot, "BlurtShared_Dot" },
+            { BlurtType3d.EllipseArrowTailDown, "BlurtShared_EllipseArrowTailDown" },
+            { BlurtType3d.EllipseArrowTailLeft, "BlurtShared_EllipseArrowTailLeft" },
+            { BlurtType3d.EllipseArrowTailRight, "BlurtShared_EllipseArrowTailRight" },
+            { BlurtType3d.EllipseTailLeft, "BlurtShared_EllipseTailLeft" },
+            { BlurtType3d.EllipseTailRight, "BlurtShared_EllipseTailRight" },
+            { BlurtType3d.ImageRightTailLeft, "BlurtShared_ImageRightTailLeft" },
+            { BlurtType3d.NormalBlurt, "BlurtShared_NormalBlurt" },
+            { BlurtType3d.OutlinedDot, "BlurtShared_OutlinedDot" },
+            { BlurtType3d.Standard, "BlurtShared_Standard" },
+            { BlurtType3d.Whiteboard, "BlurtShared_Whiteboard" },
         };
         
         #endregion

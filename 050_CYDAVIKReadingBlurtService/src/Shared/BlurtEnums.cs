@@ -13,6 +13,27 @@ namespace CYDAVIK.Reading.BlurtService.Shared
         Wiggle,
         Celebration,
         Frustration,
+        Boing,
+        Bounce,
+        Correct,
+        Denied,
+        Disappointed,
+        DragWhileIdle,
+        Drop,
+        FeedbackGroup,
+        FromIdleOneToReadyAction,
+        FromReadyToCorrectFeedback,
+        FromReadyToIdle,
+        FromReadyToIdleWrongFeedback,
+        Happy,
+        Hover,
+        HoverDrag,
+        HoverIdle,
+        IdleOne,
+        PickupAndDrag,
+        SIRead,
+        Shake,
+        Wrong,
     }
 
     /// <summary>
@@ -22,6 +43,11 @@ namespace CYDAVIK.Reading.BlurtService.Shared
     {
         Idle,
         Triumph,
+        Default,
+        Normal,
+        StoppingToIdle,
+        WrongFeedbackCorrect,
+        WrongFeedbackPossibleSubstitutionCorrect,
     }
 
     /// <summary>

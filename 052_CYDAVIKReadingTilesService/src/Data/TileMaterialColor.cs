@@ -15,6 +15,7 @@ namespace CYDAVIK.Reading.TilesService.Data
         Red,
         Yellow,
         Random,
-        AnimalToken
+        AnimalToken,
+        Wood, ETaxi, Neutral // materials of the word layouts' own tiles
     }
 }

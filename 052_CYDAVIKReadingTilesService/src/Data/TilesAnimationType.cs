@@ -25,6 +25,18 @@ namespace CYDAVIK.Reading.TilesService.Data
         Still                       = 0x0f,
         Morph                       = 0x10,
         PersistentSelectNoJump      = 0x11,
+        // The names the word layouts use for the same animations
+        Base = Idle, Reset = Idle, Available = Idle, IdleGrowIn = Idle, Unmatched = Idle, ReturnToTileBank = Idle,
+        Groovy_Idle_Needs_disabling_in_depth = Idle, TileAnimIdleMonoMulti = Idle, HoverOut = Idle,
+        Tap = Tapped, Click = Tapped, Hit = Tapped, TileAnimZoomInMono = Tapped,
+        Wiggling = Attract, Bounce = Attract, TileBounce = Attract, AngWulp_Bounce = Attract, Hover = Attract, Look = Attract,
+        Undercall_Code_DoNotUse_Hook_Outwards = Attract, Count_by_One_Meet_T = Attract,
+        Dragged = Dragging, PickedUp = Dragging, Lift = Dragging, GrabFromDragger = Dragging, HoverPickup = Dragging,
+        DROPTHUMP = Dropped, RelaseThereEffect = Dropped, Land = Dropped, Lower = Dropped,
+        Correct = CorrectAnswer, CA = CorrectAnswer, Celebrate = CorrectAnswer, Yay = CorrectAnswer, AngWulp_Success = CorrectAnswer, Like = CorrectAnswer,
+        Wrong = WrongAnswer, WA = WrongAnswer, Incorrect = WrongAnswer, WrongAnswerOne = WrongAnswer, Disappointed = WrongAnswer,
+        Selected = PersistentSelect, ANSWEROPTIONFLOP = Flip, MergeFlipped = Flip, TileMerge = Morph, Swap = Morph, CantDrag = DragDisabled,
+        Audio = SayWord, HoverSound = SayWord, SentenceVO = SayWord, VO = SayWord, VoiceOverHighlight = SayWord,
     }
 
 

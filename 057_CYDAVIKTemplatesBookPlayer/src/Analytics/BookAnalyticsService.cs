@@ -76,7 +76,7 @@ namespace CYDAVIK.TemplatesBookPlayer.Analytics
         {
             // A quiz named "end" is reported as "book_quiz_end".
             var quizId = $"book_quiz_{quizName}";
-            _activityAnalytics.DispatchQuestionStartAnalyticsEvent(_questionIndexTrackerForAnalytics, quizId);
+            _activityAnalytics.DispatchQuestionStartAnalyticsEvent(_questionIndexTrackerForAnalytics, quizId, "", "", "", System.Array.Empty<string>());
             _questionIndexTrackerForAnalytics++;
         }
 
@@ -132,7 +132,7 @@ namespace CYDAVIK.TemplatesBookPlayer.Analytics
 
         /// <summary>Dispatches the video start event</summary>
         /// <param name="videoName">videoPath</param>
-        public void VideoStart(string videoId, string videoName, string videoUrl, int videoDuration)
+        public void VideoStart(string videoId, string videoName, string videoUrl, int videoDuration = 0)
         {
             _videoAnalytics.DispatchVideoStartAnalyticsEvent(videoId, videoName, videoUrl, videoDuration);
         }
@@ -144,7 +144,7 @@ namespace CYDAVIK.TemplatesBookPlayer.Analytics
         }
 
         /// <summary>Dispatches the video cancel event</summary>
-        public void VideoCancel(int videoPosition)
+        public void VideoCancel(int videoPosition = 0)
         {
             _videoAnalytics.DispatchVideoCancelEvent(videoPosition, "player_skip");
         }

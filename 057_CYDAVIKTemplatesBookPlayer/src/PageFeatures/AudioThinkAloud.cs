@@ -110,7 +110,7 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
         public override async UniTask EndTask()
         {
             await _thinkAloud.transform.DOScale(0, _scaleSpeed).AsyncWaitForCompletion();
-            ToggleInteractivity();
+            ToggleInteractivity(false);
             await base.EndTask();
         }
 

@@ -1,6 +1,6 @@
 using CYDAVIK.AudioService;
 using CYDAVIK.TemplatesCommon.Services;
-using CYDAVIK.TextMeshProExtensions.Runtime;
+using CYDAVIK.TextMeshProExtensions;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using Zenject;

@@ -1,5 +1,5 @@
 using CYDAVIK.AudioService;
-using CYDAVIK.TextMeshProExtensions.Runtime;
+using CYDAVIK.TextMeshProExtensions;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using UnityEngine;

@@ -39,7 +39,7 @@ namespace CYDAVIK.WordLayouts.BlurtComponents
 
         /// <summary>
         /// Never returns null: a missing mouth-shape entry yields a new empty object on each
-        /// access, whose phoneme type is Undefined.
+        /// access, whose phoneme type is NA.
         /// </summary>
         [JsonIgnore]
         public PhonemeMouthShapeData PhonemeMouthShapeMouthShape => _phonemeMouthShapeMouthShape != null ? _phonemeMouthShapeMouthShape : new PhonemeMouthShapeData();
@@ -56,10 +56,10 @@ namespace CYDAVIK.WordLayouts.BlurtComponents
             {
                 get
                 {
-                    // Empty or missing phoneme text maps to Undefined without consulting
+                    // Empty or missing phoneme text maps to NA without consulting
                     // PhonemeSettings.
                     return String.IsNullOrEmpty(PhonemeText)
-                        ? PhonemeType.Undefined
+                        ? PhonemeType.NA
                         : PhonemeSettings.GetPhonemeTypeFromText(PhonemeText);
                 }
             }

@@ -161,7 +161,7 @@ namespace CYDAVIK.WordLayouts.Elkonin
             {
                 await UniTask.Delay(preDelay);
                 var audio = await _templatesAudioService
-                    .PlayAudio(RuntimeData.RoundData.PromptAudio, null, MixerGroupNames.TemplatesVO)
+                    .PlayAudio(RuntimeData.RoundData.PromptAudio, null, MixerGroupNames.VO)
                     .ConfigureAwait(true);
                 await _templatesAudioService.WaitUntilAudioIsDone(audio, cancellationToken);
             }
@@ -183,7 +183,7 @@ namespace CYDAVIK.WordLayouts.Elkonin
             // while the feedback plays.
             SubmitButtonView.Toggle(false);
 
-            _templatesAudioService.PlayAudio("SFXAnswerSubmission", null, MixerGroupNames.TemplatesSFX);
+            _templatesAudioService.PlayAudio("SFXAnswerSubmission", null, MixerGroupNames.SFX);
 
             if (catchResult)
             {

@@ -1,8 +1,6 @@
 using CYDAVIK.AudioService;
 using CYDAVIK.CameraUtilities.API.Enums;
-using CYDAVIK.CameraUtilities.API.Extensions;
 using CYDAVIK.CameraUtilities.API.Interfaces;
-using CYDAVIK.ReadingCore.RuntimeData;
 using CYDAVIK.Reading.TilesService;
 using CYDAVIK.TemplatesCommon.Services;
 using CYDAVIK.TemplatesGameLogic.API.ButtonView;
@@ -13,7 +11,6 @@ using Cysharp.Threading.Tasks;
 using System.Threading;
 using UnityEngine;
 using Zenject;
-using CYDAVIK.ReadingCore.Mono;
 
 namespace CYDAVIK.WordLayouts.RoundControllers
 {
@@ -52,7 +49,7 @@ namespace CYDAVIK.WordLayouts.RoundControllers
             // A 2D physics raycaster lets pointer events reach 2D colliders on this camera layer;
             // OnDeinit removes every raycaster on that layer.
             _templateCameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer(GetCameraLayerForInstantiation,
-                PhysicsRaycasterType.TwoDimensional);
+                PhysicsRaycasterType.Raycaster2D);
         }
 
         public override UniTask OnDeinit()
@@ -80,7 +77,7 @@ namespace CYDAVIK.WordLayouts.RoundControllers
             if (!string.IsNullOrEmpty(RuntimeData.RoundData.PromptAudio))
             {
                 await UniTask.Delay(preDelay);
-                var item = await _templatesAudioService.PlayAudio(RuntimeData.RoundData.PromptAudio, mixerGroup: MixerGroupNames.VO).ConfigureAwait(true);
+                var item = await _templatesAudioService.PlayAudio(RuntimeData.RoundData.PromptAudio, group: MixerGroupNames.VO).ConfigureAwait(true);
                 await _templatesAudioService.WaitUntilAudioIsDone(item, cancellationToken);
             }
         }

@@ -5,9 +5,7 @@ using CYDAVIK.AnimatedCharacters.Directors;
 using CYDAVIK.AnimatedCharacters.Resolvers.Mono;
 using CYDAVIK.AudioService;
 using CYDAVIK.CameraUtilities.API.Enums;
-using CYDAVIK.CameraUtilities.API.Extensions;
 using CYDAVIK.CameraUtilities.API.Interfaces;
-using CYDAVIK.ReadingCore.RuntimeData;
 using CYDAVIK.Reading.TilesService;
 using CYDAVIK.TemplatesCommon.Services;
 using CYDAVIK.TemplatesGameLogic.API.ButtonView;
@@ -18,7 +16,6 @@ using CYDAVIK.WordLayouts.Widgets.Sorting.Interfaces;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using Zenject;
-using CYDAVIK.ReadingCore.Mono;
 
 namespace CYDAVIK.WordLayouts.RoundControllers
 {
@@ -137,7 +134,7 @@ namespace CYDAVIK.WordLayouts.RoundControllers
             if (!string.IsNullOrEmpty(RuntimeData.RoundData.PromptAudio))
             {
                 await UniTask.Delay(preDelay, cancellationToken: cancellationToken);
-                var item = await _templatesAudioService.PlayAudio(RuntimeData.RoundData.PromptAudio, mixerGroup: MixerGroupNames.VO, cancellationToken: cancellationToken);
+                var item = await _templatesAudioService.PlayAudio(RuntimeData.RoundData.PromptAudio, group: MixerGroupNames.VO, cancellationToken: cancellationToken);
                 await _templatesAudioService.WaitUntilAudioIsDone(item, cancellationToken);
                 // The drop zone labels are read after the prompt, one second apart per the
                 // argument, and stop on the same token.

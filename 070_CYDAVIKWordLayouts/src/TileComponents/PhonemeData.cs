@@ -13,7 +13,7 @@ namespace CYDAVIK.WordLayouts.TileComponents
             get
             {
                 if (string.IsNullOrEmpty(PhonemeText))
-                    return PhonemeType.Consonant;
+                    return PhonemeType.NA;
 
                 return PhonemeSettings.GetPhonemeTypeFromText(PhonemeText);
             }

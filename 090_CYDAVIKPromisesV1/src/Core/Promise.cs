@@ -196,6 +196,11 @@ namespace CYDAVIK.Promises.V1.Core
             });
         }
 
+        public IPromise Chain<T1>(Func<T1, IPromise> next, T1 arg1)
+        {
+            return Chain(() => next(arg1));
+        }
+
         public IPromise Chain<T1, T2>(Func<T1, T2, IPromise> next, T1 arg1, T2 arg2)
         {
             return Chain(() => next(arg1, arg2));

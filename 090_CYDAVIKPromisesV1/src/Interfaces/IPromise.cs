@@ -25,6 +25,7 @@ namespace CYDAVIK.Promises.V1.Interfaces
 
         IPromise Chain(Func<IPromise> next);
         IPromise<TOut> Chain<TOut>(Func<IPromise<TOut>> next);
+        IPromise Chain<T1>(Func<T1, IPromise> next, T1 arg1);
         IPromise Chain<T1, T2>(Func<T1, T2, IPromise> next, T1 arg1, T2 arg2);
         IPromise<TOut> Chain<T1, T2, TOut>(Func<T1, T2, IPromise<TOut>> next, T1 arg1, T2 arg2);
 

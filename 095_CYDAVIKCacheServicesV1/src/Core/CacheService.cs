@@ -41,6 +41,16 @@ namespace CYDAVIK.CacheServices.V1.Core
             return cacheFile != null && cacheFile.Checksum == checksum && File.Exists(cacheFile.FilePath) ? cacheFile : null;
         }
 
+        public CacheFile Add(string key, string checksum, string fileName)
+        {
+            CacheFile earlier = GetCacheFile(key);
+            if (earlier != null)
+                Remove(earlier);
+            var cacheFile = new CacheFile { Key = key, Checksum = checksum, FilePath = Path.Combine(Path.GetDirectoryName(_indexPath), fileName) };
+            Files[key] = cacheFile;
+            return cacheFile;
+        }
+
         public void Remove(CacheFile cacheFile)
         {
             if (File.Exists(cacheFile.FilePath))

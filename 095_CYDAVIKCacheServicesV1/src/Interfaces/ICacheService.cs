@@ -14,6 +14,12 @@ namespace CYDAVIK.CacheServices.V1.Interfaces
         /// </summary>
         CacheFile GetCacheFileWithChecksum(string key, string checksum);
 
+        /// <summary>
+        /// Makes the entry for key, its file named fileName in the cache folder, in place of any
+        /// earlier one.
+        /// </summary>
+        CacheFile Add(string key, string checksum, string fileName);
+
         void Remove(CacheFile cacheFile);
         void Save();
     }

@@ -114,7 +114,7 @@ namespace CYDAVIK.WordLayouts.BlurtComponents.Anchors
             
             //speaking animation is automatically happening from the blurt,
             //so don't need the await operator on this, but do need some sort of call to "forget".
-            InstancedBlurt.PlayAnimation(blurtAction).Forget();
+            InstancedBlurt.PlayAnimation(blurtAction, PhonemeType.Other).Forget();
             SoundPlayInstance soundPlayInstance =
                 await _templatesAudioService.PlayAudio(BlurtTextData.AudioAddressableKey).ConfigureAwait(true);
             

@@ -46,13 +46,13 @@ namespace CYDAVIK.WordLayouts.DragAndDropSchemas.Raycast
             // drop zones under it; unknown types fall back to UI graphics.
             switch (this.ActiveDragItem.DragDropColliderType)
             {
-                case DragDropColliderType.Collider:
+                case DragDropColliderType.Collider_3D:
                     this._dragItemColliderEnabler = new DragItemColliderEnabler3D(dragItem.Transform.gameObject);
                     break;
-                case DragDropColliderType.Collider2D:
+                case DragDropColliderType.Collider_2D:
                     this._dragItemColliderEnabler = new DragItemColliderEnabler2D(dragItem.Transform.gameObject);
                     break;
-                case DragDropColliderType.CanvasGraphic:
+                case DragDropColliderType.Collider_UIGraphic:
                 default:
                     this._dragItemColliderEnabler = new DragItemColliderEnablerUiGraphic(dragItem.Transform.gameObject);
                     break;

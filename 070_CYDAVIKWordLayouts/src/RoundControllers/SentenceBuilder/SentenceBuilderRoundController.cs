@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using CYDAVIK.ActivityFramework.API.Enums;
 using CYDAVIK.AnimatedCharacters;
 using CYDAVIK.AnimatedCharacters.Directors;
 using CYDAVIK.AnimatedCharacters.Resolvers;
@@ -203,7 +202,7 @@ namespace CYDAVIK.WordLayouts.RoundControllers.SentenceBuilder
 
             // Clicks on the 3D tablet need a physics raycaster on the perspective camera.
             _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity3DPerspective",
-                PhysicsRaycasterType.TemplateDefaultRaycaster);
+                PhysicsRaycasterType.Raycaster3D);
             _tabletButtonComponent.onClick.AddListener(OnPromptClicked);
             _tabletButtonComponent.interactable = true;
 
@@ -237,11 +236,11 @@ namespace CYDAVIK.WordLayouts.RoundControllers.SentenceBuilder
             await UniTask.Delay(preDelay, cancellationToken: cancellationToken);
 
             var promptSoundLength = await _templatesAudioService.PlayAudio(PromptKey,
-                mixerType: AudioService.MixerGroupNames.VO, cancellationToken: cancellationToken).ConfigureAwait(true);
+                group: AudioService.MixerGroupNames.VO, cancellationToken: cancellationToken).ConfigureAwait(true);
             await _templatesAudioService.WaitUntilAudioIsDone(promptSoundLength, cancellationToken);
             var promptFirstReadSstLength = await _templatesAudioService.PlayAudio(
                 _roundData.NarratorNormalReadAddressableKey,
-                mixerType: AudioService.MixerGroupNames.VO,
+                group: AudioService.MixerGroupNames.VO,
                 cancellationToken: cancellationToken).ConfigureAwait(true);
             await _templatesAudioService.WaitUntilAudioIsDone(promptFirstReadSstLength, cancellationToken);
 
@@ -303,7 +302,7 @@ namespace CYDAVIK.WordLayouts.RoundControllers.SentenceBuilder
             // the handler is added back only after a retry in ActivateWrongAnswerFeedback.
             SubmitButtonView.OnSubmit -= OnSubmit;
             await _templatesAudioService.PlayAudio("SFXAnswerSubmission",
-                mixerType: AudioService.MixerGroupNames.SFX).ConfigureAwait(true);
+                group: AudioService.MixerGroupNames.SFX).ConfigureAwait(true);
             await UniTask.Delay(TimeSpan.FromSeconds(2));
             var result = _workspaceController.IsCorrect();
             SubmitButtonView.Toggle(false);

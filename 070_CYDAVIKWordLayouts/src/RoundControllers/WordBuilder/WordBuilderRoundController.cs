@@ -196,7 +196,7 @@ namespace CYDAVIK.WordLayouts.RoundControllers.WordBuilder
                 if (cancellationToken.IsCancellationRequested)
                     return;
 
-                var audioInstance = await _templatesAudioService.PlayAudio(key, null, MixerGroupNames.Prompt,
+                var audioInstance = await _templatesAudioService.PlayAudio(key, null, MixerGroupNames.VO,
                     cancellationToken: cancellationToken);
                 await _templatesAudioService.WaitUntilAudioIsDone(audioInstance, cancellationToken);
             }

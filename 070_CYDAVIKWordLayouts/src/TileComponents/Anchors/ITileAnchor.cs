@@ -23,7 +23,7 @@ namespace CYDAVIK.WordLayouts.TileComponents.Anchors
         /// Tiles default to silent on click, unlike word characters, which default to speaking.
         /// </summary>
         UniTask CreateTile(TileTextData tileData,
-            TileMaterialColor materialColor = TileMaterialColor.Custom,
+            TileMaterialColor materialColor = TileMaterialColor.Random,
             bool playAudioOnClick = false,
             float tileSizeMultiplier = 1f);
 

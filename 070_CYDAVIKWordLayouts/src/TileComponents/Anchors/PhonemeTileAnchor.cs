@@ -86,7 +86,7 @@ namespace CYDAVIK.WordLayouts.TileComponents.Anchors
             {
                 phonemeType = !string.IsNullOrEmpty(tileTextData.Phoneme) ? 
                     PhonemeSettings.GetPhonemeTypeFromText(tileTextData.Phoneme) : 
-                    PhonemeType.NotAssigned;
+                    PhonemeType.NA;
             }
 
             TileColor = tileMaterialColor;

@@ -6,7 +6,6 @@ using CYDAVIK.Mastery.DragAndDrop.Code.DropZone;
 using CYDAVIK.Reading.PhonemeService;
 using CYDAVIK.Reading.TilesService;
 using CYDAVIK.Reading.TilesService.Data;
-using CYDAVIK.Reading.TilesService.Mono;
 using CYDAVIK.TemplatesCommon.Services;
 using CYDAVIK.WordLayouts.Utilities;
 using CYDAVIK.TemplatesCommon.API.Events;
@@ -110,13 +109,13 @@ namespace CYDAVIK.WordLayouts.TileComponents.Anchors
             this.TileColor = tileMaterialColor;
 
             // Phoneme data wins over the phoneme string; with neither present the tile falls back
-            // to the Silent_E animation.
+            // to the Silent animation.
             if (tileTextData.PhonemeData != null)
                 _phonemeAnimation = tileTextData.PhonemeData.PhonemeType;
             else
                 _phonemeAnimation = !string.IsNullOrEmpty(tileTextData.Phoneme)
                     ? PhonemeSettings.GetPhonemeTypeFromText(tileTextData.Phoneme)
-                    : PhonemeType.Silent_E;
+                    : PhonemeType.Silent;
 
             // Scale is the multiplier times 100, so a multiplier of 1 gives a local scale of 100
             // on each axis.
@@ -210,7 +209,7 @@ namespace CYDAVIK.WordLayouts.TileComponents.Anchors
 
         private bool _interactable = true;
         private bool _isDragging;
-        private PhonemeType _phonemeAnimation = PhonemeType.Silent_E;
+        private PhonemeType _phonemeAnimation = PhonemeType.Silent;
 
         /// <summary>
         /// The drag flag stops a second lift while one drag is already running.

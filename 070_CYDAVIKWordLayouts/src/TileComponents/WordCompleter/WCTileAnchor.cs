@@ -42,7 +42,7 @@ namespace CYDAVIK.WordLayouts.TileComponents.WordCompleter
         }
         
         public async UniTask CreateTile(TileTextData tileTextData, TileSize tileSize, bool playAudioOnClick, 
-            float tileSizeMultiplier = 1f, TileMaterialColor tileMaterialColor = TileMaterialColor.Blank)
+            float tileSizeMultiplier = 1f, TileMaterialColor tileMaterialColor = TileMaterialColor.Random)
         {
             // Only the GameObject is destroyed; InstancedTile is replaced below.
             if (InstancedTile != null)
@@ -66,7 +66,7 @@ namespace CYDAVIK.WordLayouts.TileComponents.WordCompleter
             }
             else
             {
-                tileData.PhonemeType = PhonemeType.Consonant;
+                tileData.PhonemeType = PhonemeType.NA;
             }
 
             var tile = await _tileFactory.CreateTile(tileData, transform);

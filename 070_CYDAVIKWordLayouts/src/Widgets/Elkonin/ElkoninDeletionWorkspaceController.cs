@@ -90,7 +90,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
                 .PlayAudioUntilDone("Elkonin_Test_WAFB_TakeAwayThisSound");
 
             // Routed to the voiceover mixer group, unlike the other prompts in this method.
-            await _templatesAudioService.PlayAudioUntilDone(Data.HostPhonemeToRemoveVOAddressableKey, null, AudioService.MixerGroupNames.Voiceover);
+            await _templatesAudioService.PlayAudioUntilDone(Data.HostPhonemeToRemoveVOAddressableKey, null, AudioService.MixerGroupNames.VO);
 
             await StagingAreaView.ReturnBlurtFromDropZoneToOrigin(StagingAreaView.CAPositionIndex);
             await StagingAreaView.LeftJustify();

@@ -296,7 +296,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
 					else
 					{
 						deniedBlurtTasks.Add(blurtInstance.PlayAnimation(BlurtAction.Denied,
-							PhonemeType.Continuant));
+							PhonemeType.Other));
 					}
 				}
 			}
@@ -338,7 +338,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
 
 			await _blurtSequenceFactory
 				.CreateBlurtSequencePlayerNormalRead(new BlurtSequenceDataNormalRead(blurtInstances, normalReadAudioClip,
-					PhonemeType.Continuant)).PlaySequence();
+					PhonemeType.Other)).PlaySequence();
 		}
 
 		public async UniTask ElongatedRead(AudioClip elongatedReadAudioClip, List<float> timeStamps)
@@ -381,8 +381,8 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
 			}
 			
 			await _blurtSequenceFactory.CreateBlurtSequencePlayerElongatedAndNormalRead(
-					new BlurtSequenceDataElongatedAndNormalRead(blurtInstances, elongatedReadAudioClip, timeStamps,
-						normalReadAudioClip, phoneme))
+					new BlurtSequenceDataElongatedAndNormalRead(new BlurtSequenceDataElongatedRead(blurtInstances, elongatedReadAudioClip, timeStamps),
+						new BlurtSequenceDataNormalRead(blurtInstances, normalReadAudioClip, phoneme)))
 				.PlaySequence();
 		}
 		

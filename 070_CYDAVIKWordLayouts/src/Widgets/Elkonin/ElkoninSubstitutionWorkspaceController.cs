@@ -195,7 +195,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
         /// </summary>
         protected override async UniTask OnInit()
         {
-            _cameraUtilities.AddPhysicsRaycasterToCameraByLayer(LayerName, PhysicsRaycasterType.Physics2DOrthographic);
+            _cameraUtilities.AddPhysicsRaycasterToCameraByLayer(LayerName, PhysicsRaycasterType.Raycaster2D);
             Transform parent = _cameraUtilities.GetRootParentTransformForCameraLayer("Drag2DOrthographic");
 
             var data = PlaceTheAnswerHelper.CreateDragDropSchemaConfigurationObject();
@@ -462,8 +462,8 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
             if (draggable)
             {
                 DragItemData dragItemData = new DragItemData();
-                dragItemData.DragDropColliderType = DragDropColliderType.BoxCollider;
-                _dragAndDropService.RegisterDragItem<DefaultDragItem>(anchor.gameObject, dragItemData: dragItemData);
+                dragItemData.DragDropColliderType = DragDropColliderType.Collider_3D;
+                _dragAndDropService.RegisterDragItem<DefaultDragItem>(anchor.gameObject, null, dragItemData);
             }
         }
 
@@ -515,7 +515,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
             {
                 await StagingAreaView.SegmentedRead();
                 await _templatesAudioService.PlayAudioUntilDone(Data.ElongatedInitialVOAddressableKey,
-                    audioGroup: MixerGroupNames.TemplateSFX);
+                    group: MixerGroupNames.SFX);
             }
         }
 
@@ -639,14 +639,14 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
         {
             GenerateTimeStamps();
             await StagingAreaView.ElongatedAndNormalRead(_elongatedReadAudio, _elongatedTimeStamps, _normalReadAudio,
-                PhonemeType.Blender);
+                PhonemeType.Other);
         }
 
         private async UniTask CorrectAnswerFeedback()
         {
             await CorrectAnswerNoSubmissionFeedback();
             await _templatesAudioService.PlayAudioUntilDone("SFXCorrectSubmit",
-                audioGroup: MixerGroupNames.TemplateSFX);
+                group: MixerGroupNames.SFX);
         }
 
         /// <summary>
@@ -666,7 +666,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
         {
             await StagingAreaView.SegmentedRead();
             _templatesAudioService.PlayAudioUntilDone("SFXIncorrectSubmit",
-                audioGroup: MixerGroupNames.TemplateSFX).AsUniTask().Forget();
+                group: MixerGroupNames.SFX).AsUniTask().Forget();
         }
 
         /// <summary>
@@ -679,7 +679,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
             await StagingAreaView.PlayWrongAnswerAnimation();
 
             await _templatesAudioService.PlayAudioUntilDone("Elkonin_Test_WAFB_ThatDoesntSoundRightTryAgain",
-                audioGroup: MixerGroupNames.TemplateVoiceover);
+                group: MixerGroupNames.VO);
 
             await StagingAreaView.ResetAllBlurtPositions();
 
@@ -698,13 +698,13 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
             await StagingAreaView.ResetAllBlurtPositions();
 
             await _templatesAudioService.PlayAudioUntilDone("Elkonin_Test_WAFB_ThatDoesntSoundRight",
-                audioGroup: MixerGroupNames.TemplateVoiceover);
+                group: MixerGroupNames.VO);
             await _templatesAudioService.PlayAudioUntilDone("Elkonin_Test_WAFB_ListenToTheSoundsInTheWord",
-                audioGroup: MixerGroupNames.TemplateVoiceover);
+                group: MixerGroupNames.VO);
 
             SetHighlightTargetWordImage(true);
             await _templatesAudioService.PlayAudioUntilDone(Data.ElongatedTargetVOAddressableKey,
-                audioGroup: MixerGroupNames.TemplateVoiceover);
+                group: MixerGroupNames.VO);
             SetHighlightTargetWordImage(false);
         }
 
@@ -719,25 +719,25 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
             await StagingAreaView.ResetAllBlurtPositions();
 
             await _templatesAudioService.PlayAudioUntilDone("Elkonin_Test_WAFB_ToMakeTheWord",
-                audioGroup: MixerGroupNames.TemplateVoiceover);
+                group: MixerGroupNames.VO);
 
             SetHighlightTargetWordImage(true);
             await _templatesAudioService.PlayAudioUntilDone(Data.ElongatedTargetVOAddressableKey,
-                audioGroup: MixerGroupNames.TemplateVoiceover);
+                group: MixerGroupNames.VO);
             SetHighlightTargetWordImage(false);
 
             await _templatesAudioService.PlayAudioUntilDone("Elkonin_Test_WAFB_ChangeThisSound",
-                audioGroup: MixerGroupNames.TemplateVoiceover);
+                group: MixerGroupNames.VO);
 
             await _templatesAudioService.PlayAudioUntilDone(Data.HostPhonemeToRemoveVOAddressableKey,
-                audioGroup: MixerGroupNames.TemplateSFX);
+                group: MixerGroupNames.SFX);
             await StagingAreaView.ReturnBlurtFromDropZoneToOrigin(StagingAreaView.CAPositionIndex);
 
             await _templatesAudioService.PlayAudioUntilDone("Elkonin_Test_WAFB_ToThisSound",
-                audioGroup: MixerGroupNames.TemplateVoiceover);
+                group: MixerGroupNames.VO);
 
             await _templatesAudioService.PlayAudioUntilDone(Data.HostCorrectPhonemeVOAddressableKey,
-                audioGroup: MixerGroupNames.TemplateSFX);
+                group: MixerGroupNames.SFX);
             await StagingAreaView.MoveBlurtToDropZone(CABlurtAnchor, StagingAreaView.CAPositionIndex);
 
             await CorrectAnswerNoSubmissionFeedback();

@@ -1,4 +1,3 @@
-using CYDAVIK.ZLegacyCode;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using TMPro;

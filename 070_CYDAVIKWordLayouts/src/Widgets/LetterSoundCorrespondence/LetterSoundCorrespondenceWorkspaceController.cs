@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using CYDAVIK.ActivityFramework.Runtime.API.Events;
 using CYDAVIK.AddressableLoadingFramework.Factories;
 using CYDAVIK.AddressableLoadingFramework.Loaders;
-using CYDAVIK.ApplicationEvents.Runtime.API.Events;
-using CYDAVIK.AudioService.API.Events;
 using CYDAVIK.AudioService;
 using CYDAVIK.CameraUtilities.API.Enums;
 using CYDAVIK.CameraUtilities.API.Interfaces;
@@ -18,8 +15,6 @@ using CYDAVIK.Mastery.DragAndDrop.Code.DragAndDropSchemas.Implementations.DragAn
 using CYDAVIK.Mastery.DragAndDrop.Code.DropZone.DropZoneImplementations;
 using CYDAVIK.Mastery.DragAndDrop.Code.DropZone;
 using CYDAVIK.Mastery.ManipulativeInputColliderEventSystem.Interfaces;
-using CYDAVIK.Mastery.MechanicsUtilities.API.Widgets;
-using CYDAVIK.ReadingTaxiToyTheme.Runtime.Code.Interfaces;
 using CYDAVIK.Reading.BlurtService.Blurt_3D;
 using CYDAVIK.Reading.BlurtService.Shared;
 using CYDAVIK.Reading.BlurtService;
@@ -29,7 +24,6 @@ using CYDAVIK.Reading.TilesService.Data;
 using CYDAVIK.Reading.TokensService;
 using CYDAVIK.Reading.TokensService.Data;
 using CYDAVIK.Reading.TokensService.Services;
-using CYDAVIK.TemplatesCommon.API.Enums;
 using CYDAVIK.TemplatesCommon.API.Events;
 using CYDAVIK.TemplatesCommon.API.Services;
 using CYDAVIK.TemplatesCommon.Services;
@@ -134,7 +128,7 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
             // The 3D physics raycaster must be on the camera before drag items and drop zones are
             // registered, or raycast-based dragging gets no hits.
             _cameraUtilities.AddPhysicsRaycasterToCameraByLayer("Activity3DPerspective",
-                PhysicsRaycasterType.ThreeD);
+                PhysicsRaycasterType.Raycaster3D);
             var target = _cameraUtilities.GetRootParentTransformForCameraLayer("Drag3DPerspective");
 
             _gameBlockEvent.Register(OnGameBlockEventTriggered);
@@ -184,7 +178,7 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
             //token drag setup
             var dragItemData = new DragItemData()
             {
-                DragDropColliderType = DragDropColliderType.Square3D
+                DragDropColliderType = DragDropColliderType.Collider_3D
             };
             _blurt.gameObject.transform.localPosition = new Vector3(0f, 0f, -0.03f);
 
@@ -208,8 +202,8 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
 
         private void OnDraggableBlurtClick(GameObject obj)
         {
-            LoadAndPlayAudio(Data.BlurtSound, MixerGroupNames.Dialog, true);
-            _blurt.PlayAnimation(BlurtAction.IdleOne);
+            LoadAndPlayAudio(Data.BlurtSound, MixerGroupNames.VO, true);
+            _blurt.PlayAnimation(BlurtAction.IdleOne, PhonemeType.Other);
         }
 
 
@@ -292,7 +286,7 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
 
         private void OnClick(GameObject obj)
         {
-            obj.GetComponent<Token>().PlayAnimation(TokenAnimationType.TokenAnimHighlightList);
+            obj.GetComponent<Token>().PlayAnimation(TokenAnimationType.Tapped);
         }
 
         private void OnHoverEnd(IDropZone dropzone, PointerEventData pointereventdata)
@@ -378,7 +372,7 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
 
         private void OnDragItemDragBegin(IDragItem dragItem, PointerEventData pointerEventData)
         {
-            _blurt.PlayAnimation(BlurtAction.FromIdleOneToReadyAction);
+            _blurt.PlayAnimation(BlurtAction.FromIdleOneToReadyAction, PhonemeType.Other);
             _templatesAudioService.PlayAudio("SFXManipulativePickup");
             _currentDragItemReference = dragItem.Transform.GetComponent<RefCarrier>();
         }
@@ -386,7 +380,7 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
         private void OnDragItemDragEnd(IDragItem dragItem, PointerEventData pointerEventData)
         {
             _templatesAudioService.PlayAudio("SFXDrop");
-            _blurt.PlayAnimation(BlurtAction.FromReadyToIdle);
+            _blurt.PlayAnimation(BlurtAction.FromReadyToIdle, PhonemeType.Other);
             _currentDragItemReference = null;
             if (dragItem.CurrentDropZone != null)
             {
@@ -406,8 +400,8 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
             _gameBlockEvent.RaiseEvent(true);
             // Input is blocked for the whole sequence, and the item is returned only after the
             // wiggle finishes, so the child sees the wrong seat shake first.
-            await LoadAndPlayAudio("SFXIncorrectSubmit", MixerGroupNames.Dialog, false);
-            _blurt.PlayAnimation(BlurtAction.FromReadyToIdleWrongFeedback);
+            await LoadAndPlayAudio("SFXIncorrectSubmit", MixerGroupNames.VO, false);
+            _blurt.PlayAnimation(BlurtAction.FromReadyToIdleWrongFeedback, PhonemeType.Other);
             await WiggleDropZone();
             _dragAndDropService.ReturnPlacedDragItemsToOrigin();
             _dragAndDropService.CancelActiveDrags();
@@ -499,8 +493,8 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
 
         private async UniTask CorrectAnswerFeedback()
         {
-            await LoadAndPlayAudio("SFXCorrectSubmit", MixerGroupNames.Dialog, false);
-            await _blurt.PlayAnimation(BlurtAction.FromReadyToCorrectFeedback);
+            await LoadAndPlayAudio("SFXCorrectSubmit", MixerGroupNames.VO, false);
+            await _blurt.PlayAnimation(BlurtAction.FromReadyToCorrectFeedback, PhonemeType.Other);
             await MergeBlurtAndToken(_blurt);
         }
 
@@ -557,7 +551,7 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
             tile.GameObject.transform.DOMove(new UnityEngine.Vector3(-0.015f, 0.13f, -0.41f), 1);
             await tile.PlayAnimation(TilesAnimationType.TileAnimIdleMonoMulti);
 
-            await LoadAndPlayAudio(Data.MnemonicChant, MixerGroupNames.Dialog, true);
+            await LoadAndPlayAudio(Data.MnemonicChant, MixerGroupNames.VO, true);
 
             return UniTask.CompletedTask;
         }
@@ -565,7 +559,7 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
         private async UniTask WrongAnswerFeedbackOne()
         {
             var audioAddressableKey = Waf1VoName;
-            await LoadAndPlayAudio(audioAddressableKey, MixerGroupNames.Dialog, true);
+            await LoadAndPlayAudio(audioAddressableKey, MixerGroupNames.VO, true);
             await ReturnWrongAnswers();
         }
 
@@ -576,19 +570,19 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
             // Unlike the first hint, the item is returned before the prompts play, so the child
             // hears the hint with the board cleared.
             await ReturnWrongAnswers();
-            await LoadAndPlayAudio(audioAddressableKey, MixerGroupNames.Dialog, true);
-            await LoadAndPlayAudio(audioDatasetAddressableKey, MixerGroupNames.Dialog, true);
+            await LoadAndPlayAudio(audioAddressableKey, MixerGroupNames.VO, true);
+            await LoadAndPlayAudio(audioDatasetAddressableKey, MixerGroupNames.VO, true);
         }
 
 
         private async UniTask WrongAnswerFeedbackThree()
         {
             var audioAddressableKey = Waf3VoName;
-            await LoadAndPlayAudio(audioAddressableKey, MixerGroupNames.Dialog, true);
-            await LoadAndPlayAudio(Data.Waf3DatasetVo1, MixerGroupNames.Dialog, true);
-            await LoadAndPlayAudio(Data.Waf3DatasetVo2, MixerGroupNames.Dialog, true);
-            await LoadAndPlayAudio(Data.Waf3DatasetVo3, MixerGroupNames.Dialog, true);
-            await LoadAndPlayAudio(Data.Waf3DatasetVo4, MixerGroupNames.Dialog, true);
+            await LoadAndPlayAudio(audioAddressableKey, MixerGroupNames.VO, true);
+            await LoadAndPlayAudio(Data.Waf3DatasetVo1, MixerGroupNames.VO, true);
+            await LoadAndPlayAudio(Data.Waf3DatasetVo2, MixerGroupNames.VO, true);
+            await LoadAndPlayAudio(Data.Waf3DatasetVo3, MixerGroupNames.VO, true);
+            await LoadAndPlayAudio(Data.Waf3DatasetVo4, MixerGroupNames.VO, true);
             await ReturnWrongAnswers();
             // The third wrong answer ends with the answer shown: the blurt flies to the correct
             // seat and merges.

@@ -25,6 +25,6 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
         /// <remarks>
         /// If the PhonemeText is null or empty, the phoneme type is Unknown.
         /// </remarks>
-        public PhonemeType PhonemeType => string.IsNullOrEmpty(PhonemeText) ? PhonemeType.Unknown : PhonemeSettings.GetPhonemeTypeFromText(PhonemeText);
+        public PhonemeType PhonemeType => string.IsNullOrEmpty(PhonemeText) ? PhonemeType.NA : PhonemeSettings.GetPhonemeTypeFromText(PhonemeText);
     }
 }

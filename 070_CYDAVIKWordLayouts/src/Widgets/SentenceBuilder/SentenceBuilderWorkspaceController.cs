@@ -81,7 +81,7 @@ namespace CYDAVIK.WordLayouts.Widgets.SentenceBuilder
             _roundData = SentenceBuilderRoundData.DeserializeRoundData(_stateContainer.Configuration.Data, _runtimeDataService.RuntimeData.Round);
             
             var parentTransform = _cameraUtilitiesProvider.GetRootParentTransformForCameraLayer("Drag2DOrthographic");
-            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity2DOrthographic", PhysicsRaycasterType.TwoDim);
+            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity2DOrthographic", PhysicsRaycasterType.Raycaster2D);
 
             var raycastSchemaConfigData = new RaycastConfiguration
             {
@@ -258,7 +258,7 @@ namespace CYDAVIK.WordLayouts.Widgets.SentenceBuilder
                 LayoutRebuilder.ForceRebuildLayoutImmediate(_answerTrayTransform);
             }
 
-            await tileDropzone.ReturnTile();
+            await tileDropzone.ReturnTile(false);
         }
 
         /// <summary>

@@ -144,7 +144,7 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder
             _playToggle.interactable = false;
                 // ConfigureAwait(true) keeps the continuation on the calling context so the Unity
                 // objects below stay reachable.
-                var buttonAudio = await _templatesAudioService.PlayAudio(PlayButtonVoKey, token: _playVoCancellationTokenSource.Token).ConfigureAwait(true);
+                var buttonAudio = await _templatesAudioService.PlayAudio(PlayButtonVoKey, cancellationToken: _playVoCancellationTokenSource.Token).ConfigureAwait(true);
                 await _templatesAudioService.WaitUntilAudioIsDone(buttonAudio, _playVoCancellationTokenSource.Token);
             
             await _splitTileSequencer.VoiceOverHighlight(_playVoCancellationTokenSource.Token);
@@ -229,7 +229,7 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder
         /// </summary>
         private async UniTask TileElongatedRead()
         {
-            var wholeWordAudio = await _templatesAudioService.PlayAudio(Data.WholeWord.ElongatedAudioAddressableKey, mixerGroup: MixerGroupNames.NARRATION);
+            var wholeWordAudio = await _templatesAudioService.PlayAudio(Data.WholeWord.ElongatedAudioAddressableKey, group: MixerGroupNames.VO);
             // Divides by count minus one because the two silent-letter tiles share one slot. Five
             // tiles over a 4 s clip give 1 s per slot; a single tile divides by zero.
             var voiceTime = wholeWordAudio.Duration / (_splitTileSequencer.ResponseSequence.Count-1);

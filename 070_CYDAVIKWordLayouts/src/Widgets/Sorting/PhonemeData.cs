@@ -12,13 +12,13 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
         {
             get
             {
-                // Empty or missing phoneme text maps to Blank without consulting PhonemeSettings.
+                // Empty or missing phoneme text maps to NA without consulting PhonemeSettings.
                 if (!string.IsNullOrEmpty(PhonemeText))
                 {
                     return PhonemeSettings.GetPhonemeTypeFromText(PhonemeText);
                 }
 
-                return PhonemeType.Blank;
+                return PhonemeType.NA;
             }
         }
     }

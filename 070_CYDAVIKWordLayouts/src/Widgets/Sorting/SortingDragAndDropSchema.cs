@@ -109,10 +109,10 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
             ((SortingDraggable)_activeDragItem).DragAnimation(true);
             switch (dragItem.DragDropColliderType)
             {
-                case DragDropColliderType.Collider3D: 
+                case DragDropColliderType.Collider_3D: 
                     _dragItemColliderEnabler = new DragItemColliderEnabler3D(dragItem.Transform.gameObject);
                     break;
-                case DragDropColliderType.Collider2D:
+                case DragDropColliderType.Collider_2D:
                     _dragItemColliderEnabler = new DragItemColliderEnabler2D(dragItem.Transform.gameObject);
                     break;
                 default:

@@ -5,7 +5,6 @@ using CYDAVIK.Reading.BlurtService.Blurt_3D;
 using CYDAVIK.Reading.BlurtService.Shared;
 using CYDAVIK.Reading.PhonemeService;
 using CYDAVIK.Reading.TilesService;
-using CYDAVIK.ReadingTokensService.Shared;
 using CYDAVIK.TemplatesCommon.Services;
 using CYDAVIK.TemplatesRuntimeData.API.Services;
 using Cysharp.Threading.Tasks;
@@ -90,7 +89,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
             }
         }
         
-        public void Hide(bool hide)
+        public void Hide(bool hide = true)
         {
             switch (_type)
             {
@@ -154,8 +153,8 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
         { 
             if (_audioService == null) return;
             await _audioService.PlayAudio(AudioAddressableKey, 
-                new List<string> { _runtimeData.RuntimeData.AddressableRoundLabel} , MixerGroupNames.NARRATOR,
-                MultiPlayHandlingType.StopPrevious);
+                new List<string> { _runtimeData.RuntimeData.AddressableRoundLabel} , MixerGroupNames.VO,
+                MultiPlayHandlingType.Restart);
         }
         
         #region Animating
@@ -167,14 +166,14 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                 case SortingDraggableType.Blurt:
                     if (_blurt!=null)
                     {
-                        _audioService?.PlayAudio("SFXTileYay",null, MixerGroupNames.NARRATOR);
-                        _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.Celebration);
+                        _audioService?.PlayAudio("SFXTileYay",null, MixerGroupNames.VO);
+                        _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.Celebration, PhonemeType.Other);
                     }
                     break;
                 case SortingDraggableType.Tile:
                     if (_tile!=null)
                     {
-                        _audioService?.PlayAudio("SFXTileYay",null, MixerGroupNames.NARRATOR);
+                        _audioService?.PlayAudio("SFXTileYay",null, MixerGroupNames.VO);
                         _tile.PlayAnimation(CYDAVIK.Reading.TilesService.Data.TilesAnimationType.Celebrate);
                     }
                     break;
@@ -188,14 +187,14 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                 case SortingDraggableType.Blurt:
                     if (_blurt!=null)
                     {      
-                        _audioService?.PlayAudio("SFXBlurtDisappointed", null, MixerGroupNames.NARRATOR);
-                        _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.Disappointed);
+                        _audioService?.PlayAudio("SFXBlurtDisappointed", null, MixerGroupNames.VO);
+                        _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.Disappointed, PhonemeType.Other);
                     }
                     break;
                 case SortingDraggableType.Tile:
                     if (_tile!=null)
                     {
-                        _audioService?.PlayAudio("SFXTileDisappointed", null, MixerGroupNames.NARRATOR);
+                        _audioService?.PlayAudio("SFXTileDisappointed", null, MixerGroupNames.VO);
                         _tile.PlayAnimation(CYDAVIK.Reading.TilesService.Data.TilesAnimationType.Disappointed);
                     }
                     break;
@@ -210,7 +209,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                     if (_blurt != null)
                     {
                         _blurt.SetState(BlurtState.Idle);
-                        await _blurt.PlayAnimation(BlurtAction.DragWhileIdle);
+                        await _blurt.PlayAnimation(BlurtAction.DragWhileIdle, PhonemeType.Other);
                         _blurt.SetState(BlurtState.Default);
                     }
                     break;
@@ -241,7 +240,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                 case SortingDraggableType.Blurt:
                     if (_blurt!=null)
                     { 
-                        _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.HoverDrag);
+                        _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.HoverDrag, PhonemeType.Other);
                     }
                     break;
                 case SortingDraggableType.Tile:
@@ -263,13 +262,13 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                     {
                         if (dragBegin)
                         {
-                            _audioService?.PlayAudio("SFXManipulativePickup", null, MixerGroupNames.NARRATOR);
-                            _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.PickupAndDrag);
+                            _audioService?.PlayAudio("SFXManipulativePickup", null, MixerGroupNames.VO);
+                            _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.PickupAndDrag, PhonemeType.Other);
                         }
                         else
                         {
-                            _audioService?.PlayAudio("SFXDrop", null, MixerGroupNames.NARRATOR);
-                            _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.Drop);
+                            _audioService?.PlayAudio("SFXDrop", null, MixerGroupNames.VO);
+                            _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.Drop, PhonemeType.Other);
                         }
                     }
                     break;
@@ -278,12 +277,12 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                     {
                         if (dragBegin)
                         {
-                            _audioService?.PlayAudio("SFXManipulativePickup", null, MixerGroupNames.NARRATOR);
+                            _audioService?.PlayAudio("SFXManipulativePickup", null, MixerGroupNames.VO);
                             _tile.PlayAnimation(CYDAVIK.Reading.TilesService.Data.TilesAnimationType.PickedUp);
                         }
                         else
                         {
-                            _audioService?.PlayAudio("SFXDrop",null, MixerGroupNames.NARRATOR);
+                            _audioService?.PlayAudio("SFXDrop",null, MixerGroupNames.VO);
                             _tile.PlayAnimation(CYDAVIK.Reading.TilesService.Data.TilesAnimationType.Dropped);
                         }
                     }
@@ -299,7 +298,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                     // A Blurt has no hover-exit animation. Only entering plays one.
                     if (_blurt!=null && enter)
                     {
-                        _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.HoverIdle);
+                        _blurt.PlayAnimation(global::CYDAVIK.Reading.BlurtService.Shared.BlurtAction.HoverIdle, PhonemeType.Other);
                     }
                     break;
                 case SortingDraggableType.Tile:

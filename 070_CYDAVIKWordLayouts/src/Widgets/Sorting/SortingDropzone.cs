@@ -263,7 +263,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
             return value;
         }
 
-        public void ShowLabel(bool show)
+        public void ShowLabel(bool show = true)
         {
             if (_label != null)
             {
@@ -383,7 +383,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
             {
                 if (_blurt != null)
                 {
-                    _blurt.PlayAnimation(BlurtAction.Correct);
+                    _blurt.PlayAnimation(BlurtAction.Correct, PhonemeType.Other);
                 }
             }
 
@@ -402,7 +402,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
             {
                 if (_blurt != null)
                 {
-                    _blurt.PlayAnimation(BlurtAction.Wrong);
+                    _blurt.PlayAnimation(BlurtAction.Wrong, PhonemeType.Other);
                 }
             }
 
@@ -425,7 +425,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                 case SortingDropzoneType.Blurt:
                     if (_blurt != null)
                     {
-                        await _blurt.PlayAnimation(BlurtAction.Happy);
+                        await _blurt.PlayAnimation(BlurtAction.Happy, PhonemeType.Other);
                     }
                     break;
 
@@ -465,11 +465,11 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                         // The blurt reads only when a blurt audio key is set.
                         if (_blurt != null && !string.IsNullOrEmpty(_data.BlurtAudioAddressableKey))
                         {
-                            _blurt.PlayAnimation(BlurtAction.SIRead);
+                            _blurt.PlayAnimation(BlurtAction.SIRead, PhonemeType.Other);
                             await _audioService.PlayAudioUntilDone(_data.BlurtAudioAddressableKey, new List<string>()
                             {
                                 _runtimeDataService.RuntimeData.AddressableRoundLabel
-                            }, MixerGroupNames.MX_VO, cancellationToken: linkedTokenSource.Token);
+                            }, MixerGroupNames.VO, cancellationToken: linkedTokenSource.Token);
                         }
                         break;
 
@@ -484,7 +484,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                             await _audioService.PlayAudioUntilDone(_data.AudioAddressablekey, new List<string>()
                             {
                                 _runtimeDataService.RuntimeData.AddressableRoundLabel
-                            }, MixerGroupNames.MX_VO, cancellationToken: linkedTokenSource.Token);
+                            }, MixerGroupNames.VO, cancellationToken: linkedTokenSource.Token);
 
                             if (_highlightImgMat != null)
                                 _img.material = _imgMat;
@@ -542,7 +542,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
             // The hover animation depends on the label audio key, not the blurt audio key.
             if (_blurt != null && !string.IsNullOrEmpty(_data.AudioAddressablekey)) 
             {
-                _blurt.PlayAnimation(BlurtAction.Hover);
+                _blurt.PlayAnimation(BlurtAction.Hover, PhonemeType.Other);
             }
         }
 

@@ -29,7 +29,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
         {
             get {
                 // Never returns null: a missing "Phoneme" entry yields a fresh empty PhonemeData,
-                // whose PhonemeType is Blank.
+                // whose PhonemeType is NA.
                 if (_phonemeData != null) {
                     return _phonemeData;
                 }

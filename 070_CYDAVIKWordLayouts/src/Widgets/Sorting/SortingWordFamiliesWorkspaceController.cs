@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using CYDAVIK.AddressableLoadingFramework.Addressable;
 using CYDAVIK.AddressableLoadingFramework.Loaders;
 using CYDAVIK.AnimatedCharacters;
 using CYDAVIK.AnimatedCharacters.Directors;
@@ -14,7 +13,6 @@ using CYDAVIK.CameraUtilities.API.Interfaces;
 using CYDAVIK.Mastery.DragAndDrop.Code.Data;
 using CYDAVIK.Mastery.DragAndDrop.Code.Data.SchemaConfigData;
 using CYDAVIK.Mastery.DragAndDrop.Code.DragAndDropService;
-using CYDAVIK.Mastery.DragAndDrop.Code.Data.TweenSequences;
 using CYDAVIK.Mastery.DragAndDrop.Code.DragItem;
 using CYDAVIK.Mastery.DragAndDrop.Code.DropZone;
 using CYDAVIK.Mastery.ManipulativeInputColliderEventSystem.Interfaces;
@@ -25,12 +23,10 @@ using CYDAVIK.Reading.BlurtService.Shared;
 using DG.Tweening;
 using CYDAVIK.Reading.TilesService;
 using CYDAVIK.Reading.TilesService.Data;
-using CYDAVIK.TemplatesCommon.API.Data;
 using CYDAVIK.TemplatesCommon.API.Events;
 using CYDAVIK.TemplatesCommon.Services;
 using CYDAVIK.TemplatesGameLogic.API.Events;
 using CYDAVIK.TemplatesGameLogic.API.Widgets;
-using CYDAVIK.TemplatesRuntimeData.API.ActivityData;
 using CYDAVIK.TemplatesRuntimeData.API.Services;
 using CYDAVIK.WordLayouts.Widgets.Sorting.Interfaces;
 using Cysharp.Threading.Tasks;
@@ -118,8 +114,8 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
         {
             _gameBlockEvent.Register(OnGameBlockEventTriggered);
 
-            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Drag3DPerspective", PhysicsRaycasterType.MouserRaycaster);
-            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity3DPerspective", PhysicsRaycasterType.MouserRaycaster);
+            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Drag3DPerspective", PhysicsRaycasterType.Raycaster3D);
+            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity3DPerspective", PhysicsRaycasterType.Raycaster3D);
             Transform dragDropLayerRoot = _cameraUtilitiesProvider.GetRootParentTransformForCameraLayer("Drag3DPerspective");
 
             _dragAndDropService.RegisterDragAndDropSchema<SortingDragAndDropSchema>(dragDropLayerRoot,
@@ -555,7 +551,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                     _manipulatives.Add(manipulativeObject);
                     break;
                 case SortingDraggableType.Tile:
-                    TileData tileData = new TileData(data.Label, TileSize.Size288x128)
+                    TileData tileData = new TileData(data.Label)
                     {
                         PhonemeType = data.Phoneme.PhonemeType,
                     };
@@ -574,7 +570,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                 IDragItem di = _dragAndDropService.RegisterDragItem<SortingDraggable>(DraggableContainer, "",
                     new DragItemData()
                     {
-                        DragDropColliderType = DragDropColliderType.Raycast
+                        DragDropColliderType = DragDropColliderType.Collider_3D
                     });
                 di.RegisterOnDragBeginCallback(OnDragItemDragBegin);
                 di.RegisterOnDragEndCallback(OnDragItemDragEnd);

@@ -91,8 +91,8 @@ namespace CYDAVIK.WordLayouts.Widgets.WordAssociation {
             _gameBlockEvent.Register(OnGameBlockEventTriggered);
             // Both layers need a 2D physics raycaster. Drag input is caught on the drag layer, and
             // every created sprite is moved onto the activity layer.
-            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Drag2DOrthographic", PhysicsRaycasterType.Physics2D);
-            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity2DOrthographic", PhysicsRaycasterType.Physics2D);
+            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Drag2DOrthographic", PhysicsRaycasterType.Raycaster2D);
+            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity2DOrthographic", PhysicsRaycasterType.Raycaster2D);
 
             // Drag-and-drop registration happens only in drag mode. Tap mode uses manipulative
             // click listeners instead, so OnDeinit unregisters drag components only under the same
@@ -169,7 +169,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordAssociation {
                     collider.size = new Vector3(collider.size.x, collider.size.y, _dropzoneColliderDepth);
                     var dropzone = dropzoneObject.AddComponent<WordAssociationDropzone>();
                     dropzone.Setup(data);
-                    var dropzoneData = new DropZoneData { DragDropColliderType = DragDropColliderType.Collider2D };
+                    var dropzoneData = new DropZoneData { DragDropColliderType = DragDropColliderType.Collider_2D };
                     // Only dropzones whose sprite loaded are registered and listed. A failed image
                     // silently drops its dropzone, and IsInputValid and IsCorrect then ignore it.
                     _dragAndDropService.RegisterDropZone<WordAssociationDropzone>(dropzone.GameObject, dropzoneData, dropzone.transform);
@@ -193,7 +193,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordAssociation {
                     draggable.Setup(data);
                     if(!Data.TapMode) {
                         draggable.RegisterOnDragBeginCallback(OnDraggableBeginDrag);
-                        _dragAndDropService.RegisterDragItem<WordAssociationDraggable>(draggable.GameObject);
+                        _dragAndDropService.RegisterDragItem<WordAssociationDraggable>(draggable.GameObject, null);
                     } else {
                         _manipulativeRegistrationService.RegisterGameObjectAsManipulative(draggable.GameObject).AddClickListener(OnObjectClicked);
                     }
@@ -210,7 +210,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordAssociation {
                     draggable.IsCorrect = true;
                     if (!Data.TapMode) {
                         draggable.RegisterOnDragBeginCallback(OnDraggableBeginDrag);
-                        _dragAndDropService.RegisterDragItem<WordAssociationDraggable>(draggable.GameObject);
+                        _dragAndDropService.RegisterDragItem<WordAssociationDraggable>(draggable.GameObject, null);
                     } else {
                         _manipulativeRegistrationService.RegisterGameObjectAsManipulative(draggable.GameObject).AddClickListener(OnObjectClicked);
                     }

@@ -165,10 +165,10 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             _activityCamera = _templateCameraUtilitiesProvider.GetStackOverlayCameraForCameraLayer("Activity3DPerspective");
 
             //raycaster setup on Activity3DPerspective image tracking targets use a PhysicsRaycaster
-            _templateCameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity3DPerspective", CameraUtilities.API.Enums.PhysicsRaycasterType.PhysicsRaycaster);
+            _templateCameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity3DPerspective", CameraUtilities.API.Enums.PhysicsRaycasterType.Raycaster3D);
             
             //setting up the drag on the overlay camera in the Drag3DPerspective camera layer.
-            _templateCameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Drag3DPerspective", CameraUtilities.API.Enums.PhysicsRaycasterType.PhysicsRaycaster);
+            _templateCameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Drag3DPerspective", CameraUtilities.API.Enums.PhysicsRaycasterType.Raycaster3D);
             
             //initializing the drag and drop service with the correct schema.
             var root = _templateCameraUtilitiesProvider.GetRootParentTransformForCameraLayer("Drag3DPerspective");
@@ -402,7 +402,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
 
         private void OnTileTapped(GameObject o)
         {
-            LoadAndPlayAudio(Data.TileWordAudio, MixerGroupNames.VOSFX, false).Forget();
+            LoadAndPlayAudio(Data.TileWordAudio, MixerGroupNames.VO, false).Forget();
             _questionTile.PlayAnimation(TilesAnimationType.Tap);
         }
 
@@ -726,7 +726,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             await LoadAndPlayAudio("SFXCorrectSubmit", MixerGroupNames.SFX, true, false);
 
             //then play Sdff_Good, set a delay based on sfx length.
-            var sound = await _templatesAudioService.PlayAudio(Data.CorrectAnswerFeedbackAudioAddressableKey, null, MixerGroupNames.VOSFX);
+            var sound = await _templatesAudioService.PlayAudio(Data.CorrectAnswerFeedbackAudioAddressableKey, null, MixerGroupNames.VO);
             var soundLength = sound.Duration;
 
             //set tiles into correct state and animations. but do not wait, as we want them to animate until this function is over.
@@ -749,7 +749,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             //load and play whoosh wrong SFX
             await LoadAndPlayAudio("SFXIncorrectSubmit", MixerGroupNames.SFX, true, false);
             //load and play no no no VO
-            await LoadAndPlayAudio("GlobalVo_NiceTryTryAgain", MixerGroupNames.VOSFX, true, false);
+            await LoadAndPlayAudio("GlobalVo_NiceTryTryAgain", MixerGroupNames.VO, true, false);
 
             ReplayPromptVo();
         }
@@ -763,9 +763,9 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             //load and play whoosh wrong SFX
             await LoadAndPlayAudio("SFXIncorrectSubmit", MixerGroupNames.SFX, true, false);
             //load and play no no no VO
-            await LoadAndPlayAudio("GlobalVo_NotQuite", MixerGroupNames.VOSFX, true, false);
+            await LoadAndPlayAudio("GlobalVo_NotQuite", MixerGroupNames.VO, true, false);
             //load and play 'feedback two' VO
-            await LoadAndPlayAudio(Data.WrongAnswerFeedbackTwoAudioAddressableKey, MixerGroupNames.VOSFX, true, false);
+            await LoadAndPlayAudio(Data.WrongAnswerFeedbackTwoAudioAddressableKey, MixerGroupNames.VO, true, false);
 
             ReplayPromptVo();
         }
@@ -785,14 +785,14 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             ShowOriginalTile(_questionTileStartingWorldPos);
 
             //play audio for 'wrong answer feedback three' and 'we need to divide here'
-            await LoadAndPlayAudio("GlobalVo_LetsDoThisTogether", MixerGroupNames.VOSFX, true, false);
-            await LoadAndPlayAudio(_wafb3DivideHereAddressableKey, MixerGroupNames.VOSFX, true, false);
+            await LoadAndPlayAudio("GlobalVo_LetsDoThisTogether", MixerGroupNames.VO, true, false);
+            await LoadAndPlayAudio(_wafb3DivideHereAddressableKey, MixerGroupNames.VO, true, false);
 
             //move split tool to broken word via tweening movement
             await MoveSplitterToCorrectPosition();
 
             //then play audio for success! get length of audio to wait for.
-            var correctWordSound = await _templatesAudioService.PlayAudio(Data.WrongAnswerFeedbackThreeAudioAddressableKey, null, MixerGroupNames.VOSFX);
+            var correctWordSound = await _templatesAudioService.PlayAudio(Data.WrongAnswerFeedbackThreeAudioAddressableKey, null, MixerGroupNames.VO);
             var soundLength = correctWordSound.Duration;
 
             //set tiles into correct state and animations. but do not wait, as we want them to animate until this function is over.
@@ -918,7 +918,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
         /// </summary>
         private async void ReplayPromptVo()
         {
-            var sound = await _templatesAudioService.PlayAudio(_runtimeDataService.RuntimeData.RoundData.PromptAudio, null, MixerGroupNames.VOSFX);
+            var sound = await _templatesAudioService.PlayAudio(_runtimeDataService.RuntimeData.RoundData.PromptAudio, null, MixerGroupNames.VO);
             _promptVo = sound;
             if(_promptVo != null)
             {

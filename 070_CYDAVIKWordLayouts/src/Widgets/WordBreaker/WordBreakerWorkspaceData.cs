@@ -20,10 +20,10 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
         [JsonProperty("PhonemeData")]
         private PhonemeDataType _phonemeData { get; set; }
         /// <summary>
-        /// With no "PhonemeData" object in the JSON this falls back to Basic, while an object whose
-        /// "phoneme" text is empty gives Digraph, so the two missing cases differ.
+        /// With no "PhonemeData" object in the JSON this falls back to None, while an object whose
+        /// "phoneme" text is empty gives NA, so the two missing cases differ.
         /// </summary>
-        public PhonemeType PhonemeType => _phonemeData != null ? _phonemeData.PhonemeType : PhonemeType.Basic;
+        public PhonemeType PhonemeType => _phonemeData != null ? _phonemeData.PhonemeType : PhonemeType.None;
 
 
         private class PhonemeDataType
@@ -32,9 +32,9 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             // convert this to PhonemeType enum on behalf of the workspace data
             private string PhonemeText { get; set; }
             /// <summary>
-            /// An empty or null phoneme string maps to Digraph instead of being parsed.
+            /// An empty or null phoneme string maps to NA instead of being parsed.
             /// </summary>
-            public PhonemeType PhonemeType => !string.IsNullOrEmpty(PhonemeText) ? PhonemeSettings.GetPhonemeTypeFromText(PhonemeText) : PhonemeType.Digraph;
+            public PhonemeType PhonemeType => !string.IsNullOrEmpty(PhonemeText) ? PhonemeSettings.GetPhonemeTypeFromText(PhonemeText) : PhonemeType.NA;
         }
     }
 }

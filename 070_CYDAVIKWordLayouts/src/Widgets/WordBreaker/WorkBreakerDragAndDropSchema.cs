@@ -83,15 +83,15 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             _activeDragItem = dragItem;
             switch (dragItem.DragDropColliderType)
             {
-                case Data.DragDropColliderType.Collider3D:
+                case Data.DragDropColliderType.Collider_3D:
                     _dragItemColliderEnabler = new DragItemColliderEnabler3D(dragItem.Transform.gameObject);
                     break;
                 
-                case Data.DragDropColliderType.Collider2D:
+                case Data.DragDropColliderType.Collider_2D:
                     _dragItemColliderEnabler = new DragItemColliderEnabler2D(dragItem.Transform.gameObject);
                     break;
                 
-                case Data.DragDropColliderType.Graphic:
+                case Data.DragDropColliderType.Collider_UIGraphic:
                 default:
                     _dragItemColliderEnabler = new DragItemColliderEnablerUiGraphic(dragItem.Transform.gameObject);
                     break;

@@ -77,7 +77,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBuilder
             _roundData = WordBuilderRoundData.DeserializeRoundData(_stateContainer.Configuration.Data, _runtimeDataService.RuntimeData.Round);
 
             var dragItemCornerParent = _cameraUtilitiesProvider.GetRootParentTransformForCameraLayer("Drag2DOrthographic");
-            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity2DOrthographic", PhysicsRaycasterType.Physics2DRaycaster);
+            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity2DOrthographic", PhysicsRaycasterType.Raycaster2D);
 
             var raycastSchemaConfig = new RaycastConfiguration
             {
@@ -205,7 +205,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBuilder
 
         private async UniTask TileElongatedRead()
         {
-            SoundPlayInstance instance = await _templatesAudioService.PlayAudio(Data.WholeWord.ElongatedAudioAddressableKey, null, MixerGroupNames.Narration);
+            SoundPlayInstance instance = await _templatesAudioService.PlayAudio(Data.WholeWord.ElongatedAudioAddressableKey, null, MixerGroupNames.VO);
             // Splits the audio evenly over placed tiles; a 1.5 s clip over 3 tiles gives 0.5 s
             // each.
             float voiceTime = instance.Duration / _wordTileSequencer.ResponseSequence.Count;
@@ -266,7 +266,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBuilder
             await TileElongatedRead();
             await _wordTileSequencer.ActivateCorrectAnswerMerge(new TileTextData(Data.WholeWord.Text, Data.WholeWord.NormalAudioAddressableKey));
 
-            SoundPlayInstance instance = await _templatesAudioService.PlayAudio(WAF3_GLOBAL_KEY, null, MixerGroupNames.Narration);
+            SoundPlayInstance instance = await _templatesAudioService.PlayAudio(WAF3_GLOBAL_KEY, null, MixerGroupNames.VO);
             await _templatesAudioService.WaitUntilAudioIsDone(instance);
         }
 

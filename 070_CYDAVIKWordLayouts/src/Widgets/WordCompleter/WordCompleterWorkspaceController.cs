@@ -5,13 +5,6 @@ using CYDAVIK.EventsFramework;
 using CYDAVIK.Mastery.DragAndDrop.Code.Data;
 using CYDAVIK.Mastery.DragAndDrop.Code.DragItem;
 using CYDAVIK.Mastery.DragAndDrop.Code.DragItem.DragItemImplementations;
-using CYDAVIK.Mastery.DragAndDrop.Code.DragItem.DragItemImplementations.Callbacks;
-using CYDAVIK.Mastery.DragAndDrop.Code.DragItem.DragItemImplementations.MovementBehaviours;
-using CYDAVIK.Mastery.DragAndDrop.Code.DragItem.DragItemImplementations.OffsetBehaviours;
-using CYDAVIK.Mastery.DragAndDrop.Code.DragItem.DragItemImplementations.RotationBehaviours;
-using CYDAVIK.Mastery.DragAndDrop.Code.DragItem.OriginStrategies;
-using CYDAVIK.Mastery.DragAndDrop.Code.DragItem.ScaleBehaviours;
-using CYDAVIK.Mastery.DragAndDrop.Code.DragItem.SelectionBehaviours;
 using CYDAVIK.Mastery.DragAndDrop.Code.DropZone;
 using CYDAVIK.Mastery.DragAndDrop.Code.DragAndDropSchemas.Implementations.DragAndDropRaycastSchema;
 using CYDAVIK.Reading.TilesService;
@@ -23,7 +16,6 @@ using CYDAVIK.TemplatesCommon.Services;
 using CYDAVIK.TemplatesGameLogic.API.Events;
 using CYDAVIK.TemplatesGameLogic.API.Widgets;
 using CYDAVIK.WordLayouts.TileComponents;
-using CYDAVIK.WordLayouts.TileComponents.FrontChecker;
 using CYDAVIK.WordLayouts.TileComponents.WordCompleter;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
@@ -126,7 +118,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordCompleter
             // Input stays blocked from here until PlayPrompt finishes and raises the event with
             // false, so the learner cannot drag before the prompt is heard.
             _gameBlockEvent.RaiseEvent(true);
-            _cameraUtilities.AddPhysicsRaycasterToCameraByLayer(LayerName, PhysicsRaycasterType.Physics);
+            _cameraUtilities.AddPhysicsRaycasterToCameraByLayer(LayerName, PhysicsRaycasterType.Raycaster2D);
             // An empty Data.Prefix means the learner supplies the prefix, so isPrefix is true when
             // the slot comes before the given part; every later prefix/suffix choice keys off this
             // flag.
@@ -224,7 +216,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordCompleter
             // This delay takes the default token, so it cannot be cancelled; only the wait for the
             // prompt audio honours cancellationToken.
             await UniTask.Delay(1000, false, PlayerLoopTiming.Update, default(CancellationToken));
-            var sound = await _audioService.PlayAudio(Data.WordMeaningPrompt, null, MixerGroupNames.VoiceOver).ConfigureAwait(true);
+            var sound = await _audioService.PlayAudio(Data.WordMeaningPrompt, null, MixerGroupNames.VO).ConfigureAwait(true);
             await _audioService.WaitUntilAudioIsDone(sound, cancellationToken);
             // Unblocking here sets the drag service interactable through
             // OnGameBlockEventTriggered, ending the block from OnInit or OnHighlightWrongAnswer.
@@ -389,7 +381,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordCompleter
         {
             foreach (string key in addressableKeys)
             {
-                await _audioService.PlayAudioUntilDone(key, new List<string>(), channel: MixerGroupNames.VoiceOver, playNewAudioType: MultiPlayHandlingType.KeepPreviousAndPlayNew);
+                await _audioService.PlayAudioUntilDone(key, new List<string>(), group: MixerGroupNames.VO, multiPlayHandlingType: MultiPlayHandlingType.PlayMultiple);
             }
         }
 
@@ -479,19 +471,19 @@ namespace CYDAVIK.WordLayouts.Widgets.WordCompleter
             await UniTask.Delay(1000, false, PlayerLoopTiming.Update, default(CancellationToken));
 
             // Not awaited, so the success sound overlaps the merge that follows.
-            LoadAndPlayAudio(SFXCorrect, MixerGroupNames.VoiceOver, false);
+            LoadAndPlayAudio(SFXCorrect, MixerGroupNames.VO, false);
 
             await MergeAnswerTiles();
             await UniTask.Delay(1500, false, PlayerLoopTiming.Update, default(CancellationToken));
             await mergedTileAnchor.PlayAudioClip();
-            await LoadAndPlayAudio("WC_CAF_Global", MixerGroupNames.VoiceOver, true);
+            await LoadAndPlayAudio("WC_CAF_Global", MixerGroupNames.VO, true);
 
             _audioService.PlayAudio("SFXTileYay");
             mergedTileAnchor.InstancedTile.PlayAnimation(TilesAnimationType.Yay);
             await UniTask.Delay(1000, false, PlayerLoopTiming.Update, default(CancellationToken));
             // If no choice text equals CorrectAnswer, FirstOrDefault returns null and reading
             // Feedback throws.
-            await LoadAndPlayAudio(Data.Choices.FirstOrDefault(a => a.Value == Data.CorrectAnswer).Feedback, MixerGroupNames.VoiceOver, true);
+            await LoadAndPlayAudio(Data.Choices.FirstOrDefault(a => a.Value == Data.CorrectAnswer).Feedback, MixerGroupNames.VO, true);
             ChangePlayAudioOnClick(true);
         }
 
@@ -512,9 +504,9 @@ namespace CYDAVIK.WordLayouts.Widgets.WordCompleter
             await UniTask.Delay(1500, false, PlayerLoopTiming.Update, default(CancellationToken));
             // Not awaited, so the disappointed animation runs under the incorrect sound.
             AnimateWrongAnswerCurrentTiles();
-            await LoadAndPlayAudio(SFXIncorrect, MixerGroupNames.VoiceOver, false);
+            await LoadAndPlayAudio(SFXIncorrect, MixerGroupNames.VO, false);
             await UniTask.Delay(500, false, PlayerLoopTiming.Update, default(CancellationToken));
-            await LoadAndPlayAudio("WC_WAF1_Global", MixerGroupNames.VoiceOver, true);
+            await LoadAndPlayAudio("WC_WAF1_Global", MixerGroupNames.VO, true);
 
             await UniTask.Delay(500, false, PlayerLoopTiming.Update, default(CancellationToken));
 
@@ -533,9 +525,9 @@ namespace CYDAVIK.WordLayouts.Widgets.WordCompleter
             await PlayCurrentTiles();
             await UniTask.Delay(1500, false, PlayerLoopTiming.Update, default(CancellationToken));
             AnimateWrongAnswerCurrentTiles();
-            await LoadAndPlayAudio(SFXIncorrect, MixerGroupNames.VoiceOver, false);
+            await LoadAndPlayAudio(SFXIncorrect, MixerGroupNames.VO, false);
             await UniTask.Delay(500, false, PlayerLoopTiming.Update, default(CancellationToken));
-            await LoadAndPlayAudio("WC_WAF2_Global", MixerGroupNames.VoiceOver, true);
+            await LoadAndPlayAudio("WC_WAF2_Global", MixerGroupNames.VO, true);
             await UniTask.Delay(1000, false, PlayerLoopTiming.Update, default(CancellationToken));
             // After the second miss the learner's tile is sent back first, then the correct tile
             // is moved into the slot by ShowCorrectAnswer.
@@ -550,7 +542,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordCompleter
             _audioService.PlayAudio("SFXTileYay");
             mergedTileAnchor.InstancedTile.PlayAnimation(TilesAnimationType.Yay);
             await UniTask.Delay(1000, false, PlayerLoopTiming.Update, default(CancellationToken));
-            await LoadAndPlayAudio(Data.WAFB2, MixerGroupNames.VoiceOver, true);
+            await LoadAndPlayAudio(Data.WAFB2, MixerGroupNames.VO, true);
             ChangePlayAudioOnClick(true);
         }
 

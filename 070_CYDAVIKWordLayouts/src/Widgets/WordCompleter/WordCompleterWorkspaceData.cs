@@ -39,10 +39,10 @@ namespace CYDAVIK.WordLayouts.Widgets.WordCompleter
         [JsonProperty("Phoneme")] private Phoneme _phoneme { get; set; }
 
         /// <summary>
-        /// Falls back to the Consonant name when the phoneme object is missing or its type is null
+        /// Falls back to the NA name when the phoneme object is missing or its type is null
         /// or empty.
         /// </summary>
-        [JsonIgnore] public string Phoneme => _phoneme != null && !string.IsNullOrEmpty(_phoneme.PhonemeType) ? _phoneme.PhonemeType : PhonemeType.Consonant.ToString();
+        [JsonIgnore] public string Phoneme => _phoneme != null && !string.IsNullOrEmpty(_phoneme.PhonemeType) ? _phoneme.PhonemeType : PhonemeType.NA.ToString();
 
         [JsonProperty] public string Value { get; set; }
 

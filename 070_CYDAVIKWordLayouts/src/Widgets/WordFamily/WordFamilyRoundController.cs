@@ -78,6 +78,22 @@ namespace CYDAVIK.WordLayouts.Widgets.WordFamily
             await UniTask.Yield();
         }
 
+        /// <summary>
+        /// Keeps the loaded character and its transform, then removes the resolver component so it
+        /// does not resolve again.
+        /// </summary>
+        private async UniTask LoadToy()
+        {
+            if (_mainResolverComponent != null)
+            {
+                await _mainResolverComponent.LoadAsset();
+                _toyDirector = _mainResolverComponent.Character as BaseCharacterDirector;
+                _toyRoot = _mainResolverComponent.transform;
+                Destroy(_mainResolverComponent);
+                _mainResolverComponent = null;
+            }
+        }
+
         private void SetCelebrationReceiverState(bool state)
         {
             if (_celebrationReceiver != null)

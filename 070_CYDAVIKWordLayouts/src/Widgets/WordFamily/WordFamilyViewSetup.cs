@@ -66,14 +66,14 @@ namespace CYDAVIK.WordLayouts.Widgets.WordFamily
             // Draggables show only the answer, the beginning sound, and take the view's next tile
             // parent in list order.
             var rootGameObject = await view.CreatTileWithAnchor(wordFamilyTileData.Answer,
-                TileMaterialColor.YELLOW, TileSize.BIG_1LINE_NOGAP, view.GetNextParentForTile());
+                TileMaterialColor.Yellow, Reading.TilesService.Helpers.TileHelpers.GetTileSizeBasedOnTextLength(wordFamilyTileData.Answer.Length), view.GetNextParentForTile());
             
             var wordFamilyTileInfo = rootGameObject.AddComponent<WordFamilyTileInfo>();
             wordFamilyTileInfo.Init(wordFamilyTileData.Answer, wordFamilyTileData.TileFragmentVO, rootGameObject.GetComponentInChildren<CYDAVIK.Reading.TilesService.Services.Tile>());
 
             var dragItemData = new DragItemData()
             {
-                DragDropColliderType = DragDropColliderType.Box
+                DragDropColliderType = DragDropColliderType.Collider_3D
             };
             // The tile is registered with its answer label as its drag identity.
             var wordFamilyDraggableView = _dragAndDropService.RegisterDragItem<WordFamilyDragTile>(rootGameObject, wordFamilyTileInfo.Label, dragItemData);
@@ -104,7 +104,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordFamily
         {
             // Tiles that show the whole word start at the shared start position, slightly
             // flattened, and stay hidden until revealed.
-            var rootGameObject = await view.CreatTileWithAnchor(label, TileMaterialColor.YELLOW, TileSize.CATILE_SHORT_1LINE_NOGAP, view.CAStartPosition);
+            var rootGameObject = await view.CreatTileWithAnchor(label, TileMaterialColor.Yellow, Reading.TilesService.Helpers.TileHelpers.GetTileSizeBasedOnTextLength(label.Length), view.CAStartPosition);
             rootGameObject.transform.localScale = new Vector3(1f,0.9f,1f);
             var wordFamilyCATileInfo = rootGameObject.AddComponent<WordFamilyCATileInfo>();
 
@@ -121,7 +121,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordFamily
             var caDropZoneGameObject = view.DropZone.gameObject;
             var dropzoneData = new DropZoneData()
             {
-                DragDropColliderType = DragDropColliderType.Box
+                DragDropColliderType = DragDropColliderType.Collider_3D
             };
             
             // The drop zone uses a box collider registered on the view's existing DropZone object;
@@ -133,7 +133,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordFamily
 
         public async UniTask<WordFamilyRimeTile> SetupRimeTile(WordFamilyWorkspaceData data, WordFamilyWorkspaceView view)
         {
-            var rootGameObject = await view.CreatTileWithAnchor(data.RimeTileLabel, TileMaterialColor.YELLOW, TileSize.BIG_1LINE_NOGAP, view.RimeTileParent);
+            var rootGameObject = await view.CreatTileWithAnchor(data.RimeTileLabel, TileMaterialColor.Yellow, Reading.TilesService.Helpers.TileHelpers.GetTileSizeBasedOnTextLength(data.RimeTileLabel.Length), view.RimeTileParent);
             var wordFamilyRimeTileInfo = rootGameObject.AddComponent<WordFamilyRimeTile>();
             wordFamilyRimeTileInfo.Init(data.RimeTileLabel,data.RimeTileVO,rootGameObject.GetComponentInChildren<CYDAVIK.Reading.TilesService.Services.Tile>());
 

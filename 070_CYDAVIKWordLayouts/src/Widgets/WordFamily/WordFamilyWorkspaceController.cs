@@ -1,20 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using CYDAVIK.DragAndDrop.Runtime;
 using CYDAVIK.Mastery.DragAndDrop.Code.DragAndDropService;
 using CYDAVIK.Mastery.DragAndDrop.Code.DragItem;
 using CYDAVIK.Mastery.DragAndDrop.Code.DropZone;
 using CYDAVIK.TemplatesCommon.API.Events;
 using CYDAVIK.TemplatesGameLogic.API.Data;
-using CYDAVIK.TemplatesGameLogic.API.Enums;
-using CYDAVIK.TemplatesGameLogic.API.Timer.Base;
 using CYDAVIK.TemplatesGameLogic.API.Widgets;
 using CYDAVIK.TemplatesCommon.Services;
 using CYDAVIK.Reading.BlurtService;
 using CYDAVIK.CameraUtilities.API.Interfaces;
 using CYDAVIK.CameraUtilities.API.Enums;
-using CYDAVIK.TemplatesCommon.Services.TTS.Events;
 using CYDAVIK.WordLayouts.Widgets.WordFamily.Tile;
 using CYDAVIK.TemplatesRuntimeData.API.Data;
 using CYDAVIK.TemplatesRuntimeData.API.Services;
@@ -85,10 +81,10 @@ namespace CYDAVIK.WordLayouts.Widgets.WordFamily
             //Camera work.
 
             //Add a physics 3d raycaster to the activity 3d camera world.
-            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity3DPerspective", PhysicsRaycasterType.Physics3D);
+            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity3DPerspective", PhysicsRaycasterType.Raycaster3D);
 
             //Drag stuff.
-            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Drag3DPerspective", PhysicsRaycasterType.Physics3D);
+            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Drag3DPerspective", PhysicsRaycasterType.Raycaster3D);
             // Dragged tiles are parented under this camera layer's root while they move, which
             // keeps them in the drag camera's view.
             var transformParentForDragTraversal = _cameraUtilitiesProvider.GetRootParentTransformForCameraLayer("Drag3DPerspective");

@@ -127,7 +127,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordFamily
         public static PhonemeType ParseEnum(string value)
         {
             // Labels that match no PhonemeType name fall back to Unknown rather than throwing.
-            return Enum.TryParse(value, out PhonemeType result) ? result : PhonemeType.Unknown;
+            return Enum.TryParse(value, out PhonemeType result) ? result : PhonemeType.NA;
         }
 
         /// <summary>

@@ -1,11 +1,8 @@
 using System;
 using CYDAVIK.ApplicationFramework;
 using CYDAVIK.TemplatesCommon.Services;
-using CYDAVIK.TemplatesCommon.Ports.Save;
 using CYDAVIK.TemplatesGameLogic;
-using CYDAVIK.TemplatesRuntimeData.Data;
 using CYDAVIK.WordLayouts.Widgets.WordBuilder;
-using CYDAVIK.WordLayouts.Widgets.WordMorpher;
 using CYDAVIK.Reading.TokensService.Data;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
@@ -16,13 +13,7 @@ using Zenject;
 using TokenData = CYDAVIK.Reading.TilesService.Data.TileMaterialColor;
 using UnityEngine;
 using CYDAVIK.AnimatedCharacters;
-using CYDAVIK.ReadingTaxiToyTheme.Balloon;
-using CYDAVIK.ReadingTaxiToyTheme.HintSystem;
-using CYDAVIK.ReadingTaxiToyTheme.Triggers;
-using CYDAVIK.WordLayouts.Primatives;
 using CYDAVIK.WordLayouts.Primitives;
-using CYDAVIK.WordLayouts.Widgets.WordMatcher;
-using CYDAVIK.WordLayouts.Widgets.WordBuilding;
 using CYDAVIK.WordLayouts.Widgets.WordLabeler;
 
 using UnityEngine.EventSystems;

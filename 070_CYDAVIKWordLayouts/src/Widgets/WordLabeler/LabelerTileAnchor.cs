@@ -5,16 +5,9 @@ using CYDAVIK.EventsFramework;
 using CYDAVIK.TemplatesCommon.API.Events;
 using CYDAVIK.TemplatesCommon.Services;
 using CYDAVIK.TemplatesGameLogic;
-using CYDAVIK.WordLayouts.Controllers;
-using CYDAVIK.WordLayouts.Primatives;
 using CYDAVIK.WordLayouts.TileComponents;
 using CYDAVIK.WordLayouts.TileComponents.Anchors;
 using CYDAVIK.WordLayouts.Utilities;
-using CYDAVIK.WordLayouts.Widgets.WordMatcher;
-using CYDAVIK.WordLayouts.Widgets.WordBuilding;
-using CYDAVIK.ManipulativeInputCollider;
-using CYDAVIK.ManipulativeInputCollider.Controller.Interface;
-using CYDAVIK.ManipulativeInputCollider.Pointers;
 using CYDAVIK.Mastery.DragAndDrop.Code.DragItem;
 using CYDAVIK.Mastery.DragAndDrop.Code.DropZone;
 using CYDAVIK.AddressableLoadingFramework;
@@ -22,12 +15,7 @@ using CYDAVIK.AddressableLoadingFramework;
 using CYDAVIK.Reading.TilesService;
 using CYDAVIK.Reading.TilesService.Data;
 using CYDAVIK.Reading.TokensService;
-using CYDAVIK.ReadingTaxiToyTheme.Triggers;
-using CYDAVIK.ReadingTaxiToyTheme.HintSystem;
-using CYDAVIK.Reading.TilesService.ScriptableObjects;
 using CYDAVIK.Reading.TokensService.Data;
-using CYDAVIK.ReadingTaxiToyTheme.Curtain;
-using CYDAVIK.ReadingTaxiToyTheme.Input;
 using CYDAVIK.WordLayouts.Primitives;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
@@ -94,7 +82,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordLabeler
         /// Builds a new tile in place of any earlier one; playAudioOnClick is taken but not read
         /// here.
         /// </summary>
-        public async UniTask CreateTile(TileComponents.TileTextData tileTextData, TileMaterialColor tileMaterialColor = TileMaterialColor.BlueTile, bool playAudioOnClick = false, float tileSizeMultiplier = 1)
+        public async UniTask CreateTile(TileComponents.TileTextData tileTextData, TileMaterialColor tileMaterialColor = TileMaterialColor.Blue, bool playAudioOnClick = false, float tileSizeMultiplier = 1)
         {
             // DestroyImmediate removes the old tile at once, so it cannot overlap the new one in
             // the same frame.
@@ -153,7 +141,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordLabeler
         /// <summary>
         /// Keeps the letter team, then builds a tile with its letters and an empty audio key.
         /// </summary>
-        public async UniTask CreateTile(LetterTeam letterTeam, TileMaterialColor tileMaterialColor = TileMaterialColor.GreenTile, bool playAudioOnClick = false, float tileSizeMultiplier = 1)
+        public async UniTask CreateTile(LetterTeam letterTeam, TileMaterialColor tileMaterialColor = TileMaterialColor.Green, bool playAudioOnClick = false, float tileSizeMultiplier = 1)
         {
             LetterTeam = letterTeam;
             await CreateTile( new TileComponents.TileTextData( letterTeam.Letters , ""), tileMaterialColor,  playAudioOnClick , tileSizeMultiplier );

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using CYDAVIK.AddressableLoadingFramework.Loaders;
 using CYDAVIK.AudioService;
 using CYDAVIK.CameraUtilities.API.Enums;
+using CYDAVIK.CameraUtilities.API.Defaults;
 using CYDAVIK.CameraUtilities.API.Interfaces;
 using CYDAVIK.EventsFramework;
 using CYDAVIK.Mastery.DragAndDrop.Code.Data;
@@ -81,7 +82,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordLabeler
 
         private void PlayPickupDropSound()
         {
-            _audioService.PlayAudio("SFXManipulativePickup", null, MixerGroupNames.SFX, MultiPlayHandlingType.IgnoreIfPlaying);
+            _audioService.PlayAudio("SFXManipulativePickup", null, MixerGroupNames.SFX, MultiPlayHandlingType.IgnoreMultiple);
         }
 
         /// <summary>
@@ -90,8 +91,8 @@ namespace CYDAVIK.WordLayouts.Widgets.WordLabeler
         /// </summary>
         protected override async UniTask OnInit()
         {
-            _cameraUtilities.AddPhysicsRaycasterToCameraByLayer(BaseCameraLayerName.LAYERNAME_ACTIVITY_2D_ORTHOGRAPHIC);
-            Transform rootParent = _cameraUtilities.GetRootParentTransformForCameraLayer(BaseCameraLayerName.LAYERNAME_DRAG_2D_ORTHOGRAPHIC);
+            _cameraUtilities.AddPhysicsRaycasterToCameraByLayer(DefaultTemplateCameraHandlerLayerNames.Activity2DOrthographic, PhysicsRaycasterType.Raycaster2D);
+            Transform rootParent = _cameraUtilities.GetRootParentTransformForCameraLayer(DefaultTemplateCameraHandlerLayerNames.Drag2DOrthographic);
 
             _gameBlockEvent.Register(OnGameBlockEventTriggered);
 
@@ -187,7 +188,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordLabeler
             var newToken = cvToken.Type == SyllableType.Consonant ? _containerView.GetCToken() : _containerView.GetVToken();
             newToken.transform.position = cvToken.transform.position + Vector3.back;
             DragItemData dragItemData = new DragItemData();
-            dragItemData.DragDropColliderType = DragDropColliderType.GameObjectCollider2D;
+            dragItemData.DragDropColliderType = DragDropColliderType.Collider_2D;
             var newDragComponent = _dragAndDropService.RegisterDragItem<DefaultDragItem>(newToken.gameObject, "", dragItemData);
             newDragComponent.RegisterOnDragBeginCallback(OnDragBegin);
             newDragComponent.RegisterOnDragEndCallback(OnDragEnd);
@@ -254,7 +255,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordLabeler
 
         public override async UniTask OnHighlightCorrectAnswer()
         {
-            await _audioService.PlayAudio(CorrectAnswerSfxName, audioChannel: MixerGroupNames.VO_SFX);
+            await _audioService.PlayAudio(CorrectAnswerSfxName, group: MixerGroupNames.VO);
             await _containerView.PlayTileAnimation(Reading.TilesService.Data.TilesAnimationType.AngWulp_Success);
         }
 
@@ -265,7 +266,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordLabeler
         public override async UniTask OnHighlightWrongAnswer()
         {
             _gameBlockEvent.RaiseEvent(true);
-            await _audioService.PlayAudio(WrongAnswerSfxName, audioChannel: MixerGroupNames.VO_SFX);
+            await _audioService.PlayAudio(WrongAnswerSfxName, group: MixerGroupNames.VO);
             await _containerView.PlayTileAnimation(Reading.TilesService.Data.TilesAnimationType.AngWulp_Bounce);
         }
         
@@ -300,8 +301,8 @@ namespace CYDAVIK.WordLayouts.Widgets.WordLabeler
                 manipulativeObject.RemoveClickListener(OnManipulativeObjectClick);
             }
             
-            _cameraUtilities.RemoveAllPhysicsRaycastersFromCameraByLayer(BaseCameraLayerName
-                .LAYERNAME_ACTIVITY_2D_ORTHOGRAPHIC);
+            _cameraUtilities.RemoveAllPhysicsRaycastersFromCameraByLayer(DefaultTemplateCameraHandlerLayerNames
+                .Activity2DOrthographic);
             _dragAndDropService.UnregisterAllDragComponents();
             _dragAndDropService.UnregisterDragItemReturnedToOrigin(OnReturnedToOrigin);
 

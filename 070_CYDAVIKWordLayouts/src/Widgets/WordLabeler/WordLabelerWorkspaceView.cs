@@ -4,7 +4,6 @@ using CYDAVIK.AudioService;
 using CYDAVIK.Mastery.DragAndDrop.Code.DragAndDropService;
 using CYDAVIK.Mastery.DragAndDrop.Code.DropZone;
 using CYDAVIK.TemplatesCommon.Services;
-using CYDAVIK.TemplatesRuntimeData.Code.Data.ContentData.ContentItemData;
 using CYDAVIK.WordLayouts.Utilities;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
@@ -306,7 +305,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordLabeler
                         vo = isConsonant ? ConsonantVOName : VowelVOName;
                         // Waits for each voice line, so tokens appear one after another in tile
                         // order with their name spoken.
-                        await _audioService.PlayAudioUntilDone(vo, new List<string>(), MixerGroupNames.VO, MultiPlayHandlingType.StopPrevious);
+                        await _audioService.PlayAudioUntilDone(vo, new List<string>(), MixerGroupNames.VO, MultiPlayHandlingType.Restart);
                     }
                 }
             }

@@ -144,7 +144,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordSplitter
             var letterTeamsDataAsset = await _contentLoaderService.LoadAssetAsync<TextAsset>(LetterTeamsAddressableKey);
             _letterTeamsData = JsonConvert.DeserializeObject<LetterTeamsData>(letterTeamsDataAsset.text);
             
-            _cameraUtilities.AddPhysicsRaycasterToCameraByLayer(LayerName, PhysicsRaycasterType.MainCamera);
+            _cameraUtilities.AddPhysicsRaycasterToCameraByLayer(LayerName, PhysicsRaycasterType.Raycaster2D);
 
             var rootRaycastingTransform = _cameraUtilities.GetRootParentTransformForCameraLayer("Drag2DOrthographic");
             
@@ -209,7 +209,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordSplitter
                 {
                     DragItemData dragItemData = new DragItemData()
                     {
-                        DragDropColliderType = DragDropColliderType.Raycast
+                        DragDropColliderType = DragDropColliderType.Collider_2D
                     };
                     
                     var instancedDragItem = _dragAndDropService.RegisterDragItem<DefaultDragItem>(
@@ -339,7 +339,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordSplitter
             Debug.Log($"OnManipulativeObjectClick, {clickedObject.name}, token type {refCarrier.ToeknType}");
             switch(refCarrier.ToeknType)
             {
-                case TokenType.Consonant:
+                case CVTockenType.Consonant:
                     _audioService.PlayAudio(ConsonantVOName, null, MixerGroupNames.VO);
                     break;
                 
@@ -483,14 +483,14 @@ namespace CYDAVIK.WordLayouts.Widgets.WordSplitter
 
         private void OnDragItemDragBegin(IDragItem dragItem, PointerEventData pointerEventData)
         {
-            _audioService.PlayAudio("SFXManipulativePickup", null, MixerGroupNames.SoundEffects);
+            _audioService.PlayAudio("SFXManipulativePickup", null, MixerGroupNames.SFX);
             _currentDragItem = dragItem;
             _inputState = SyllableSplitterState.Dragging;
         }
 
         private void OnDragItemDragEnd(IDragItem dragItem, PointerEventData pointerEventData)
         {
-            _audioService.PlayAudio("SFXDrop", null, MixerGroupNames.SoundEffects);
+            _audioService.PlayAudio("SFXDrop", null, MixerGroupNames.SFX);
             _currentDragItem = null;
             _inputState = SyllableSplitterState.Default;
         }

@@ -143,8 +143,8 @@ namespace CYDAVIK.Template.SelectAnswerPretest
         {
             _gameBlockEvent.Register(OnGameBlockEventTriggered);
 
-            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Drag2DOrthographic", PhysicsRaycasterType.PhysicsRaycaster);
-            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity2DOrthographic", PhysicsRaycasterType.PhysicsRaycaster);
+            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Drag2DOrthographic", PhysicsRaycasterType.Raycaster2D);
+            _cameraUtilitiesProvider.AddPhysicsRaycasterToCameraByLayer("Activity2DOrthographic", PhysicsRaycasterType.Raycaster2D);
 
             // Tap mode skips the drag-and-drop service entirely; selection then goes through click
             // listeners instead.
@@ -251,7 +251,7 @@ namespace CYDAVIK.Template.SelectAnswerPretest
                     dropzone.Setup(data);
 
                     DropZoneData dropZoneData = new DropZoneData();
-                    dropZoneData.DragDropColliderType = DragDropColliderType.MonoColliderType;
+                    dropZoneData.DragDropColliderType = DragDropColliderType.Collider_3D;
                     // MonoColliderType is set so the service treats the dropzone as a single
                     // collider.
                     _dragAndDropService.RegisterDropZone<SelectAnswerPretestDropzone>(dropzone.GameObject, dropZoneData, dropzone.transform);
@@ -281,7 +281,7 @@ namespace CYDAVIK.Template.SelectAnswerPretest
                     if (!Data.TapMode)
                     {                       
                         draggable.RegisterOnDragBeginCallback(OnDraggableBeginDrag);
-                        _dragAndDropService.RegisterDragItem<SelectAnswerPretestDraggable>(draggable.GameObject);
+                        _dragAndDropService.RegisterDragItem<SelectAnswerPretestDraggable>(draggable.GameObject, null);
                     }
                     else
                     {
@@ -305,7 +305,7 @@ namespace CYDAVIK.Template.SelectAnswerPretest
                     if (!Data.TapMode)
                     {
                         draggable.RegisterOnDragBeginCallback(OnDraggableBeginDrag);
-                        _dragAndDropService.RegisterDragItem<SelectAnswerPretestDraggable>(draggable.GameObject);
+                        _dragAndDropService.RegisterDragItem<SelectAnswerPretestDraggable>(draggable.GameObject, null);
                         _interactables.Add(draggable);
                     }
                     else

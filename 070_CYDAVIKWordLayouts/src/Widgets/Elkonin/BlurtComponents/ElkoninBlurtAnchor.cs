@@ -170,7 +170,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin.BlurtComponents
                 return;
 
             //play the animation and the audio at the same time and wait for the audio to finish
-            InstancedBlurt.PlayAnimation(blurtAction).Forget();
+            InstancedBlurt.PlayAnimation(blurtAction, Reading.PhonemeService.PhonemeType.Other).Forget();
             var playInstance = await _templatesAudioService.PlayAudio(BlurtTextData.AudioAddressableKey).ConfigureAwait(true);
 
             await _templatesAudioService.WaitUntilAudioIsDone(playInstance);          
@@ -211,7 +211,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin.BlurtComponents
             
             if (IsLocked)
             {
-                await InstancedBlurt.PlayAnimation(BlurtAction.Shake);
+                await InstancedBlurt.PlayAnimation(BlurtAction.Shake, Reading.PhonemeService.PhonemeType.Other);
                 return;
             }
             

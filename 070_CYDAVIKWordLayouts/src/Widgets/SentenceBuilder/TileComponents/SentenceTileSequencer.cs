@@ -92,7 +92,7 @@ namespace CYDAVIK.WordLayouts.Widgets.SentenceBuilder.TileComponents
             }
 
             // One colour is chosen per round and shared by every tile created in PopulateTiles.
-            _roundTileColor = _colorPicker.ResolveRandomColor(TileMaterialColor.NotApplicable);
+            _roundTileColor = _colorPicker.ResolveRandomColor(TileMaterialColor.Random);
             await PopulateTiles(availableResponses);
         }
 

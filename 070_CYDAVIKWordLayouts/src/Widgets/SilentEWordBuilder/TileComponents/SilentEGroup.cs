@@ -14,7 +14,6 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder.TileComponents
     using System.Collections.Generic;
     using System.Threading;
     using UnityEngine;
-    using static Mastery.DragAndDrop.Code.DragItem.DragItem;
 
     /// <summary>
     /// Splits one silent-e word tile into a left half, an empty center gap and a right half, placed
@@ -172,7 +171,7 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder.TileComponents
             await UniTask.WhenAll(
                 _leftTileAnchor.InstancedTile.PlayAnimation(tilesAnimationType),
                 _rightTileAnchor.InstancedTile.PlayAnimation(tilesAnimationType),
-                _templatesAudioService.PlayAudioUntilDone(audioClip, null, MixerGroupNames.Reading, cancellationToken: cancellationToken).AsUniTask());
+                _templatesAudioService.PlayAudioUntilDone(audioClip, null, MixerGroupNames.VO, cancellationToken: cancellationToken).AsUniTask());
 
             if (highlight)
             {
@@ -278,7 +277,7 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder.TileComponents
             _mergeEffect.transform.position = _startingDropzone.transform.position;
             _mergeEffect.SetActive(true);
 
-            _templatesAudioService.PlayAudioUntilDone("SFXDrop", null, MixerGroupNames.Sound);
+            _templatesAudioService.PlayAudioUntilDone("SFXDrop", null, MixerGroupNames.SFX);
             // The merge animation on the original tile finishes before its dropzone is hidden.
             await _originalTile.InstancedTile.PlayAnimation(TilesAnimationType.TileMerge);
 
@@ -471,7 +470,7 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder.TileComponents
             tileDropzone.CenterChildToParent();
             tileDropzone.gameObject.SetActive(true);
 
-            _templatesAudioService.PlayAudioUntilDone("SFXDrop", null, MixerGroupNames.Sound);
+            _templatesAudioService.PlayAudioUntilDone("SFXDrop", null, MixerGroupNames.SFX);
             await tileAnchor.InstancedTile.PlayAnimation(TilesAnimationType.TileMerge);
         }
 

@@ -17,7 +17,6 @@ using CYDAVIK.TemplatesCommon.API.Events;
 using CYDAVIK.TemplatesCommon.Services;
 using CYDAVIK.WordLayouts.TileComponents;
 using CYDAVIK.WordLayouts.TileComponents.Anchors;
-using CYDAVIK.WordLayouts.TileComponents.DragImplementations;
 using CYDAVIK.WordLayouts.TileComponents.DropZones;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
@@ -110,7 +109,7 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder.TileComponents
             }
 
             // One color is picked per round and shared by every tile, including the merged tile.
-            _roundColorTile = _colorPicker.ResolveRandomColor(TileMaterialColor.mat_roundBase);
+            _roundColorTile = _colorPicker.ResolveRandomColor(TileMaterialColor.Random);
 
             await PopulateTiles(availableResponses);
         }
@@ -383,7 +382,7 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder.TileComponents
 
             // The sound is played alongside the wiggles, so the outlines are cleared only after
             // both finish.
-            tilePlayList.Add(_templatesAudioService.PlayAudio("SFXTileDisappointed", mixerType: MixerGroupNames.SFXGroup).AsUniTask());
+            tilePlayList.Add(_templatesAudioService.PlayAudio("SFXTileDisappointed", group: MixerGroupNames.SFX).AsUniTask());
             await UniTask.WhenAll(tilePlayList);
             for (var i = 0; i < wrongAnswerList.Count; i++)
             {
@@ -635,11 +634,11 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder.TileComponents
             // the new position.
             await UniTask.DelayFrame(1);
             _mergeEffect.SetActive(true);
-            _templatesAudioService.PlayAudioUntilDone("SFXCorrectSubmit", mixerType: MixerGroupNames.SFXGroup);
+            _templatesAudioService.PlayAudioUntilDone("SFXCorrectSubmit", group: MixerGroupNames.SFX);
             await firstAnchor.InstancedTile.PlayAnimation(TilesAnimationType.CorrectAnswer);
             
             LayoutRebuilder.ForceRebuildLayoutImmediate(transform as RectTransform);
-            _templatesAudioService.PlayAudioUntilDone(mergedTileData.AudioAddressableKey, mixerType: MixerGroupNames.SFXGroup);
+            _templatesAudioService.PlayAudioUntilDone(mergedTileData.AudioAddressableKey, group: MixerGroupNames.SFX);
             await firstAnchor.PlayAudioClip(TilesAnimationType.Correct);
         }
         

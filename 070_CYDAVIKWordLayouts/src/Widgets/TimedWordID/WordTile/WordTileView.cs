@@ -435,10 +435,10 @@ namespace CYDAVIK.WordLayouts.Widgets.TimedWordID.WordTile
         private async UniTask<ITile> LoadTile()
         {
             // The tile is created empty; the word is set later through SetText in MoveToStart.
-            var tileData = new TileData(string.Empty, TileSize.Normal)
+            var tileData = new TileData(string.Empty, TileSize.TileNineLetter)
             {
                 TileMaterialColor = TileMaterialColor.Wood,
-                PhonemeType = PhonemeType.Prefix
+                PhonemeType = PhonemeType.NA
             };
 
             var tile = await _tileFactory.CreateTile(tileData, _rotateTransform);

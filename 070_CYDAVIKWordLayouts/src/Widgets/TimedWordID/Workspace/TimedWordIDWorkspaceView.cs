@@ -96,7 +96,7 @@ namespace CYDAVIK.WordLayouts.Widgets.TimedWordID.Workspace
 
             // The tiles are clickable only after a raycaster is on this camera layer.
             _cameraUtilities.AddPhysicsRaycasterToCameraByLayer("Activity3DPerspective",
-                PhysicsRaycasterType.Global);
+                PhysicsRaycasterType.Raycaster3D);
             _cameraUtilities.AddGameObjectToRootParentTransformForCameraLayer("Activity3DPerspective",
                 _3DRootGameObject);
         }

@@ -1,4 +1,3 @@
-using PhotoshopUtility;
 using UnityEngine;
 
 namespace CYDAVIK.WordLayouts.Widgets.WordAssociation.Interfaces

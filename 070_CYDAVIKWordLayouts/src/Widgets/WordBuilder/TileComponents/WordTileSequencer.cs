@@ -109,7 +109,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBuilder.TileComponents
                 _dragAndDropService.RegisterDropZone<TileDropzone>(dropZone.gameObject, new DropZoneData());
             }
 
-            _roundTileColor = _colorPicker.ResolveRandomColor(TileMaterialColor.Gray);
+            _roundTileColor = _colorPicker.ResolveRandomColor(TileMaterialColor.Random);
             await PopulateTiles(availableResponses: availableResponses);
         }
 
@@ -138,8 +138,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBuilder.TileComponents
 
             await firstAnchor.CreateTile(
                 tileData: mergedTileData,
-                tileColor: _roundTileColor,
-                tweenTransition: false,
+                materialColor: _roundTileColor,
                 tileSizeMultiplier: _tileSizeMultiplier);
 
             if (firstAnchor.GetDragComponent().CurrentDropZone is not TileDropzone tileDropzone)
@@ -156,11 +155,11 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBuilder.TileComponents
             await UniTask.DelayFrame(1);
 
             _mergeEffect.SetActive(true);
-            _templatesAudioService.PlayAudioUntilDone("SFXCorrectSubmit", null, MixerGroupNames.SoundFx);
+            _templatesAudioService.PlayAudioUntilDone("SFXCorrectSubmit", null, MixerGroupNames.SFX);
             await firstAnchor.InstancedTile.PlayAnimation(TilesAnimationType.MergeFlipped);
             LayoutRebuilder.ForceRebuildLayoutImmediate(transform as RectTransform);
 
-            _templatesAudioService.PlayAudioUntilDone(mergedTileData.AudioAddressableKey, null, MixerGroupNames.SoundFx);
+            _templatesAudioService.PlayAudioUntilDone(mergedTileData.AudioAddressableKey, null, MixerGroupNames.SFX);
             await firstAnchor.PlayAudioClip(TilesAnimationType.Audio);
         }
 
@@ -197,7 +196,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBuilder.TileComponents
                     continue;
                 }
 
-                await emptyDropzone.SetTile(targetAnchor, _tileTweenDuration, isInForcedEvent: true);
+                await emptyDropzone.SetTile(targetAnchor, _tileTweenDuration);
                 RefreshResponseSequence();
             }
 
@@ -334,7 +333,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBuilder.TileComponents
             }
 
             // tile bloop sound
-            animationTasks.Add(_templatesAudioService.PlayAudio("SFXTileDisappointed", null, spatialBlend: 0f, mixerGroupName: MixerGroupNames.SoundFx).AsUniTask());
+            animationTasks.Add(_templatesAudioService.PlayAudio("SFXTileDisappointed", null, group: MixerGroupNames.SFX).AsUniTask());
 
             await UniTask.WhenAll(animationTasks);
 
@@ -521,13 +520,12 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBuilder.TileComponents
                 }
 
                 _dragAndDropService.RegisterDragItem<DefaultDragItem>(
-                        gameObject: _availableTileAnchors[i].gameObject,
-                        dragItemText: randomizedAnswers[i].Text);
+                        _availableTileAnchors[i].gameObject,
+                        randomizedAnswers[i].Text);
 
                 await _availableTileAnchors[i].CreateTile(
-                        tileData: randomizedAnswers[i],
-                        tileColor: _roundTileColor,
-                        tweenTransition: true,
+                        tileTextData: randomizedAnswers[i],
+                        tileMaterialColor: _roundTileColor,
                         tileSizeMultiplier: _tileSizeMultiplier);
 
                 // activating dark-5 wells only when they become populated with tile components
