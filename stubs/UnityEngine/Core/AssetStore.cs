@@ -87,6 +87,12 @@ namespace UnityEngine
             ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
             instance.name = Path.GetFileName(path);
             JsonConvert.PopulateObject(File.ReadAllText(file), instance, FieldSerializer.Settings);
+            // As Unity's serializer: a serialized field of a [Serializable] class is never null (e.g. an empty AssetReference).
+            foreach (FieldInfo field in FieldSerializer.Fields(type).Where(f => f.GetValue(instance) == null && f.FieldType.IsDefined(typeof(SerializableAttribute), false)
+                && !typeof(Object).IsAssignableFrom(f.FieldType) && f.FieldType.GetConstructor(Type.EmptyTypes) != null))
+            {
+                field.SetValue(instance, Activator.CreateInstance(field.FieldType));
+            }
             (instance as ISerializationCallbackReceiver)?.OnAfterDeserialize();
             Messages.CallPlain(instance, "Awake");
             Messages.CallPlain(instance, "OnEnable");

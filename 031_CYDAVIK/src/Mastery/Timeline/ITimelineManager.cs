@@ -1,5 +1,4 @@
 using CYDAVIK.Mastery.Reading.Audio;
-using CYDAVIK.Mastery.Reading.Sound;
 using CYDAVIK.Promises.V1.Interfaces;
 using UnityEngine;
 using UnityEngine.Timeline;

@@ -90,5 +90,18 @@ namespace CYDAVIK.Mastery.Timeline
         {
             return LookupReference == null || string.IsNullOrEmpty(LookupReference.Key) || LookupReference.Key == "None";
         }
+
+        /// <summary>
+        /// The resolved object as T; logs an error when it is missing and null is not allowed.
+        /// </summary>
+        protected T GetObject<T>(bool isNullAllowed) where T : UnityEngine.Object
+        {
+            T obj = _object as T;
+            if (obj == null && !isNullAllowed)
+            {
+                Debug.LogError(string.Concat("Missing ", typeof(T).Name, " reference for key ", _key));
+            }
+            return obj;
+        }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CYDAVIK.ActivityRemoteLoader.Loader;
 using CYDAVIK.ApplicationStateLoader;
 using CYDAVIK.GameSdk.V1.Interfaces;
-using CYDAVIK.GameSdk.V1.Services;
 using CYDAVIK.Mastery.Reading.Activities.Payloads;
 using CYDAVIK.MasteryClientInfoConfiguration.ClientConfiguration.Runtime;
 using CYDAVIK.MasteryPopupService.Data;
@@ -56,7 +55,7 @@ namespace CYDAVIK.Reading.Shell
                 OnGameLoadException(ex);
                 return;
             }
-            CdnService.SetRoot(cdnRootUri);
+            CdnService.SetRoot(cdnRootUri, string.Empty);
             
             // Template variables replaced in CDN paths; they are set before any game load request
             // builds one of those paths.
@@ -75,7 +74,7 @@ namespace CYDAVIK.Reading.Shell
             HelpingHandService.Initialize();
             // Asynchronous load failures reach the same popup handler as the synchronous checks
             // above.
-            FeatureInvocationFacade.LoadGame(cidToLaunch).Catch(OnGameLoadException);
+            FeatureInvocationFacade.LoadGame(cidToLaunch, "").Catch(OnGameLoadException);
         }
 
         private string GetCidToLaunch()

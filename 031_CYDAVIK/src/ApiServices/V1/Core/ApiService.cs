@@ -566,6 +566,58 @@ namespace CYDAVIK.ApiServices.V1.Core
                 .Then(ExecuteResponseMiddleware);
         }
 
+        /// <summary>
+        /// Request with the response read as T: it resolves when the response parses and reports
+        /// Success, and fails otherwise.
+        /// </summary>
+        public IPromise<T> Request<T>(IApiRequest request) where T : IApiResponse
+        {
+            var responsePromise = new Promises.V1.Core.Promise<T>();
+            var requestPromise = Request(request)
+                .Then(response => OnRequest(response, responsePromise))
+                .Catch(responsePromise.Fail);
+
+            responsePromise.CancelRequested += (sender, eventArgs) =>
+            {
+                requestPromise.RequestCancel();
+            };
+
+            return responsePromise;
+        }
+
+        private void OnRequest<T>(IWebResponse response, IPromise<T> promise) where T : IApiResponse
+        {
+            if (response == null)
+            {
+                promise.Fail(new WebRequestException(_webResponseNullExceptionDescription));
+                return;
+            }
+
+            T apiResponse;
+            try
+            {
+                apiResponse = response.As<T>();
+            }
+            catch (Exception e)
+            {
+                promise.Fail(new ApiUnexpectedResponseException(response, "Failed to Deserialize", e));
+                return;
+            }
+
+            if (apiResponse == null)
+            {
+                promise.Fail(new ApiUnexpectedResponseException(response, _apiResponseNullExceptionDescription, null));
+            }
+            else if (!response.Success || !apiResponse.Success)
+            {
+                promise.Fail(new ApiRequestFailedException(response));
+            }
+            else
+            {
+                promise.Resolve(apiResponse);
+            }
+        }
+
         public void RegisterMiddleware(IApiRequestMiddleware apiRequestMiddleware)
         {
             _requestMiddleware.Add(apiRequestMiddleware);

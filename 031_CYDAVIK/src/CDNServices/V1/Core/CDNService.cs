@@ -630,15 +630,15 @@ namespace CYDAVIK.CDNServices.V1.Core
                     _logService.Info($"CdnService: No matching cachefile found. {result.AssetManifest.GetCacheKey(request.Key)} crc: {checksum}");
                     
                     // Get the asset size to pre-empt our download.
-                    if (result.AssetManifest.HasSizeInBytes(result.RenderedPath))
+                    if (result.AssetManifest.HasAssetSize(result.RenderedPath))
                     {
-                        var size = result.AssetManifest.GetSizeInBytes(result.RenderedPath);
+                        var size = result.AssetManifest.GetAssetSize(result.RenderedPath);
                         _logService.Info($"CdnService: AssetSize for manifestPath: {request.Path}, key: {request.Key} from manifest size: {size}");
                         DownloadBytesToCache(request, result, cacheKey, checksum, size, promise, GetFullUri(result.VersionedRenderedPath));
                         return;
                     }
                     
-                    var fileSizePromise = _remoteAssetService.RequestRemoteFileSize(remoteAssetRequest);
+                    var fileSizePromise = _remoteAssetService.RequestFileSize(remoteAssetRequest);
                     // The HEAD request is tied to the caller's cancel so it stops with the rest of
                     // the chain.
                     promise.CancelRequested += delegate(object sender, Promises.V1.Core.Events.PromiseCancelRequestedEventArgs args) { fileSizePromise.RequestCancel(); };

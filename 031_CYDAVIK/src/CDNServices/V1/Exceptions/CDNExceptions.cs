@@ -32,4 +32,15 @@ namespace CYDAVIK.CDNServices.V1.Exceptions
       FileUri = fileUri;
     }
   }
+
+  /// <summary>
+  /// Thrown when neither a manifest nor any manifest it includes has the requested key.
+  /// </summary>
+  public class ManifestValueMissingException : Exception
+  {
+    public ManifestValueMissingException(string message)
+      : base(message)
+    {
+    }
+  }
 }

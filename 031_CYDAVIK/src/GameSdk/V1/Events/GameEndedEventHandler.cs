@@ -7,7 +7,26 @@ namespace CYDAVIK.GameSdk.V1.Events
 	{
 		Complete,
 		Cancel,
-		Exception
+		Exception,
+
+		// Names the games use for a game played to its end (won or lost): the end code treats them as Complete.
+		COMPLETE = Complete,
+		Completed = Complete,
+		Finished = Complete,
+		Standard = Complete,
+		LevelComplete = Complete,
+		GameClosedSuccess = Complete,
+		Success = Complete,
+		Win = Complete,
+		Failure = Complete,
+		Fail = Complete,
+		Defeat = Complete,
+
+		// Names the games use for the player leaving early: the end code treats them as Cancel.
+		Canceled = Cancel,
+		Quit = Cancel,
+		UserQuit = Cancel,
+		Exit = Cancel
 	}
 	/// <summary>
 	/// Raised when a game ends, with the end details in the event args.

@@ -87,6 +87,41 @@ namespace CYDAVIK.GameSdk.V1.Factories
                                               contentItemPayload.Name);
         }
 
+        public IPromise<T> Load<T>(IContentItemPayload contentItemPayload) where T : UnityEngine.Object
+        {
+            return LoadAssetBundle(contentItemPayload.BundleName)
+                .Chain(bundle => Promise<T>.Resolved(OnLoadAssetFromBundle<T>(bundle, contentItemPayload)));
+        }
+
+        public IPromise<T[]> LoadSubAssets<T>(IContentItemPayload contentItemPayload) where T : UnityEngine.Object
+        {
+            return LoadAssetBundle(contentItemPayload.BundleName)
+                .Chain(bundle => Promise<T[]>.Resolved(OnLoadSubAssetFromBundle<T>(bundle, contentItemPayload)));
+        }
+
+        /// <summary>
+        /// Each bank is loaded once per bundle and bank name; a failed load is forgotten so it can be retried.
+        /// </summary>
+        public IPromise<IGameSoundBank> LoadSoundBank(IContentItemPayload soundBankContentItem)
+        {
+            string key = soundBankContentItem.BundleName + "/" + soundBankContentItem.ContentPath;
+            if (!_soundBanks.TryGetValue(key, out IPromise<IGameSoundBank> soundBank))
+            {
+                soundBank = LoadAssetBundle(soundBankContentItem.BundleName)
+                    .Chain(bundle => Promise<IGameSoundBank>.Resolved(_soundBankResolver.GetSoundBank(bundle, soundBankContentItem.ContentPath)));
+                soundBank.Catch(_ => _soundBanks.Remove(key));
+                _soundBanks[key] = soundBank;
+            }
+            return soundBank;
+        }
+
+        public IPromise<IGameSound> LoadSound(IContentItemPayload soundBankContentItem, string soundName)
+        {
+            return LoadSoundBank(soundBankContentItem).Chain(soundBank => soundBank.HasSound(soundName)
+                ? Promise<IGameSound>.Resolved(soundBank.GetSound(soundName))
+                : Promise<IGameSound>.Failed(new ContentLoadingException("ContentFactory: Sound " + soundName + " is not in sound bank " + soundBankContentItem.Name)));
+        }
+
         public IPromise<AssetBundle> LoadAssetBundle(string key)
         {
             return _gameAssetService.GetAssetBundle(key);

@@ -2,7 +2,7 @@ using System;
 
 using CYDAVIK.GameSdk.V1.Entities;
 using CYDAVIK.GameSdk.V1.Extensions;
-using CYDAVIK.GameSDK.V1.Factories.Exceptions;
+using CYDAVIK.GameSdk.V1.Factories.Exceptions;
 using CYDAVIK.GameSdk.V1.Interfaces;
 using CYDAVIK.LogServices.Interfaces.V1.Interfaces;
 using CYDAVIK.Promises.V1.Core;
@@ -10,7 +10,6 @@ using CYDAVIK.Promises.V1.Interfaces;
 
 using UnityEngine;
 
-using LogType = CYDAVIK.LogServices.Interfaces.V1.Enums.LogType;
 
 
 namespace CYDAVIK.GameSdk.V1.Factories
@@ -165,6 +164,26 @@ namespace CYDAVIK.GameSdk.V1.Factories
             return component;
         }
 
+
+        /// <summary>
+        /// Instantiates the prefab the scene's content names (a bare GameObject when the entity type
+        /// names none) and makes the entity on it.
+        /// </summary>
+        public IPromise<IEntity> Create(IScene scene, IEntityTypePayload entityTypePayload)
+        {
+            if (string.IsNullOrEmpty(entityTypePayload.PrefabContentName))
+            {
+                return OnCreateEntity(new GameObject(entityTypePayload.Name), scene, entityTypePayload);
+            }
+            IContentItemPayload prefabContentItem = scene.ScenePayload.GetFirstContentItem(entityTypePayload.PrefabContentName);
+            if (prefabContentItem == null)
+            {
+                return Promise<IEntity>.Failed(new EntityCreationException("EntityFactory: No content item named " + entityTypePayload.PrefabContentName));
+            }
+            return _contentFactory.Load<GameObject>(prefabContentItem)
+                .Chain(OnCreateInstance)
+                .Chain(instance => OnCreateEntity(instance, scene, entityTypePayload));
+        }
 
         /// <summary>
         /// Use this when you won't have a content pack to create an entity

@@ -1,6 +1,6 @@
 using System;
 
-using CYDAVIK.GameSDK.V1.Factories.Exceptions;
+using CYDAVIK.GameSdk.V1.Factories.Exceptions;
 using CYDAVIK.GameSdk.V1.Factories.Strategies;
 using CYDAVIK.GameSdk.V1.Games;
 using CYDAVIK.GameSdk.V1.Interfaces;

@@ -11,10 +11,11 @@ namespace CYDAVIK.GameSdk.V1.Games
 
         /// <summary>
         /// Sealed so subclasses override the typed overload. The cast throws if the settings are
-        /// not a T. The base Setup is not called here.
+        /// not a T. The base Setup runs first, so the game is tracked before the typed setup.
         /// </summary>
         public sealed override void Setup(IGameSettings gameSettings)
         {
+            base.Setup(gameSettings);
             Setup((T)gameSettings);
         }
 

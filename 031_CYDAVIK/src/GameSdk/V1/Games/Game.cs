@@ -2,7 +2,7 @@ namespace CYDAVIK.GameSdk.V1.Games
 {
     using System.Collections.Generic;
     using System.Linq;
-    using CYDAVIK.GameSDK.V1.Games.Exceptions;
+    using CYDAVIK.GameSdk.V1.Games.Exceptions;
     using CYDAVIK.GameSdk.V1.Events;
     using CYDAVIK.GameSdk.V1.Interfaces;
     using CYDAVIK.GameSdk.V1.Payloads;

@@ -13,6 +13,7 @@ namespace CYDAVIK.GameSdk.V1.Interfaces
 		Ambient,
 		Custom1,
 		Custom2,
-		Custom3
+		Custom3,
+		Music
 	}
 }

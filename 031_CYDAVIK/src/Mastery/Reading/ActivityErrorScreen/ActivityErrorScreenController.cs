@@ -34,6 +34,21 @@ namespace CYDAVIK.Mastery.Reading.ActivityErrorScreen
             BackButtonSelected();
         }
 
+        /// <summary>
+        /// Shows or hides the fade and the panel at once; the uh-oh sound plays when it shows.
+        /// </summary>
+        public IPromise ShowPopup(bool toShow)
+        {
+            View.SetIsShowingActivityErrorScreen(toShow);
+            View.BlackFade.gameObject.SetActive(toShow);
+            View.Panel.SetActive(toShow);
+            if (toShow)
+            {
+                View.UhOhAudio.Play();
+            }
+            return Promise.Resolved();
+        }
+
         public bool IsActive
         {
             get { return View.Panel.activeSelf; }

@@ -1,9 +1,6 @@
 using System;
-using CYDAVIK.ActivityService.Interfaces.V1.Interfaces;
-using CYDAVIK.AnalyticsService;
 using CYDAVIK.ApiServices.V1.Core;
 using CYDAVIK.ApiServices.V1.Interfaces;
-using CYDAVIK.ApplicationFramework.Runtime.Managers;
 using CYDAVIK.AssetServices.V1.Core;
 using CYDAVIK.AssetServices.V1.Interfaces;
 using CYDAVIK.AudioServices.V1.Core;
@@ -16,8 +13,6 @@ using CYDAVIK.CDNServices.V1.Core.Strategies;
 using CYDAVIK.CoroutineServices.V1;
 using CYDAVIK.CoroutineServices.V1.Interfaces;
 using CYDAVIK.DescriptiveDataServices.V1.Interfaces;
-using CYDAVIK.EventsFramework.Runtime;
-using CYDAVIK.EventsFramework.Runtime.Interfaces.V1.Interfaces;
 using CYDAVIK.FacadeService;
 using CYDAVIK.FacadeService.SpruceMVC.V1.Core;
 using CYDAVIK.FacadeService.Unity.V1.Core;
@@ -33,8 +28,6 @@ using CYDAVIK.LogServices.Configuration.Json.V1.Interfaces;
 using CYDAVIK.LogServices.V1.Core;
 using CYDAVIK.LogServices.V1.Interfaces;
 using CYDAVIK.LogServices.Unity.V1.Core;
-using CYDAVIK.Mastery.ApplicationStateLoader.V1.Interfaces;
-using CYDAVIK.Mastery.ClientConfiguration.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.Activities;
 using CYDAVIK.Mastery.Reading.Analytics;
 using CYDAVIK.Mastery.Reading.Audio;
@@ -73,9 +66,6 @@ using CYDAVIK.SessionServices.V1.Interfaces;
 using CYDAVIK.SessionServices.V1.Payloads;
 using CYDAVIK.Mastery.Reading.Games;
 using CYDAVIK.Mastery.Reading.Results;
-using CYDAVIK.Mastery.Reading.Ui.Logic;
-using CYDAVIK.ApplicationEvents.Runtime;
-using CYDAVIK.ApplicationEvents.Runtime.Events.ApplicationEvents.OnApplicationPause;
 using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.App
@@ -236,7 +226,7 @@ namespace CYDAVIK.Mastery.Reading.App
             jsonSerializer.MapInteropType<ISubAccountEnumeratePayload, SubAccountEnumeratePayload>();
             jsonSerializer.MapInteropType<ISubAccountCreateResponse, SubAccountCreateResponse>();
             jsonSerializer.MapInteropType<ISubAccountLoginResponse, SubAccountLoginResponse>();
-            jsonSerializer.MapInteropType<ISubAccountLogoutResponse, SubAccountLogoutResponse>();
+            jsonSerializer.MapInteropType<ISubAccountLogoutResponse, CYDAVIK.SessionServices.V1.Payloads.SubAccountLogoutResponse>();
             jsonSerializer.MapInteropType<ISubAccountProfileResponse, SubAccountProfileResponse>();
         }
         
@@ -250,7 +240,7 @@ namespace CYDAVIK.Mastery.Reading.App
         {
             Container.Bind<ISoundFactory>().To<SoundFactory>().AsSingleton();
             Container.Bind<ISoundBankResolver>().To<SoundBankResolver>().AsSingleton();
-            Container.Bind<IAudioService>().To<AudioService>().AsSingleton();
+            Container.Bind<IAudioService>().To<CYDAVIK.AudioServices.V1.Core.AudioService>().AsSingleton();
             // Not marked singleton, unlike its neighbours.
             Container.Bind<ISound>().To<Sound>();
             

@@ -1,5 +1,3 @@
-using CYDAVIK.Mastery.ApplicationStateLoader.V1.Interfaces;
-
 namespace CYDAVIK.Mastery.Reading.App
 {
     /// <summary>

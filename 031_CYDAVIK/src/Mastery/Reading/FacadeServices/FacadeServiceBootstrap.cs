@@ -1,4 +1,3 @@
-using CYDAVIK.FacadeService.SpruceMVC.Interfaces;
 using CYDAVIK.FacadeService.Unity.V1.Core;
 using CYDAVIK.FacadeService.Unity.V1.Core.UI;
 using CYDAVIK.FacadeService.Unity.V1.Core.UI.Text;

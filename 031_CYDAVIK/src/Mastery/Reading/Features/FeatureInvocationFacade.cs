@@ -73,7 +73,7 @@ namespace CYDAVIK.Mastery.Reading.Features
             // Only closes with an exception are reported; other close types are ignored.
             switch (args.CloseType)
             {
-                case FeatureCloseType.ClosedWithException:
+                case FeatureCloseType.EXCEPTION:
                     HandleFeatureException(args as FeatureExceptionEventArgs);
                     break;
             }

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using CYDAVIK.CDNServices.V1.Interfaces;
-using CYDAVIK.DescriptiveData.V4.Manifests;
 using CYDAVIK.GameSdk.V1.Interfaces;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.Mastery.Reading.Manifests;
-using CYDAVIK.Mastery.Reading.Manifests.Models;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
 using UnityEngine;

@@ -2,7 +2,6 @@ namespace CYDAVIK.Mastery.Reading.Games
 {
     using System;
     using System.Collections.Generic;
-    using CYDAVIK.ApplicationStateLoader.V1.Interfaces;
     using CYDAVIK.CDNServices.V1.Interfaces;
     using CYDAVIK.CoroutineServices.V1.Interfaces;
     using CYDAVIK.FeatureServices.V1.Core;

@@ -107,7 +107,7 @@ namespace CYDAVIK.Mastery.Reading.Games
         }
     }
 
-    public interface IReadingGameLevelEndedResponse : IGameLevelEndedResponse
+    public interface IReadingGameLevelEndedResponse : IGameLevelEndedResponse, IActivityEndResponse
     {
     }
 

@@ -270,7 +270,7 @@ namespace CYDAVIK.Mastery.Reading.LearningAnalytics
                 _newMasteryAnalyticsService?.DispatchRoundStartAnalyticsEvent(_roundIndex, "review");
                 // Each round is sent as a single question with index 0, using the round's
                 // target_value as its content.
-                _newMasteryAnalyticsService?.DispatchQuestionStartAnalyticsEvent(0, "", "", "", _roundContentValue);
+                _newMasteryAnalyticsService?.DispatchQuestionStartAnalyticsEvent(0, "", "", "", _roundContentValue, System.Array.Empty<string>());
             }
             else if (analyticsEvent is RoundEndEvent)
             {

@@ -362,6 +362,74 @@ namespace CYDAVIK.Mastery.Reading.LoadingScreen
             }
         }
 
+        /// <summary>
+        /// Shows the robot screen with its creeping progress bar and ellipses; hiding wipes the
+        /// screen out, which also stops its frame loops.
+        /// </summary>
+        private IPromise ToggleNormalLoadingScreen( bool toShow )
+        {
+            if ( toShow )
+            {
+                View.ScreenObject.SetActive( true );
+                View.PretestScreenObject.SetActive( false );
+                _progressBarRectTransform.localPosition = _defaultProgressBarPosition;
+                View.ProgressBar.value = 0f;
+                SetProgressBar( 0, 1 );
+                _progressBarHandle = _coroutineService.RunCoroutine( UpdateProgressBarFill() );
+                _blurtWiggleHandle = _coroutineService.RunCoroutine( WiggleBlurt() );
+                RepeatEllipses();
+                return Promise.Resolved();
+            }
+
+            _coroutineService.KillCoroutines( _ellipsesHandle );
+            return ShowTransition( false );
+        }
+
+        /// <summary>
+        /// Shows the pretest's solid colour screen for the CID with a draggable, wiggling icon of
+        /// the CID's colour and bouncing dots.
+        /// </summary>
+        private IPromise TogglePretestLoadingScreen( bool toShow, string pretestCID )
+        {
+            if ( toShow )
+            {
+                View.ScreenObject.SetActive( false );
+                View.PretestScreenObject.SetActive( true );
+                foreach ( var screen in View.SolidColorScreensList )
+                {
+                    screen.SetActive( false );
+                }
+
+                var solidColorScreen = _loadingScreenSingleColorIndexManager.GetIndexOfCID( pretestCID );
+                if ( solidColorScreen != null )
+                {
+                    solidColorScreen.SetActive( true );
+                    _pretestSolidColor = solidColorScreen.GetComponent<UnityEngine.UI.RawImage>();
+                }
+
+                View.PretestLoadingIcon.color = _loadingScreenSingleColorIndexManager.GetColorOfCID( pretestCID );
+                View.PretestLoadingIcon.rectTransform.localPosition = _defaultPresetIconPosition;
+                _draggableTargetPos = _defaultPresetIconPosition;
+                _draggableDragOffset = Vector2.zero;
+                _draggableBarHandle = _coroutineService.RunCoroutine( UpdateDraggable( View.PretestLoadingIcon.rectTransform ) );
+                _wiggleHandle = _coroutineService.RunCoroutine( Wiggle( View.PretestLoadingIconParent.GetComponent<RectTransform>() ) );
+
+                for ( var i = 0; i < View.PretestDotsParent.childCount; i++ )
+                {
+                    _pretestDotsTweens.Add( View.PretestDotsParent.GetChild( i ).DOScale( 1.3f, 0.4f ).SetDelay( i * 0.15f ).SetLoops( -1, DG.Tweening.LoopType.Yoyo ) );
+                }
+                return Promise.Resolved();
+            }
+
+            _coroutineService.KillCoroutines( _wiggleHandle );
+            foreach ( var tween in _pretestDotsTweens )
+            {
+                tween.Kill();
+            }
+            _pretestDotsTweens.Clear();
+            return ShowTransition( false );
+        }
+
         private IEnumerator<float> Wiggle( RectTransform transform )
         {
             var timer = 0f;

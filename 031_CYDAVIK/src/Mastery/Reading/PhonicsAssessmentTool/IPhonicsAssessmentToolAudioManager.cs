@@ -25,7 +25,9 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
 
     public enum PhonemeSoundKeys
     {
-        Normal, Elongated, ElongatedNasal
+        Normal, Elongated, ElongatedNasal,
+        /// <summary>A plainly sounded (not elongated) phoneme: the normal clip.</summary>
+        Enunciated = Normal
     }
 
     /// <summary>

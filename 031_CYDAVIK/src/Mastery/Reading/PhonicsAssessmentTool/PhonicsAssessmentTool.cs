@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CYDAVIK.ActivityFramework.Runtime.Core;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using CYDAVIK.Promises.V1.Interfaces;

@@ -264,9 +264,9 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
             {
                 return 0;
             }
-            bank.GetSound(clipName, out IGameSoundConfig soundConfig);
-            // Goes by the length of the configured AudioSource clip.
-            return soundConfig.AudioSource.clip.length;
+            IGameSound sound = bank.GetSound(clipName, out IGameSoundConfig soundConfig);
+            // Goes by the length of the sound's AudioSource clip.
+            return sound.AudioSource.clip.length;
         }
 
     }

@@ -5,7 +5,6 @@ using CYDAVIK.Mastery.Reading.LearningAnalytics.Events.Interactions;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Interfaces;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Mastery.Reading.Ui.Interactable;
-using CYDAVIK.Mastery.Reading.Ui.Utilities;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Promises.V1.Interfaces;
 using CYDAVIK.Promises.V1.Core;

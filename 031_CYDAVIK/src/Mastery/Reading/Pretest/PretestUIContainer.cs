@@ -1,7 +1,6 @@
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Interfaces;
 using CYDAVIK.Mastery.Reading.Ui.Interactable;
-using CYDAVIK.Mastery.Reading.Ui.Utilities;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -23,7 +23,7 @@ namespace CYDAVIK.Mastery.Reading.Results
 
             // Inherit the app context before binding, so services like the transition and activity
             // services resolve from the parent scope.
-            Inherit<ReadingAppContext>();
+            Container.Inherit(GetContext<ReadingAppContext>().Container);
             
             // Bindings marked AsSingleton share one instance across this scope; the others are
             // bound without it.

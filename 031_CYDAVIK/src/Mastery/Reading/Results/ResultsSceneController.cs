@@ -250,7 +250,8 @@ namespace CYDAVIK.Mastery.Reading.Results
         
         private void SetupShadows(GameObject go, ShadowModel sm)
         {
-            IShadowController SDC = _shadowFactory.Create(go, sm);
+            // The audience characters (blurts and tiles) stand on round shadows.
+            IShadowController SDC = _shadowFactory.Create(go, sm, true);
             SDC.IsEnabled = true;
             _shadowControllers.Add(SDC);
         }

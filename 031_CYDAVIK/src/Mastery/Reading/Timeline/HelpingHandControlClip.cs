@@ -1,6 +1,5 @@
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
-using CYDAVIK.Mastery.Reading.Debuging;
 using CYDAVIK.Mastery.Reading.HelpingHand.Interfaces;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;

@@ -5,8 +5,6 @@ using UnityEngine;
 using Object = System.Object;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
-using CYDAVIK.Mastery.Reading.ApplicationStateLoader.Registrations.V1;
-using CYDAVIK.Mastery.Reading.Debuging;
 
 namespace CYDAVIK.Mastery.Reading.Timeline
 {

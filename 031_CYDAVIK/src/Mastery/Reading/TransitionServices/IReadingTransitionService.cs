@@ -24,7 +24,7 @@ namespace CYDAVIK.Mastery.Reading.TransitionServices
         IPromise GameEndBegin(GameEndedEventArgs gameEndedEventArgs, bool shouldForceCID);
         IPromise<ReadingGameEndEventArgs> GameEndComplete(
             ReadingActivityStartResponse startActivityResponse,
-            ReadingActivityEndResponse endActivityResponse);
+            ReadingActivityEndResponse endActivityResponse = null);
 
         /// <summary>
         /// Callbacks for each stage; the bool passes the forcing flag along.

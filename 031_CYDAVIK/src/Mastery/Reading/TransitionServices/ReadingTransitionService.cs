@@ -36,7 +36,7 @@ namespace CYDAVIK.Mastery.Reading.TransitionServices
         }
 
         public IPromise<ReadingGameEndEventArgs> GameEndComplete(ReadingActivityStartResponse startActivityResponse,
-            ReadingActivityEndResponse endActivityResponse)
+            ReadingActivityEndResponse endActivityResponse = null)
         {
             var baseGameEndArgs = new GameEndedEventArgs(GameEndType.Complete);
 

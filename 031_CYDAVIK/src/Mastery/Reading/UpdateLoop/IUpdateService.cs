@@ -71,6 +71,10 @@ namespace CYDAVIK.Mastery.Reading.UpdateLoop
         /// Late callbacks run after every Update of the frame, which suits work that has to see
         /// positions already moved this frame.
         /// </summary>
-        Late
+        Late,
+
+        // Names the games use: the plain per-frame update and the physics step.
+        RawUpdate = Normal,
+        FixedUpdate = Fixed
     }
 }

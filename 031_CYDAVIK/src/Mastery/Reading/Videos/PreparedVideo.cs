@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CYDAVIK.CoroutineServices.V1.Interfaces;
 using CYDAVIK.KrakenIoc.Core.V1;
-using CYDAVIK.Mastery.Reading.Enums;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
 using UnityEngine;

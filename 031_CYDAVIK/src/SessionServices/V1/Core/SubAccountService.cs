@@ -251,6 +251,38 @@ namespace CYDAVIK.SessionServices.V1.Core
         }
 
         /// <summary>
+        /// The profile of the logged-in sub-account, fetched once and shared until the next login
+        /// or logout; a failed fetch is not kept.
+        /// </summary>
+        public IPromise<ISubAccountProfileResponse> GetProfile()
+        {
+            if (_profilePromise != null)
+            {
+                return _profilePromise;
+            }
+
+            Promise<ISubAccountProfileResponse> returnPromise = new Promise<ISubAccountProfileResponse>();
+            _profilePromise = returnPromise;
+            ApiRequest apiRequest = new ApiRequest(_userGetMyProfileEndpoint, HttpMethod.POST);
+            _sessionService.SignRequest(apiRequest);
+            IPromise<IApiResponse<ISubAccountProfileResponse>> requestPromise = _apiService.Request<IApiResponse<ISubAccountProfileResponse>>(apiRequest)
+                .Then(OnMyProfile, returnPromise)
+                .Catch(exception =>
+                {
+                    if (_profilePromise == returnPromise)
+                    {
+                        _profilePromise = null;
+                    }
+                    returnPromise.Fail(exception);
+                });
+            returnPromise.CancelRequested += (a, b) =>
+            {
+                requestPromise.RequestCancel();
+            };
+            return returnPromise;
+        }
+
+        /// <summary>
         /// Same null handling as the other handlers: a null response fails, otherwise the payload
         /// resolves as is.
         /// </summary>

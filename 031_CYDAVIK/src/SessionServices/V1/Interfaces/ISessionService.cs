@@ -2,7 +2,6 @@ using System;
 using CYDAVIK.ApiServices.V1.Interfaces;
 using CYDAVIK.Promises.V1.Interfaces;
 using CYDAVIK.SessionServices.V1.Events;
-using CYDAVIK.SessionServices.V1.Managers;
 
 #nullable enable
 namespace CYDAVIK.SessionServices.V1.Interfaces

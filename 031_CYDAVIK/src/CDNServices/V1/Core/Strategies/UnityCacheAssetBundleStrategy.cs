@@ -347,5 +347,39 @@ namespace CYDAVIK.CDNServices.V1.Core.Strategies
 
       return Promise.Resolved();
     }
+
+    /// <summary>
+    /// Downloads the bundle into Unity's cache without loading it, and resolves with its cache key.
+    /// </summary>
+    public IPromise<string> CacheBundle(ICDNRequest request)
+    {
+      var resultPromise = new Promise<string>();
+      var manifestPromise = _cdnService.GetAssetManifestResult(request.Path, request)
+        .Then(result =>
+        {
+          var cacheKey = _cdnService.GetCacheKey(request, result);
+          var crc = result.AssetManifest.GetCrc(result.RenderedPath) ?? "0";
+          var downloadPromise = new Promise();
+          downloadPromise.Then(() => resultPromise.Resolve(cacheKey)).Catch(resultPromise.Fail);
+          resultPromise.CancelRequested += (sender, args) => { downloadPromise.RequestCancel(); };
+          _coroutineService.RunCoroutine(DownloadBundleToCache(cacheKey, _cdnService.GetFullUri(result.VersionedRenderedPath).ToString(), crc, downloadPromise));
+        })
+        .Catch(resultPromise.Fail);
+      resultPromise.CancelRequested += (sender, args) => { manifestPromise.RequestCancel(); };
+      return resultPromise;
+    }
+
+    /// <summary>
+    /// Unloads every bundle this strategy has loaded, with their assets, and forgets them.
+    /// </summary>
+    public IPromise UnloadAllBundles()
+    {
+      foreach (var promiseKey in new List<string>(_cachedBundlePromises.Keys))
+      {
+        OnUnloadBundle(promiseKey, false);
+      }
+
+      return Promise.Resolved();
+    }
   }
 }

@@ -13,7 +13,7 @@ namespace CYDAVIK.Games.Mastery.Reading.TeachingVideo
             base.SetupBindings(Container);
 
             //Install Custom Bindings
-            Container.Bind<VideoPlayer>(typeof(VideoPlayer)).AsSingleton();
+            Container.Bind<VideoPlayer>().To<VideoPlayer>().AsSingleton();
         }
     }
 }

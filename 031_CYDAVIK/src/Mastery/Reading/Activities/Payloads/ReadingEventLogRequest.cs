@@ -10,5 +10,10 @@ namespace CYDAVIK.Mastery.Reading.Activities.Payloads
     {
         [JsonProperty("learning_analytics")]
         public AnalyticsPayload AnalyticsPayload { get; set; }
+
+        public ReadingEventLogRequest(AnalyticsPayload analyticsPayload)
+        {
+            AnalyticsPayload = analyticsPayload;
+        }
     }
 }

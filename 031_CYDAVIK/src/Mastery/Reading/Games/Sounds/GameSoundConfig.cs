@@ -28,8 +28,8 @@ namespace CYDAVIK.Mastery.Reading.Games.Sounds
         /// <summary>
         /// The enum values are taken from the underlying config's enums and assume they line up.
         /// </summary>
-        public GameAudioOverlapType OverlapType => _soundConfig.OverlapType;
-        public GameAudioOutputChannel OutputChannel => _soundConfig.OutputChannel;
-        public GameAudioClipPlayOrder ClipPlayOrder => _soundConfig.ClipPlayOrder;
+        public GameAudioOverlapType OverlapType => (GameAudioOverlapType)_soundConfig.OverlapType;
+        public GameAudioOutputChannel OutputChannel => (GameAudioOutputChannel)_soundConfig.OutputChannel;
+        public GameAudioClipPlayOrder ClipPlayOrder => (GameAudioClipPlayOrder)_soundConfig.ClipPlayOrder;
     }
 }

@@ -1,5 +1,3 @@
-using CYDAVIK.ActivityFramework.Runtime.V1.Interfaces.Analytics;
-
 namespace CYDAVIK.Mastery.Reading.LearningAnalytics.Events
 {
     /// <summary>

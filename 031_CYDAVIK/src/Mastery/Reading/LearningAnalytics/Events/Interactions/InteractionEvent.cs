@@ -1,4 +1,3 @@
-using CYDAVIK.ActivityFramework.Runtime.V1.Interfaces.Analytics;
 using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.LearningAnalytics.Events.Interactions

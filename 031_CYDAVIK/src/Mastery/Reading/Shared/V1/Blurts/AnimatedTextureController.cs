@@ -98,9 +98,9 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Blurts
             for (int i = 0; i < _setupData.MeshDatas.Length; i++)
             {
                 AnimatedTextureMeshData currentMeshData = _setupData.MeshDatas[i];
-                GameObject changeController = _transform.GetChildGameObject(currentMeshData.ChangePath, isRecursive: true);
-                GameObject layout = _transform.GetChildGameObject(currentMeshData.LayoutPath, isRecursive: true);
-                MeshRenderer renderer = _transform.GetComponentInChild<MeshRenderer>(currentMeshData.MeshPath, isRecursive: true);
+                GameObject changeController = _transform.GetChildGameObject(currentMeshData.ChangePath, warnIfNotFound: true);
+                GameObject layout = _transform.GetChildGameObject(currentMeshData.LayoutPath, warnIfNotFound: true);
+                MeshRenderer renderer = _transform.GetComponentInChild<MeshRenderer>(currentMeshData.MeshPath, warnIfNotFound: true);
                 _locInfos[i] = new MeshInfo(currentMeshData.MeshPath, changeController, layout, renderer);
             }
         }

@@ -149,7 +149,7 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Blurts
             ShadowOwnerTransform = transform.GetChild(data.ShadowOwnerPath, true);
             SetShadow(new ShadowModel(_data.ShadowViewData));
 
-            var model = new WalkerModel(monitorTimer: 0, animator: null, groundAnimationPath: _data.AnimatorPath);
+            var model = new WalkerModel(0, null, _data.AnimatorPath);
             _walker = _walkerFactory.Create(gameObject, model);
 
             // The walker is created with a null animator; only the animator path is passed to it.
@@ -203,7 +203,7 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Blurts
         private void SetShadow(ShadowModel shadowModel)
         {
             GameObject gameObject = ShadowOwnerTransform.gameObject;
-            IShadowController newShadow = _shadowFactory.Create(gameObject, shadowModel);
+            IShadowController newShadow = _shadowFactory.Create(gameObject, shadowModel, true);
             newShadow.IsEnabled = true;
             Shadow = newShadow;
         }
@@ -255,7 +255,7 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Blurts
             // promise.
             _walker.ResetWalkCompletedListeners();
             _walker.WalkCompleted += (_, __) => OnWalkCompleted(walkPromise);
-            _walker.Start(toRandomizeSpeed: false);
+            _walker.Start(false);
 
             return walkPromise;
         }

@@ -74,6 +74,24 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Coroutines
             return _coroutineService.ResumeCoroutines(overrideTag);
         }
 
+        public int PauseAll()
+        {
+            return ExecuteOnAllTags(_coroutineService.PauseCoroutines);
+        }
+
+        public int ResumeAll()
+        {
+            return ExecuteOnAllTags(_coroutineService.ResumeCoroutines);
+        }
+
+        public void KillAll()
+        {
+            if (_coroutineService != null)
+            {
+                ExecuteOnAllTags(_coroutineService.KillCoroutines);
+            }
+        }
+
         public int KillCoroutine(ICoroutineHandle handle)
         {
             return _coroutineService.KillCoroutines(handle);

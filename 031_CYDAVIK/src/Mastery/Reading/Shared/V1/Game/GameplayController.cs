@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using CYDAVIK.ActivityFramework.Runtime.Api;
 using CYDAVIK.GameSdk.V1.Entities;
 using CYDAVIK.GameSdk.V1.Events;
 using CYDAVIK.GameSdk.V1.Interfaces;
-using CYDAVIK.Json.Core;
 using CYDAVIK.JsonServices.V1.Interfaces;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
@@ -14,7 +12,6 @@ using CYDAVIK.Mastery.Reading.Activities.Payloads;
 using CYDAVIK.Mastery.Reading.ActivityErrorScreen;
 using CYDAVIK.Mastery.Reading.BackButton;
 using CYDAVIK.Mastery.Reading.Features;
-using CYDAVIK.Mastery.Reading.GameSoundBank;
 using CYDAVIK.Mastery.Reading.HelpingHand.Interfaces;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Interfaces;
 using CYDAVIK.Mastery.Reading.LoadingScreen;

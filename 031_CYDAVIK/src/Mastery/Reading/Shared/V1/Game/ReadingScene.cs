@@ -1,6 +1,3 @@
-using CYDAVIK.GameSdk.V1.Core.Structs;
-using CYDAVIK.GameSdk.V1.Data.Payloads.Entity;
-using CYDAVIK.GameSdk.V1.Entity.Renders;
 using CYDAVIK.GameSdk.V1.Extensions;
 using CYDAVIK.GameSdk.V1.Interfaces;
 using CYDAVIK.GameSdk.V1.Scenes;

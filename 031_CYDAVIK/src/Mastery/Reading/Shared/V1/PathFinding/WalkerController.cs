@@ -8,7 +8,6 @@ using CYDAVIK.SpruceMVC.Interfaces;
 using CYDAVIK.SpruceMVC.Unity.Interfaces;
 using System;
 using UnityEngine;
-using Kloo = CYDAVIK.LogServices.Interfaces.V1.Core.SingletonKloo<CYDAVIK.LogServices.Interfaces.V1.Interfaces.ILogService>;
 
 namespace CYDAVIK.Mastery.Reading.Shared.V1.PathFinding
 {
@@ -261,7 +260,7 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.PathFinding
             var desiredDistance = Model.ActiveWalkStyle.StepDistance * variance;
             var target = GetStepTargetPosition(desiredDistance, out var isFinalStep);
 
-            _currentStep = new StepInfo(View.Position, target, desiredDistance, Model.ActiveWalkStyle, isFinalStep);
+            _currentStep = new StepInfo(View.Position, target, desiredDistance, Model.ActiveWalkStyle, isFinalStep, Model.ActiveWalkStyle.ShouldUsePerfectFacing);
             IsFinalStep = _currentStep.IsFinalStep;
             _lastRotation = View.Rotation;
             _currentDelayTime = 0;

@@ -1,5 +1,5 @@
 using System;
-using CYDAVIK.Mastery.Reading.Shared.V1.GameData;
+using CYDAVIK.Mastery.Reading.Shared.GameData;
 using CYDAVIK.Mastery.Reading.Shared.V1.Blurts;
 using CYDAVIK.Mastery.Reading.Shared.V1.Shadows;
 using CYDAVIK.Mastery.Reading.Ui.Clickables;

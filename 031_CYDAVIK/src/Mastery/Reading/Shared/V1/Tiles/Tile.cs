@@ -222,7 +222,7 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Tiles
         private void SetShadow( ShadowModel shadowModel )
         {
             GameObject shadowOwner = ShadowOwnerTransform.gameObject;
-            IShadowController shadow = _shadowFactory.Create( shadowOwner, shadowModel );
+            IShadowController shadow = _shadowFactory.Create( shadowOwner, shadowModel, false );
             shadow.IsEnabled = true;
 
             Shadow = shadow;

@@ -94,7 +94,7 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Tiles
 
         private void SetShadow( ShadowModel shadowModel )
         {
-            IShadowController shadow = _shadowFactory.Create( View.BackSideParent.gameObject, shadowModel );
+            IShadowController shadow = _shadowFactory.Create( View.BackSideParent.gameObject, shadowModel, false );
             shadow.IsEnabled = true;
 
             _shadowController = shadow;
@@ -182,6 +182,21 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Tiles
             _lookAtTargetController.TargetTransform = transform;
             _lookAtTargetController.IsEnabled = true;
             _lookAtService.AddViewer( _lookAtTargetController );
+        }
+
+        public IPromise WalkToTarget( Vector3 target, bool shouldUseSafePhysicsSurface = true, bool shouldWalkLeft = true )
+        {
+            _walkerController.Stop();
+            _walkerController.Model.SetWalkStyle( shouldWalkLeft ? _leftWalkStyle : _rightWalkStyle );
+            _walkerController.ShouldUsePhysicsSafeTarget = shouldUseSafePhysicsSurface;
+            _walkerController.TargetPosition = target;
+
+            IPromise walkPromise = new Promise();
+            _walkerController.ResetWalkCompletedListeners();
+            _walkerController.WalkCompleted += ( a, b ) => walkPromise.Resolve();
+            _walkerController.Start( false );
+
+            return walkPromise;
         }
 
         public IPromise JumpToPosition( Vector3 position, float jumpPower, float jumpDuration )

@@ -1,5 +1,4 @@
 using System;
-using CYDAVIK.MasteryAnalyticsService.Runtime.Base.Events;
 using CYDAVIK.Mastery.Reading.UpdateLoop;
 using CYDAVIK.SpruceMVC.Core;
 using UnityEngine;
