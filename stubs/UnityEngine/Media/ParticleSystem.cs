@@ -164,6 +164,7 @@ namespace UnityEngine
             private Gradient _gradientMax;
 
             public MinMaxGradient(Color color) : this(color, color) { }
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
 
             public MinMaxGradient(Color min, Color max)
             {

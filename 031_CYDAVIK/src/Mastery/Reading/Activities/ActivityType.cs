@@ -7,6 +7,11 @@ namespace CYDAVIK.Mastery.Reading.Activities
 	{
 		Book,
 		Game,
-		TBD
+		TBD,
+		CvcActivity,
+		Extensive,
+		MasterSoundBlaster,
+		Puzzle,
+		Tutorial
 	}
 }

@@ -7,7 +7,7 @@ namespace CYDAVIK.Mastery.Reading.BackButton
     /// <summary>
     /// Picks which menu variant Initialize builds.
     /// </summary>
-    public enum MenuType { Game, Hub, Pretest }
+    public enum MenuType { Game, Hub, Pretest, BaseMenu = Game, FullGameCanvasMenu = Game, InApp = Game, PAMQ = Game, Short = Game, Simple = Game, Small = Game, Standard = Game }
 
     public interface IBackButtonService
     {

@@ -39,7 +39,11 @@ namespace CYDAVIK.Mastery.Reading.LearningAnalytics
         private static readonly Dictionary<GameRoundType, string> _readableGameRoundTypes = new Dictionary<GameRoundType, string>
         {
             { GameRoundType.Gameplay, "gameplay_round" },
-            { GameRoundType.Tutorial, "tutorial_round" }
+            { GameRoundType.Tutorial, "tutorial_round" },
+            { GameRoundType.Tapping, "tapping_round" },
+            { GameRoundType.SOUNDSLIDER, "soundslider_round" },
+            { GameRoundType.CvcBuildingTutorial, "cvc_building_tutorial_round" },
+            { GameRoundType.Unknown, "unknown_round" }
         };
 
         // Game quit type constants

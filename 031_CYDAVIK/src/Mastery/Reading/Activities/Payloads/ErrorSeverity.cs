@@ -7,6 +7,7 @@ namespace CYDAVIK.Mastery.Reading.Activities.Payloads
     {
         CRITICAL,
         ERROR,
-        WARNING
+        WARNING,
+        Critical = CRITICAL, Fatal = CRITICAL, Unrecoverable = CRITICAL, Blocking = CRITICAL
     }
 }

@@ -19,7 +19,11 @@ namespace CYDAVIK.Mastery.Reading.LearningAnalytics.Events
             Remove,
             Move,
             AutoRemove,
-            Discard
+            Discard,
+            ADD = Add, MOVE = Move, NONE = None,
+            Automatic, ChangeBack, Delete, DownTargetToDownTarget, DownToUpTarget, InDropTarget, Insert, MoveBlurt,
+            NotInDropTarget, PinballPayload, RemovedSelection, Replace, RoundOver, Swap, USER, UnorderedAdd,
+            UnorderedRemove, UpToDownTarget
         }
 
         [JsonProperty("actionevent_name")]

@@ -10,7 +10,10 @@ namespace CYDAVIK.Mastery.Reading.LearningAnalytics.Events
             Hint,
             Normal,
             Partial,
-            DontKnow
+            DontKnow,
+            ADAPTIVE, Attempt, AutoClick, Correct, Default, FirstAttempt, FirstResponseCorrect, FirstResponseIncorrect,
+            FirstTry, Gameplay, Guided, Intervention, MECHANICAL, RetainActivity, SecondAttempt, SecondChanceCorrect,
+            TakeAwayLetter, Unguided, Wrong, correct, incorrect, inputMultipleAttempts, inputOneAttempt, wa, wa_last
         }
 
         /// <summary>

@@ -13,7 +13,11 @@ namespace CYDAVIK.Mastery.Reading.LearningAnalytics.Interfaces
     /// </summary>
     public enum GameRoundType {
         Gameplay,
-        Tutorial
+        Tutorial,
+        Tapping,
+        SOUNDSLIDER,
+        CvcBuildingTutorial,
+        Unknown
     }
 
     public interface ILearningAnalyticsService
