@@ -61,6 +61,11 @@ namespace CYDAVIK.SpruceMVC.Unity.Core.Injection
             {
                 return target.gameObject;
             }
+            // A view that listens to its object's life cycle gets the component that reports it.
+            if (type == typeof(IUnityLifeCycleComponent) && target.GetComponent(type) == null)
+            {
+                return target.gameObject.AddComponent<UnityLifeCycleComponent>();
+            }
             return target.GetComponent(type);
         }
     }
