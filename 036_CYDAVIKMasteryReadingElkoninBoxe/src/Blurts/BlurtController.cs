@@ -184,7 +184,7 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Blurts
         /// </summary>
         void OnBlurtWalk(object sender, WalkStateUpdatedArgs args)
         {
-            if ((sender as WalkerController).WalkState == WalkState.Walking)
+            if ((sender as WalkerController).WalkState == WalkState.PostJump)
             {
                 var key = string.Format(SFXKeys.BlurtBounceFormat, UnityEngine.Random.Range(1, 5));
 

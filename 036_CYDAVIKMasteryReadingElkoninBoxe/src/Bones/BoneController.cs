@@ -71,7 +71,7 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Bones
         {
             var gameObject = View.GameObject;
             
-            var shadow = _shadowFactory.Create(gameObject, shadowModel);
+            var shadow = _shadowFactory.Create(gameObject, shadowModel, false);
             shadow.IsEnabled = true;
             View.Shadow = shadow;
         }

@@ -1,6 +1,8 @@
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using CYDAVIK.Mastery.Core.Animation.Behaviour.V1;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Blurts;
+using BlurtFactory = CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Blurts.BlurtFactory;
+using IBlurtFactory = CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Blurts.IBlurtFactory;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Bones;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Cards;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Dogs;

@@ -82,13 +82,13 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Cards
             var state = args.State;
             switch (state)
             {
-                case CardState.Idle:
+                case CardState.Hidden:
                     break;
-                case CardState.Held:                    
+                case CardState.SpriteVisible:                    
                     break;
-                case CardState.Returning:
+                case CardState.FullyVisible:
                     break;
-                case CardState.Released:
+                case CardState.Completed:
                     break;
                 default:
                     throw new System.ArgumentOutOfRangeException();

@@ -1,4 +1,3 @@
-using CYDAVIK.Mastery.Reading.Ui.Assets;
 using CYDAVIK.Mastery.Reading.Shared.V1.Audio;
 using CYDAVIK.Promises.V1.Interfaces;
 using CYDAVIK.SpruceMVC.Interfaces;

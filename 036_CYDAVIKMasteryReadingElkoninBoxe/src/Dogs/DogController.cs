@@ -1,6 +1,9 @@
+using CYDAVIK.KrakenIoc.Core.V1;
+using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Cards;
 using CYDAVIK.Mastery.Reading.Shared.V1.Audio;
 using CYDAVIK.Mastery.Reading.Ui.Clickables;
 using CYDAVIK.Promises.V1.Interfaces;
+using CYDAVIK.SpruceMVC.Core;
 using CYDAVIK.SpruceMVC.Interfaces;
 using UnityEngine;
 
@@ -96,5 +99,79 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Dogs
         IPromise Move(Vector3 fromPosition, Vector3 toPosition, float duration);
         IPromise MakeBlurtsLeave(int randomExhaustiveExitVersion);
         Vector3[] GetEatWayPoints();
+    }
+
+    /// <summary>
+    /// Controller over the dog view: forwards to the view and raises ButtonClicked when the submit
+    /// button is clicked while both the dog and the button are enabled.
+    /// </summary>
+    internal class DogController : Controller<IDogModel, IDogView>, IDogController
+    {
+        [Inject]
+        private IClickableFactory _clickableFactory;
+
+        private IClickableController _buttonClickable;
+        private bool _isButtonEnabled;
+
+        public bool IsEnabled { get; set; }
+        public bool IsSeekBarRevealed { get => View.IsSeekBarRevealed; set => View.IsSeekBarRevealed = value; }
+        public bool AreDividersShown { get => View.AreElkoninBoxDividersIn; set => View.AreElkoninBoxDividersIn = value; }
+        public GameObject[] BlurtGoalGameObjects => View.BlurtGoalGameObjects;
+        public Transform BoneGoalTransform => View.BoneGoalTransform;
+        public Transform CardContainerTransform => View.CardContainerTransform;
+        public Vector3 SubmitButtonPosition => View.SubmitButtonGo.transform.position;
+
+        public event ClickableEventHandler ButtonClicked;
+
+        public DogController()
+        {
+            ButtonClicked = delegate { };
+        }
+
+        public override void OnReady()
+        {
+            base.OnReady();
+
+            _buttonClickable = _clickableFactory.CreateDefault(View.SubmitButtonGo);
+            _buttonClickable.ButtonClicked += OnButtonClicked;
+        }
+
+        public IPromise PlayExpression(DogExpression expression) => View.PlayExpression(expression);
+
+        public void SetButtonEnabled(bool toEnable, bool alsoUpdateButtonView = true)
+        {
+            // With alsoUpdateButtonView false only the logical flag changes.
+            _isButtonEnabled = toEnable;
+            if (alsoUpdateButtonView)
+            {
+                View.IsButtonEnabled = toEnable;
+            }
+        }
+
+        public void PlayButtonAttractVfx(bool toPlay, bool stayLooping = false) => View.PlayButtonAttractVfx(toPlay, stayLooping);
+        public void SpawnCard() => View.SpawnCard();
+        public void PlayCardAnimation() => View.PlayCardAnimation();
+        public void UpdateCardState(CardState newCardState) => View.UpdateCardState(newCardState);
+        public IPromise PlaySeekBar(string word, bool isDirectionForward) => View.PlaySeekBar(word, isDirectionForward);
+        public IPromise MakeBlurtsLeave(int randomExhaustiveExitVersion) => View.MakeBlurtsLeave(randomExhaustiveExitVersion);
+        public Vector3[] GetEatWayPoints() => View.GetEatWayPoints();
+
+        public IPromise Move(Vector3 fromPosition, Vector3 toPosition, float duration)
+        {
+            // The dog walks for as long as the move lasts.
+            View.IsWalking = true;
+            return View.Move(fromPosition, toPosition, duration).Then(() => View.IsWalking = false);
+        }
+
+        private void OnButtonClicked(object sender, ClickableEventArgs args)
+        {
+            if (!IsEnabled || !_isButtonEnabled)
+            {
+                return;
+            }
+
+            View.PlayButtonPush();
+            ButtonClicked(this, args);
+        }
     }
 }

@@ -260,7 +260,7 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Dogs
 				currentColor = x;
 				_buttonGlowMaterial.SetColor("_Color", x);
 			}, targetColor, 1)
-				.SetLoops(loopCount, LoopType.Yoyo)
+				.SetLoops(loopCount, DG.Tweening.LoopType.Yoyo)
 				.SetEase(Ease.InOutSine);
 		}
 

@@ -1037,8 +1037,8 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.GameWorld
 		{
 			switch (cardState)
 			{
-				case CardState.Incomplete:
-				case CardState.Progressed:
+				case CardState.SpriteVisible:
+				case CardState.FullyVisible:
 					_gameAudioService.Play(_sfxKeys.CardPop);
 					break;
 				default: break;

@@ -13,7 +13,6 @@ using CYDAVIK.Mastery.Reading.Ui.Clickables;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Promises.V1.Interfaces;
 using UnityEngine;
-using Logger = CYDAVIK.LogServices.V1.Services.Logger;
 
 namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.GameWorld
 {
@@ -61,9 +60,9 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.GameWorld
         IPromise PlaySeekBar(string word, bool isDirectionForward);
         
         // BLURT
-        void GenerateBlurts(string[] soundIds, bool closeToEachOther);
+        void GenerateBlurts(string[] soundIds, bool closeToEachOther = false);
         IBlurtController GetBlurtBySound(string soundId);
-        IPromise WalkBlurtsToRestPositions(bool shouldLineUp);
+        IPromise WalkBlurtsToRestPositions(bool shouldLineUp = false);
         /// <summary>
         /// Moves the blurt to where the screen point meets the default plane, keeping it on that
         /// plane while dragged.
@@ -94,7 +93,7 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.GameWorld
         IPromise PlayBlurtUnison(string word);
         IPromise LeaveDogsBack(bool isSuccess);
         IPromise ShuffleBlurtsOrder(bool forward);
-        IPromise SetBlurtsLookAtTarget(IBlurtController blurt, bool onlyUnplacedBlurts);
+        IPromise SetBlurtsLookAtTarget(IBlurtController blurt, bool onlyUnplacedBlurts = true);
         
         // BONE
         IPromise GenerateBones(int count);
@@ -121,11 +120,11 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.GameWorld
         void GenerateCard(string word, Sprite sprite);
         void MakeDogShowSpawnedCard();
         void SetCardState(CardState cardState);
-        IPromise MoveCardToRoundEndPosition(float tweenDuration);
+        IPromise MoveCardToRoundEndPosition(float tweenDuration = 0.2f);
         void DestroyCard();
 
         // SUBMIT BUTTON
-        void SetSubmitButtonEnabled(bool toEnable, bool alsoUpdateButtonView = true);
+        void SetSubmitButtonEnabled(bool toEnable, bool immediateChange = true);
         void PlaySubmitButtonAttractVfx(bool toPlay, bool stayLooping = false);
         
         // HELPING HAND

@@ -6,6 +6,7 @@ using CYDAVIK.GameSdk.V1.Entities;
 using CYDAVIK.GameSdk.V1.Events;
 using CYDAVIK.GameSdk.V1.Interfaces;
 using CYDAVIK.JsonServices.V1.Interfaces;
+using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.Analytics.Interfaces;
 using CYDAVIK.Mastery.Reading.BackButton;
@@ -259,7 +260,7 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay
 
         private IPromise SetupBackButton()
         {
-            return BackButton.Initialize(MenuType.Standard, Entity.Scene.GameObject.transform)
+            return BackButton.Initialize(MenuType.Game, Entity.Scene.GameObject.transform)
                 .Then(() => {
                     // Pausing from the back button and resuming on Cancel or No share OnPause and
                     // OnResume. Yes quits the activity. OnActivityQuit and OnActivityEnd detach
@@ -435,7 +436,7 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay
         /// </summary>
         /// <param name="usePlacedBlurts"></param>
         /// <returns>An IPromise that resolves when all of the available phonemes have played.</returns>
-        protected IPromise PlayIndividualPhonemesSequence(bool usePlacedBlurts)
+        protected IPromise PlayIndividualPhonemesSequence(bool usePlacedBlurts = false)
         {
             IList<IBlurtController> blurtsToUse;
             if (usePlacedBlurts)

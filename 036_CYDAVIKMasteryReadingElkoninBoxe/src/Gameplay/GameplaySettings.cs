@@ -1,11 +1,8 @@
-using CYDAVIK.DialogueServices.V1.Interfaces;
-using CYDAVIK.GameSdk.V1.Implementations.Settings.EntityComponentSettings;
 using CYDAVIK.GameSdk.V1.Interfaces;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using CYDAVIK.LogServices.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SFX;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.VoKeys;
-using CYDAVIK.Mastery.Reading.Shared.V1.DialogueSystem.DialogueProviders;
 using Newtonsoft.Json;
 
 namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay

@@ -63,11 +63,11 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Scenes
             var result = $"Game Failed to start failed. (GameEntryManager) Exception = {exception.Message}";
             _logService.Fatal(result);
             
-            _activityService.ReportError(ErrorSeverity.Critical, result);
+            _activityService.ReportError(ErrorSeverity.CRITICAL, result);
             
             // Show popup
             _activityErrorScreenService.BackButtonSelected = () => GoToHub();
-            _activityErrorScreenService.ShowPopup();
+            _activityErrorScreenService.ShowPopup(true);
         }
         
         /// <summary>

@@ -90,6 +90,8 @@ namespace UnityEngine.SceneManagement
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
+        // Raised when a loaded scene's objects exist but before any of them wakes (Zenject's scene context injects them here).
+        internal static event UnityAction<Scene> sceneBuilt;
 
         internal static readonly SceneData DontDestroyScene = new SceneData { handle = -1, name = "DontDestroyOnLoad", isLoaded = true };
 
@@ -212,6 +214,7 @@ namespace UnityEngine.SceneManagement
                     _building = previous;
                     GameObject._suspend--;
                 }
+                sceneBuilt?.Invoke(new Scene(scene.handle));
                 foreach (GameObject root in roots)
                 {
                     root.RefreshActivation();
@@ -253,6 +256,7 @@ namespace UnityEngine.SceneManagement
             _building = null;
             sceneLoaded = null;
             sceneUnloaded = null;
+            sceneBuilt = null;
         }
     }
 }

@@ -322,7 +322,7 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 			
 			LearningAnalyticsService.AddAnalyticsEvent(roundEndEvent);
 
-			return _tutorialStrategy.PlayRoundOutroSequence().Then(ScoreService.PopulateEndActivityRoundData).Then(itr => Promise.Resolved());
+			return _tutorialStrategy.PlayRoundOutroSequence().Then(ScoreService.PopulateEndActivityRoundData).Then(() => Promise.Resolved());
 		}
 
 		private IPromise OnBlurtsComeToRestTutorial() {
@@ -462,7 +462,7 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 			_roundIntroRandomBone = bone;
 			
 			switch (args.DragType) {
-				case DraggableEventArgs.EventType.Start:
+				case DraggableEventArgs.EventType.Down:
                 	InactivityService.CancelTimer();
                     ClearInactivityVO();
 
@@ -488,7 +488,7 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 					_isDragEvent = true;
 					break;
 
-				case DraggableEventArgs.EventType.Drag:
+				case DraggableEventArgs.EventType.Begin:
 					_isIntroHelpingHandShowing = false;
 
 					if (WorldController.HelpingHand.IsVisible) {
@@ -506,14 +506,14 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 					}
 					break;
 
-				case DraggableEventArgs.EventType.Feed:
+				case DraggableEventArgs.EventType.Drag:
 					WorldController.MoveBoneToScreenPosProjectedOnDefaultPlane(bone, Input.mousePosition);
 					
 					bool isOnMouth = WorldController.IsBoneProjectedOnDogMouth(bone);
 					bone.State = isOnMouth ? BoneState.FeedReady : BoneState.Held;
 					break;
 
-				case DraggableEventArgs.EventType.Drop:
+				case DraggableEventArgs.EventType.End:
 					string destination = "home";
 					if (bone.State == BoneState.FeedReady) {
 						destination = "hound_mouth";
@@ -558,7 +558,7 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 					_isDragEvent = false;
 					break;
 
-				case DraggableEventArgs.EventType.LeftClick:
+				case DraggableEventArgs.EventType.Up:
 					if (!_isDragEvent)
 						LearningAnalyticsService.LogTap(bone.Position, bone.IsDraggableEnabled, "bone");
 					break;
@@ -581,7 +581,7 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 						() => {
 							WorldController.SetAllBonesDraggableEnabled(false);
 							
-							GameAudioService.Stop(_currentRoundFeedDogVoKey, immediateStop: true);
+							GameAudioService.Stop(_currentRoundFeedDogVoKey, true);
 							return GameAudioService.Play(Settings.InstructionVoKeys.FeedBonePrompt1);
 						},
 						() => {
@@ -645,7 +645,7 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 				
 			// Here we would listen to the different events that we want to handle.
 			switch (args.DragType) {
-				case DraggableEventArgs.EventType.Drag:
+				case DraggableEventArgs.EventType.Begin:
                     InactivityService.CancelTimer();
                     ClearInactivityVO();
 
@@ -689,7 +689,7 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 					});
 					break;
 				
-				case DraggableEventArgs.EventType.Start:
+				case DraggableEventArgs.EventType.Down:
 					GameAudioService.Play(Settings.SFXKeys.Pickup);
 
 					// The pickup sound plays even when drags are locked, as in the tutorial tap
@@ -734,13 +734,13 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 					_isDragEvent = true;
 					break;
 
-				case DraggableEventArgs.EventType.Feed:
+				case DraggableEventArgs.EventType.Drag:
 					if (!_tutorialStrategy.AreBlurtDragsAllowed) { return; }
 
 					WorldController.MoveBlurtToScreenPosProjectedOnDefaultPlane(blurt, Input.mousePosition);
 					break;
 
-				case DraggableEventArgs.EventType.Drop:
+				case DraggableEventArgs.EventType.End:
 					string destination = "home";
 					bool isEmptyObjectName = true;
 
@@ -906,7 +906,7 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 					break;
 
 
-				case DraggableEventArgs.EventType.LeftClick:
+				case DraggableEventArgs.EventType.Up:
 					if (!_isDragEvent && blurt.IsDraggableEnabled) {
 						var tapInteractionEvent = new TapInteractionEvent(blurt.View.CenterPosition, "blurt_" + blurtId.ToString(), blurt.IsDraggableEnabled);
 						tapInteractionEvent.SetObjectValue("/" + blurt.SoundId + "/");
@@ -1175,8 +1175,7 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 								goalIndex,
 								0.04f,
 								out var _,
-								out var returnToDefaultPlaneSequence,
-								immediateMove: false
+								out var returnToDefaultPlaneSequence
 							);
 								
 							ValidityStrategy.TryPlaceOption(blurt.SoundId, goalIndex);

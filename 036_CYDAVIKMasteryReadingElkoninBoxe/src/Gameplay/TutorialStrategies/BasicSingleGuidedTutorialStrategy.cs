@@ -72,8 +72,8 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.TutorialStrat
                 {
                     WorldController.HoverHelpingHandOnSubmitButton();
                     WorldController.PlaySubmitButtonAttractVfx(
-                        isTutorial: true,
-                        tooManyWrongsMode: true);
+                        toPlay: true,
+                        stayLooping: true);
                     return Promise.Resolved();
                 });
         }

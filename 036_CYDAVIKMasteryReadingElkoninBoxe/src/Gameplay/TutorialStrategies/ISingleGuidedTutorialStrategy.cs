@@ -2,7 +2,6 @@ using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Blurts;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.GameWorld;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.PlayerData;
-using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Touches.Strategy.SingleGuided;
 using CYDAVIK.Mastery.Reading.Shared.V1.Audio;
 using CYDAVIK.Promises.V1.Interfaces;
 

@@ -84,8 +84,8 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.TutorialStrat
                         WorldController.HoverHelpingHandOnSubmitButton();
                     }
                     WorldController.PlaySubmitButtonAttractVfx(
-                        isTutorial: true,
-                        tooManyWrongsMode: tooManyWrongsMode);
+                        toPlay: true,
+                        stayLooping: tooManyWrongsMode);
                     return Promise.Resolved();
                 });
                 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CYDAVIK.Mastery.Reading.Analytics.Interfaces;
-using CYDAVIK.Mastery.Reading.AudioServices.Interfaces;
-using CYDAVIK.Mastery.Reading.DataFlowServices.Interfaces;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Blurts;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Bones;
 using CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Cards;
@@ -86,7 +84,7 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.WordUnguided
             return PromiseUtilities.Sequence(ResetForLevel,
                 () =>
                 {
-                    LoadingScreenService.ShowScreen();
+                    LoadingScreenService.ShowScreen(false);
                     GameAudioService.Play(Settings.SFXKeys.MusicLoop);
                     WorldController.HelpingHand.Hide();
                     WorldController.ShowMainArea();

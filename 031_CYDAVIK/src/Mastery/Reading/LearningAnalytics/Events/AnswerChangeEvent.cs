@@ -43,9 +43,10 @@ namespace CYDAVIK.Mastery.Reading.LearningAnalytics.Events
         /// <summary>
         /// Stored as an optional field, so a later call replaces the earlier value.
         /// </summary>
-        public void SetAnswerDropzone(string answerDropzone)
+        public AnswerChangeEvent SetAnswerDropzone(string answerDropzone)
         {
             this.AddField(_answerDropzoneKey, answerDropzone);
+            return this;
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ namespace CYDAVIK.Mastery.Reading.Ui.Draggables
     {
         None = 1,
         X = 2,
-        Y = 4
+        Y = 4,
+        Z = 8
     }
 }

@@ -18,7 +18,7 @@ namespace CYDAVIK.Mastery.Reading.Ui.Draggables
             BeginDrag = Begin, DragBegin = Begin, DragBeginInBounds = Begin, OnDragBegin = Begin, dragBegin = Begin, Start = Begin,
             PointerDown = Down, dragDown = Down, OnPress = Down, ClickStart = Down, LongPressed = Down,
             DragContinue = Drag, DragUpdate = Drag, Dragging = Drag, OnDrag = Drag, freeDrag = Drag, Move = Drag,
-            DragEnd = End, DragEndInBounds = End, EndDrag = End, OnDragEnd = End, dragEnd = End, Drop = End, OnDragCanceled = End, Feed = End,
+            DragEnd = End, DragEndInBounds = End, EndDrag = End, OnDragEnd = End, dragEnd = End, Drop = End, OnDragCanceled = End,
             PointerUp = Up, dragUp = Up, TAPPED = Up, Tap = Up, Tapped = Up, OnClick = Up, LeftClick = Up,
             ClickEnter = Enter,
         }

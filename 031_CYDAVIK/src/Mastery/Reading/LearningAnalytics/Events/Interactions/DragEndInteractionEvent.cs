@@ -28,9 +28,10 @@ namespace CYDAVIK.Mastery.Reading.LearningAnalytics.Events.Interactions
         /// Destination fields are optional and appear only if these setters are called after
         /// construction.
         /// </summary>
-        public void SetDestinationObjectName(string destionationObjectName)
+        public DragEndInteractionEvent SetDestinationObjectName(string destionationObjectName)
         {
             AddField(_destinationObjectNameKey, destionationObjectName);
+            return this;
         }
 
         public void SetDestinationValueName<T>(T destionationObjectValue)
@@ -38,9 +39,10 @@ namespace CYDAVIK.Mastery.Reading.LearningAnalytics.Events.Interactions
             AddField(_destinationObjectValueeKey, destionationObjectValue);
         }
 
-        public void SetDestinationEmpty(bool destinationEmpty)
+        public DragEndInteractionEvent SetDestinationEmpty(bool destinationEmpty)
         {
             AddField(_destinationEmptyKey, destinationEmpty);
+            return this;
         }
     }
 }

@@ -29,9 +29,10 @@ namespace CYDAVIK.Mastery.Reading.LearningAnalytics.Events.Interactions
         /// Calling a setter again reuses the same key, so whatever AddField does with a duplicate
         /// key decides the result.
         /// </summary>
-        public void SetObjectValue<T>(T value)
+        public InteractionEvent SetObjectValue<T>(T value)
         {
             AddField(_objectValueKey, value);
+            return this;
         }
 
         public void SetIsInteractable(bool value)

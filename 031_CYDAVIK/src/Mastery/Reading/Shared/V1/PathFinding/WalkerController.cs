@@ -30,6 +30,8 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.PathFinding
 
         #region Fields / Properties
         
+        public const float DefaultMaxSpeed = 0f;
+
         public Vector3 TargetPosition { get; set; }
         public Quaternion TargetRotation { get; set; }
 

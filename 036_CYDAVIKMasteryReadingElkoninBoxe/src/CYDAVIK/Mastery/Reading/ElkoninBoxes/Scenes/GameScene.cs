@@ -1,6 +1,8 @@
+using CYDAVIK.GameSdk.V1.Extensions;
 using CYDAVIK.GameSdk.V1.Interfaces;
 using CYDAVIK.GameSdk.V1.Scenes;
 using CYDAVIK.KrakenIoc.Core.V1;
+using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.Scenes
 {
@@ -21,12 +23,21 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.Scenes
 
     #region Scene
     /// <summary>
-    /// Adds no behaviour beyond its base. It only receives an injected entity factory.
+    /// Builds the scene's entity, named in the settings, from the packet and attaches it.
     /// </summary>
     internal class GameScene: Scene<GameSceneData>
     {
         [Inject]
         private IEntityFactory _entityFactory;
+
+        public override void Setup()
+        {
+            base.Setup();
+
+            _entityFactory.Create(this, ScenePayload.GetEntityType(SceneSettings.EntityTypeName))
+                .Then(AttachEntity)
+                .Catch(exception => Debug.LogError("Could not create scene entity " + SceneSettings.EntityTypeName + ": " + exception.Message));
+        }
     }
     #endregion
 }
