@@ -207,7 +207,6 @@ namespace CYDAVIK.Mastery.Reading.SoundSlider
             switch (args.DragType)
             {
                 case DraggableEventArgs.EventType.DragBegin:
-                case DraggableEventArgs.EventType.DragBeginInBounds:
                     OnBeginDrag(args);
                     break;
 
@@ -216,7 +215,6 @@ namespace CYDAVIK.Mastery.Reading.SoundSlider
                     break;
 
                 case DraggableEventArgs.EventType.DragEnd:
-                case DraggableEventArgs.EventType.DragEndInBounds:
                     OnEndDrag(args);
                     break;
             }

@@ -19,7 +19,6 @@ using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.TextCore;
-using LogType = CYDAVIK.GameSdk.V1.Events.LogType;
 using Random = UnityEngine.Random;
 using CYDAVIK.Mastery.Reading.Shared.V1.ActivityServices;
 using CYDAVIK.Mastery.Reading.Shared.V1.ActivityServices.Interfaces;
@@ -228,7 +227,7 @@ namespace CYDAVIK.Mastery.Reading.SoundSlider
             // are rounds, or indexing it goes out of range.
             for (int i = 0; i < GameData.RoundData.Length; i++)
             {
-                var blurt = _blurtFactory.Create<SoundSliderBlurt>();
+                var blurt = _blurtFactory.Create<SoundSliderBlurt>(Vector3.zero);
                 blurt.SetMaterial(blurtSetupInfo.MaterialsMap.Entries[i].Value);
                 blurt.Setup(GameData.RoundData[i].Target, _camera, blurtSetupInfo.MaterialsMap.Entries[i].Key);
                 // Interaction starts off; the round is expected to switch it on for its own blurt.
@@ -452,7 +451,7 @@ namespace CYDAVIK.Mastery.Reading.SoundSlider
         }
         private IPromise ExitGame()
         {
-            return OnActivityEnd();
+            return OnActivityEnd(GameEndType.Complete);
         }
 #endregion
         

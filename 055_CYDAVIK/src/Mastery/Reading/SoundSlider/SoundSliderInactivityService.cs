@@ -1,3 +1,4 @@
+using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.Mastery.Reading.Shared.V1.Inactivity;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;

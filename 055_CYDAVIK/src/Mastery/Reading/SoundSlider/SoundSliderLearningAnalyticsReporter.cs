@@ -1,7 +1,7 @@
 using CYDAVIK.Mastery.Reading.LearningAnalytics;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Interfaces;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
-using KrakenIoc = CYDAVIK.KrakenIoc.Core.V1;
+using CYDAVIK.KrakenIoc.Core.V1;
 using System;
 using UnityEngine;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events.Interactions;
@@ -15,7 +15,7 @@ namespace CYDAVIK.Mastery.Reading.SoundSlider
 	/// </summary>
 	internal class SoundSliderLearningAnalyticsReporter : LearningAnalyticsReporterBase, ISoundSliderLearningAnalyticsReporter
 	{
-		[KrakenIoc.Inject] private ILearningAnalyticsService _learningAnalyticsService = default;
+		[Inject] private ILearningAnalyticsService _learningAnalyticsService = default;
 
 		public void StartRound(GameRoundType gameRoundType, int roundIndex, object targetValue, object possibleChoices)
 		{

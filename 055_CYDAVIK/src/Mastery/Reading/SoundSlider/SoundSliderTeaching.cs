@@ -1,7 +1,6 @@
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.HelpingHand.Interfaces;
-using CYDAVIK.Mastery.Reading.Shared.V1.States;
 using CYDAVIK.Mastery.Reading.Shared.V1.WaitPromises;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Mastery.Reading.Utilities;
@@ -9,7 +8,6 @@ using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using Animals = CYDAVIK.Mastery.Reading.Shared.V1.Animals;
-using CYDAVIK.Mastery.Reading.Shared.V1.Sander;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
 using UnityEngine;

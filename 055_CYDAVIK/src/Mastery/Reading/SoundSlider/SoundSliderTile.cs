@@ -7,7 +7,7 @@ using CYDAVIK.Promises.V1.Core;
 using DG.Tweening;
 using System;
 using CYDAVIK.Mastery.Reading.Shared.V1.Animals;
-using KrakenIoc = CYDAVIK.KrakenIoc.Core.V1;
+using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using Disco = CYDAVIK.Mastery.Reading.Shared.V1.DiscoLightService;
 using CYDAVIK.Mastery.Reading.Utilities;
@@ -20,13 +20,13 @@ namespace CYDAVIK.Mastery.Reading.SoundSlider
 	/// </summary>
 	internal class SoundSliderTile : Tile, ISoundSliderTile
 	{
-		[KrakenIoc.Inject] private IWaitPromiseService _waitPromiseService            = default;
-		[KrakenIoc.Inject] private AnimalLettersContainer _animalLetterContainer      = default;
-		[KrakenIoc.Inject] private Disco.IDiscoLightUpdateService _discoService       = default;
-		[KrakenIoc.Inject] private ISoundSliderAudioManager _audioManager             = default;
-		[KrakenIoc.Inject] private SoundSliderAudio _audioKeys                        = default;
-		[KrakenIoc.Inject] private SoundSliderGameDataPayload _gameData               = default;
-		[KrakenIoc.Inject] private IContainer _container                              = default;
+		[Inject] private IWaitPromiseService _waitPromiseService            = default;
+		[Inject] private AnimalLettersContainer _animalLetterContainer      = default;
+		[Inject] private Disco.IDiscoLightUpdateService _discoService       = default;
+		[Inject] private ISoundSliderAudioManager _audioManager             = default;
+		[Inject] private SoundSliderAudio _audioKeys                        = default;
+		[Inject] private SoundSliderGameDataPayload _gameData               = default;
+		[Inject] private IContainer _container                              = default;
 		private TextMeshProUGUI _text;
 		private Animator _animal;
 
