@@ -10,6 +10,8 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Shadows;
 using CYDAVIK.Mastery.Reading.Shared.V1.Utilities;
 using CYDAVIK.Mastery.Reading.SoundBlaster.Boombox;
 using CYDAVIK.Mastery.Reading.SoundBlaster.Blurts;
+using BlurtFactory = CYDAVIK.Mastery.Reading.SoundBlaster.Blurts.BlurtFactory;
+using IBlurtFactory = CYDAVIK.Mastery.Reading.SoundBlaster.Blurts.IBlurtFactory;
 using CYDAVIK.Mastery.Reading.SoundBlaster.GameData;
 using CYDAVIK.Mastery.Reading.SoundBlaster.GameWorld;
 using CYDAVIK.Mastery.Reading.SoundBlaster.PlayerData;

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.LogServices.Interfaces.V1.Interfaces;
-using CYDAVIK.Mastery.Reading.SoundBlaster.Interfaces.GameplayController;
-using CYDAVIK.Mastery.Reading.SoundBlaster.Interfaces.SessionController;
-using CYDAVIK.Mastery.Reading.SoundBlaster.Interfaces.Settings;
-using CYDAVIK.Mastery.Reading.Shared.V1.Settings;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
@@ -83,7 +79,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Blurts
         void Destroy();
         
         IPromise PlayExpression(BlurtExpression expression);
-        IPromise PlayLinkAnimation(bool toLink);
+        IPromise PlayLinkAnimation(bool toLink = true);
         
         /// <summary>
         /// Resolves when the blurt reaches the target position.
@@ -128,7 +124,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Blurts
         int SlotOccupied { set; get; }
         void SetToAcceptInput(bool acceptingInput);
         void PlayReset();
-        void PlayWAHopOff(bool fromBox, bool correctAnswer);
+        void PlayWAHopOff(bool fromBox, bool correctAnswer = false);
 
         IEnumerator<float> JumpToShelf();
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.LogServices.Interfaces.V1.Interfaces;
-using CYDAVIK.Mastery.Reading.SoundBlaster.Interfaces.SessionController;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Promises.V1.Core;

@@ -12,9 +12,6 @@ using CYDAVIK.Mastery.Reading.SoundBlaster.Blurts;
 using CYDAVIK.Mastery.Reading.SoundBlaster.GameWorld;
 using CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay.Actions;
 using CYDAVIK.Mastery.Reading.SoundBlaster.PlayerData;
-using CYDAVIK.Mastery.Reading.SoundBlaster.Sfx;
-using CYDAVIK.Mastery.Reading.Ui.Animations;
-using CYDAVIK.Mastery.Reading.Ui.Animations.Animator;
 using CYDAVIK.Mastery.Reading.Ui.Clickables;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Mastery.Reading.Utilities;
@@ -962,7 +959,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Boombox
 			
 			// The previous speaker sound is stopped before the key is replaced, so a correct/wrong
 			// switch never leaves the old clip playing.
-			GameAudioService.Stop(_currentKey, fadeOut:false);
+			GameAudioService.Stop(_currentKey);
 			_currentKey = isCorrect ? 
 				WorldController.Settings.SfxKeys.BoomboxMusic :
 				WorldController.Settings.CardSfxKeys.Wrong;

@@ -1,8 +1,5 @@
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.Mastery.Reading.Shared;
-using CYDAVIK.Mastery.Reading.Shared.V1.BodyFlags;
-using CYDAVIK.Mastery.Reading.Shared.V1.Elkonins;
-using CYDAVIK.Mastery.Reading.Shared.V1.WordCards;
 using JetBrains.Annotations;
 
 namespace CYDAVIK.Mastery.Reading.SoundBlaster.Boombox

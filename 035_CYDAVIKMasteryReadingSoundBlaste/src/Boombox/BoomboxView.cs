@@ -1,18 +1,12 @@
 using CYDAVIK.KrakenIoc.Core.V1;
-using CYDAVIK.Mastery.Reading.Shared.V1.Body;
-using CYDAVIK.Mastery.Reading.Shared.V1.BodyFlags;
-using CYDAVIK.Mastery.Reading.Shared.V1.Elkonins;
 using CYDAVIK.Mastery.Reading.Shared.V1.Shadows;
 using CYDAVIK.Mastery.Reading.Shared.V1.WaitPromises;
-using CYDAVIK.Mastery.Reading.Shared.V1.WordCards;
-using CYDAVIK.Mastery.Reading.SoundBlaster.CrateBurst;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.SpruceMVC.Core;
 using CYDAVIK.SpruceMVC.Unity.Core.Injection;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.PlayerLoop;
 
 namespace CYDAVIK.Mastery.Reading.SoundBlaster.Boombox
 {

@@ -51,8 +51,8 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Boombox
         /// Release without a done-button refresh, for batches of changes.
         /// </summary>
         void ReleaseSlotNoUpdate(IBlurtController blurt);
-        void OpenMainDoor(bool isOpen);
-        void OpenTray(bool isOpen);
+        void OpenMainDoor(bool isOpen = true);
+        void OpenTray(bool isOpen = true);
         void RoundStart();
         void PullLever();
         GameObject SubmitButtonGameObject { get; }
@@ -66,7 +66,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Boombox
         event ClickableEventHandler Slot2Clicked;
         event ClickableEventHandler Slot3Clicked;
         event DraggableEventHandler LeverDragged;
-        void SetButtonEnabled(bool toEnable, bool alsoUpdateButtonView = true);
+        void SetButtonEnabled(bool toEnable = true, bool alsoUpdateButtonView = true);
         void FreeUpSlotsAndBlurts();
         void SetupDefaultBlurts(IBlurtController[] blurts, bool instantMovement, bool dontUpdateDoneButton = false);
         /// <summary>

@@ -1,6 +1,5 @@
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.LogServices.Interfaces.V1.Interfaces;
-using CYDAVIK.Mastery.Reading.Shared.V1.ActivityServices.Services;
 using CYDAVIK.Mastery.Reading.SoundBlaster.ScriptableDictionaries;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;

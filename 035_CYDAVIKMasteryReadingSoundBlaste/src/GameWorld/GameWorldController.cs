@@ -19,6 +19,7 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Shadows;
 using CYDAVIK.Mastery.Reading.Shared.V1.Utilities;
 using CYDAVIK.Mastery.Reading.Shared.V1.WaitPromises;
 using CYDAVIK.Mastery.Reading.SoundBlaster.Blurts;
+using IBlurtFactory = CYDAVIK.Mastery.Reading.SoundBlaster.Blurts.IBlurtFactory;
 using CYDAVIK.Mastery.Reading.SoundBlaster.Boombox;
 using CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay;
 using CYDAVIK.Mastery.Reading.SoundBlaster.GameWorld.Data;

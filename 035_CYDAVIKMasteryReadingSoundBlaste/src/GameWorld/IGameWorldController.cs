@@ -67,7 +67,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.GameWorld
         IWordCardController WordCard { get; }
         List<IBlurtController> GetUnplacedBlurts();
         IPromise PlayBlurtUnison();
-        void AllowBlurtInput(bool allow);
+        void AllowBlurtInput(bool allow = true);
         void AllowSpecificBlurtInput(bool allow, IBlurtController blurt);
         IPromise ShuffleBlurtsOrder();
         void SetBlurtsLookAtTarget(IBlurtController blurt, bool onlyUnplacedBlurts);
@@ -99,7 +99,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.GameWorld
         /// </summary>
         void DiscardBlurtsInUse();  // call on minigame completion to refresh blurts for next round
         void GrabNewBlurtsFromDome();  // call after discard to get the fresh blurts catches when we discard 
-        void SetSubmitButtonEnabled(bool toEnable, bool alsoUpdateButtonView = true);
+        void SetSubmitButtonEnabled(bool toEnable = true, bool alsoUpdateButtonView = true);
         void ShowMainArea();
         void Pause();
         void Resume();

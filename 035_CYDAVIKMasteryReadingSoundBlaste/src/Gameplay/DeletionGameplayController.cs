@@ -8,7 +8,6 @@ using CYDAVIK.Mastery.Reading.Analytics.Interfaces;
 using CYDAVIK.Mastery.Reading.LearningAnalytics;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events.Interactions;
-using CYDAVIK.Mastery.Reading.Shared.Models;
 using CYDAVIK.Mastery.Reading.SoundBlaster.GameData;
 using CYDAVIK.Mastery.Reading.SoundBlaster.Boombox;
 using CYDAVIK.Mastery.Reading.SoundBlaster.Blurts;

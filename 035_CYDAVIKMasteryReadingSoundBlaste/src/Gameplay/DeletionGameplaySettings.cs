@@ -1,5 +1,4 @@
 using CYDAVIK.Mastery.Reading.SoundBlaster.HelpingHand;
-using CYDAVIK.Mastery.Reading.SoundBlaster.Model;
 using CYDAVIK.GameSdk.V1.Interfaces;
 
 namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay

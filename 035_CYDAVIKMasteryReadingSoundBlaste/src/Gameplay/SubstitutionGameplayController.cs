@@ -880,7 +880,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 					var blurt = WorldController.BoomBox.GetBlurtInSlot(i);
 					if (blurt != null)
 					{
-						blurt.PlayWAHopOff(goToEscapedBlurtSlot:false, showParticles:true);
+						blurt.PlayWAHopOff(false, true);
 					}
 				}
 			}
@@ -996,7 +996,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 						WorldController.BoomBox.FreeUpSlotsAndBlurts();
 						// In the tutorial, the blurts are reset here, before the sound card
 						// practice, so AfterCaCleanup is told not to reset them again.
-						WorldController.SetupDefaultBlurts(swapIfTray: true);
+						WorldController.SetupDefaultBlurts();
 						WorldController.BoomBox.ResetBlurtPositions(true, true);
 						WorldController.WordCard.Reset();
 						blurtsAlreadyHidden = true;
@@ -1390,7 +1390,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 			yield return GameCoroutineService.WaitForSeconds(2.5f);
 
 			WorldController.BoomBox.FreeUpSlotsAndBlurts();
-			WorldController.SetupDefaultBlurts(swapIfTray: true);
+			WorldController.SetupDefaultBlurts();
 			WorldController.BoomBox.SetButtonEnabled(false);
 			WorldController.BoomBox.ResetBlurtPositions(true, true);
 
@@ -1415,7 +1415,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 				yield return GameCoroutineService.WaitForSeconds(1.5f);
 
 				WorldController.BoomBox.FreeUpSlotsAndBlurts();
-				WorldController.SetupDefaultBlurts(swapIfTray: true);
+				WorldController.SetupDefaultBlurts();
 				WorldController.BoomBox.OpenHatch(false);
 
 				WorldController.BoomBox.SetButtonEnabled(false);

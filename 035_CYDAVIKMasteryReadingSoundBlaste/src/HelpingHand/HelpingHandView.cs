@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using CYDAVIK.KrakenIoc.Core.V1;
-using CYDAVIK.Mastery.Reading.SoundBlaster.Utils;
 using CYDAVIK.Mastery.Reading.Shared.V1.Coroutines;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.SpruceMVC.Core;

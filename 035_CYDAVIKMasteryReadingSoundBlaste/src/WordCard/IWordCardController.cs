@@ -29,7 +29,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.WordCard
         /// <summary>
         /// isBonus switches the card to the bonus presentation.
         /// </summary>
-        void CardUp(bool isBonus);
+        void CardUp(bool isBonus = false);
         void CardDown();
         /// <summary>
         /// variation selects which transition animation plays.

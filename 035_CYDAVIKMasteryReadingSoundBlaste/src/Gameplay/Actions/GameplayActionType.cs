@@ -9,6 +9,8 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay.Actions
         @remove,
         tutorial_substitute,
         substitute,
-        bonus_card
+        bonus_card,
+        no_action,
+        tutorial = tutorial_remove
     }
 }

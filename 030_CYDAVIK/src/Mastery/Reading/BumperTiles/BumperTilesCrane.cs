@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CYDAVIK.Mastery.Reading.Shared.V1.Shadows;
 using CYDAVIK.Mastery.Reading.Shared.V1.WaitPromises;
 using CYDAVIK.Mastery.Reading.UpdateLoop;
+using UpdateType = CYDAVIK.Mastery.Reading.UpdateLoop.UpdateType;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
