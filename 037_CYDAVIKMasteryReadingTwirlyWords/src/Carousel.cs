@@ -425,7 +425,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
             Vector3 pos = _rotateButton.transform.position;
             // The hand is raised slightly so it sits above the button rather than at its pivot.
             pos.y += 0.015f;
-            _helpingHand.Show(position: pos, toIdle: true);
+            _helpingHand.Show(pos, true);
         }
 
         /// <summary>
@@ -436,7 +436,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
         {
             Vector3 pos = _mascots[_currentMascotIndex].transform.position;
             pos.y += 0.1f;
-            _helpingHand.Show(position: pos, toIdle: true);
+            _helpingHand.Show(pos, true);
         }
 
 
@@ -649,7 +649,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
                 // Can the rotate button even be tapped?
                 if (_lastEnteredMascot.IsWithinTappableBounds && _lastEnteredMascot.CanTap)
                 {
-                    _learningAnalyticsService.LogTap(_rotateButton.transform.position, true, elementId: "green_button");
+                    _learningAnalyticsService.LogTap(_rotateButton.transform.position, true, objectName: "green_button");
                     // Check the answer.
                     string playerWord = _lastEnteredMascot.Word;
                     if (_lastEnteredMascot.Word.Equals(_targetWord))
@@ -686,13 +686,13 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
                 }
                 else
                 {
-                    _learningAnalyticsService.LogTap(_rotateButton.transform.position, false, elementId: "green_button");
+                    _learningAnalyticsService.LogTap(_rotateButton.transform.position, false, objectName: "green_button");
                 }
 
             }
             else if (_gameplayMode == TwirlyWordsGameDataPayload.GameMode.photos)
             {
-                _learningAnalyticsService.LogTap(_rotateButton.transform.position, true, elementId: "green_button");
+                _learningAnalyticsService.LogTap(_rotateButton.transform.position, true, objectName: "green_button");
 
                 ShowRotateButton(false);
                 EnableRotateButton(false);
@@ -716,7 +716,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
             _helpingHand.Hide();
             if (_mascots[_currentMascotIndex].CanTap)
             {
-                _learningAnalyticsService.LogTap(_mascots[_currentMascotIndex].transform.position, true, elementId: "animal");
+                _learningAnalyticsService.LogTap(_mascots[_currentMascotIndex].transform.position, true, objectName: "animal");
                 string playerWord = _mascots[_currentMascotIndex].Word;
                 // Further taps are blocked until someone calls AllowClickMascot(true) again.
                 _mascots[_currentMascotIndex].AllowClickMascot(false);
@@ -742,7 +742,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
             }
             else
             {
-                _learningAnalyticsService.LogTap(_mascots[_currentMascotIndex].transform.position, false, elementId: "animal");
+                _learningAnalyticsService.LogTap(_mascots[_currentMascotIndex].transform.position, false, objectName: "animal");
             }
 
         }

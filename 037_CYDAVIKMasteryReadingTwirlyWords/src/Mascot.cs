@@ -345,6 +345,24 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
         }
 
         /// <summary>
+        /// The reverse of SplitOutTiles: the placed tiles slide together, are removed, and the
+        /// whole-word tile pops in with the celebration particles.
+        /// </summary>
+        public IPromise CombineTiles()
+        {
+            var slides = new List<IPromise>();
+            for (int i = 0; i < _anchors.Length; i++)
+            {
+                if (_anchors[i].HasTile)
+                {
+                    slides.Add(_anchors[i].Tile.SlideToCenter());
+                }
+            }
+
+            return PromiseUtilities.All(slides).Chain(CleanupCombinedTiles).Chain(() => ShowFinalWordTile(true));
+        }
+
+        /// <summary>
         /// tiles must hold at least one entry per anchor, in anchor order. The promise resolves
         /// when the last tile's slide ends; other anchor counts resolve at once without animating.
         /// </summary>

@@ -141,7 +141,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
                 // only once.
                 if (_buttonPressTween == null || !_buttonPressTween.IsPlaying())
                 {
-                    _buttonPressTween = transform.DOScaleY(0.25f, 0.1f).SetLoops(2, LoopType.Yoyo).SetEase(Ease.OutQuad);
+                    _buttonPressTween = transform.DOScaleY(0.25f, 0.1f).SetLoops(2, DG.Tweening.LoopType.Yoyo).SetEase(Ease.OutQuad);
                     // The handler fires 0.15 s later, after the squash reaches its lowest point
                     // (0.1 s down, 0.1 s back); it is checked again because listeners may have
                     // gone in that time.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using CYDAVIK.Mastery.Reading.Utilities;
-using CYDAVIK.Mastery.Reading.Shared.Services;
 using CYDAVIK.Promises.V1.Interfaces;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;

@@ -17,7 +17,6 @@ using CYDAVIK.Mastery.Reading.Shared.V1.DiscoLightService;
 using CYDAVIK.Mastery.Reading.Shared.V1.Game;
 using CYDAVIK.Mastery.Reading.Shared.V1.PathFinding;
 using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
-using CYDAVIK.Mastery.Reading.TwirlyWords.Enums;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;

@@ -105,7 +105,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
 
 			// The photo controller is looked up each round, and Reset needs it, so Reset must not
 			// run before StartRound.
-			_photoController = FindObjectOfType<TwirlyWordsPhotoController>();
+			_photoController = UnityEngine.Object.FindObjectOfType<TwirlyWordsPhotoController>();
 			_photoController.Reset();
 
 			//Disallow Disco for starts of rounds:
@@ -113,14 +113,14 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
 
 			var narrOpeningVO = new List<Func<IPromise>>
 			{
-				(() => {return AudioManager.Play(string.Format(Shared.V1.GameAudioData.NarratorVOITWKeys.NarrItwFindTheWordFormat, CurrentWord)); })
-				,(() => {return AudioManager.Play(string.Format(Shared.V1.GameAudioData.NarratorVOITWKeys.NarrItwTimesAndYouWinFormat, 6));})
-				,(() => {return AudioManager.Play(Shared.V1.GameAudioData.NarratorVOITWKeys.NarrItwGetReady);})
+				(() => {return AudioManager.Play(string.Format(GameAudioData.NarratorVOITWKeys.NarrItwFindTheWordFormat, CurrentWord)); })
+				,(() => {return AudioManager.Play(string.Format(GameAudioData.NarratorVOITWKeys.NarrItwTimesAndYouWinFormat, 6));})
+				,(() => {return AudioManager.Play(GameAudioData.NarratorVOITWKeys.NarrItwGetReady);})
 				,(() =>
 				{
 					Carousel.ShowRotateButton(true);
 					Carousel.ToggleGuidepostLights(true);
-					return AudioManager.Play(Shared.V1.GameAudioData.NarratorVOITWKeys.NarrItwGo);
+					return AudioManager.Play(GameAudioData.NarratorVOITWKeys.NarrItwGo);
 				})
 				,(() =>
 				{
@@ -330,7 +330,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
 
 		private IPromise WA1()
 		{
-			return AudioManager.Play(Shared.V1.GameAudioData.NarratorVOWAFBKeys.NarrItwWafbUhOh);
+			return AudioManager.Play(GameAudioData.NarratorVOWAFBKeys.NarrItwWafbUhOh);
 		}
 
 		private IPromise WA2()
@@ -343,7 +343,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
 			Carousel.RobotScoreboard.Flip();
 
             WA1().Then(() => {
-				AudioManager.Play(Shared.V1.GameAudioData.NarratorVOWAFBKeys.NarrItwWafbTryAgainTapTheButtonWhenYouSeeTheWordFormat, CurrentWord)
+				AudioManager.Play(GameAudioData.NarratorVOWAFBKeys.NarrItwWafbTryAgainTapTheButtonWhenYouSeeTheWordFormat, CurrentWord)
                     .Then(() =>
                     {
                         //create guided gameplay here
@@ -409,7 +409,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
 					//have the first tile non-draggable while the VO plays.
 					Tiles[ForcedTileIndex].IsDraggableEnabled = false;
 
-					var _voDragTileToMakeTheWord = string.Format(Shared.V1.GameAudioData.NarratorVOBAWKeys.NarrBawDragHereFormat, CurrentWord);
+					var _voDragTileToMakeTheWord = string.Format(GameAudioData.NarratorVOBAWKeys.NarrBawDragHereFormat, CurrentWord);
 					return AudioManager.Play(_voDragTileToMakeTheWord).Then(() =>
 					{
 						InactivityService.SetState(InactivityState.NarrBawDragHereFormat, CurrentWord);
@@ -422,11 +422,11 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
 			// The voice over says tile or tiles by phoneme count.
 			if (RoundDataPayload.Phonemes[CurrentWord].Length > 1)
 			{
-				vo = string.Format(Shared.V1.GameAudioData.NarratorVOBAWKeys.NarrBawDragTheTilesToMakeTheWordFormat, CurrentWord);
+				vo = string.Format(GameAudioData.NarratorVOBAWKeys.NarrBawDragTheTilesToMakeTheWordFormat, CurrentWord);
 			}
 			else
 			{
-				vo = string.Format(Shared.V1.GameAudioData.NarratorVOBAWKeys.NarrBawDragTheTileToMakeTheWordFormat, CurrentWord);
+				vo = string.Format(GameAudioData.NarratorVOBAWKeys.NarrBawDragTheTileToMakeTheWordFormat, CurrentWord);
 			}
 
 			return AudioManager.Play(vo).Then(() =>
@@ -462,7 +462,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
 				return Promise.Resolved();
 			}
 
-			return AudioManager.Play(Shared.V1.GameAudioData.NarratorVOWAFBKeys.NarrItwWafbGreatLetsTryAnother).Then(ShowAndEnableRotateButton);
+			return AudioManager.Play(GameAudioData.NarratorVOWAFBKeys.NarrItwWafbGreatLetsTryAnother).Then(ShowAndEnableRotateButton);
 		}
         
 
@@ -515,15 +515,15 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
 
 			if (!_isExtendedPlay)
 			{
-                return AudioManager.Play(Shared.V1.GameAudioData.NarratorVOITWKeys.NarrItwNiceWork)
+                return AudioManager.Play(GameAudioData.NarratorVOITWKeys.NarrItwNiceWork)
 							.Then(() =>
 							{
                                 Carousel.RobotScoreboard.ResetCheckmarks();
-								return AudioManager.Play(Shared.V1.GameAudioData.NarratorVOITWKeys.NarrGeneralKeepGoing);
+								return AudioManager.Play(GameAudioData.NarratorVOITWKeys.NarrGeneralKeepGoing);
 							});
 			}
 
-        	return AudioManager.Play(Shared.V1.GameAudioData.NarratorVOBAWKeys.NarrBawYouDidIt);
+        	return AudioManager.Play(GameAudioData.NarratorVOBAWKeys.NarrBawYouDidIt);
         }
 
 		private void OnCelebrationComplete()
@@ -549,11 +549,11 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
 
 				if (_numOfExtendedPlayCAs == 6)
 				{
-					AudioManager.Play(Shared.V1.GameAudioData.SFXKeys.SfxExtendedPlayWin);
+					AudioManager.Play(GameAudioData.SFXKeys.SfxExtendedPlayWin);
 				}
 				else
 				{
-					AudioManager.Play(Shared.V1.GameAudioData.SFXKeys.SfxExtendedPlayLose);
+					AudioManager.Play(GameAudioData.SFXKeys.SfxExtendedPlayLose);
 				}
 
 				Carousel.OnCorrectAnswer -= OnExtendedPlayCorrectAnswer;

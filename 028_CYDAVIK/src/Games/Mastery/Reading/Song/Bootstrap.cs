@@ -13,7 +13,7 @@ namespace CYDAVIK.Games.Mastery.Reading.Song
         public override void SetupBindings(IContainer container)
         {
             base.SetupBindings(container);
-            container.Bind<VideoPlayer>(typeof(VideoPlayer)).AsSingleton();
+            container.Bind<VideoPlayer>().To(typeof(VideoPlayer)).AsSingleton();
         }
     }
 }
