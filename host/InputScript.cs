@@ -105,6 +105,8 @@ namespace Host
                     Application.RaiseDeepLink(rest);
                     DeepLinkManager.Instance.ActivateLink(rest);
                     return Frame();
+                case "debug":
+                    return DebugPanel(rest);
                 case "quit":
                     EngineLoop.ApplicationQuit();
                     return Frame();
@@ -113,21 +115,48 @@ namespace Host
             }
         }
 
-        // By object name or path, else a button showing the sprite of that name (e.g. a picture password "picturePass_5").
+        // The debug panel (SRDebugger): "debug" lists its options, "debug <option>" presses a button or reads a value,
+        // "debug <option> = <value>" sets a value; an option is "Category/Name" or a name no other option has.
+        private string DebugPanel(string rest)
+        {
+            if (SRDebug.Panel == null)
+            {
+                return "the debug panel is not set up";
+            }
+            try
+            {
+                string[] parts = rest.Split('=', 2);
+                IEnumerable<string> shown = rest.Length == 0
+                    ? SRDebug.Panel.ShowOptions()
+                    : new[] { SRDebug.Panel.UseOption(parts[0], parts.Length > 1 ? parts[1].Trim() : null) };
+                foreach (string line in shown)
+                {
+                    Console.WriteLine("[host] debug " + line);
+                }
+            }
+            catch (Exception exception)
+            {
+                return (exception.InnerException ?? exception).Message;
+            }
+            return Frame();
+        }
+
+        // By object name or path, else a button showing the sprite of that name (e.g. a picture password "picturePass_5") or that label.
         private static string Find(string name, out GameObject found)
         {
             found = UIInput.FindByName(name)
-                ?? Object.FindObjectsOfType<Image>().FirstOrDefault(i => i.gameObject.activeInHierarchy && i.sprite != null && i.sprite.name == name)?.gameObject;
+                ?? Object.FindObjectsOfType<Image>().FirstOrDefault(i => i.gameObject.activeInHierarchy && i.sprite != null && i.sprite.name == name)?.gameObject
+                ?? Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.activeInHierarchy && b.GetComponentsInChildren<TMP_Text>().Any(t => t.text == name))?.gameObject;
             return found == null ? "no active object " + name : null;
         }
 
-        // An active object of that name, a console line since the last command, or an active text showing it.
+        // An active object of that name (or button showing that sprite), a console line since the last command, or an active text showing it.
         private string WaitFor(string what)
         {
             Stopwatch clock = Stopwatch.StartNew();
             while (clock.Elapsed.TotalSeconds < WaitForSeconds)
             {
-                if (UIInput.FindByName(what) != null || _console.Contains(what, _mark) || OnScreen(what))
+                if (Find(what, out _) == null || _console.Contains(what, _mark) || OnScreen(what))
                 {
                     return null;
                 }

@@ -23,7 +23,7 @@ namespace Host
         private static int Main(string[] args)
         {
             string[] words = args.Where(a => !a.StartsWith("--")).ToArray();
-            if (words.Length < 2 || !_programs.TryGetValue(words[0], out Action<string, bool> start) || !File.Exists(words[1]))
+            if (words.Length < 2 || !_programs.ContainsKey(words[0]) || !File.Exists(words[1]))
             {
                 Console.Error.WriteLine(Usage);
                 return 2;
@@ -35,13 +35,22 @@ namespace Host
                 Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "cydavik-host");
                 Directory.CreateDirectory(Application.persistentDataPath);
             }
-            ConsoleRecorder console = new ConsoleRecorder(Console.Out);
+            return Run(words[0], File.ReadAllLines(words[1]), args.Contains("--keep-prefs"), args.Contains("--content-down"), out _);
+        }
+
+        /// <summary>
+        /// One run of a program from its start with an input script (the tests run the jobs this way too); 0 when every
+        /// script line did what it says. server is the stand-in the run talked to (what it saw stays readable).
+        /// </summary>
+        internal static int Run(string program, IEnumerable<string> script, bool keepPrefs, bool contentDown, out BackendServer server)
+        {
+            ConsoleRecorder console = Console.Out as ConsoleRecorder ?? new ConsoleRecorder(Console.Out);
             Console.SetOut(console);
-            using (BackendServer server = new BackendServer(Path.Combine(EngineLoop.AssetsRoot, "Server")))
+            using (server = new BackendServer(Path.Combine(EngineLoop.AssetsRoot, "Server")))
             {
                 Console.WriteLine("[host] server stand-in at " + server.Url);
                 // A new user each run unless asked to keep the device's saved values (e.g. the saved sign-in token).
-                if (!args.Contains("--keep-prefs"))
+                if (!keepPrefs)
                 {
                     PlayerPrefs.DeleteAll();
                     PlayerPrefs.Save();
@@ -52,14 +61,14 @@ namespace Host
                 EngineLoop.Tick(InputScript.FrameTime);
                 try
                 {
-                    start(server.Url, args.Contains("--content-down"));
+                    _programs[program](server.Url, contentDown);
                 }
                 catch (Exception exception)
                 {
                     Console.WriteLine("[host] the start failed: " + exception.Message);
                     return 1;
                 }
-                return new InputScript(console).Run(File.ReadAllLines(words[1]));
+                return new InputScript(console).Run(script);
             }
         }
     }

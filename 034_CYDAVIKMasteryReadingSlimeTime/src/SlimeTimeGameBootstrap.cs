@@ -8,6 +8,8 @@ using CYDAVIK.Mastery.Reading.Shared.V1.PathFinding;
 using CYDAVIK.Mastery.Reading.Shared.V1.Shadows;
 using CYDAVIK.Mastery.Reading.Shared.V1.Utilities;
 using CYDAVIK.Mastery.Reading.SlimeTime.Blurts;
+using BlurtFactory = CYDAVIK.Mastery.Reading.SlimeTime.Blurts.BlurtFactory;
+using IBlurtFactory = CYDAVIK.Mastery.Reading.SlimeTime.Blurts.IBlurtFactory;
 using CYDAVIK.Mastery.Reading.SlimeTime.GameData;
 using CYDAVIK.Mastery.Reading.SlimeTime.GameWorld;
 using CYDAVIK.Mastery.Reading.SlimeTime.HelpingHand;

@@ -126,7 +126,7 @@ namespace AppSpecific.Runtime.Debug.Activity.Validation
             {
                 // With autoPlay false the activity is loaded as an automated test and only its
                 // data is checked.
-                await _activityRemoteLoaderService.LoadAndStartActivity(cid, isAutomatedTest: !autoPlay);
+                await _activityRemoteLoaderService.LoadAndStartActivity(cid, skipToEnd: !autoPlay);
 
                 if (autoPlay)
                 {

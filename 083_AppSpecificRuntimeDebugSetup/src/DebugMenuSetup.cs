@@ -22,7 +22,7 @@ namespace AppSpecific.Runtime.Debug.Setup
 
         private void SetupOptions()
         {
-            
+            SRDebug.Instance.AddOptionContainer(_activityDebugOptions);
         }
     }
 }

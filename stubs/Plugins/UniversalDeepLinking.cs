@@ -20,6 +20,11 @@ namespace ImaginationOverflow.UniversalDeepLinking
     {
         public static DeepLinkManager Instance { get; } = new DeepLinkManager();
 
+        private DeepLinkManager()
+        {
+            UnityEngine.EngineLoop.Resetting += () => LinkActivated = null;
+        }
+
         public event Action<LinkActivation> LinkActivated;
 
         /// <summary>

@@ -38,6 +38,11 @@ namespace Server
 
         public List<JObject> LoggedEvents { get; } = new List<JObject>();
 
+        /// <summary>
+        /// Each request answered, as "POST /User/Login/ -> 200", with " sentry-trace" when the request carried that header.
+        /// </summary>
+        public List<string> Calls { get; } = new List<string>();
+
         public TextWriter Log { get; set; } = Console.Out;
 
         /// <summary>
@@ -267,7 +272,12 @@ namespace Server
                 body = Encoding.UTF8.GetBytes(exception.Message);
                 contentType = "text/plain";
             }
-            Log?.WriteLine("[server] " + method + " " + path + (sent.Length > 0 ? " " + Short(sent) : "") + " -> " + status + " " + Short(Encoding.UTF8.GetString(body)));
+            string call = method + " " + path + " -> " + status + (http.Request.Headers["sentry-trace"] != null ? " sentry-trace" : "");
+            lock (Calls)
+            {
+                Calls.Add(call);
+            }
+            Log?.WriteLine("[server] " + call + " " + Short(Encoding.UTF8.GetString(body)) + (sent.Length > 0 ? " <- " + Short(sent) : ""));
             try
             {
                 http.Response.StatusCode = status;

@@ -17,11 +17,19 @@ namespace Zenject
             {
                 SceneManager.sceneLoaded -= OnSceneLoaded;
                 SceneManager.sceneLoaded += OnSceneLoaded;
+                SceneManager.sceneBuilt -= OnSceneBuilt;
+                SceneManager.sceneBuilt += OnSceneBuilt;
                 return _instance ?? (_instance = new ProjectContext());
             }
         }
 
         internal DiContainer Container { get; } = new DiContainer();
+
+        // As Zenject's SceneContext wakes first: the scene's objects are injected before their Awake and OnEnable.
+        private static void OnSceneBuilt(Scene scene)
+        {
+            OnSceneLoaded(scene, LoadSceneMode.Single);
+        }
 
         private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {

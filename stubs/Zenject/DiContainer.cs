@@ -249,12 +249,22 @@ namespace Zenject
             }
             InjectGameObject(clone);
             clone.SetActive(wasActive);
-            return clone;
+            return Kept(clone);
         }
 
         public GameObject CreateEmptyGameObject(string name)
         {
-            return new GameObject(name);
+            return Kept(new GameObject(name));
+        }
+
+        // As under Zenject's project context: a root object the first (shell) container makes outlives Single scene loads.
+        private GameObject Kept(GameObject made)
+        {
+            if (made.transform.parent == null && this == SceneContext.FirstContainer())
+            {
+                Object.DontDestroyOnLoad(made);
+            }
+            return made;
         }
 
         // ---- Inject ----

@@ -139,6 +139,8 @@ namespace CYDAVIK.Tests
         [Fact]
         public void AnAnalyticsEventIsPostedToEventLogWithTheSessionAndTheUserOfTheSession()
         {
+            // As in the app, the dispatch's async work continues on the frame loop, not on the test runner's context.
+            EngineLoop.Tick();
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;

@@ -114,7 +114,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Blurts
         IPromise ReturnToStart();
         void KillJumpTween();
         bool JumpTweenActive { get; }
-        void SetTargets(BlurtDropTarget[] targets);
+        void SetTargets(params BlurtDropTarget[] targets);
         BlurtDropTarget[] Targets { get; set; }
         void HandleBlurtDrop(BlurtDropTarget foundTarget);
         IPromise FallToGround();
@@ -122,7 +122,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Blurts
         /// Returns a float, unlike the promise-based actions, and the flag picks between the onset
         /// and the full word.
         /// </summary>
-        float PlayWord(bool onset);
+        float PlayWord(bool onset = false, bool withLink = false, bool wa = false);
         void SetBlurtWord(string word);
         bool OnlyAllowTapping { get; set; }
         void SetBlurtHidden(bool toHide);

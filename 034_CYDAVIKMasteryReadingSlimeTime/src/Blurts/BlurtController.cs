@@ -301,7 +301,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Blurts
             }
         }
 
-        public void SetTargets(BlurtDropTarget[] targets)
+        public void SetTargets(params BlurtDropTarget[] targets)
         {
             Targets = targets;
         }
@@ -796,7 +796,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Blurts
         /// Returns the value that PlayBlurtWord gives back for the chosen clip. The format string
         /// is picked according to onset.
         /// </summary>
-        public float PlayWord(bool onset)
+        public float PlayWord(bool onset = false, bool withLink = false, bool wa = false)
         {
             var generalPayload = WorldController.SlimeTimeGameplayControllerBase.PlayBlurtWord(this, string.Format(onset ? View.WordOnsetFormat : View.WordFormat, SoundId), onset);
             return generalPayload;

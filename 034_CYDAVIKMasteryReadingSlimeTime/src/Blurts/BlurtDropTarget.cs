@@ -161,7 +161,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Blurts
         /// The answer change type and fireEvent are not used here. The slot is cleared before the
         /// blurt is unlinked, so HasBlurt is already false when the done button updates.
         /// </summary>
-        public void RemoveBlurt(AnswerChangeEvent.EventType answerChangeType, bool animateToStart = true, bool fireEvent = true)
+        public void RemoveBlurt(AnswerChangeEvent.EventType answerChangeType = AnswerChangeEvent.EventType.None, bool animateToStart = true, bool fireEvent = true)
         {
             if (_blurt != null)
             {

@@ -82,10 +82,10 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.GameWorld
 
         List<IBlurtController> ChainedBlurts { set; get; }
 
-        void SetCameraChimePan(bool toOn);
+        void SetCameraChimePan(bool start);
 
         void ResetBlurtsTappedOnceFlag();
-        void CameraSetSlimePan(bool toEnable);
+        void CameraSetSlimePan(bool start);
         void CameraToLaunch();
         void CameraLaunch();
 

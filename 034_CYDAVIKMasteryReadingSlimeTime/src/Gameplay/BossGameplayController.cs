@@ -1791,12 +1791,12 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
         /// </summary>
         private void MakeAllBlurtsLookAt(Transform toLookAt, float? waitDelay = null, float? killLookAfterSeconds = null, IBlurtController notThisblurt=null)
         {
-            GameCoroutineService.Run(MakeAllBlurtsLookAtCoroutine(toLookAt, waitDelay, killLookAfterSeconds, notThisblurt), tag: "ST_BlurtGroupLookAt");
+            GameCoroutineService.Run(MakeAllBlurtsLookAtCoroutine(toLookAt, waitDelay, killLookAfterSeconds, notThisblurt), "ST_BlurtGroupLookAt");
         }
 
         private void ResetBlurtsLookAt(float? waitDelay = null)
         {
-            GameCoroutineService.Run(ResetBlurtsLookAtCoroutine(waitDelay: waitDelay), tag: "ST_BlurtGroupLookAt");
+            GameCoroutineService.Run(ResetBlurtsLookAtCoroutine(waitDelay: waitDelay), "ST_BlurtGroupLookAt");
         }
 
          /// <summary>

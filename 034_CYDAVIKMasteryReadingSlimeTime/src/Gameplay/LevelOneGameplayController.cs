@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using CYDAVIK.Mastery.Reading.Analytics.GameplayActivity;
 using CYDAVIK.Mastery.Reading.Analytics.Interfaces;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
-using CYDAVIK.Mastery.Reading.SlimeTime.App.Services.Scores;
 using CYDAVIK.Mastery.Reading.SlimeTime.Blurts;
 using CYDAVIK.Mastery.Reading.SlimeTime.GameData;
 using CYDAVIK.Mastery.Reading.SlimeTime.Inactivity;
@@ -225,8 +223,8 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 		protected override IEnumerator<float> StartRoundIntro()
 		{
 			_lastAnchorWord = PlayerDataService.CurrentAnchorWord;
-			WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Anchor).AddBlurt(WorldController.GamePlayBlurts[BlurtGroupIndex * 5], isInput: false, isInit: true);
-			WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Shelf1).AddBlurt(WorldController.GamePlayBlurts[BlurtGroupIndex * 5 + _targetBlurtIndex], isInput: false, isInit: true);
+			WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Anchor).AddBlurt(WorldController.GamePlayBlurts[BlurtGroupIndex * 5], updateDoneButton: false, ignoreAnswerChanged: true);
+			WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Shelf1).AddBlurt(WorldController.GamePlayBlurts[BlurtGroupIndex * 5 + _targetBlurtIndex], updateDoneButton: false, ignoreAnswerChanged: true);
 			WorldController.GamePlayBlurts[BlurtGroupIndex * 5].SetBlurtWord(PlayerDataService.CurrentAnchorWord);
 			WorldController.GamePlayBlurts[BlurtGroupIndex * 5 + _targetBlurtIndex].SetBlurtWord(PlayerDataService.CurrentTargetWord);
 			// The analytics round number excludes tutorial rounds. After two tutorial rounds,
@@ -288,8 +286,8 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			// properties. They are assumed to mirror the backing fields.
 			IBlurtController blurtToDrag = WorldController.GamePlayBlurts[BlurtGroupIndex * 5 + TargetBlurtIndex];
 			IBlurtController anchorBlurt = WorldController.GamePlayBlurts[BlurtGroupIndex * 5];
-			WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Anchor).AddBlurt(anchorBlurt, isInput: false, isInit: true);
-			WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Shelf1).AddBlurt(blurtToDrag, isInput: false, isInit: true);
+			WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Anchor).AddBlurt(anchorBlurt, updateDoneButton: false, ignoreAnswerChanged: true);
+			WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Shelf1).AddBlurt(blurtToDrag, updateDoneButton: false, ignoreAnswerChanged: true);
 			anchorBlurt.SetBlurtWord(PlayerDataService.CurrentAnchorWord);
 			blurtToDrag.SetBlurtWord(PlayerDataService.CurrentTargetWord);
 			RoundStartEvent roundStartEvent = new RoundStartEvent("tutorial_round", Guid.NewGuid().ToString(), PlayerDataService.CurrentRoundIndex);
@@ -548,7 +546,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			}
 			// The hand is aimed at the target's parent, because the drop target's own transform is
 			// not the visual position of the flipper or seat.
-			WorldController.HelpingHand.TweenFromTo(blurt.CenterPosition, target.transform.parent.position);
+			WorldController.HelpingHand.TweenFromTo(blurt.CenterPosition, target.transform.parent.position, 2f);
 			yield return 0f;
 		}
 
@@ -682,7 +680,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				}
 				BlurtDropTarget targetToDragTo = WorldController.PinballMachine.GetDropTargetByTriggerNumber(TriggerIndex);
 				blurtToFollow.SetTargets(targetToDragTo);
-				WorldController.HelpingHand.TweenFromTo(blurtToFollow.CenterPosition, targetToDragTo.transform.parent.position);
+				WorldController.HelpingHand.TweenFromTo(blurtToFollow.CenterPosition, targetToDragTo.transform.parent.position, 2f);
 				blurtToFollow.SetToAcceptInput(true);
 				while (blurtToFollow.CurrentTarget != targetToDragTo)
 				{
@@ -761,7 +759,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				BlurtDropTarget dunkTarget = WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Dunk);
 				GameCoroutineService.Run(DelayedFlipperAttract(PinballMachine.LightAttracts.SlimeSeat, 1.75f), "ST_DelayedFlipperAttract");
 				blurtToFollow.SetTargets(dunkTarget);
-				WorldController.HelpingHand.TweenFromTo(blurtToFollow.CenterPosition, dunkTarget.transform.parent.position);
+				WorldController.HelpingHand.TweenFromTo(blurtToFollow.CenterPosition, dunkTarget.transform.parent.position, 2f);
 				blurtToFollow.SetToAcceptInput(true);
 				while (blurtToFollow.CurrentTarget != dunkTarget)
 				{
@@ -865,7 +863,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			// Reaching the maximum sunrays ends the level, so the round indices are not advanced.
 			if (WorldController.PinballMachine.SunRaysAtMax())
 			{
-				GameCoroutineService.Run(LevelOutroSequence(), "ST_Outro");
+				GameCoroutineService.Run(LevelOutroSequence(true), "ST_Outro");
 				yield break;
 			}
 			// The target index always moves to the next blurt of the block. The trigger index
@@ -978,7 +976,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 						yield return 0f;
 					}
 					blurtOnSlime.EnableSlimeBits(true);
-					PlaySound(base.Settings.SfxKeys.Slimedrop, useDelay: false);
+					PlaySound(base.Settings.SfxKeys.Slimedrop);
 					WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.DunkShelf_Up);
 					WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Pool_Shake);
 					WorldController.PinballMachine.PlayDunkSplashFX();
@@ -986,7 +984,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 					PlayDelayedSound(base.Settings.SfxKeys.Blurtmovement, 2.35f);
 					PlayDelayedSound(base.Settings.SfxKeys.Blurtmovement, 2.75f);
 					PlayDelayedSound(base.Settings.SfxKeys.Blurtshake, 3.15f);
-					GameCoroutineService.Run(BlurtMovementSFX(4f), "ST_BlurtMovementSFX");
+					GameCoroutineService.Run(BlurtMovementSFX(4f, 5, 1), "ST_BlurtMovementSFX");
 					while (!blurtOnSlime.IsCurrentTag(BlurtAnimationNames.SlimeExitingTag))
 					{
 						yield return 0f;
@@ -1074,13 +1072,13 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				}
 				WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Pool_Shake);
 				WorldController.PinballMachine.PlayDunkSplashFX();
-				PlaySound(base.Settings.SfxKeys.Slimedrop, useDelay: false);
+				PlaySound(base.Settings.SfxKeys.Slimedrop);
 				PlayDelayedSound(base.Settings.SfxKeys.Blurtreaction, 1f);
 				PlayDelayedSound(base.Settings.SfxKeys.Blurtmovement, 2.35f);
 				PlayDelayedSound(base.Settings.SfxKeys.Blurtmovement, 2.75f);
 				PlayDelayedSound(base.Settings.SfxKeys.Blurtshake, 3.15f);
 				blurtOnSlime2.EnableSlimeBits(true);
-				GameCoroutineService.Run(BlurtMovementSFX(4f), "ST_BlurtMovementSFX");
+				GameCoroutineService.Run(BlurtMovementSFX(4f, 5, 1), "ST_BlurtMovementSFX");
 				while (!blurtOnSlime2.IsCurrentTag(BlurtAnimationNames.SlimeExitingTag))
 				{
 					yield return 0f;

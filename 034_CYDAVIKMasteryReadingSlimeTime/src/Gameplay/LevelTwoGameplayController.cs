@@ -1,12 +1,8 @@
 using System.Collections.Generic;
-using CYDAVIK.Mastery.Reading.GameCore;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
-using CYDAVIK.Mastery.Reading.Sound;
-using CYDAVIK.Mastery.Reading.Sound.Interfaces;
 using CYDAVIK.Mastery.Reading.SlimeTime.Blurts;
 using CYDAVIK.Mastery.Reading.SlimeTime.GameData;
 using CYDAVIK.Mastery.Reading.SlimeTime.Inactivity;
-using CYDAVIK.Mastery.Reading.SlimeTime.Localization;
 using CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Promises.V1.Core;
@@ -461,7 +457,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
             // round.
             if (WorldController.PinballMachine.SunRaysAtMax())
             {
-                GameCoroutineService.Run(LevelOutroSequence(), "ST_Outro");
+                GameCoroutineService.Run(LevelOutroSequence(true), "ST_Outro");
             }
             else
             {

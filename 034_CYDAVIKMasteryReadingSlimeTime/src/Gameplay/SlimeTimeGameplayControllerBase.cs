@@ -17,7 +17,6 @@ using CYDAVIK.KrakenIoc.Core.V1;
 using UnityEngine;
 using UnityEngine.Rendering;
 using CYDAVIK.Mastery.Reading.SlimeTime.GameData;
-using PKeep;
 using DG.Tweening;
 using CYDAVIK.Mastery.Reading.Utilities;
 using System.Collections;
@@ -106,7 +105,10 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 
         protected abstract void MakeOtherBlurtsStopSpeaking(IBlurtController exceptThisBlurt);
 
-        protected abstract IEnumerator<float> WrongAnswerSequence();
+        protected virtual IEnumerator<float> WrongAnswerSequence()
+        {
+            return CommonWASequence();
+        }
 
         protected abstract IPromise WA0InactivitySequence();
 
@@ -218,7 +220,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
             }
             switch (args.DragType)
             {
-                case DraggableEventArgs.EventType.BeginDrag:
+                case DraggableEventArgs.EventType.Begin:
                     // analytics
 
                     var leverTouchEvent = new DragBeginInteractionEvent(new Vector2(args.DragPosition[0], args.DragPosition[1]), "knob", !LeverLocked);
@@ -228,7 +230,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 
                     break;
 
-                case DraggableEventArgs.EventType.EndDrag:
+                case DraggableEventArgs.EventType.End:
                     // The drag start point is rebuilt as the end position minus the drag delta.
                     // The duration is in milliseconds, measured from _dragStartTime, which
                     // BeginDrag sets.
@@ -402,7 +404,9 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
             {
                 case DraggableEventArgs.EventType.Tapped:
 
-                    if (Input.touchCount > 1)
+                    // Tapped is the pointer-up event, which also comes at the end of a drag; only
+                    // a release without a drag is a tap.
+                    if (Input.touchCount > 1 || args.PointerEventData.dragging)
                     {
                         return;
                     }
@@ -443,7 +447,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 
                     break;
 
-                case DraggableEventArgs.EventType.BeginDrag:
+                case DraggableEventArgs.EventType.Begin:
 
                     if (Input.touchCount > 1)
                     {
@@ -503,7 +507,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 
                     break;
 
-                case DraggableEventArgs.EventType.EndDrag:
+                case DraggableEventArgs.EventType.End:
 
                     if (!blurt.AcceptingInput)
                         return;
@@ -1293,7 +1297,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
                 );
         }
 
-        protected IEnumerator<float> DelayedFlipperAttract(LightAttracts attract, float timeToWait)
+        protected IEnumerator<float> DelayedFlipperAttract(LightAttracts attract, float timeToWait = 0f)
         {
             yield return GameCoroutineService.WaitForSeconds(timeToWait);
 
@@ -1301,7 +1305,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
             WorldController.PinballMachine.TurnAttractOn(attract);
         }
 
-        protected IPromise ShelfBlurtWigglePromise(float delay)
+        protected IPromise ShelfBlurtWigglePromise(float delay = 0f)
         {
             GameCoroutineService.Run(WiggleShelfBlurtsAfterDelay(delay), "ST_IP_AttractWiggle");
 

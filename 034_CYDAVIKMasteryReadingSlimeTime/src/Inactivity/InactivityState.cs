@@ -15,6 +15,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Inactivity
         WA2Idle,
         WA0Immediate,
         WA1Immediate,
-        WA2Immediate
+        WA2Immediate,
+        Maintain
     }
 }

@@ -2,7 +2,8 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Blurts;
 using CYDAVIK.Mastery.Reading.SlimeTime.GameWorld;
 using CYDAVIK.Mastery.Reading.SlimeTime.PlayerData;
 using CYDAVIK.Mastery.Reading.SlimeTime.Blurts;
-using CYDAVIK.Mastery.Reading.Ui;
+using CYDAVIK.Mastery.Reading.Ui.Clickables;
+using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
 using CYDAVIK.SpruceMVC.Interfaces;
 using CYDAVIK.Promises.V1.Interfaces;
@@ -36,7 +37,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
         /// puddleNumber picks which puddle Animator receives the trigger, so it must be a valid
         /// index into the scene's puddles.
         /// </summary>
-        void SetPuddleTrigger(PuddleAnimationNames name, int puddleNumber);
+        void SetPuddleTrigger(PuddleAnimationNames name, int puddleNumber = 1);
 
         void SetFloat(PinballMachineAnimationNames name, float value);
 
@@ -61,22 +62,22 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
 
         // GameWorld events that we want to forward to
         // the interface.
-        event Clickables.ClickableEventHandler DoneButtonClicked;
+        event ClickableEventHandler DoneButtonClicked;
         /// <summary>
         /// These events are raised again here so the interface can listen to the board without
         /// subscribing to each clickable in the world.
         /// </summary>
-        event Clickables.ClickableEventHandler LeverClicked;
-        event Draggables.DraggableEventHandler LeverDragged;
-        event Clickables.ClickableEventHandler SlimeAreaClicked;
-        event Clickables.ClickableEventHandler HomeAreaClicked;
+        event ClickableEventHandler LeverClicked;
+        event DraggableEventHandler LeverDragged;
+        event ClickableEventHandler SlimeAreaClicked;
+        event ClickableEventHandler HomeAreaClicked;
         /// <summary>
         /// Chime area 0 has a separate event per level because the same area is wired differently
         /// in level one and level two.
         /// </summary>
-        event Clickables.ClickableEventHandler ChimeArea0Level1Clicked;
-        event Clickables.ClickableEventHandler ChimeArea0Level2Clicked;
-        event Clickables.ClickableEventHandler ChimeArea1Clicked;
+        event ClickableEventHandler ChimeArea0Level1Clicked;
+        event ClickableEventHandler ChimeArea0Level2Clicked;
+        event ClickableEventHandler ChimeArea1Clicked;
         // clickable events and State information.
 
         bool IsCurrentTag(PinballMachineAnimationNames tag, string layerName);
@@ -122,7 +123,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
         /// Returns the first free shelf for the blurt. ignoreThisTarget lets a blurt that is
         /// already placed skip its own slot when it moves.
         /// </summary>
-        BlurtDropTarget FindEmptyShelf(IBlurtController blurt, bool ignoreAnswerChange, BlurtDropTarget ignoreThisTarget);
+        BlurtDropTarget FindEmptyShelf(IBlurtController blurt, bool ignoreAnswerChange = false, BlurtDropTarget ignoreThisTarget = null);
 
         BlurtDropTarget[] AllDropTargets { get; }
 
@@ -162,7 +163,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
         // so we need an external way to apply answer changed events.  This means from slot to slot, or slot to dunkTank.
         void AnswerChanged(AnswerChangeEvent.EventType eventType, string blurtText, bool fireEvent = true, int targetSlot = -1, bool toSlime = false);
 
-        void SetButtonEnabled(bool toEnable);
+        void SetButtonEnabled(bool on = true);
 
         bool DoneButtonEnabled { get; }
 
@@ -179,9 +180,9 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
 
         //if this is true, then we are only taking off the rotation on the recite.
         // passing in true also will turn on green on the target.
-        IEnumeratorFloat BlurtsOnTriggerReciteWords(bool onset = false);
-        IEnumeratorFloat BlurtOnDunkReciteWord(bool onset = false);
-        IEnumeratorFloat BlurtsOnShelfReciteWords(bool onset = false);
+        IEnumeratorFloat BlurtsOnTriggerReciteWords(bool onset = false, bool wa = false);
+        IEnumeratorFloat BlurtOnDunkReciteWord(bool onset = false, bool wa = false);
+        IEnumeratorFloat BlurtsOnShelfReciteWords(bool onset = false, bool wa = false);
 
 
         BlurtDropTarget GetDropTargetByTriggerNumber(int number);
@@ -189,7 +190,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
         /// Callers step the recitals as coroutines; each yielded float is a wait time before the
         /// next step.
         /// </summary>
-        IEnumeratorFloat ChainedBlurtsReciteWords(bool onset = false);
+        IEnumeratorFloat ChainedBlurtsReciteWords(bool onset = false, bool wa = false);
 
         BlurtDropTarget GetDropTargetByShelfNumber(int number);
 
@@ -220,7 +221,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
 
         void RunOutroLightShow();
 
-        void LightExtraBright(int index, bool on);
+        void LightExtraBright(int index, bool isOn);
 
         DoneButtonUpdateFunctionToCall DoneButtonActiveFunction { get; set; }
 
@@ -229,12 +230,12 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
         /// The promise resolves after the tapped blurt has played its word, so a sequence can be
         /// chained after it.
         /// </summary>
-        IPromise TapBlurtOnDropTarget(BlurtDropTarget dropTarget, bool onset);
+        IPromise TapBlurtOnDropTarget(BlurtDropTarget dropTarget, bool onset = false);
 
         IBlurtController FindNonRhymeBlurt();
 
         // override set the attract to your wishes...
-        IPromise TurnAttractOn(LightAttracts lightToTurnOn, float? startDelay, float? turnOffAfter, bool leaveOn, LightAttractTypes attractType = LightAttractTypes.Telephone);
+        IPromise TurnAttractOn(LightAttracts lightToTurnOn, float? startDelay = null, float? cycleDuration = null, bool useFail = false, LightAttractTypes lightAttractType = LightAttractTypes.Telephone);
 
         IPromise TurnAttractOff(LightAttracts lightToTurnOff);
 

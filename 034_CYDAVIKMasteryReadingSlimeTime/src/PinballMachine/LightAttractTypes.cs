@@ -6,6 +6,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
         /// Telephone is the default attract style used by the controller's TurnAttractOn.
         /// </summary>
         Telephone,
-        TurnOn
+        TurnOn,
+        Flash
     }
 }

@@ -544,7 +544,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
 			var attractLight = GetAttractObject(lightToTurnOn);
 
 
-			if (attractType == LightAttractTypes.Flash)
+			if (attractType == LightAttractTypes.Telephone || attractType == LightAttractTypes.Flash)
 			{
 				// Coroutines run under the "ST_LightAttract" tag are what TurnAllAttractsOff
 				// stops. The TurnOn flash uses another tag and is not stopped there.

@@ -1,6 +1,7 @@
 using CYDAVIK.GameSdk.V1.Interfaces;
 using CYDAVIK.GameSdk.V1.Scenes;
 using CYDAVIK.KrakenIoc.Core.V1;
+using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.SlimeTime.Scenes
 {
@@ -20,5 +21,17 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Scenes
     internal class GameScene : Scene<GameSceneData>
     {
         [Inject] private IEntityFactory _entityFactory;
+
+        /// <summary>
+        /// Builds the scene's entity named in the settings from the packet and attaches it.
+        /// </summary>
+        public override void Setup()
+        {
+            base.Setup();
+
+            _entityFactory.Create(this, ScenePayload.GetEntityType(SceneSettings.EntityTypeName))
+                .Then(AttachEntity)
+                .Catch(exception => Debug.LogError("Could not create scene entity " + SceneSettings.EntityTypeName + ": " + exception.Message));
+        }
     }
 }

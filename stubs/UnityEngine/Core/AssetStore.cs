@@ -84,6 +84,11 @@ namespace UnityEngine
 
         private static Object LoadScriptableObject(string file, Type type, string path)
         {
+            // A field typed by an abstract asset class (e.g. PlayableAsset) reads the asset's own class from its "type".
+            if (type.IsAbstract)
+            {
+                type = FindType((string)JObject.Parse(File.ReadAllText(file))["type"]) ?? type;
+            }
             ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
             instance.name = Path.GetFileName(path);
             JsonConvert.PopulateObject(File.ReadAllText(file), instance, FieldSerializer.Settings);
@@ -243,6 +248,10 @@ namespace UnityEngine
             if (value.Type == JTokenType.String && ((string)value).StartsWith("@"))
             {
                 return Reference(((string)value).Substring(1), type, root);
+            }
+            if (value.Type == JTokenType.String && typeof(Object).IsAssignableFrom(type))
+            {
+                return Load((string)value, type); // an asset path, as in the ScriptableObject files
             }
             Type element = FieldSerializer.ElementType(type);
             if (value is JArray array && element != null && array.Any(v => v.Type == JTokenType.String && ((string)v).StartsWith("@")))

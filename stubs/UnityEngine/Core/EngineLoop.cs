@@ -25,6 +25,9 @@ namespace UnityEngine
 
         internal static bool QuitRequested { get; set; }
 
+        // Raised when a test resets the engine: stand-ins holding the app's subscribers drop them, as a new process would.
+        internal static event Action Resetting;
+
         internal static string AssetsRoot
         {
             get { return _assetsRoot ??= FindAssetsRoot(); }
@@ -240,6 +243,7 @@ namespace UnityEngine
         // Tests: destroys every object and brings time, queues and scenes back to the start.
         internal static void Reset()
         {
+            Resetting?.Invoke();
             foreach (GameObject go in GameObject.All.Where(g => g._transform._parent == null).ToList())
             {
                 Object.DestroyImmediate(go);

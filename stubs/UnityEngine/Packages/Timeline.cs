@@ -54,9 +54,31 @@ namespace UnityEngine.Timeline
         }
     }
 
-    public class TimelineAsset : PlayableAsset
+    public class TimelineAsset : PlayableAsset, ISerializationCallbackReceiver
     {
         private readonly List<TrackAsset> _tracks = new List<TrackAsset>();
+
+        // In the asset JSON `{"signals": {"SignalName": seconds}}`: signal emitters on one unbound signal track.
+        [Newtonsoft.Json.JsonProperty("signals")]
+        private Dictionary<string, double> _signals;
+
+        public void OnBeforeSerialize()
+        {
+        }
+
+        public void OnAfterDeserialize()
+        {
+            if (_signals != null && _signals.Count > 0)
+            {
+                SignalTrack track = CreateTrack<SignalTrack>("Signals");
+                foreach (KeyValuePair<string, double> signal in _signals)
+                {
+                    SignalAsset asset = ScriptableObject.CreateInstance<SignalAsset>();
+                    asset.name = signal.Key;
+                    track.CreateMarker<SignalEmitter>(signal.Value).asset = asset;
+                }
+            }
+        }
 
         // Length of a timeline without clips or markers (a placeholder); the asset store sets it from `{"length": n}`.
         [Newtonsoft.Json.JsonProperty("length")]
@@ -240,11 +262,31 @@ namespace UnityEngine.Timeline
         public SignalAsset asset { get; set; }
     }
 
-    // Unity's receiver maps signals to reactions set in the editor; the project reacts in its own receivers.
+    // Unity's receiver maps signals to reactions set in the editor (a method called on an object, with at most one argument);
+    // here the reactions are parallel lists: signal name, target object, method name, argument ("" for none).
     public class SignalReceiver : MonoBehaviour, INotificationReceiver
     {
+        [SerializeField] private string[] _signals = new string[0];
+        [SerializeField] private Object[] _targets = new Object[0];
+        [SerializeField] private string[] _methods = new string[0];
+        [SerializeField] private string[] _arguments = new string[0];
+
         public void OnNotify(Playable origin, INotification notification, object context)
         {
+            for (int i = 0; i < _signals.Length; i++)
+            {
+                if (notification is SignalEmitter emitter && emitter.asset != null && emitter.asset.name == _signals[i] && _targets[i] != null)
+                {
+                    // A GameObject target is the object itself or the first of its components that has the method.
+                    string argument = i < _arguments.Length ? _arguments[i] : "";
+                    int count = string.IsNullOrEmpty(argument) ? 0 : 1;
+                    (Object target, MethodInfo method) = new[] { _targets[i] }.Concat(_targets[i] is GameObject g ? g.GetComponents<Component>() : new Component[0])
+                        .Select(t => (t, t.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == _methods[i] && m.GetParameters().Length == count)))
+                        .First(c => c.Item2 != null);
+                    method.Invoke(target, count == 0 ? null
+                        : new[] { Convert.ChangeType(argument, method.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) });
+                }
+            }
         }
     }
 

@@ -14,6 +14,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay.Actions
         sort_alliteration,
         boss_sort_rhyming,
         boss_sort_alliteration,
-        bonus_card
+        bonus_card,
+        send_to_box
     }
 }

@@ -9,6 +9,7 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Coroutines;
 using CYDAVIK.Mastery.Reading.Shared.V1.Blurts;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Interfaces;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events.Interactions;
+using CYDAVIK.Mastery.Reading.TrackTracer.GameWorld;
 
 namespace CYDAVIK.Mastery.Reading.TrackTracer
 {

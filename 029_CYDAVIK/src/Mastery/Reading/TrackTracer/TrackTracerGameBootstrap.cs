@@ -7,7 +7,7 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Utilities;
 using CYDAVIK.Mastery.Reading.TrackTracer.GameData;
 using CYDAVIK.Mastery.Reading.TrackTracer.GameWorld;
 using CYDAVIK.Mastery.Reading.TrackTracer.HelpingHand;
-using CYDAVIK.Mastery.Reading.TrackTracer.Touches;
+using CYDAVIK.Mastery.Reading.SoundBlaster.Touches;
 
 namespace CYDAVIK.Mastery.Reading.TrackTracer
 {

@@ -10,7 +10,7 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Shadows;
 using CYDAVIK.Mastery.Reading.Shared.V1.WaitPromises;
 using CYDAVIK.Mastery.Reading.TrackTracer.Gameplay;
 using CYDAVIK.Mastery.Reading.TrackTracer.GameWorld.Data;
-using CYDAVIK.Mastery.Reading.TrackTracer.Touches;
+using CYDAVIK.Mastery.Reading.SoundBlaster.Touches;
 using CYDAVIK.Mastery.Reading.Ui.Clickables;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Promises.V1.Core;

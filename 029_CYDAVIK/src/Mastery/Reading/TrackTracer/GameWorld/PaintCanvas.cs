@@ -27,7 +27,8 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
         {
             TraceSolid = 0,
             TraceTexture = 1,
-            PaintAnimal = 2
+            PaintAnimal = 2,
+            TraceAll = TraceSolid
         }
 
         public MeshRenderer Fader;
@@ -644,7 +645,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
                     !_blurtMover.AutofillingStroke,
                     _blurtMover.InvalidAttempts > 0
                         ? SubmitEvent.EventType.inputMultipleAttempts
-                        : SubmitEvent.EventType.inputOneAttempt);
+                        : SubmitEvent.EventType.inputOneAttempt, null, null);
 
                 submitEvent.AddField("attempts", _blurtMover.InvalidAttempts);
                 _learningAnalyticsService.AddAnalyticsEvent(submitEvent);

@@ -218,7 +218,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
                 _inactivityService.RestartTimer();
                 // The wait lets the one-second cross-fade finish before the letter name plays.
                 yield return _coroutineService.WaitForSeconds(1f);
-                yield return _coroutineService.Run(_paintCanvas.PlayLetterName()).WaitUntilDone();
+                yield return _coroutineService.WaitUntilDone(_coroutineService.Run(_paintCanvas.PlayLetterName()));
 
                 if (_lowercaseAnimator != null)
                 {
@@ -252,7 +252,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
             _solidWhiteLetter.SetActive(true);
         }
 
-        public void GoToNextStroke(bool transitionStroke)
+        public void GoToNextStroke(bool transitionStroke = false)
         {
             if (!transitionStroke)
                 LockNumeral(_currentLockMaterial);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CYDAVIK.GameSdk.V1.Bootstrapping;
 using CYDAVIK.GameSdk.V1.Entities;
 using CYDAVIK.GameSdk.V1.Events;
 using CYDAVIK.GameSdk.V1.Interfaces;
@@ -10,46 +9,27 @@ using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using CYDAVIK.LogServices.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.Activities;
-using CYDAVIK.Mastery.Reading.Activities.GameData;
 using CYDAVIK.Mastery.Reading.Activities.Payloads;
 using CYDAVIK.Mastery.Reading.Analytics.Interfaces;
 using CYDAVIK.Mastery.Reading.BackButton;
-using CYDAVIK.Mastery.Reading.Game.AcquireLetter.GameData;
-using CYDAVIK.Mastery.Reading.Game.AcquireLetter.GameData.Models;
-using CYDAVIK.Mastery.Reading.Game.AcquireSound.GameData;
-using CYDAVIK.Mastery.Reading.Game.DecodeWord.GameData.Models;
-using CYDAVIK.Mastery.Reading.Game.WriteAction.GameData;
-using CYDAVIK.Mastery.Reading.Game.WriteAction.GameData.Data;
 using CYDAVIK.Mastery.Reading.HelpingHand;
 using CYDAVIK.Mastery.Reading.HelpingHand.Interfaces;
-using CYDAVIK.Mastery.Reading.Input;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Interfaces;
-using CYDAVIK.Mastery.Reading.Letter.Spelling.AudioServices;
 using CYDAVIK.Mastery.Reading.LoadingScreen;
-using CYDAVIK.Mastery.Reading.Placeholders;
-using CYDAVIK.Mastery.Reading.Placeholders.Payloads;
 using CYDAVIK.Mastery.Reading.Shared.V1.ActivityServices;
 using CYDAVIK.Mastery.Reading.Shared.V1.ActivityServices.Interfaces;
 using CYDAVIK.Mastery.Reading.Shared.V1.Audio;
-using CYDAVIK.Mastery.Reading.Shared.V1.Audio.Services;
 using CYDAVIK.Mastery.Reading.Shared.V1.ContentLoading;
 using CYDAVIK.Mastery.Reading.Shared.V1.Coroutines;
 using CYDAVIK.Mastery.Reading.Shared.V1.GameSession;
 using CYDAVIK.Mastery.Reading.Shared.V1.Inactivity;
-using CYDAVIK.Mastery.Reading.Shared.V1.Services.Interfaces;
 using CYDAVIK.Mastery.Reading.Shared.V1.WaitPromises;
-using CYDAVIK.Mastery.Reading.Sounds;
-using CYDAVIK.Mastery.Reading.Spine;
-using CYDAVIK.Mastery.Reading.StarRewards;
 using CYDAVIK.Mastery.Reading.TrackTracer.GameData;
 using CYDAVIK.Mastery.Reading.TrackTracer.GameWorld;
 using CYDAVIK.Mastery.Reading.TrackTracer.GameWorld.Data;
 using CYDAVIK.Mastery.Reading.TrackTracer.PlayerData;
 using CYDAVIK.Mastery.Reading.Ui.Clickables;
-using CYDAVIK.Mastery.Reading.Unity.Extensions;
-using CYDAVIK.Mastery.Reading.Unity.Interfaces;
-using CYDAVIK.Mastery.Reading.Unity.Services.Interfaces;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
@@ -139,6 +119,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.Gameplay
                 SetupWorldData, //SetupWorldData MUST be first
                 SetupWorldController, //SetupWorldData MUST be before this
                 SetupSounds,
+                StartGameSession,
                 SetupLevelData,
                 SetupPhonemeBlendValues,
                 SetupBlurtAnimationValues,
@@ -171,7 +152,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.Gameplay
                     // disposes the controller.
                     BackButton.YesButtonSelected += () =>
                     {
-                        LearningAnalyticsService.LogEndActivity(GameEndType.Exit);
+                        LearningAnalyticsService.LogEndActivity(GameEndType.Exit, null);
                         GameEnd(new GameEndedEventArgs(GameEndType.Exit));
                     };
                 });
@@ -381,6 +362,16 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.Gameplay
                 return Promise.Resolved();
 
             return soundBankPromises.All();
+        }
+
+        /// <summary>
+        /// Starts the activity with the server (the session the end payload closes); the level
+        /// itself is read from the content set in the next step.
+        /// </summary>
+        private IPromise StartGameSession()
+        {
+            return _gameSessionService.StartGame<LevelDataPayload>()
+                .Then(() => LearningAnalyticsService.LogStartActivity());
         }
 
         private IPromise SetupLevelData()
@@ -663,7 +654,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.Gameplay
 
             // The session is ended before Dispose, so the end payload is sent while this
             // controller's state is still intact.
-            _gameSessionService.EndGame(quitArgs, payload);
+            _gameSessionService.EndGame(quitArgs, payload, null);
             Dispose();
             Debug.Log("Game is ending here");
         }

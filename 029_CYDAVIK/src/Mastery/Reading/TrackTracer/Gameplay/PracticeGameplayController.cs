@@ -1,7 +1,3 @@
-using CYDAVIK.Mastery.Reading.Game.WriteAction.GameWorld;
-using CYDAVIK.Mastery.Reading.GameActivities.AcquireSound.Data;
-using CYDAVIK.Mastery.Reading.GameData;
-using CYDAVIK.Mastery.Reading.StarRewards;
 using CYDAVIK.Mastery.Reading.TrackTracer.GameData;
 using CYDAVIK.Mastery.Reading.TrackTracer.GameWorld;
 using CYDAVIK.Promises.V1.Core;

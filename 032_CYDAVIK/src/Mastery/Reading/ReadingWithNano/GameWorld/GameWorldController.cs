@@ -10,6 +10,7 @@ using CYDAVIK.Mastery.Reading.Activities.Payloads;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.GameWorld.Data;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.Touches;
+using CYDAVIK.Mastery.Reading.SentenceShow.GameWorld;
 using CYDAVIK.Mastery.Reading.HelpingHand.Interfaces;
 using CYDAVIK.Mastery.Reading.Shared.V1.Audio;
 using CYDAVIK.Mastery.Reading.Shared.V1.Blurts;
@@ -83,7 +84,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.GameWorld
 
         public IHelpingHandService HelpingHand { get; set; }
 
-        public DragAndDrop SliderController { get; set; }
+        public Gameplay.DragAndDrop SliderController { get; set; }
 
         public PlayButton PlayButton { get; set; }
 
@@ -176,7 +177,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.GameWorld
 
         private IPromise SetupReferences()
         {
-            SliderController = _transform.GetChildGameObject("HubRoom/Intro/Intro_Projector/Proj_Base_grp/Proj_Ctrl_Base/Proj_Ctrl_Base_ROT/Proj_Ctrl_Slider/GlobalSlider_Prefab/Slider_grp", true).GetComponentInChildren<DragAndDrop>();
+            SliderController = _transform.GetChildGameObject("HubRoom/Intro/Intro_Projector/Proj_Base_grp/Proj_Ctrl_Base/Proj_Ctrl_Base_ROT/Proj_Ctrl_Slider/GlobalSlider_Prefab/Slider_grp", true).GetComponentInChildren<Gameplay.DragAndDrop>();
             
             ProjectorController = _transform.GetChildGameObject("Camera_RT", true).GetComponentInChildren<ProjectorController>();
 

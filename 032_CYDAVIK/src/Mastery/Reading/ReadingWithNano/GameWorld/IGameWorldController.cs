@@ -32,7 +32,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.GameWorld
 
     IHelpingHandService HelpingHand { get; set; }
     ProjectorController ProjectorController { get; set; }
-    DragAndDrop SliderController { get; set; }
+    Gameplay.DragAndDrop SliderController { get; set; }
     PlayButton PlayButton { get; }
     NextButton NextButton { get; }
     YesButton YesButton { get; }

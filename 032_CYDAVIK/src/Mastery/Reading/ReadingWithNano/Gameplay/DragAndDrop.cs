@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CYDAVIK.Mastery.Reading.Shared.V1.Analytics.Interfaces;
 using CYDAVIK.CoroutineServices.V1;
 using UnityEngine;
 using UnityEngine.EventSystems;

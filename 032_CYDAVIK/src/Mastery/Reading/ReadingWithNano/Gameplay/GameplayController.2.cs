@@ -2,23 +2,17 @@ using System.Collections.Generic;
 using System.Linq;
 using CYDAVIK.GameSdk.V1.Events;
 using CYDAVIK.GameSdk.V1.Interfaces;
-using CYDAVIK.GameSdk.V1.Settings;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.Activities;
 using CYDAVIK.Mastery.Reading.BackButton;
-using CYDAVIK.Mastery.Reading.Gameplay;
 using CYDAVIK.Mastery.Reading.HelpingHand.Interfaces;
-using CYDAVIK.Mastery.Reading.LearningAnalytics.Data;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Interfaces;
 using CYDAVIK.Mastery.Reading.LoadingScreen;
-using CYDAVIK.Mastery.Reading.ReadingWithNano.Enums;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.GameData;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.GameWorld;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.GameWorld.Data;
-using CYDAVIK.Mastery.Reading.ReadingWithNano.GameWorld.Interfaces;
-using CYDAVIK.Mastery.Reading.ReadingWithNano.Interfaces;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.PlayerData;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.ScriptableDictionaries;
 using CYDAVIK.Mastery.Reading.Shared.V1.ActivityServices;
@@ -31,18 +25,14 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Shadows;
 using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
 using CYDAVIK.Mastery.Reading.Shared.V1.WaitPromises;
 using CYDAVIK.JsonServices.V1.Interfaces;
-using CYDAVIK.Mastery.Reading.Gameplay;
-using CYDAVIK.Mastery.Reading.GameSdk.V1;
 using CYDAVIK.Mastery.Reading.Utilities;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Promise = CYDAVIK.Promises.V1.Core.Promise;
 using CYDAVIK.GameSdk.V1.Entities;
-using CYDAVIK.GameSdk.V1.Settings;
 using CYDAVIK.Promises.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay;
-using UnityEngine.Diagnostics;
 
 namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
 {
@@ -406,8 +396,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
 
             Debug.Log("End Activity Request: " + _jsonService.Serialize(endActivityPayload));
             
-            LearningAnalyticsService.LogEndActivity(quitArgs.EndType);
-            _gameSessionService.EndGame(quitArgs, endActivityPayload);
+            LearningAnalyticsService.LogEndActivity(quitArgs.EndType, null);
+            _gameSessionService.EndGame(quitArgs, endActivityPayload, null);
             
             Dispose();
             

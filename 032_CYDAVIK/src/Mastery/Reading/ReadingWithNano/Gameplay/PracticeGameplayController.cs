@@ -71,6 +71,58 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         {
             return Promise.Resolved();
         }
+
+        /// <summary>
+        /// Joins the projector, slider and buttons to this controller: the story's audio keys per
+        /// page (NewStoryFormat when given, else the fixed slots), echo or choral mode, the first
+        /// picture, and the handlers for every tap and slider event.
+        /// </summary>
+        protected override IPromise SetupStory()
+        {
+            _sliderController = WorldController.SliderController;
+            _projectorController = WorldController.ProjectorController;
+
+            _echoMode = string.Equals(Settings.ModeSettings.Mode, "Echo", StringComparison.OrdinalIgnoreCase);
+            _projectorController.EchoMode = _echoMode;
+
+            var keys = Settings.StoryVoKeys;
+            var pageKeys = keys.NewStoryFormat != null && keys.NewStoryFormat.Length > 0
+                ? keys.NewStoryFormat
+                : new[]
+                {
+                    keys.StorySentence0, keys.StorySentence1, keys.StorySentence2, keys.StorySentence3,
+                    keys.StorySentence4, keys.StorySentence5, keys.StorySentence6, keys.StorySentence7,
+                    keys.StorySentence8, keys.StorySentence9, keys.StorySentence10, keys.StorySentence11,
+                    keys.StorySentence12, keys.StorySentence13
+                };
+            _storyAudioStrings = new Dictionary<int, string>();
+            for (int i = 0; i < pageKeys.Length; i++)
+            {
+                _storyAudioStrings[i] = pageKeys[i];
+            }
+
+            _projectorController.SetServices(GameAudioService, _coroutineService, _injector);
+            _projectorController.SetUpStoryMaterials(Settings.ModeSettings.Story);
+            SetupServicesForTappableWords();
+            SetupSliderActivityService();
+
+            // Reading alone (echo) can be too fast; reading along with Nano follows its voice.
+            _sliderController.TryAgainEnabled = _echoMode;
+            _sliderController.SliderStart = SliderStartEvent;
+            _sliderController.SliderStop = SliderEndEvent;
+            _sliderController.SliderMoving = () => InactivityService.RestartTimer();
+            _sliderController.SliderAtEnd = OnSliderAtEnd;
+            _sliderController.TryAgainSequence = OnTryAgain;
+            _sliderController.PlayChoralSentence = OnChoralSentencePlayed;
+
+            WorldController.PlayButton.Pressed += OnEarButtonPressed;
+            WorldController.PictureButton.Pressed += OnPictureButtonPressed;
+            WorldController.NextButton.Pressed += OnNextButtonPressed;
+            WorldController.YesButton.Pressed += OnYesButtonPressed;
+            WorldController.NoButton.Pressed += OnNoButtonPressed;
+
+            return Promise.Resolved();
+        }
         
         /// <summary>
         /// Opening sequence: intro, projector on, first sentence shown, then narrator lines with

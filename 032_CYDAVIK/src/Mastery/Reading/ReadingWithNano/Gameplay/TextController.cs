@@ -141,7 +141,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
             TurnVOHighlightOn();
 
             var wordVO = _gameAudioService.Play(soundId);
-            while (wordVO.State != Promises.V1.Core.PromiseState.Rejected)
+            while (wordVO.State == Promises.V1.Core.PromiseState.Pending)
             {
                 yield return 0.0f;
             }

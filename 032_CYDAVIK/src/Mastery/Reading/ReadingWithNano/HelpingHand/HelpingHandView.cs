@@ -4,7 +4,6 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Coroutines;
 using CYDAVIK.Mastery.Reading.Utilities;
 using DG.Tweening;
 using UnityEngine;
-using CYDAVIK.Mastery.Reading.Utilities.Services;
 using CYDAVIK.SpruceMVC.Core;
 using CYDAVIK.SpruceMVC.Unity.Core.Injection;
 

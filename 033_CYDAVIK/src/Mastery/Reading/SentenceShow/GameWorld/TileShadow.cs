@@ -70,7 +70,7 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.GameWorld
             GameObject shadowOwner = ShadowOwnerTransform.gameObject;
 
             // UseRoundShadow picks which of the factory's two prefabs is used.
-            IShadow shadow = _shadowFactory.Create(shadowOwner, shadowModel, UseRoundShadow);
+            IShadowController shadow = _shadowFactory.Create(shadowOwner, shadowModel, UseRoundShadow);
             
             shadow.IsEnabled = true;
         }

@@ -31,7 +31,6 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
 using CYDAVIK.Mastery.Reading.Shared.V1.Utilities;
 using CYDAVIK.Mastery.Reading.Shared.V1.WaitPromises;
 using CYDAVIK.Mastery.Reading.Utilities;
-using CYDAVIK.Mastery.Reading.Utilities.PayloadUtility;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
 using DG.Tweening;
@@ -131,10 +130,6 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.Gameplay
         {
             base.Setup(entityComponentSettings);
 
-            // A non-empty module from player data wins over the settings module; the result
-            // prefixes the sprite and voice-over asset names, e.g. module "M1" loads "M1_Sprites"
-            // and "M1_Narrator_VO".
-            _moduleName = string.IsNullOrEmpty(PlayerDataService.Module) ? Settings.Module : PlayerDataService.Module;
             // The returned promise is discarded, so a failing setup step is not surfaced to the
             // caller of Setup.
             SetupAsync();
@@ -150,6 +145,7 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.Gameplay
             // needs TileSetupInfo), so reordering can cause null references.
             return PromiseUtilities.Sequence(new List<Func<IPromise>>
             {
+                StartGameSession,
                 SavePreviousLightingSettings,
                 ApplyBaseLightSettings,
                 SetNewAmbientLightColor,
@@ -168,6 +164,24 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.Gameplay
                 PlayLevelIntroSequence,
                 TryStartNextRound
             });
+        }
+
+        /// <summary>
+        /// Starts the activity with the server; its start payload is the level, which the module
+        /// name and the later steps read.
+        /// </summary>
+        private IPromise StartGameSession()
+        {
+            return _gameSessionService.StartGame<LevelDataPayload>()
+                .Chain(response => _gameDataService.SetLevelData(response.GameData))
+                .Then(() =>
+                {
+                    LearningAnalyticsService.LogStartActivity();
+                    // A non-empty module from player data wins over the settings module; the
+                    // result prefixes the sprite and voice-over asset names, e.g. module "M1"
+                    // loads "M1_Sprites" and "M1_Narrator_VO".
+                    _moduleName = string.IsNullOrEmpty(PlayerDataService.Module) ? Settings.Module : PlayerDataService.Module;
+                });
         }
 
         private IPromise SetupLookAtFactory()

@@ -3,7 +3,6 @@ using UnityEngine;
 using CYDAVIK.SpruceMVC.Core;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.Promises.V1.Interfaces;
-using CYDAVIK.Mastery.Reading.Shared.V1.Movement;
 
 
 namespace CYDAVIK.Mastery.Reading.SentenceShow.HelpingHand

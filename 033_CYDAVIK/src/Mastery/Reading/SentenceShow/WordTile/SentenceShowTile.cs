@@ -178,7 +178,6 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.WordTile
                 case DraggableEventArgs.EventType.OnPress: OnDown(args); break;
                 case DraggableEventArgs.EventType.DragBegin: OnBeginDrag(args); break;
                 case DraggableEventArgs.EventType.Dragging: OnDragging(args); break;
-                case DraggableEventArgs.EventType.DragEnd:
                 case DraggableEventArgs.EventType.Drop: OnEndDrag(args); break;
             }
         }

@@ -1,4 +1,5 @@
-using Promises = CYDAVIK.Promises.V1;
+using CYDAVIK.Promises.V1.Core;
+using CYDAVIK.Promises.V1.Interfaces;
 
 using UnityEngine;
 using CYDAVIK.Mastery.Reading.SentenceShow.Gameplay;
@@ -188,7 +189,7 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.WordTile
             transform.localPosition = new Vector3(_practiceGameplayController.SpawnLocations.StageLeftPosition.position.x + offsetValue, localPos.y, localPos.z);
         }
 
-        public Promises.Interfaces.IPromise RemoveTile(bool animateToStart = true, bool autoRemove = false)
+        public IPromise RemoveTile(bool animateToStart = true, bool autoRemove = false)
 		{
 			if (_tile != null)
 			{
@@ -209,12 +210,12 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.WordTile
 				if (!animateToStart)
 				{
 					// Skips the animation, but the slot and the tile's target are still cleared.
-					return Promises.Core.Promise.Resolved();
+					return Promise.Resolved();
 				}
 				
 				return oldTile.ReturnToStart(removeCollider: true);
 			}
-			return Promises.Core.Promise.Resolved();
+			return Promise.Resolved();
 		}
 
 		/// <summary>

@@ -6,7 +6,6 @@ using CYDAVIK.SpruceMVC.Core;
 using CYDAVIK.SpruceMVC.Unity.Core.Injection;
 using CYDAVIK.Mastery.Reading.Utilities;
 using DG.Tweening;
-using CYDAVIK.Mastery.Reading.Shared.V1.Movement;
 using CYDAVIK.CoroutineServices.V1.Interfaces;
 
 namespace CYDAVIK.Mastery.Reading.SentenceShow.WordTile

@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
-using CYDAVIK.Mastery.Reading.Shared.V1.Application.Events;
 using CYDAVIK.Mastery.Reading.Ui.Clickables;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Mastery.Reading.WordBird.GameWorld;
-using CYDAVIK.Mastery.Reading.WordBird.Main;
 using CYDAVIK.Mastery.Reading.WordBird.WordTile;
-using CYDAVIK.Mastery.Reading.WordBird.WordTile.Events;
 using CYDAVIK.SpruceMVC.Interfaces;
 using UnityEngine;
 

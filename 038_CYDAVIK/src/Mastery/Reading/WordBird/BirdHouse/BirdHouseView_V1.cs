@@ -106,7 +106,9 @@ namespace CYDAVIK.Mastery.Reading.WordBird.BirdHouse
 		SliderFinishTrigger,
 		PendulumRightTag,
 		PendulumLeftTag,
-		PendulumIdleTag
+		PendulumIdleTag,
+		PendulumSwingLeftTag = PendulumLeftTag,
+		PendulumSwingRightTag = PendulumRightTag
 	}
 	public enum SliderAnimationNames
 	{

@@ -1,5 +1,6 @@
 using CYDAVIK.Mastery.Reading.Ui.Clickables;
 using CYDAVIK.SpruceMVC.Interfaces;
+using CYDAVIK.SpruceMVC.Unity.Core.Injection;
 using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.WordBird.Chickadee
@@ -43,5 +44,33 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Chickadee
 		ClosedIdleBreakInt,
 		AudioCueAnimatorTag,
 		NuhUhTrigger
+	}
+
+	/// <summary>
+	/// The chickadee prefab: its root and the Animator below it, addressed by the names in the view data.
+	/// </summary>
+	internal class ChickadeeView : CYDAVIK.SpruceMVC.Core.View<IChickadeeModel>, IChickadeeView
+	{
+		[InjectReference] private Transform _transform;
+		private Animator _animator;
+
+		public GameObject GameObject => _transform.gameObject;
+		public Transform MyTransform => _transform;
+
+		public override void OnReady()
+		{
+			base.OnReady();
+			_animator = _transform.GetComponentInChildren<Animator>();
+		}
+
+		public void SetTrigger(ChickadeeAnimationNames name) => _animator.SetTrigger(GetChickeeAnimString(name));
+		public void SetBool(ChickadeeAnimationNames name, bool isOn) => _animator.SetBool(GetChickeeAnimString(name), isOn);
+		public void SetFloat(ChickadeeAnimationNames name, float value) => _animator.SetFloat(GetChickeeAnimString(name), value);
+		public void SetInt(ChickadeeAnimationNames name, int value) => _animator.SetInteger(GetChickeeAnimString(name), value);
+		public void Reset() => SetTrigger(ChickadeeAnimationNames.ResetTrigger);
+		public bool IsCurrentTag(string tag) => _animator.GetCurrentAnimatorStateInfo(0).IsTag(tag);
+
+		public string GetChickeeAnimString(ChickadeeAnimationNames animName)
+			=> Model.ViewData.AnimationNames.TryGetValue(animName.ToString(), out var name) ? name : animName.ToString();
 	}
 }

@@ -59,8 +59,8 @@ namespace CYDAVIK.Mastery.Reading.WordBird.GameWorld
         public Gameplay.BasicGameplaySettings Settings { get; set; }
         public Gameplay.WordBirdGameplayControllerBase WordBirdGameplayControllerBase { get; set; }
         
-        [Inject] private HelpingHand.Interfaces.IHelpingHandService _helpingHandService;
-        public HelpingHand.Interfaces.IHelpingHandService HelpingHand => _helpingHandService;
+        [Inject] private global::CYDAVIK.Mastery.Reading.HelpingHand.Interfaces.IHelpingHandService _helpingHandService;
+        public global::CYDAVIK.Mastery.Reading.HelpingHand.Interfaces.IHelpingHandService HelpingHand => _helpingHandService;
         
         public event Ui.Clickables.ClickableEventHandler HomeButtonClicked;
         

@@ -1,24 +1,14 @@
 using System.Collections.Generic;
-using CYDAVIK.InputServices.V1.Interfaces;
-using CYDAVIK.LocalizationServices.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.Analytics.Interfaces;
-using CYDAVIK.Mastery.Reading.AudioKeys;
-using CYDAVIK.Mastery.Reading.Common;
-using CYDAVIK.Mastery.Reading.DataServices.Interfaces;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
-using CYDAVIK.Mastery.Reading.Utils;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Mastery.Reading.WordBird.Chickadee;
-using CYDAVIK.Mastery.Reading.WordBird.Data;
 using CYDAVIK.Mastery.Reading.WordBird.Inactivity;
 using CYDAVIK.Mastery.Reading.WordBird.WordTile;
-using CYDAVIK.Mastery.Reading.WordBird.WordTile.Animations;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
-using CYDAVIK.Utilities.Extensions;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityUtilities;
 
 namespace CYDAVIK.Mastery.Reading.WordBird.Gameplay
 {
@@ -291,7 +281,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Gameplay
 			yield return GameCoroutineService.WaitForSeconds(1);
 
 			WorldController.Chickadee.SetBool(ChickadeeAnimationNames.SpeakingFlag, true);
-			MakeAllTilesLookAt(WorldController.Chickadee.MyTransform, scale: 1.5f);
+			MakeAllTilesLookAt(WorldController.Chickadee.MyTransform, killLookAfterSeconds: 1.5f);
 			yield return WaitUntilSoundDone(string.Format(Settings.ChickeeKeys.WordEmphasizedFormat, PlayerDataService.CurrentCorrectWord));
 
 			WorldController.Chickadee.SetBool(ChickadeeAnimationNames.SpeakingFlag, false);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CYDAVIK.Mastery.Reading.Utilities;
-using CYDAVIK.Mastery.Reading.WordBird.Words;
 using CYDAVIK.Mastery.Reading.WordBird.WordTile;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;

@@ -10,18 +10,15 @@ using CYDAVIK.Mastery.Reading.WordBird.Cuckoo;
 using CYDAVIK.Mastery.Reading.WordBird.GameData;
 using CYDAVIK.Mastery.Reading.WordBird.GameWorld.Data;
 using CYDAVIK.Mastery.Reading.WordBird.Inactivity;
-using CYDAVIK.Mastery.Reading.WordBird.TutorialModal;
 using CYDAVIK.Mastery.Reading.WordBird.WordTile;
 using CYDAVIK.Mastery.Reading.Ui.Clickables;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
-using CYDAVIK.Mastery.Reading.Ui.Progress;
 using CYDAVIK.Promises.V1.Core;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Mastery.Reading.WordBird.PlayerData;
 using CYDAVIK.Promises.V1.Interfaces;
-using CYDAVIK.Mastery.Reading.WordBird.Settings;
 using System.Linq;
 
 namespace CYDAVIK.Mastery.Reading.WordBird.Gameplay
@@ -164,7 +161,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Gameplay
 
         protected abstract WordBirdTile CreateBlendedWordTile();
 
-        protected abstract System.Collections.Generic.IEnumerator<float> WrongAnswerSequence();
+        protected virtual System.Collections.Generic.IEnumerator<float> WrongAnswerSequence() => CommonWASequence();
 
         protected abstract IPromise WA0InactivitySequence();
 
@@ -378,7 +375,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Gameplay
                 // The tile is placed straight into its drop target rather than dragged there, and
                 // it may only be tapped afterwards.
                 WorldController.BirdHouse.AllDropTargets[i]
-                    .AddTile(tile, true, onlyTryWorldVFX: true);
+                    .AddTile(tile, true, ignoreAnswerChanged: true);
                 tile.IsDraggableEnabled = true;
                 tile.OnlyAllowTapping = true;
                 tile.SetParent(WorldController.BirdHouse.GetWordTileSnapTransform(i), false, false);
@@ -1044,8 +1041,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Gameplay
                 case DraggableEventArgs.EventType.OnDrag:
                     OnSliderDragging(args);
                     break;
-                case DraggableEventArgs.EventType.OnDragCanceled:
-                case DraggableEventArgs.EventType.OnDragEnd:
+                case DraggableEventArgs.EventType.OnDragEnd: // OnDragCanceled is the same value
                     OnSliderEndDrag(args);
                     break;
             }

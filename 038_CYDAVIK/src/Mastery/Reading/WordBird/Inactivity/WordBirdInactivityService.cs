@@ -5,7 +5,6 @@ using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.Mastery.Reading.Shared.V1.Audio;
 using CYDAVIK.Mastery.Reading.Shared.V1.Inactivity;
 using CYDAVIK.Mastery.Reading.Utilities;
-using CYDAVIK.Mastery.Reading.WordBird.Game.Shared;
 using UnityEngine;
 using CYDAVIK.Mastery.Reading.WordBird.GameWorld;
 using CYDAVIK.Mastery.Reading.WordBird.PlayerData;

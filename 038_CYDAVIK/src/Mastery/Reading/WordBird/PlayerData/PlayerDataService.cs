@@ -6,8 +6,6 @@ using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.Mastery.Reading.Shared.V1.Audio;
 using CYDAVIK.Mastery.Reading.Shared.V1.Coroutines;
 using CYDAVIK.Mastery.Reading.Shared.V1.Inactivity;
-using CYDAVIK.Mastery.Reading.WordBird.Game;
-using CYDAVIK.Mastery.Reading.WordBird.Game.Shared;
 using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.WordBird.PlayerData

@@ -88,7 +88,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Scenes
             // The error screen's back button resets the SDK settings and unloads cached assets, so
             // leaving after a failed start releases what loaded before the failure.
             _activityErrorScreenService.BackButtonSelected = () => { GoToHub(); };
-            _activityErrorScreenService.ShowPopup();
+            _activityErrorScreenService.ShowPopup(true);
         }
 
         private void GoToHub()

@@ -1,4 +1,3 @@
-using CYDAVIK.GameSdk.V1.Factory;
 using CYDAVIK.GameSdk.V1.Interfaces;
 using CYDAVIK.GameSdk.V1.Scenes;
 using CYDAVIK.KrakenIoc.Core.V1;

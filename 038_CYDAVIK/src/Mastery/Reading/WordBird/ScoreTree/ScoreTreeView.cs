@@ -6,9 +6,7 @@ using UnityEngine;
 using DG.Tweening;
 using CYDAVIK.Mastery.Reading.WordBird.WordTile;
 using System.Collections.Generic;
-using CYDAVIK.Mastery.Reading.Utilities.Miscellaneous;
 using CYDAVIK.KrakenIoc.Core.V1;
-using CYDAVIK.Mastery.Reading.Utilities.Interpolators;
 using CYDAVIK.Mastery.Reading.Shared.V1.Coroutines;
 using CYDAVIK.Mastery.Reading.WordBird.PlayerData;
 

@@ -1,5 +1,4 @@
 using CYDAVIK.Mastery.Reading.WordBird.BirdHouse;
-using CYDAVIK.Mastery.Reading.PlayerSounds.Internal;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
 using UnityEngine;
 using CYDAVIK.Promises.V1.Core;

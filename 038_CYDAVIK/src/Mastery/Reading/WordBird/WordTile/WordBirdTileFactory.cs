@@ -1,7 +1,5 @@
 using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
 using CYDAVIK.Mastery.Reading.Shared.V1.Blurts;
-using CYDAVIK.Mastery.Reading.Utilities.Miscellaneous;
-using CYDAVIK.Mastery.Reading.Utilities.Interpolators;
 using UnityEngine;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;

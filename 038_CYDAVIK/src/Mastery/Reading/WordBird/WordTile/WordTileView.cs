@@ -6,10 +6,8 @@ using CYDAVIK.SpruceMVC.Unity.Core.Injection;
 using UnityEngine;
 using TMPro;
 using DG.Tweening;
-using CYDAVIK.Mastery.Reading.Utilities.Miscellaneous;
 using CYDAVIK.Mastery.Reading.Shared.V1.Blurts;
 using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
-using CYDAVIK.Mastery.Reading.Utilities.Interpolators;
 using CYDAVIK.Mastery.Reading.Shared.V1.Audio;
 using CYDAVIK.Mastery.Reading.Shared.V1.Coroutines;
 

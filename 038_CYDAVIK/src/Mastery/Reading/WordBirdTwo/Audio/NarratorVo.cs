@@ -88,6 +88,34 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Audio
 		/// OneWord for a count of one, NumWordsFormat for larger counts.
 		/// </summary>
 		OneWord,
-		NumWordsFormat
+		NumWordsFormat,
+		DragItToTheLetter_First_Multiple,
+		DragItToTheLetter_First_Single,
+		DragItToTheLetter_Last_Multiple,
+		DragItToTheLetter_Last_Single,
+		DragTheLetter,
+		DragTheLetter_First_Multiple,
+		DragTheLetter_First_Single,
+		DragTheLetter_Last_Multiple,
+		DragTheLetter_Last_Single,
+		DragTheTwoLetters,
+		IsTheLetterIsFinal,
+		IsTheLetter_First_Multiple,
+		IsTheLetter_First_Single,
+		IsTheLetter_Last_Single,
+		IsolateMediumNew,
+		IsolateNew,
+		LettersFormat,
+		NowDragTheDoubleLetterFormat,
+		NowDragTheSingleLetterFormat,
+		PlainLetterFormat,
+		TheLetterIs_First_Multiple,
+		TheLetterIs_First_Single,
+		TheLetterIs_Last_Multiple,
+		TheLetterIs_Last_Single,
+		WhatsTheLetter_First_Multiple,
+		WhatsTheLetter_First_Single,
+		WhatsTheLetter_Last_Multiple,
+		WhatsTheLetter_Last_Single
 	}
 }

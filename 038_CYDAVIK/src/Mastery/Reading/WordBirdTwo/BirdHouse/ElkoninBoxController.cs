@@ -12,7 +12,6 @@ using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Audio;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.GameData;
-using CYDAVIK.Mastery.Reading.WordBirdTwo.GameData.Analytics;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.GameWorld;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay.Actions;
@@ -1402,7 +1401,8 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
                 var firstCorrectAnswerTile = _correctAnswerList[0];
                 _blendedTileController.Setup(
                     firstCorrectAnswerTile.Model.TileValue, 
-                    firstCorrectAnswerTile.Model.SoundId);
+                    firstCorrectAnswerTile.Model.SoundId,
+                    firstCorrectAnswerTile.Model.Index, false, firstCorrectAnswerTile.Model.AnalyticsTag);
                 
                 _tilesInTray.Clear();
                 _tilesInTray.Add(_blendedTileController);
@@ -1499,7 +1499,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
                 var model = new WordBirdTileModel();
                 var tc = _tileFactory.Create(Vector3.zero, (int)data.Size, model, View.TileParent, 
                     true, _roundManager.CurrentRoundTileMaterialName);
-                tc.Setup(data.Letter, data.Phoneme);
+                tc.Setup(data.Letter, data.Phoneme, _tilesInTray.Count, false, string.Format(WordBirdConstants.WordBirdLearningAnalyticsTags.TraySlotX, _tilesInTray.Count));
                 model.HasElongatedPhoneme = data.HasElongatedPhoneme;
                 tc.View.Text.text = data.Letter;
                 
@@ -1603,7 +1603,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
                 var tile = _tilesInTray[i];
                 var tileModel = (IWordBirdTileModel)tile.Model;
                 var isElongated = tileModel.HasElongatedPhoneme;
-                var key = isElongated ? PhonemeSoundKeys.Elongated : PhonemeSoundKeys.Phoneme;
+                var key = isElongated ? PhonemeSoundKeys.Elongated : PhonemeSoundKeys.Normal;
                 var id = tileModel.SoundId;
 
                 duration += _audioManager.GetSoundClipDuration(key, id);
@@ -1711,7 +1711,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
                     var tile = _tilesInTray[i];
                     var tileModel = (IWordBirdTileModel)tile.Model;
                     var isElongated = tileModel.HasElongatedPhoneme;
-                    var key = isElongated ? PhonemeSoundKeys.Elongated : PhonemeSoundKeys.Phoneme;
+                    var key = isElongated ? PhonemeSoundKeys.Elongated : PhonemeSoundKeys.Normal;
                     var soundId = tileModel.SoundId;
                     sequences.Add(() =>
                     {

@@ -1,5 +1,3 @@
-using CYDAVIK.Mastery.Reading.Gear.V1.Core;
-using CYDAVIK.Mastery.Reading.SettableAudioCueServiceInterfaces.Features.SettableAudioTimeline.Core;
 using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.GameData;

@@ -1,8 +1,5 @@
-using CYDAVIK.Mastery.Reading.Gear.V1.Core;
 using CYDAVIK.Mastery.Reading.Shared.V1.Animals;
 using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
-using CYDAVIK.Mastery.Reading.Shared.V1.Tiles.AssetConfiguration;
-using CYDAVIK.Mastery.Reading.Shared.V1.Timeline;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Timeline;
 using CYDAVIK.Promises.V1.Interfaces;

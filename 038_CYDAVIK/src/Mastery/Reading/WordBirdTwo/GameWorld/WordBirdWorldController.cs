@@ -8,7 +8,6 @@ using CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Cuckoo;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.GameData;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay;
-using CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay.InGameView.Actions;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.ScoreTree;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;

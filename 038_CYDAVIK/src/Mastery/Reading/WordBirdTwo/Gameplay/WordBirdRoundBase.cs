@@ -1020,7 +1020,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                     
                     // Any tile that is not small marks the round as having medium tiles. Cleanup
                     // resets this flag.
-                    if (data.Size != TileSize.small)
+                    if (data.Size != WordBirdConstants.TileSize.Small)
                     {
                         _hasMediumTiles = true;
                     }

@@ -1,5 +1,4 @@
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
-using CYDAVIK.Mastery.Reading.Shared.V1.BirdHouse;
 using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Audio;
@@ -132,7 +131,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 _helpingHandService.Show(_birdHouseController.View.SubmitButtonHelpingHandPos.position);
                 _tileForScoreTree.View.TileAnimator.SetTrigger(WordBirdAnimationData.WordBirdTileAnimationTriggers.Reset.ToString());
 
-                SetTileIdleBreakSequencePromise(_tileForScoreTree);
+                SetTileIdleBreakSequencePromise(_tileForScoreTree, true);
                 _chickadeeController.ToggleChickadeeIdleBreaks(true);
             }
             

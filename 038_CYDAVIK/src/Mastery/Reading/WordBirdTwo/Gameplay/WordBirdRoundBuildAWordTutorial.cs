@@ -8,7 +8,6 @@ using CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Chickadee;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.GameData;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.GameWorld;
-using CYDAVIK.Mastery.Reading.WordBirdTwo.PromiseServices;
 using CYDAVIK.Mastery.Timeline;
 using CYDAVIK.Promises.V1.Core;
 using CYDAVIK.Promises.V1.Interfaces;
@@ -446,7 +445,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             ITileController correctTileController = correctAnswerTiles[index];
             // Tiles of Medium size or larger use the multi-letter voice lines; smaller ones use
             // the single-letter lines.
-            bool useMediumLetterVo = correctTileController.Model.TileSize >= TileSize.Medium;
+            bool useMediumLetterVo = (WordBirdConstants.TileSize)correctTileController.Model.TileSize >= WordBirdConstants.TileSize.Medium;
             NarratorVo letterKey = useMediumLetterVo ? NarratorVo.NormalLettersFormat : NarratorVo.PlainLetterFormat;
             NarratorVo isTheLetterVo = GetNarratorVoKeyForSlot(index, NarratorLetterSlotVoType.IsTheXLetter, !useMediumLetterVo);
             NarratorVo dragItVoKey = GetNarratorVoKeyForSlot(index, NarratorLetterSlotVoType.DragItToTheXSlot, !useMediumLetterVo);
@@ -467,10 +466,10 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
 
                 correctTileController.View.TileAnimator.SetBool(WordBirdTileAnimationBools.Celebrate.ToString(), true);
 
-                _audioManager.PlayWithDelays(SoundEffects.CafbTileDance, delayBefore: 0.35f, delayAfter: 0.25f);
+                _audioManager.PlayWithDelays(SoundEffects.CafbTileDance, delay: 0.35f, waitAfter: 0.25f);
                 // The dance sound is not awaited; the step lasts as long as the letter sound with
                 // its delays.
-                return _audioManager.PlayWithDelays(letterKey, correctTileController.Model.TileValue, delayBefore: 0.1f, delayAfter: 0.25f);
+                return _audioManager.PlayWithDelays(letterKey, correctTileController.Model.TileValue, delay: 0.1f, waitAfter: 0.25f);
             });
             methods.Add(() =>
             {
@@ -589,7 +588,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             List<ITileController> correctAnswerTiles = _elkoninBoxController.GetCorrectAnswerTiles();
             ITileController correctTileController = correctAnswerTiles[unfilledIndex];
 
-            var useMediumLetterVo = correctTileController.Model.TileSize >= TileSize.Medium;
+            var useMediumLetterVo = (WordBirdConstants.TileSize)correctTileController.Model.TileSize >= WordBirdConstants.TileSize.Medium;
             var letter = correctTileController.Model.TileValue;
 
             List<Func<IPromise>> methods = new List<Func<IPromise>>();

@@ -10,11 +10,9 @@ using CYDAVIK.Mastery.Reading.WordBirdTwo.Chickadee;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.GameData;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse;
 using CYDAVIK.Mastery.Timeline;
-using CYDAVIK.Mastery.Reading.WordBirdTwo.Services;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Cuckoo;
 using CYDAVIK.Mastery.Reading.Utilities;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.GameWorld;
-using CYDAVIK.Mastery.Reading.Ui.Services.Interfaces;
 using static CYDAVIK.Mastery.Reading.WordBirdTwo.GameData.WordBirdAnimationData;
 
 namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
@@ -265,7 +263,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             CheckAndSetInactivityState();
             // The timer is paused right after the state is set. Timer control is left to the
             // inactivity service, whose resume rules are not visible here.
-            _inactivityService.PauseTimer();
+            _inactivityService.PauseTimer(true);
             // Every draggable tile is dereferenced here without a null check, unlike the tray loop
             // below and ForceEnd.
             foreach (var tile in _draggableTiles)
@@ -355,7 +353,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 () => 
                 {
                     _elkoninBoxController.ToggleTrayLightVfx(emptyIndex, false);
-                    _inactivityService.PauseTimer();
+                    _inactivityService.PauseTimer(true);
                     return Promise.Resolved();
                 }
             };
@@ -373,7 +371,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 _audioManager.Stop(NarratorVo.ToTheBox);
                 _elkoninBoxController.ToggleTrayLightVfx(emptyIndex, false);
                 SetTilesLookAt(null);
-                _inactivityService.PauseTimer();
+                _inactivityService.PauseTimer(true);
             };
             return _cancelableVoSequence;
         }
@@ -493,7 +491,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 wafb.Add(() => _audioManager.Play(NarratorVo.Here));
                 wafb.Add(() => 
                 {
-                    _inactivityService.PauseTimer();
+                    _inactivityService.PauseTimer(true);
                     // The promise is resolved on completion and also in the cancel handler.
                     // Whichever comes second meets an already-resolved promise.
                     _wafb2CancelablePromise.Resolve();
@@ -516,7 +514,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                     }
                     _audioManager.Stop(NarratorVo.Here);
                     _wafb2CancelablePromise.Resolve();
-                    _inactivityService.PauseTimer();
+                    _inactivityService.PauseTimer(true);
                 };
                 return _wafb2CancelablePromise;
             });
@@ -596,7 +594,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                         },
                         () =>
                         {
-                            _inactivityService.PauseTimer();
+                            _inactivityService.PauseTimer(true);
                             return Promise.Resolved();
                         }
                     };
@@ -604,7 +602,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                     _cancelableVoSequence.CancelRequested += (s, t) =>
                     {
                         _audioManager.Stop(NarratorVo.TapTheCheckmark);
-                        _inactivityService.PauseTimer();
+                        _inactivityService.PauseTimer(true);
                         _helpingHandService.Hide();
                     };
                 }
@@ -756,7 +754,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 },
                 () => 
                 {
-                    _inactivityService.PauseTimer();
+                    _inactivityService.PauseTimer(true);
                     return Promise.Resolved();
                 }
             };
@@ -769,7 +767,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 _audioManager.Stop(NarratorVo.IfYouThinkTheseLettersMakeTheWord);
                 _audioManager.Stop(ChickadeeSoundKeys.Word, roundDataWord);
                 _audioManager.Stop(NarratorVo.TapTheCheckmark);
-                _inactivityService.PauseTimer();
+                _inactivityService.PauseTimer(true);
             };
             return _cancelableVoSequence;
         }
@@ -805,7 +803,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 },
                 () => 
                 {
-                    _inactivityService.PauseTimer();
+                    _inactivityService.PauseTimer(true);
                     return Promise.Resolved();
                 }
             };
@@ -816,7 +814,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 _audioManager.Stop(dragVoKey);
                 _audioManager.Stop(ChickadeeSoundKeys.Word, roundDataWord);
                 _audioManager.Stop(NarratorVo.ToTheBox);
-                _inactivityService.PauseTimer();
+                _inactivityService.PauseTimer(true);
             };
             return _cancelableVoSequence;
         }
@@ -852,7 +850,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             resolvables.Add(() => _audioManager.Play(NarratorVo.Here));
             resolvables.Add(() =>
             {
-                _inactivityService.PauseTimer();
+                _inactivityService.PauseTimer(true);
                 return Promise.Resolved();
             });
             _cancelableVoSequence = PromiseUtilities.Sequence(resolvables);
@@ -868,7 +866,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                     _audioManager.Stop(dragVoKey, letter);
                 }
                 _audioManager.Stop(NarratorVo.Here);
-                _inactivityService.PauseTimer();
+                _inactivityService.PauseTimer(true);
             };
             return _cancelableVoSequence;
         }

@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using Promises = CYDAVIK.Promises;
-using CYDAVIK.Mastery.Game;
-using CYDAVIK.Mastery.Game.Services;
-using CYDAVIK.Mastery.Log;
 using CYDAVIK.Mastery.Reading.Shared.V1;
 using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Audio;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Chickadee;
-using CYDAVIK.Mastery.Reading.WordBirdTwo.Common;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.Cuckoo;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.GameData;
 using CYDAVIK.Mastery.Reading.WordBirdTwo.GameWorld;
@@ -413,7 +409,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
         protected override void OnDragEnd(ITileController tileController, DraggableEventArgs args)
         {
             // Tiles go back to their default look target whatever the drop result.
-            SetTilesLookAt();
+            SetTilesLookAt(null);
             if (this._elkoninBoxController.TileWithinTrayDropZone(tileController))
             {
                 // Only the interactive answer tile is placed. Drops of locked tiles on the tray
@@ -537,7 +533,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             List<ITileController> ansTiles = this._elkoninBoxController.GetCorrectAnswerTiles();
             // The answer tile is the correct tile at the empty slot's index. This requires the
             // tray to have a null slot, since an index of -1 would throw.
-            var isSingle = ansTiles[emptyIndex].Model.TileSize == WordBirdConstants.TileSize.Single;
+            var isSingle = (WordBirdConstants.TileSize)ansTiles[emptyIndex].Model.TileSize == WordBirdConstants.TileSize.Small;
             ITileController answerTile = ansTiles[emptyIndex];
             // The tile's position among the draggable tiles sets where the hand points and where
             // the drag hint starts.
@@ -547,7 +543,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             List<Func<Promises.V1.Interfaces.IPromise>> dialogSequence = new List<Func<Promises.V1.Interfaces.IPromise>>
             {
                 () => {
-                    SetTilesLookAt();
+                    SetTilesLookAt(null);
                     _elkoninBoxController.ToggleTrayLightVfx(emptyIndex, true);
                     return _audioManager.Play(NarratorVo.ALetterIsMissingShocked);
                 },
@@ -563,7 +559,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                     return _audioManager.Play(ChickadeeSoundKeys.Word, roundDataWord);
                 },
                 () => {
-                    SetTilesLookAt();
+                    SetTilesLookAt(null);
                     _chickadeeController.View.ChickadeeAnimator.SetBool(WordBirdAnimationData.ChickadeeAnimationBools.Open.ToString(), false);
                     _helpingHandService.Show(_draggableTileParents[tileIndex].position);
                     return _waitPromiseService.Run(0.75f);
@@ -578,7 +574,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                     return _audioManager.Play(PhonemeSoundKeys.Normal, phonemeString);
                 },
                 () => {
-                    SetTilesLookAt();
+                    SetTilesLookAt(null);
                     _helpingHandService.Hide();
                     const NarratorLetterSlotVoType goalAudioType = NarratorLetterSlotVoType.ThatsTheXSound;
                     var audioKeys = GetNarratorVoKeyForSlot(emptyIndex, goalAudioType, isSingle);
@@ -600,7 +596,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 dialogSequence.Add(
                     () =>
                     {
-                        SetTilesLookAt();
+                        SetTilesLookAt(null);
                         return _audioManager.Play(dragVoKey, letter);
                     });
             }
@@ -609,7 +605,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 dialogSequence.Add(
                     () =>
                     {
-                        SetTilesLookAt();
+                        SetTilesLookAt(null);
                         return _audioManager.Play(dragVoKey);
                     });
                 dialogSequence.Add(
@@ -698,7 +694,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             int emptyIndex = trayTiles.IndexOf(null);
             List<ITileController> ansTiles = this._elkoninBoxController.GetCorrectAnswerTiles();
             ITileController answerTile = ansTiles[emptyIndex];
-            bool isMedium = answerTile.Model.TileSize >= WordBirdConstants.TileSize.Medium;
+            bool isMedium = (WordBirdConstants.TileSize)answerTile.Model.TileSize >= WordBirdConstants.TileSize.Medium;
             var letter = answerTile.Model.TileValue;
 
             List<Func<Promises.V1.Interfaces.IPromise>> dialogSequence = new List<Func<Promises.V1.Interfaces.IPromise>>();

@@ -30,7 +30,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Inactivity {
         /// during playback; resolves immediately itself so the base service is not held up.
         /// </summary>
         private IPromise InactivityCallback() {
-            PauseTimer();
+            PauseTimer(true);
             
             _inactivityCallback().Then(() => {
                 PauseTimer(false);

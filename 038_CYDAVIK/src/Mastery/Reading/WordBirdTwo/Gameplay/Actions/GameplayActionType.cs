@@ -11,6 +11,8 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay.Actions
         isolate = 2,
         build = 3,
         read = 4,
-        bonus_card = 5
+        bonus_card = 5,
+        tutorial_read = 6,
+        Unknown = 7
     }
 }

@@ -1,0 +1,29 @@
+using CYDAVIK.Promises.V1.Core;
+using CYDAVIK.Promises.V1.Interfaces;
+
+namespace CYDAVIK.Mastery.Reading.SentenceShow.GameData
+{
+    /// <summary>
+    /// Keeps the level and blend data; a later setter call replaces the earlier data.
+    /// </summary>
+    internal class GameDataService : IGameDataService
+    {
+        private PhonemeBlendDataPayload _phonemeBlendData;
+
+        public LevelDataPayload LevelDataPayload { get; private set; }
+
+        public string LevelType => LevelDataPayload.LevelType;
+
+        public IPromise SetLevelData(LevelDataPayload levelData)
+        {
+            LevelDataPayload = levelData;
+            return Promise.Resolved();
+        }
+
+        public IPromise SetPhonemeBlendValues(PhonemeBlendDataPayload phonemeBlendData)
+        {
+            _phonemeBlendData = phonemeBlendData;
+            return Promise.Resolved();
+        }
+    }
+}
