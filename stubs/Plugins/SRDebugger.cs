@@ -17,6 +17,12 @@ public static class SRDebug
     /// </summary>
     internal static DebugService Panel => Instance as DebugService;
 
+    // A test that resets the engine starts a new app: the old app's option containers go with it.
+    static SRDebug()
+    {
+        UnityEngine.EngineLoop.Resetting += () => Instance = null;
+    }
+
     public static void Init()
     {
         Instance ??= new DebugService();
