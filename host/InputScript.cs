@@ -16,7 +16,7 @@ namespace Host
 {
     /// <summary>
     /// Commands: wait &lt;seconds&gt;, waitfor &lt;object name or text&gt; (an active object of that name, a console line or a
-    /// text on screen; at most 30 seconds), tap &lt;object or sprite name&gt;, type &lt;object&gt; &lt;text&gt;, drag &lt;object&gt; &lt;target&gt;,
+    /// text on screen; at most 30 seconds), tap &lt;object or sprite name&gt; (UI, else a world object's collider), type &lt;object&gt; &lt;text&gt;, drag &lt;object&gt; &lt;target&gt;,
     /// deeplink &lt;uri&gt;, quit. Empty lines and lines starting with # are skipped.
     /// </summary>
     internal sealed class InputScript
@@ -83,7 +83,7 @@ namespace Host
                 case "waitfor":
                     return WaitFor(rest);
                 case "tap":
-                    return Find(rest, out GameObject tapped) ?? (UIInput.Click(tapped) ? Frame() : "nothing on " + rest + " takes a tap");
+                    return Find(rest, out GameObject tapped) ?? (UIInput.Click(tapped) ? Frame() : TapWorld(tapped));
                 case "type":
                 {
                     string[] parts = rest.Split(' ', 2);
@@ -141,12 +141,31 @@ namespace Host
             return Frame();
         }
 
-        // By object name or path, else a button showing the sprite of that name (e.g. a picture password "picturePass_5") or that label.
+        // A tap on a world object (not UI): the mouse goes down and up over its collider (on it or a parent), as the main camera sees it.
+        private string TapWorld(GameObject target)
+        {
+            Collider collider = target.GetComponentInParent<Collider>();
+            if (collider == null || Camera.main == null)
+            {
+                return "nothing on " + target.name + " takes a tap";
+            }
+            Vector3 point = Camera.main.WorldToScreenPoint(collider.bounds.center);
+            Input.SetMouse(point, 0, true);
+            Frame();
+            Input.SetMouse(point, 0, false);
+            return Frame();
+        }
+
+        // By object name or path, else a button showing the sprite of that name (e.g. a picture password "picturePass_5"), a
+        // world sprite of that name on a tappable object (a collider on it or a parent), or a button with that label.
         private static string Find(string name, out GameObject found)
         {
             found = UIInput.FindByName(name)
                 ?? Object.FindObjectsOfType<Image>().FirstOrDefault(i => i.gameObject.activeInHierarchy && i.sprite != null && i.sprite.name == name)?.gameObject
-                ?? Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.activeInHierarchy && b.GetComponentsInChildren<TMP_Text>().Any(t => t.text == name))?.gameObject;
+                ?? Object.FindObjectsOfType<SpriteRenderer>().FirstOrDefault(r => r.gameObject.activeInHierarchy && r.sprite != null && r.sprite.name == name
+                    && r.GetComponentInParent<Collider>() != null)?.gameObject
+                ?? Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.activeInHierarchy && b.GetComponentsInChildren<TMP_Text>().Any(t => t.text == name))?.gameObject
+                ?? Object.FindObjectsOfType<Renderer>().FirstOrDefault(r => r.gameObject.activeInHierarchy && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null && r.sharedMaterial.mainTexture.name == name)?.gameObject;
             return found == null ? "no active object " + name : null;
         }
 

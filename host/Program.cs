@@ -6,7 +6,9 @@ using System.IO;
 using System.Linq;
 using Server;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
+using UnityEngine.Timeline;
 
 namespace Host
 {
@@ -56,6 +58,8 @@ namespace Host
                     PlayerPrefs.Save();
                 }
                 SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[host] scene " + scene.name + " loaded (" + mode + ")");
+                PlayableDirector.Started -= PrintAudio;
+                PlayableDirector.Started += PrintAudio;
 
                 // The first frame puts the frame loop's SynchronizationContext on this thread before the app awaits anything.
                 EngineLoop.Tick(InputScript.FrameTime);
@@ -69,6 +73,18 @@ namespace Host
                     return 1;
                 }
                 return new InputScript(console).Run(script);
+            }
+        }
+
+        // Each sound the app starts (the audio service plays its clips on timelines).
+        private static void PrintAudio(PlayableDirector director)
+        {
+            foreach (TimelineClip clip in (director.playableAsset as TimelineAsset)?.GetOutputTracks().SelectMany(t => t.GetClips()) ?? Enumerable.Empty<TimelineClip>())
+            {
+                if (clip.asset is AudioPlayableAsset audio && audio.clip != null)
+                {
+                    Console.WriteLine("[host] audio " + audio.clip.name);
+                }
             }
         }
     }

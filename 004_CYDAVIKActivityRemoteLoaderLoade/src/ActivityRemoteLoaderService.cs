@@ -397,6 +397,25 @@ namespace CYDAVIK.ActivityRemoteLoader.Loader
         /// <inheritdoc cref="IActivityRemoteLoaderService.UnloadAndEndActivity"/>
         public async UniTask UnloadAndEndActivity()
         {
+            // A game's end reaches here twice (the shell's ActivityEndEvent handler and the legacy game
+            // session): a call made while an end is under way does nothing.
+            if (_isEndingActivity)
+                return;
+            _isEndingActivity = true;
+            try
+            {
+                await EndActivityOnce();
+            }
+            finally
+            {
+                _isEndingActivity = false;
+            }
+        }
+
+        private bool _isEndingActivity;
+
+        private async UniTask EndActivityOnce()
+        {
             // Store the current cid
             var oldCid = _currentCID;
 

@@ -80,6 +80,9 @@ namespace CYDAVIK.TemplatesGameLogic
                 var generalSettings = _generalSettingsDeserializerService.Deserialize(jsonData);
                 
                 _runtimeDataService.Init(generalSettings);
+                // The activity's analytics start here: its scoring events and id go to /Activity/End/.
+                _activityAnalyticsService.DispatchActivityStartAnalyticsEvent(generalSettings.ActivityId.ToString(), generalSettings.Mode,
+                    generalSettings.ModuleId.ToString(), generalSettings.NodeId.ToString(), null, adaptiveProcessData: generalSettings.AdaptiveProcessData);
                 // Every activity starts on round 0 regardless of what the settings held.
                 _runtimeDataService.RuntimeData.Round = 0;
 

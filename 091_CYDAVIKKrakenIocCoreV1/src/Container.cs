@@ -154,10 +154,12 @@ namespace CYDAVIK.KrakenIoc.Core.V1
         /// </summary>
         internal object Create(Type type, Action<object> created)
         {
-            var constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
+            // A type bound with only a private constructor (a singleton service) is built with that one.
+            var constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault()
+                ?? type.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
             if (constructor == null)
             {
-                throw new InvalidOperationException($"{type.FullName} has no public constructor to build it with.");
+                throw new InvalidOperationException($"{type.FullName} has no constructor to build it with.");
             }
             var context = new InjectContext(type);
             var arguments = constructor.GetParameters().Select(p => Resolve(p.ParameterType, null, context)).ToArray();

@@ -64,6 +64,8 @@ namespace Server
                 { "/Activity/DevStartActivity/", (args, context) => StartPayload(args) },
                 { "/Activity/End/", EndActivity },
                 { "/Event/Log/", LogEvents },
+                // The reading games' API (031 ApiService): answers in its {success, payload} envelope.
+                { "/Resource/Enumerate/init/", (args, context) => "{\"success\":true,\"payload\":{\"api_domains\":{\"api_root_url\":\"" + Url + "\"}}}" },
             };
 
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);

@@ -124,6 +124,12 @@ namespace UnityEngine
                     break;
                 }
             }
+            // An animator controller's states (name, tag, length, loop, next, triggers) come from <path>.json {"states": [...]}.
+            if (placeholder is RuntimeAnimatorController controller && File.Exists(full + ".json")
+                && JObject.Parse(File.ReadAllText(full + ".json"))["states"] is JArray states)
+            {
+                controller._states.AddRange(states.ToObject<List<RuntimeAnimatorController.State>>());
+            }
             return placeholder;
         }
 
@@ -253,8 +259,22 @@ namespace UnityEngine
             {
                 return Load((string)value, type); // an asset path, as in the ScriptableObject files
             }
+            // A plain serializable class holding references (e.g. a list of {"Count": 3, "Parent": "@A/B"}): filled member by member.
+            if (value is JObject entry && !typeof(Object).IsAssignableFrom(type) && HasReference(entry))
+            {
+                object instance = Activator.CreateInstance(type, true);
+                foreach (JProperty property in entry.Properties())
+                {
+                    MemberInfo member = FieldSerializer.FindMember(type, property.Name);
+                    if (member != null)
+                    {
+                        FieldSerializer.SetMember(instance, member, Convert(property.Value, FieldSerializer.MemberType(member), root));
+                    }
+                }
+                return instance;
+            }
             Type element = FieldSerializer.ElementType(type);
-            if (value is JArray array && element != null && array.Any(v => v.Type == JTokenType.String && ((string)v).StartsWith("@")))
+            if (value is JArray array && element != null && array.Any(HasReference))
             {
                 IList items = type.IsArray ? Array.CreateInstance(element, array.Count) : (IList)Activator.CreateInstance(type);
                 for (int i = 0; i < array.Count; i++)
@@ -272,6 +292,13 @@ namespace UnityEngine
                 return items;
             }
             return value.ToObject(type, JsonSerializer.Create(FieldSerializer.Settings));
+        }
+
+        private static bool HasReference(JToken value)
+        {
+            return value is JContainer container
+                ? container.Descendants().Any(HasReference)
+                : value.Type == JTokenType.String && ((string)value).StartsWith("@");
         }
 
         // "@" is the root, "@A/B" the object at that path under it; the field gets the object, its transform or a component.

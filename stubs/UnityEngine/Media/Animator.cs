@@ -274,6 +274,10 @@ namespace UnityEngine
                 return;
             }
             RuntimeAnimatorController controller = runtimeAnimatorController;
+            if (_state.Length == 0 && controller._states.Count > 0)
+            {
+                _state = controller._states[0].name; // the first declared state is the entry state
+            }
             if (_pendingPlay != null)
             {
                 string target = _pendingPlay;

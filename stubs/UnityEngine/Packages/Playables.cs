@@ -261,6 +261,9 @@ namespace UnityEngine.Playables
         public event Action<PlayableDirector> paused;
         public event Action<PlayableDirector> stopped;
 
+        // Raised when a director starts playing (the host prints the audio clips the app plays).
+        internal static event Action<PlayableDirector> Started;
+
         public PlayableAsset playableAsset
         {
             get { return m_PlayableAsset; }
@@ -335,6 +338,7 @@ namespace UnityEngine.Playables
             StartGraph();
             int generation = ++_tickGeneration;
             PackageLoop.Add(() => Step(generation));
+            Started?.Invoke(this);
             played?.Invoke(this);
         }
 

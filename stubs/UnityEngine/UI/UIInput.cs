@@ -1,5 +1,6 @@
 // Stand-in for the input module of Unity's uGUI: the host delivers taps and drags on named objects through it.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.EventSystems
 {
@@ -208,7 +209,15 @@ namespace UnityEngine.EventSystems
         // An active object that no CanvasGroup up its parents keeps from raycasts.
         private static bool Reachable(GameObject target)
         {
-            return target != null && target.activeInHierarchy && BlocksRaycasts(target);
+            return target != null && target.activeInHierarchy && BlocksRaycasts(target) && HasLiveCollider(target);
+        }
+
+        // A physics raycaster only hits enabled colliders: an object whose colliders are all switched off takes no tap.
+        private static bool HasLiveCollider(GameObject target)
+        {
+            var colliders = target.GetComponents<Collider>();
+            var colliders2D = target.GetComponents<Collider2D>();
+            return colliders.Length + colliders2D.Length == 0 || colliders.Any(c => c.enabled) || colliders2D.Any(c => c.enabled);
         }
 
         internal static bool BlocksRaycasts(GameObject target)
