@@ -4,7 +4,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using CYDAVIK.KrakenIoc.Core.V1;
+using CYDAVIK.Mastery.Reading.App;
+using CYDAVIK.Mastery.Reading.NativeBackButton;
 using ImaginationOverflow.UniversalDeepLinking;
 using TMPro;
 using UnityEngine;
@@ -17,7 +21,7 @@ namespace Host
     /// <summary>
     /// Commands: wait &lt;seconds&gt;, waitfor &lt;object name or text&gt; (an active object of that name, a console line or a
     /// text on screen; at most 30 seconds), tap &lt;object or sprite name&gt; (UI, else a world object's collider), type &lt;object&gt; &lt;text&gt;, drag &lt;object&gt; &lt;target&gt;,
-    /// deeplink &lt;uri&gt;, quit. Empty lines and lines starting with # are skipped.
+    /// deeplink &lt;uri&gt;, back (the phone's back key), quit. Empty lines and lines starting with # are skipped.
     /// </summary>
     internal sealed class InputScript
     {
@@ -107,6 +111,8 @@ namespace Host
                     return Frame();
                 case "debug":
                     return DebugPanel(rest);
+                case "back":
+                    return PressBack() ?? Frame();
                 case "quit":
                     EngineLoop.ApplicationQuit();
                     return Frame();
@@ -139,6 +145,18 @@ namespace Host
                 return (exception.InnerException ?? exception).Message;
             }
             return Frame();
+        }
+
+        // The phone's back key: the platform hands it to the app's back-key handler, as its native side does (by name).
+        private static string PressBack()
+        {
+            IMasteringReadingBackButtonHandler handler = Context.GetContext<ReadingAppContext>()?.Container.Resolve<IMasteringReadingBackButtonHandler>();
+            if (handler == null)
+            {
+                return "no app context takes the back key";
+            }
+            handler.GetType().GetMethod("OnPresedMasteryBackButton", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(handler, null);
+            return null;
         }
 
         // A tap on a world object (not UI): the mouse goes down and up over its collider (on it or a parent), as the main camera sees it.

@@ -56,5 +56,27 @@ namespace CYDAVIK.Tests
             Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
             Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
         }
+
+        [Fact]
+        public void TheBackKeysExitPopupMidSongCancelsTheActivityBackToTheHub()
+        {
+            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", "song-quit.txt"));
+            StringWriter output = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(output));
+            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
+            for (int frame = 0; frame < 30; frame++)
+            {
+                EngineLoop.Tick();
+                Thread.Sleep(2);
+            }
+            Console.SetOut(_console);
+            string log = output.ToString();
+
+            Assert.Equal(0, exit);
+            Assert.Contains(server.LoggedEvents, e => (string)e["type"] == "activity.cancel");
+            Assert.DoesNotContain(server.LoggedEvents, e => (string)e["type"] == "activity.complete");
+            Assert.DoesNotContain("scene MasteryWrapUp loaded", log);
+            Assert.True(log.IndexOf("scene MasteryHub loaded", log.IndexOf("> tap Yes_Button", StringComparison.Ordinal), StringComparison.Ordinal) > 0);
+        }
     }
 }

@@ -39,6 +39,16 @@ namespace CYDAVIK.TemplatesWrapUpScreen.API
 
         private WrapUpScreenController _wrapUpScreenController;
 
+        /// <summary>
+        /// As the other activity states, the state starts itself when its scene is loaded.
+        /// </summary>
+        private async void Start()
+        {
+            await Initialize();
+            await LoadingScreenActions.DismissLoadingScreen(false);
+            Begin();
+        }
+
         public override async Task Initialize()
         {
             // Errors are logged rather than rethrown, so a failed load leaves the controller null

@@ -12,6 +12,18 @@ namespace UnityEngine.Events
     {
         internal readonly List<System.Delegate> _listeners = new List<System.Delegate>();
 
+        // Calls set in the editor (in a prefab: "_onClick": {"m_PersistentCalls": [{"m_Target": "@", "m_MethodName": "OnClick"}]});
+        // run before the listeners added in code.
+        [SerializeField] internal PersistentCall[] m_PersistentCalls = new PersistentCall[0];
+
+        internal void InvokePersistent()
+        {
+            foreach (PersistentCall call in m_PersistentCalls)
+            {
+                call.Invoke();
+            }
+        }
+
         public void RemoveAllListeners()
         {
             _listeners.Clear();
@@ -37,6 +49,24 @@ namespace UnityEngine.Events
         }
     }
 
+    // One editor-set call: a public method without arguments on the target (a GameObject: the first of its components that has it).
+    [System.Serializable]
+    internal sealed class PersistentCall
+    {
+        [SerializeField] internal Object m_Target;
+        [SerializeField] internal string m_MethodName;
+
+        internal void Invoke()
+        {
+            Object target = m_Target;
+            if (target is GameObject gameObject)
+            {
+                target = System.Array.Find(gameObject.GetComponents<Component>(), c => c.GetType().GetMethod(m_MethodName, System.Type.EmptyTypes) != null);
+            }
+            target?.GetType().GetMethod(m_MethodName, System.Type.EmptyTypes)?.Invoke(target, null);
+        }
+    }
+
     [System.Serializable]
     public class UnityEvent : UnityEventBase
     {
@@ -52,6 +82,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (System.Delegate d in Snapshot())
             {
                 ((UnityAction)d)();

@@ -103,7 +103,10 @@ namespace UnityEngine
                 case string _:
                     return value;
                 case UnityEventBase e:
-                    return Activator.CreateInstance(e.GetType(), true);
+                    UnityEventBase eventCopy = (UnityEventBase)Activator.CreateInstance(e.GetType(), true);
+                    eventCopy.m_PersistentCalls = Array.ConvertAll(e.m_PersistentCalls,
+                        c => new PersistentCall { m_Target = (Object)CopyValue(c.m_Target, map, depth + 1), m_MethodName = c.m_MethodName });
+                    return eventCopy;
                 case Array array:
                     Array arrayCopy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
                     for (int i = 0; i < array.Length; i++)

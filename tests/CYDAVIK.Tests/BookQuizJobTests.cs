@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Server;
+using UnityEngine;
+using Xunit;
+
+namespace CYDAVIK.Tests
+{
+    /// <summary>
+    /// The book player's multiple-choice quiz (057) from the app: host/inputs/book-quiz.txt starts book-002, whose page 1
+    /// holds two questions. A wrong answer plays its feedback, "I don't know" the second feedback, the right answer the
+    /// correct sequence; the page turns forward only after the quiz, then back and forward, and the book ends.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class BookQuizJobTests : IDisposable
+    {
+        private readonly TextWriter _console = Console.Out;
+
+        public BookQuizJobTests()
+        {
+            EngineLoop.Reset();
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_console);
+            EngineLoop.Reset();
+        }
+
+        [Fact]
+        public void TheQuizAnswersPlayTheirSequencesAndThePageTurnsOnlyAfterIt()
+        {
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", "book-quiz.txt"));
+            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
+            for (int frame = 0; frame < 30; frame++)
+            {
+                EngineLoop.Tick();
+                Thread.Sleep(2);
+            }
+            Console.SetOut(_console);
+            string log = output.ToString();
+            int wrong = log.IndexOf("> tap Q1Rock");
+            int idk = log.IndexOf("> tap IDKButton");
+            int right = log.IndexOf("> tap Q2Bed");
+
+            Assert.Equal(0, exit);
+            Assert.True(wrong >= 0 && idk > wrong && right > idk);
+            // Wrong answer: the incorrect sound and the option's own feedback, before "I don't know".
+            Assert.InRange(log.IndexOf("audio book-002_q1_rock_waf", wrong), wrong, idk);
+            // "I don't know": the second feedback (look back, then the answer), before question 2.
+            Assert.InRange(log.IndexOf("audio book-002_look_back", idk), idk, right);
+            Assert.InRange(log.IndexOf("audio book-002_q1_answer", idk), idk, right);
+            // Right answer: the correct sequence and no incorrect sound.
+            int great = log.IndexOf("audio book-002_great_job", right);
+            Assert.True(log.IndexOf("audio book-002_correct_sfx", right) > right && great > right);
+            Assert.DoesNotContain("audio book-002_incorrect_sfx", log.Substring(right));
+            // Next on page 1 did nothing before the quiz: the page's end comes after the correct sequence.
+            Assert.True(Regex.Matches(log.Substring(0, great), "\"type\":\"activity.page.end\"").Count == 1);
+            // Pages 0, 1, 2, back to 1, forward to 2.
+            Assert.Equal(5, Regex.Matches(log, "\"type\":\"activity.page.start\"").Count);
+            lock (server.Calls)
+            {
+                Assert.Contains("POST /Activity/End/ -> 200 sentry-trace", server.Calls);
+            }
+        }
+    }
+}

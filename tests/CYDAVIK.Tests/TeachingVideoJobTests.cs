@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Server;
+using UnityEngine;
+using Xunit;
+
+namespace CYDAVIK.Tests
+{
+    /// <summary>
+    /// The GameSdk game TeachingVideo (CID 49698) run from the start by the host with host/inputs/teaching-video.txt: signed
+    /// in, started from the debug panel, its video plays to its end, the activity ends complete on the server once and the
+    /// wrap-up screen shows before the hub comes back.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class TeachingVideoJobTests : IDisposable
+    {
+        private readonly TextWriter _console = Console.Out;
+
+        public TeachingVideoJobTests()
+        {
+            EngineLoop.Reset();
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_console);
+            EngineLoop.Reset();
+        }
+
+        [Fact]
+        public void TheTeachingVideoPlaysToItsEndAndTheActivityEndsCompleteThenTheWrapUpShows()
+        {
+            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", "teaching-video.txt"));
+            StringWriter output = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(output));
+            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
+            for (int frame = 0; frame < 30; frame++)
+            {
+                EngineLoop.Tick();
+                Thread.Sleep(2);
+            }
+            Console.SetOut(_console);
+            string log = output.ToString();
+
+            Assert.Equal(0, exit);
+            Assert.Contains("GET /cdn/legacy/Game/49698/Video.mp4 -> 200", log);
+            Assert.Single(server.LoggedEvents, e => (string)e["type"] == "video.complete");
+            Assert.Contains(server.LoggedEvents, e => (string)e["type"] == "activity.complete");
+            lock (server.Calls)
+            {
+                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
+            }
+            Assert.Contains(server.ActivityEnds, end => (string)end["activity_id"] == "49698");
+            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
+            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
+            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+        }
+    }
+}
