@@ -14,37 +14,12 @@ namespace CYDAVIK.Tests
     /// turns its three pages and finishes it; the activity ends on the server, the wrap-up shows, then the hub again.
     /// </summary>
     [Collection("EngineLoop")]
-    public class BookJobTests : IDisposable
+    public class BookJobTests : HostJobTests
     {
-        private readonly TextWriter _console = Console.Out;
-
-        public BookJobTests()
-        {
-            EngineLoop.Reset();
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(_console);
-            EngineLoop.Reset();
-        }
-
         [Fact]
         public void TheBookIsReadPageByPageAndItsEndGoesToTheServerThenTheWrapUpAndTheHub()
         {
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", "book.txt"));
-            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
-            for (int frame = 0; frame < 30; frame++)
-            {
-                EngineLoop.Tick();
-                Thread.Sleep(2);
-            }
-            Console.SetOut(_console);
-            string log = output.ToString();
-
-            Assert.Equal(0, exit);
+            BackendServer server = Run("book", out string log);
             Assert.Equal(3, Regex.Matches(log, "\"type\":\"activity.page.start\"").Count);
             lock (server.Calls)
             {

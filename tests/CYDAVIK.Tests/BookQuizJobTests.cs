@@ -14,40 +14,16 @@ namespace CYDAVIK.Tests
     /// correct sequence; the page turns forward only after the quiz, then back and forward, and the book ends.
     /// </summary>
     [Collection("EngineLoop")]
-    public class BookQuizJobTests : IDisposable
+    public class BookQuizJobTests : HostJobTests
     {
-        private readonly TextWriter _console = Console.Out;
-
-        public BookQuizJobTests()
-        {
-            EngineLoop.Reset();
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(_console);
-            EngineLoop.Reset();
-        }
-
         [Fact]
         public void TheQuizAnswersPlayTheirSequencesAndThePageTurnsOnlyAfterIt()
         {
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", "book-quiz.txt"));
-            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
-            for (int frame = 0; frame < 30; frame++)
-            {
-                EngineLoop.Tick();
-                Thread.Sleep(2);
-            }
-            Console.SetOut(_console);
-            string log = output.ToString();
+            BackendServer server = Run("book-quiz", out string log);
             int wrong = log.IndexOf("> tap Q1Rock");
             int idk = log.IndexOf("> tap IDKButton");
             int right = log.IndexOf("> tap Q2Bed");
 
-            Assert.Equal(0, exit);
             Assert.True(wrong >= 0 && idk > wrong && right > idk);
             // Wrong answer: the incorrect sound and the option's own feedback, before "I don't know".
             Assert.InRange(log.IndexOf("audio book-002_q1_rock_waf", wrong), wrong, idk);

@@ -14,37 +14,12 @@ namespace CYDAVIK.Tests
     /// screen shows before the hub comes back.
     /// </summary>
     [Collection("EngineLoop")]
-    public class SongJobTests : IDisposable
+    public class SongJobTests : HostJobTests
     {
-        private readonly TextWriter _console = Console.Out;
-
-        public SongJobTests()
-        {
-            EngineLoop.Reset();
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(_console);
-            EngineLoop.Reset();
-        }
-
         [Fact]
         public void SongPlaysItsVideosAndEndsOnTheServerThenTheWrapUpShows()
         {
-            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", "song.txt"));
-            StringWriter output = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(output));
-            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
-            for (int frame = 0; frame < 30; frame++)
-            {
-                EngineLoop.Tick();
-                Thread.Sleep(2);
-            }
-            Console.SetOut(_console);
-            string log = output.ToString();
-
-            Assert.Equal(0, exit);
+            BackendServer server = Run("song", out string log);
             Assert.Contains("GET /cdn/legacy/Game/49718/Song.mp4 -> 200", log);
             Assert.Equal(2, server.LoggedEvents.Count(e => (string)e["type"] == "video.complete"));
             lock (server.Calls)
@@ -60,19 +35,7 @@ namespace CYDAVIK.Tests
         [Fact]
         public void TheBackKeysExitPopupMidSongCancelsTheActivityBackToTheHub()
         {
-            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", "song-quit.txt"));
-            StringWriter output = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(output));
-            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
-            for (int frame = 0; frame < 30; frame++)
-            {
-                EngineLoop.Tick();
-                Thread.Sleep(2);
-            }
-            Console.SetOut(_console);
-            string log = output.ToString();
-
-            Assert.Equal(0, exit);
+            BackendServer server = Run("song-quit", out string log);
             Assert.Contains(server.LoggedEvents, e => (string)e["type"] == "activity.cancel");
             Assert.DoesNotContain(server.LoggedEvents, e => (string)e["type"] == "activity.complete");
             Assert.DoesNotContain("scene MasteryWrapUp loaded", log);

@@ -14,37 +14,12 @@ namespace CYDAVIK.Tests
     /// wrap-up screen shows before the hub comes back.
     /// </summary>
     [Collection("EngineLoop")]
-    public class TeachingVideoJobTests : IDisposable
+    public class TeachingVideoJobTests : HostJobTests
     {
-        private readonly TextWriter _console = Console.Out;
-
-        public TeachingVideoJobTests()
-        {
-            EngineLoop.Reset();
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(_console);
-            EngineLoop.Reset();
-        }
-
         [Fact]
         public void TheTeachingVideoPlaysToItsEndAndTheActivityEndsCompleteThenTheWrapUpShows()
         {
-            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", "teaching-video.txt"));
-            StringWriter output = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(output));
-            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
-            for (int frame = 0; frame < 30; frame++)
-            {
-                EngineLoop.Tick();
-                Thread.Sleep(2);
-            }
-            Console.SetOut(_console);
-            string log = output.ToString();
-
-            Assert.Equal(0, exit);
+            BackendServer server = Run("teaching-video", out string log);
             Assert.Contains("GET /cdn/legacy/Game/49698/Video.mp4 -> 200", log);
             Assert.Single(server.LoggedEvents, e => (string)e["type"] == "video.complete");
             Assert.Contains(server.LoggedEvents, e => (string)e["type"] == "activity.complete");

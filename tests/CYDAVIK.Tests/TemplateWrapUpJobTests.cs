@@ -15,37 +15,12 @@ namespace CYDAVIK.Tests
     /// wrap-up shows, then the hub again.
     /// </summary>
     [Collection("EngineLoop")]
-    public class TemplateWrapUpJobTests : IDisposable
+    public class TemplateWrapUpJobTests : HostJobTests
     {
-        private readonly TextWriter _console = Console.Out;
-
-        public TemplateWrapUpJobTests()
-        {
-            EngineLoop.Reset();
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(_console);
-            EngineLoop.Reset();
-        }
-
         [Fact]
         public void RetryLoadsTheStateAgainAndContinueEndsTheActivityThenTheWrapUpAndTheHub()
         {
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", "template-wrapup.txt"));
-            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
-            for (int frame = 0; frame < 30; frame++)
-            {
-                EngineLoop.Tick();
-                Thread.Sleep(2);
-            }
-            Console.SetOut(_console);
-            string log = output.ToString();
-
-            Assert.Equal(0, exit);
+            BackendServer server = Run("template-wrapup", out string log);
             Assert.Equal(2, Regex.Matches(log, "\\[host\\] scene TemplateWrapUp loaded").Count);
             Assert.Equal(2, Regex.Matches(log, "audio wrap_up_screen_show").Count);
             lock (server.Calls)
