@@ -16,23 +16,10 @@ namespace CYDAVIK.Tests
     /// and move on, and the last round ends the activity (/Activity/End/) back to the hub.
     /// </summary>
     [Collection("EngineLoop")]
-    public class FrogFeederJobTests : IDisposable
+    public class FrogFeederJobTests : HostJobTests
     {
-        private readonly TextWriter _console = Console.Out;
         private readonly HashSet<string> _markedWrong = new HashSet<string>();
         private readonly HashSet<string> _markedRight = new HashSet<string>();
-
-        public FrogFeederJobTests()
-        {
-            EngineLoop.Reset();
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Update -= WatchBugs;
-            Console.SetOut(_console);
-            EngineLoop.Reset();
-        }
 
         // Each frame: the words of the bugs showing the wrong-answer or right-answer look.
         private void WatchBugs()
@@ -44,33 +31,17 @@ namespace CYDAVIK.Tests
             }
         }
 
-        private static BackendServer Run(string script, TextWriter output)
-        {
-            Console.SetOut(output);
-            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", script + ".txt"));
-            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
-            // Answers still on their way land in this run's world, not the next one's.
-            for (int frame = 0; frame < 30; frame++)
-            {
-                EngineLoop.Tick();
-                Thread.Sleep(2);
-            }
-            Assert.Equal(0, exit);
-            return server;
-        }
-
         [Fact]
         public void AWrongBugIsMarkedWrongTheRightOnesMoveOnAndTheLastRoundEndsTheActivity()
         {
-            StringWriter output = new StringWriter();
             EngineLoop.Update += WatchBugs;
-            BackendServer server = Run("frog-feeder", output);
+            BackendServer server = Run("frog-feeder", out string log);
 
             Assert.Equal(new[] { "dog" }, _markedWrong);
             Assert.Equal(new[] { "bat", "big" }, _markedRight.OrderBy(w => w));
             // The sounds played: the wrong bug's feedback in order (listen, the matching words, the bug, its wrong-answer line),
             // the right answer's feedback once a round.
-            string audio = string.Join(" ", output.ToString().Split('\n').Where(l => l.StartsWith("[host] audio ")).Select(l => l.Substring(13).Trim()));
+            string audio = string.Join(" ", log.Split('\n').Where(l => l.StartsWith("[host] audio ")).Select(l => l.Substring(13).Trim()));
             Assert.Contains("frog_feeder_listen_vo ff_vo_cat_alt ff_vo_hat_alt ff_vo_dog_alt ff_vo_dog_waf ff_vo_instruction", audio);
             Assert.Equal(2, audio.Split(' ').Count(a => a == "ff_vo_correct"));
             lock (server.Calls)
@@ -83,7 +54,7 @@ namespace CYDAVIK.Tests
         [Fact]
         public void TheBackButtonsExitPopupCancelsTheActivityBackToTheHub()
         {
-            BackendServer server = Run("frog-feeder-quit", new StringWriter());
+            BackendServer server = Run("frog-feeder-quit", out _);
 
             lock (server.Calls)
             {

@@ -14,38 +14,12 @@ namespace CYDAVIK.Tests
     /// driven by its input scripts (host/inputs/mc-template*.txt).
     /// </summary>
     [Collection("EngineLoop")]
-    public class TemplateJobTests : IDisposable
+    public class TemplateJobTests : HostJobTests
     {
-        private readonly TextWriter _console = Console.Out;
-
-        public TemplateJobTests()
-        {
-            EngineLoop.Reset();
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(_console);
-            EngineLoop.Reset();
-        }
-
-        private static BackendServer Run(string script)
-        {
-            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", script + ".txt"));
-            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
-            for (int frame = 0; frame < 30; frame++)
-            {
-                EngineLoop.Tick();
-                Thread.Sleep(2);
-            }
-            Assert.Equal(0, exit);
-            return server;
-        }
-
         [Fact]
         public void ARightAnswerThenAWrongAndARightOneEndTheActivityWithItsScores()
         {
-            BackendServer server = Run("mc-template");
+            BackendServer server = Run("mc-template", out _);
 
             JObject end = server.ActivityEnds.Single();
             int[] scores = end["scoring_summary"].Where(e => (string)e["type"] == "activity.scoring").Select(e => (int)e["data"]["scoring_info"]["score"]).ToArray();
@@ -55,7 +29,7 @@ namespace CYDAVIK.Tests
         [Fact]
         public void AStartPayloadThatCannotBeReadCancelsTheActivity()
         {
-            BackendServer server = Run("mc-template-unreadable");
+            BackendServer server = Run("mc-template-unreadable", out _);
 
             Assert.Contains(server.LoggedEvents, e => (string)e["type"] == "activity.cancel" && (string)e["data"]["cancel_reason"] == "deserialization_error");
             Assert.Empty(server.ActivityEnds.Single()["scoring_summary"]);
