@@ -14,6 +14,7 @@ namespace CYDAVIK.Tests
     public abstract class HostJobTests : IDisposable
     {
         private readonly TextWriter _console = Console.Out;
+        private bool _ran;
 
         protected HostJobTests()
         {
@@ -27,14 +28,20 @@ namespace CYDAVIK.Tests
         }
 
         /// <summary>
-        /// Runs host/inputs/{script}.txt to its end; the log is what the app and the host printed.
+        /// Runs host/inputs/{script}.txt to its end; the log is what the app and the host printed. A second run in one
+        /// test starts on a fresh engine, as a new start of the app would (the saved PlayerPrefs stay with keepPrefs).
         /// </summary>
-        protected BackendServer Run(string script, out string log)
+        protected BackendServer Run(string script, out string log, bool keepPrefs = false, bool contentDown = false)
         {
+            if (_ran)
+            {
+                EngineLoop.Reset();
+            }
+            _ran = true;
             string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", script + ".txt"));
             StringWriter output = new StringWriter();
             Console.SetOut(TextWriter.Synchronized(output));
-            int exit = Host.Program.Run("shell", lines, false, false, out BackendServer server);
+            int exit = Host.Program.Run("shell", lines, keepPrefs, contentDown, out BackendServer server);
             // Answers still on their way land in this run's world, not the next one's.
             for (int frame = 0; frame < 30; frame++)
             {

@@ -13,36 +13,8 @@ namespace CYDAVIK.Tests
     /// the host's input scripts (host/inputs); a script fails when what it waits for (a scene, popup, text or server answer) never comes.
     /// </summary>
     [Collection("EngineLoop")]
-    public class ShellJobTests : IDisposable
+    public class ShellJobTests : HostJobTests
     {
-        private readonly TextWriter _console = Console.Out;
-
-        public ShellJobTests()
-        {
-            EngineLoop.Reset();
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(_console);
-            EngineLoop.Reset();
-        }
-
-        private static BackendServer Run(string script, bool keepPrefs = false, bool contentDown = false)
-        {
-            EngineLoop.Reset();
-            string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", script + ".txt"));
-            int exit = Host.Program.Run("shell", lines, keepPrefs, contentDown, out BackendServer server);
-            // Answers still on their way land in this run's world, not the next one's.
-            for (int frame = 0; frame < 30; frame++)
-            {
-                EngineLoop.Tick();
-                Thread.Sleep(2);
-            }
-            Assert.Equal(0, exit);
-            return server;
-        }
-
         private static bool Saw(BackendServer server, string call)
         {
             lock (server.Calls)
@@ -54,7 +26,7 @@ namespace CYDAVIK.Tests
         [Fact]
         public void BootWithTheContentUrlDownShowsTheServerErrorPopupWhoseButtonQuits()
         {
-            BackendServer server = Run("content-down", contentDown: true);
+            BackendServer server = Run("content-down", out _, contentDown: true);
 
             Assert.True(EngineLoop.QuitRequested);
             Assert.False(Saw(server, "GET /cdn/content.json"));
@@ -63,7 +35,7 @@ namespace CYDAVIK.Tests
         [Fact]
         public void AWrongPasswordIsRefusedAndTheRightOneSignsIn()
         {
-            BackendServer server = Run("login-wrong-password");
+            BackendServer server = Run("login-wrong-password", out _);
 
             Assert.True(Saw(server, "POST /User/Login/ -> 401"));
             Assert.True(Saw(server, "POST /User/Login/ -> 200"));
@@ -72,8 +44,8 @@ namespace CYDAVIK.Tests
         [Fact]
         public void TheSavedTokenSignsInAgainWithoutTheForm()
         {
-            Run("login");
-            BackendServer server = Run("keep-prefs", keepPrefs: true);
+            Run("login", out _);
+            BackendServer server = Run("keep-prefs", out _, keepPrefs: true);
 
             Assert.False(Saw(server, "POST /User/Login/"));
             Assert.True(Saw(server, "POST /User/ValidateLogin/ -> 200"));
@@ -82,9 +54,9 @@ namespace CYDAVIK.Tests
         [Fact]
         public void AnSsoLinkSignsTheStudentIntoTheHubAndLeavingQuits()
         {
-            Assert.True(Saw(Run("sso-wrong-code"), "POST /User/SsoLogin/ -> 401"));
+            Assert.True(Saw(Run("sso-wrong-code", out _), "POST /User/SsoLogin/ -> 401"));
 
-            BackendServer server = Run("sso");
+            BackendServer server = Run("sso", out _);
             Assert.True(Saw(server, "POST /Hub/Get/ -> 200"));
             Assert.True(EngineLoop.QuitRequested);
         }
@@ -92,13 +64,13 @@ namespace CYDAVIK.Tests
         [Fact]
         public void ForgotPasswordOpensThePasswordPage()
         {
-            Run("forgot-password");
+            Run("forgot-password", out _);
         }
 
         [Fact]
         public void ThreeWrongPicturesOpenTheFailedPasswordPopup()
         {
-            BackendServer server = Run("picture-password-wrong");
+            BackendServer server = Run("picture-password-wrong", out _);
 
             Assert.False(Saw(server, "POST /Hub/Get/"));
         }
@@ -106,14 +78,14 @@ namespace CYDAVIK.Tests
         [Fact]
         public void ANewPicturePasswordIsSavedOrItsRefusalShown()
         {
-            Assert.True(Saw(Run("set-password"), "POST /Profile/SavePicturePassword/ -> 200"));
-            Assert.True(Saw(Run("set-password-fails"), "POST /Profile/SavePicturePassword/ -> 403"));
+            Assert.True(Saw(Run("set-password", out _), "POST /Profile/SavePicturePassword/ -> 200"));
+            Assert.True(Saw(Run("set-password-fails", out _), "POST /Profile/SavePicturePassword/ -> 403"));
         }
 
         [Fact]
         public void TheHubFillsItsBoxesAndATapLaunchesThatActivityWithEventsLogged()
         {
-            BackendServer server = Run("login");
+            BackendServer server = Run("login", out _);
 
             Assert.True(Saw(server, "POST /Hub/Get/ -> 200"));
             Assert.True(Saw(server, "POST /Activity/Start/ -> 200"));
@@ -127,13 +99,13 @@ namespace CYDAVIK.Tests
         [Fact]
         public void LeavingTheHubGoesBackToChildSelection()
         {
-            Run("hub-exit");
+            Run("hub-exit", out _);
         }
 
         [Fact]
         public void AnSsoLinkWhileSignedInLogsOutFirst()
         {
-            BackendServer server = Run("logout");
+            BackendServer server = Run("logout", out _);
 
             Assert.True(Saw(server, "POST /User/SsoLogin/ -> 200"));
         }
