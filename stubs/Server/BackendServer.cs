@@ -133,11 +133,11 @@ namespace Server
             return new JObject { ["picture_id"] = pictureId.ToString() }.ToString(Formatting.None);
         }
 
-        // One hub for every profile of the data.
+        // A profile's own hub (hubs/<profile_id>.json) where the data has one, else the common hub.
         private string HubGet(JObject args, JObject context)
         {
-            ProfileOf(args, context);
-            return Data("hub.json");
+            string own = Path.Combine("hubs", (string)ProfileOf(args, context)["profile_id"] + ".json");
+            return Data(File.Exists(Path.Combine(_dataRoot, own)) ? own : "hub.json");
         }
 
         private string StartActivity(JObject args, JObject context)
