@@ -183,7 +183,8 @@ namespace Host
                 ?? Object.FindObjectsOfType<SpriteRenderer>().FirstOrDefault(r => r.gameObject.activeInHierarchy && r.sprite != null && r.sprite.name == name
                     && r.GetComponentInParent<Collider>() != null)?.gameObject
                 ?? Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.activeInHierarchy && b.GetComponentsInChildren<TMP_Text>().Any(t => t.text == name))?.gameObject
-                ?? Object.FindObjectsOfType<Renderer>().FirstOrDefault(r => r.gameObject.activeInHierarchy && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null && r.sharedMaterial.mainTexture.name == name)?.gameObject;
+                ?? Object.FindObjectsOfType<Renderer>().FirstOrDefault(r => r.gameObject.activeInHierarchy && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null && r.sharedMaterial.mainTexture.name == name)?.gameObject
+                ?? Object.FindObjectsOfType<TMP_Text>().FirstOrDefault(t => t.gameObject.activeInHierarchy && t.text == name && t.GetComponentInParent<Collider>() is Collider c && c.enabled)?.gameObject;
             return found == null ? "no active object " + name : null;
         }
 

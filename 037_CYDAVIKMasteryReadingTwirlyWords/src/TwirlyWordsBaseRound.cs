@@ -448,6 +448,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
                     continue;
 
                 Tiles[i].IsDraggableEnabled = true;
+                Tiles[i].TilePickedUpEvent -= OnTilePickedUp;
                 Tiles[i].TilePickedUpEvent += OnTilePickedUp;
                 Tiles[i].TileDroppedEvent += CheckIfAllTilesDragged;
             }

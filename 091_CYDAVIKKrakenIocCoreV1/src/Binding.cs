@@ -28,6 +28,8 @@ namespace CYDAVIK.KrakenIoc.Core.V1
             _hasInstance = true;
         }
 
+        internal bool IsTransient => !_hasInstance && _factoryMethod == null && !_singleton;
+
         public Type BoundType { get; }
         public Type TargetType { get; private set; }
         public object Category { get; private set; }

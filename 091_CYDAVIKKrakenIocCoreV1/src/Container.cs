@@ -109,6 +109,12 @@ namespace CYDAVIK.KrakenIoc.Core.V1
             {
                 return binding.GetValue(context);
             }
+            // A transient binding of the inherited container is built here, so its members see this container's bindings.
+            var inherited = (_parent as Container)?.Lookup(type, category);
+            if (inherited != null && inherited.IsTransient)
+            {
+                return Create(inherited.TargetType, null);
+            }
             if (_parent is Container parent && parent.HasBinding(type, category))
             {
                 return parent.Resolve(type, category, context);
@@ -123,6 +129,11 @@ namespace CYDAVIK.KrakenIoc.Core.V1
             }
             var name = category == null ? type.FullName : $"{type.FullName} (category {category})";
             throw new InvalidOperationException($"No binding for {name}.");
+        }
+
+        internal Binding Lookup(Type type, object category)
+        {
+            return Find(type, category) ?? (_parent as Container)?.Lookup(type, category);
         }
 
         /// <summary>

@@ -274,7 +274,7 @@ namespace UnityEngine
                 return instance;
             }
             Type element = FieldSerializer.ElementType(type);
-            if (value is JArray array && element != null && array.Any(HasReference))
+            if (value is JArray array && element != null && (array.Any(HasReference) || typeof(Object).IsAssignableFrom(element)))
             {
                 IList items = type.IsArray ? Array.CreateInstance(element, array.Count) : (IList)Activator.CreateInstance(type);
                 for (int i = 0; i < array.Count; i++)

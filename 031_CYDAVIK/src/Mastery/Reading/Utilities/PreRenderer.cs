@@ -27,7 +27,7 @@ namespace CYDAVIK.Mastery.Reading.Utilities
         public IPromise PreRender(GameObject gameObjectToPreRender)
         {
             Transform target = gameObjectToPreRender.transform;
-            Vector3 position = target.position;
+            Vector3 position = target.localPosition;
             bool wasActive = gameObjectToPreRender.activeSelf;
             _pendingRestores[gameObjectToPreRender] = () =>
             {
@@ -35,7 +35,7 @@ namespace CYDAVIK.Mastery.Reading.Utilities
                 {
                     return;
                 }
-                target.position = position;
+                target.localPosition = position;
                 gameObjectToPreRender.SetActive(wasActive);
             };
 

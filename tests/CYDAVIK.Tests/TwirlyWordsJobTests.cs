@@ -1,0 +1,39 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Server;
+using Xunit;
+
+namespace CYDAVIK.Tests
+{
+    /// <summary>
+    /// TwirlyWords (CID 49760) opened from its hub box by the host with host/inputs/twirly-words.txt: six build-a-word
+    /// turns, the third first answered with a wrong tile (scored 0, the first wrong-answer hint) and then the right one;
+    /// the game ends complete with its score, the activity ends on the server once, the wrap-up shows, then the hub.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class TwirlyWordsJobTests : HostJobTests
+    {
+        [Fact]
+        public void AWrongTileIsJudgedWrongTheRightOnesScoreAndTheSixthWordEndsTheActivity()
+        {
+            BackendServer server = Run("twirly-words", out string log);
+
+            string[] scoring = server.LoggedEvents.Where(e => (string)e["type"] == "activity.scoring" || (string)e["type"] == "activity.hint")
+                .Select(e => e["data"]["scoring_info"] is JToken info ? $"{info["content_value"]}:{info["score"]}" : (string)e["data"]["hint_type"]).ToArray();
+            Assert.Equal(new[] { "me:1", "see:1", "up:0", "WAF_1", "up:1", "can:1", "big:1", "go:1" }, scoring);
+            // Each of the seven drags is picked up once (the pick-up is not counted again after the wrong tile went home).
+            Assert.Equal(7, log.Split("\"name\":\"drag_begin\"").Length - 1);
+            // The game's own end: complete, one point for each of the six words.
+            Assert.Matches("\"status\":\"COMPLETE\",\"duration\":\\d+,\"score\":6,\"unit_name\":\"TwirlyWords\"", log);
+            lock (server.Calls)
+            {
+                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
+            }
+            Assert.Contains(server.ActivityEnds, end => (string)end["activity_id"] == "49760" && (string)end["profile_id"] == "profile-twirly-words");
+            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
+            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
+            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+        }
+    }
+}
