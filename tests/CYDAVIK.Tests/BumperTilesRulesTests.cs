@@ -8,6 +8,7 @@ using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.Mastery.Core.Animation.Behaviour.V1;
 using CYDAVIK.Mastery.Reading.BumperTiles;
 using CYDAVIK.Mastery.Reading.HelpingHand.Interfaces;
+using CYDAVIK.Mastery.Reading.Shared.GameData;
 using CYDAVIK.Mastery.Reading.Shared.V1.Blurts;
 using CYDAVIK.Mastery.Reading.Shared.V1.LookAt;
 using CYDAVIK.Mastery.Reading.Shared.V1.PathFinding;
@@ -28,7 +29,7 @@ namespace CYDAVIK.Tests
 {
     /// <summary>
     /// BumperTiles rounds: a tapped car is right when its tile's letter is the target; the third right car ends
-    /// the round; one slip still scores the round, two do not. Services around the round are recording fakes
+    /// the round; one slip still scores the round, two do not; on Easy a wrong car shows the letter and is no slip. Services around the round are recording fakes
     /// that answer at once; cars, tiles, crane and Bitsy are the game's own components.
     /// </summary>
     [Collection("EngineLoop")]
@@ -69,6 +70,7 @@ namespace CYDAVIK.Tests
         private readonly IBumperTilesLearningAnalyticsReporter _analytics = Fake.Of<IBumperTilesLearningAnalyticsReporter>();
         private readonly BumperTilesArena _arena;
         private readonly List<BumperTilesCar> _cars = new List<BumperTilesCar>();
+        private DifficultySetting _difficulty = DifficultySetting.Boss;
 
         public BumperTilesRulesTests()
         {
@@ -151,7 +153,7 @@ namespace CYDAVIK.Tests
                 ["_distractors"] = new Dictionary<string, string[]> { ["set"] = distractors },
             });
             var roundData = JsonConvert.DeserializeObject<BumperTilesRoundDataPayload>(json);
-            roundData.Init(DifficultySetting.Boss, 0);
+            roundData.Init(_difficulty, 0);
 
             for (var i = 0; i < 3 + distractors.Length; i++)
             {
@@ -170,7 +172,7 @@ namespace CYDAVIK.Tests
                 Child(tile.transform, "Text").gameObject.AddComponent<TextMeshProUGUI>();
                 Child(tile.transform, "Rig");
                 tile.Init(new TileSetupData("Rig", null, "Rig", "Rig", null, Vector3.zero, "", "", "", "", "", "", "", ""),
-                    null, null, null, null, new[] { ScriptableObject.CreateInstance<WalkStyle>(), ScriptableObject.CreateInstance<WalkStyle>() });
+                    null, null, new BlendData(new Dictionary<string, int> { ["b"] = 1 }), null, new[] { ScriptableObject.CreateInstance<WalkStyle>(), ScriptableObject.CreateInstance<WalkStyle>() });
                 car.Init(tile, target);
                 _cars.Add(car);
             }
@@ -228,6 +230,26 @@ namespace CYDAVIK.Tests
 
             Assert.Equal(PromiseState.Resolved, play.State);
             Assert.Equal(0, round.Score);
+        }
+
+        [Fact]
+        public void OnEasyAWrongCarShowsTheLetterAndIsNoSlip()
+        {
+            _difficulty = DifficultySetting.Easy;
+            var round = StartRound("b", "c", "d");
+            var play = round.Play();
+
+            Tap(_cars.First(c => c.Tile.Letter == "c"));
+            Tap(_cars.First(c => c.Tile.Letter == "d"));
+            foreach (var car in _cars.Where(c => c.Tile.Letter == "b").ToList())
+            {
+                Tap(car);
+            }
+
+            Assert.Equal(PromiseState.Resolved, play.State);
+            Assert.Equal(1, round.Score);
+            Assert.Equal(2, ((Fake)(object)_analytics).Calls.Count(c => c == "Feedback(The_Letter_b_Looks_Like_This,1)"));
+            Assert.Equal("Submit(False,FirstAttempt,c,b)", Submits()[0]);
         }
     }
 }
