@@ -102,6 +102,7 @@ namespace UnityEngine.EventSystems
                 var position = Vector2.Lerp(from, to, (float)step / DragSteps);
                 data.delta = position - data.position;
                 data.position = position;
+                Input.mousePosition = position; // the pointer that drags is the mouse
                 var over = step * 2 > DragSteps && dropTarget != null ? dropTarget : item;
                 data.pointerCurrentRaycast = Hit(over, position);
                 if (step == 1)
@@ -241,11 +242,19 @@ namespace UnityEngine.EventSystems
         {
             if (target == null)
                 return Vector2.zero;
-            var canvas = target.GetComponentInParent<Canvas>();
-            var camera = canvas == null ? Camera.main : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+            var canvas = target.transform is RectTransform ? target.GetComponentInParent<Canvas>() : null;
+            var camera = canvas == null ? SceneCamera(target) : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
             var rect = target.transform as RectTransform;
             var centre = rect != null ? rect.TransformPoint(rect.rect.center) : target.transform.position;
             return RectTransformUtility.WorldToScreenPoint(camera, centre);
+        }
+
+        // A world object is seen by the main camera, or by the camera of its own hierarchy when that has one (a game's entity brings its camera).
+        private static Camera SceneCamera(GameObject target)
+        {
+            var main = Camera.main;
+            var own = target.transform.root.GetComponentsInChildren<Camera>().FirstOrDefault(c => c.isActiveAndEnabled);
+            return own == null || main != null && main.transform.root == target.transform.root ? main : own;
         }
 
         private static bool PathEndsWith(Transform transform, string path)

@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Server;
+using Xunit;
+
+namespace CYDAVIK.Tests
+{
+    /// <summary>
+    /// SoundSlider (GameSdk, CID 43243) started from the sound-slider account's first hub box and played by
+    /// host/inputs/sound-slider.txt: in round 1 the sound m is slid into the lane of t (judged wrong, "uh oh", the sound comes
+    /// back and takes another slide), then into the lane of m; round 2 goes straight into m. Only a first-try match scores, so
+    /// the game ends complete with score 1; the activity ends on the server once, then the wrap-up and the hub.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class SoundSliderJobTests : HostJobTests
+    {
+        [Fact]
+        public void ASoundSlidIntoTheWrongLaneIsRetriedAndOnlyFirstTryRoundsScoreThenTheGameEndsBackToTheHub()
+        {
+            BackendServer server = Run("sound-slider", out string log);
+
+            int wrong = log.IndexOf("\"is_correct\":false,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"t\",\"target_value\":\"m\"", StringComparison.Ordinal);
+            Assert.True(wrong > 0);
+            int feedback = log.IndexOf("\"feedback_name\":\"WAF_UhOh\"", wrong, StringComparison.Ordinal);
+            Assert.True(feedback > wrong);
+            Assert.True(log.IndexOf("\"is_correct\":true,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"m\"", feedback, StringComparison.Ordinal) > feedback);
+            Assert.Matches("\"score\":0,\"unit_name\":\"soundslider_round\",\"unit_seq\":0,.*\"scaffolding\":true,\"attempts\":2", log);
+            Assert.Matches("\"score\":1,\"unit_name\":\"soundslider_round\",\"unit_seq\":1,.*\"scaffolding\":false,\"attempts\":1", log);
+            Assert.Matches("\"status\":\"COMPLETE\",\"duration\":\\d+,\"score\":1,\"unit_name\":\"SoundSlider\"", log);
+
+            JObject end = Assert.Single(server.ActivityEnds);
+            Assert.Equal("43243", (string)end["activity_id"]);
+            Assert.Equal(3, end["scoring_summary"].Count(e => (string)e["type"] == "activity.scoring"));
+            lock (server.Calls)
+            {
+                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
+            }
+            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
+            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
+            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+        }
+    }
+}
