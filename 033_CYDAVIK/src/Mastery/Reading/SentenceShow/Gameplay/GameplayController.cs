@@ -151,6 +151,7 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.Gameplay
                 SetNewAmbientLightColor,
                 SetupWorldData,
                 SetupWorldController,
+                SetupAudioMixers,
                 SetupSounds,
                 SetupPhonemeBlendValues,
                 SetupBackButton,
@@ -248,6 +249,24 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.Gameplay
                 () => WorldController.Setup(transform, GameWorldData, Entity.Scene, ContentSet, Settings.ColorsBlacklist),
                 () => { return Promise.Resolved(); },
             });
+        }
+
+        /// <summary>
+        /// Binds one mixer to each output channel (item "AudioMixer-{channel}" of the shared
+        /// "AudioMixers" bundle); a sound plays only on a channel that has its mixer.
+        /// </summary>
+        private IPromise SetupAudioMixers()
+        {
+            List<IPromise> audioMixerLoadingPromises = new List<IPromise>();
+            foreach (GameAudioOutputChannel channel in EnumUtilities.EnumerateValues<GameAudioOutputChannel>())
+            {
+                string mixerKey = $"AudioMixer-{channel}";
+                IContentItemPayload payload = new RuntimeContentItemPayload(mixerKey, mixerKey, "AudioMixers", "AssetBundle");
+                audioMixerLoadingPromises.Add(ContentLoadingService.LoadContentItem<UnityEngine.Audio.AudioMixer>(payload)
+                    .Then(audioMixer => GameAudioService.BindAudioMixer(channel, audioMixer)));
+            }
+
+            return PromiseUtilities.All(audioMixerLoadingPromises);
         }
 
         private IPromise SetupSounds()
