@@ -167,7 +167,7 @@ namespace Host
             {
                 return "nothing on " + target.name + " takes a tap";
             }
-            Vector3 point = Camera.main.WorldToScreenPoint(collider.bounds.center);
+            Vector3 point = UIInput.ScreenPositionOf(collider.gameObject); // through the camera that shows it (a game's entity brings its own)
             Input.SetMouse(point, 0, true);
             Frame();
             Input.SetMouse(point, 0, false);
@@ -178,6 +178,13 @@ namespace Host
         // world sprite of that name on a tappable object (a collider on it or a parent), or a button with that label.
         private static string Find(string name, out GameObject found)
         {
+            // "name#k": the k-th active object of that name, in the order they were made (a prefab's copies share a name).
+            int mark = name.LastIndexOf('#');
+            if (mark > 0 && int.TryParse(name.Substring(mark + 1), out int nth))
+            {
+                found = Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy && t.name == name.Substring(0, mark)).Select(t => t.gameObject).ElementAtOrDefault(nth - 1);
+                return found == null ? "no active object " + name : null;
+            }
             found = UIInput.FindByName(name)
                 ?? Object.FindObjectsOfType<Image>().FirstOrDefault(i => i.gameObject.activeInHierarchy && i.sprite != null && i.sprite.name == name)?.gameObject
                 ?? Object.FindObjectsOfType<SpriteRenderer>().FirstOrDefault(r => r.gameObject.activeInHierarchy && r.sprite != null && r.sprite.name == name

@@ -1,0 +1,41 @@
+using System;
+using System.Linq;
+using Server;
+using Xunit;
+
+namespace CYDAVIK.Tests
+{
+    /// <summary>
+    /// Word Bird (038, CID 45094) played from the hub's first box by the host's script (host/inputs/word-bird.txt): the
+    /// tiles dragged into the bird house spell "dat" for "cat" and are judged wrong (the tiles go back, the first-level
+    /// feedback plays), then "cat" and "dog" are judged right; the level ends the activity on the server once, then the
+    /// wrap-up screen and the hub show.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class WordBirdJobTests : HostJobTests
+    {
+        [Fact]
+        public void AWrongWordIsSentBackTheRightWordsAreEarnedAndTheLevelEndsTheActivity()
+        {
+            BackendServer server = Run("word-bird", out string log);
+
+            int wrong = log.IndexOf("{\"is_correct\":false,\"submit_type\":\"Normal\",\"answer_value\":[\"d\",\"a\",\"t\"],\"target_value\":\"cat\"", StringComparison.Ordinal);
+            int feedback = log.IndexOf("\"feedback_name\":\"WAF_thatDoesntSoundRight\",\"feedback_level\":1", StringComparison.Ordinal);
+            int right = log.IndexOf("{\"is_correct\":true,\"submit_type\":\"Normal\",\"answer_value\":[\"c\",\"a\",\"t\"],\"target_value\":\"cat\"", StringComparison.Ordinal);
+            int second = log.IndexOf("{\"is_correct\":true,\"submit_type\":\"Normal\",\"answer_value\":[\"d\",\"o\",\"g\"],\"target_value\":\"dog\"", StringComparison.Ordinal);
+            Assert.True(wrong > 0 && feedback > wrong && right > feedback && second > right);
+            // The round's data sent with the end: both attempts of "cat", the one of "dog".
+            Assert.Contains("\"correct_word\":\"cat\",\"action\":3,\"letters\":[\"c\",\"a\",\"t\"],\"letter\":null,\"distractors\":[\"d\"],\"attempts\":[{\"attempted_word\":\"dat\"},{\"attempted_word\":\"cat\"}]", log);
+            lock (server.Calls)
+            {
+                Assert.Equal(3, server.LoggedEvents.Count(e => (string)e["type"] == "activity.scoring" && (string)e["data"]["activity_id"] == "45094"));
+                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
+                Assert.Single(server.ActivityEnds, end => (string)end["activity_id"] == "45094"
+                    && end["scoring_summary"].Any(e => (string)e["type"] == "activity.complete"));
+            }
+            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
+            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
+            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+        }
+    }
+}
