@@ -281,7 +281,15 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.GameWorld
 			return _contentLoadingService.CreateEntities(
 				_scene,
 				_data.BlurtsData.PrefabKeys)
-				.Chain(CompleteSetupBlurts);
+				.Chain(CompleteSetupBlurts)
+				.Chain(() => _contentLoadingService.LoadContentItem<BlurtJumpCurve>(_contentSet, _data.BlurtsData.JumpCurveInfoKey))
+				.Chain(OnJumpCurveLoaded);
+		}
+
+		private IPromise OnJumpCurveLoaded(BlurtJumpCurve jumpCurve)
+		{
+			_blurtFactory.DefaultJumpCurve = jumpCurve;
+			return Promise.Resolved();
 		}
 
 		private IPromise CompleteSetupBlurts(IEntity[] entities)

@@ -18,11 +18,11 @@ namespace CYDAVIK.GameSdk.V1.Events
 		GameClosedSuccess = Complete,
 		Success = Complete,
 		Win = Complete,
-		Failure = Complete,
-		Fail = Complete,
 		Defeat = Complete,
 
-		// Names the games use for the player leaving early: the end code treats them as Cancel.
+		// Names the games use for the player leaving early (their GameEnd(false) from the exit popup): the end code treats them as Cancel.
+		Failure = Cancel,
+		Fail = Cancel,
 		Canceled = Cancel,
 		Quit = Cancel,
 		UserQuit = Cancel,
