@@ -483,7 +483,15 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.GameWorld
         {
             return _contentLoadingService
                 .CreateEntities(_scene, _data.BlurtsData.PrefabKeys)
-                .Chain(CompleteSetupBlurts);
+                .Chain(CompleteSetupBlurts)
+                .Chain(() => _contentLoadingService.LoadContentItem<BlurtJumpCurve>(_contentSet, _data.BlurtsData.JumpCurveInfoKey))
+                .Chain(OnJumpCurveLoaded);
+        }
+
+        private IPromise OnJumpCurveLoaded(BlurtJumpCurve jumpCurve)
+        {
+            _blurtFactory.DefaultJumpCurve = jumpCurve;
+            return Promise.Resolved();
         }
 
         private IPromise CompleteSetupBlurts(IEntity[] entities)

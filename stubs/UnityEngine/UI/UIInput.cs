@@ -102,7 +102,7 @@ namespace UnityEngine.EventSystems
                 var position = Vector2.Lerp(from, to, (float)step / DragSteps);
                 data.delta = position - data.position;
                 data.position = position;
-                Input.mousePosition = position; // the pointer that drags is the mouse
+                Input.SetMouse(position, 0, true); // the pointer that drags is the mouse, its button held
                 var over = step * 2 > DragSteps && dropTarget != null ? dropTarget : item;
                 data.pointerCurrentRaycast = Hit(over, position);
                 if (step == 1)
@@ -120,6 +120,7 @@ namespace UnityEngine.EventSystems
                     ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
                 EngineLoop.Tick();
             }
+            Input.SetMouse(to, 0, false);
             var handled = Release(dropTarget ? dropTarget : item, data);
             Leave();
             return handled;

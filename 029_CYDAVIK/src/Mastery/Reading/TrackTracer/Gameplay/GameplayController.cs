@@ -118,6 +118,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.Gameplay
             {
                 SetupWorldData, //SetupWorldData MUST be first
                 SetupWorldController, //SetupWorldData MUST be before this
+                SetupAudioMixers,
                 SetupSounds,
                 StartGameSession,
                 SetupLevelData,
@@ -333,6 +334,23 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.Gameplay
                 },
 
             }.Sequence();
+        }
+
+        /// <summary>
+        /// Binds one mixer to each output channel (item "AudioMixer-{channel}" of the shared
+        /// "AudioMixers" bundle); a sound plays only on a channel that has its mixer.
+        /// </summary>
+        private IPromise SetupAudioMixers()
+        {
+            var audioMixerPromises = new List<IPromise>();
+            foreach (GameAudioOutputChannel channel in Enum.GetValues(typeof(GameAudioOutputChannel)))
+            {
+                var mixerKey = $"AudioMixer-{channel}";
+                audioMixerPromises.Add(_contentFactory.Load<UnityEngine.Audio.AudioMixer>(new RuntimeContentItemPayload(mixerKey, mixerKey, "AudioMixers", "AssetBundle"))
+                    .Then(audioMixer => GameAudioService.BindAudioMixer(channel, audioMixer)));
+            }
+
+            return audioMixerPromises.All();
         }
 
         private IPromise SetupSounds()

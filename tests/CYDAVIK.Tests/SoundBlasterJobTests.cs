@@ -1,0 +1,40 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Server;
+using Xunit;
+
+namespace CYDAVIK.Tests
+{
+    /// <summary>
+    /// SoundBlaster (035, GameSdk CID 43207) opened from its hub box by the host's script (host/inputs/sound-blaster.txt): in
+    /// its substitution round (sat -> mat) "sam" in the box is judged wrong and its feedback plays, then "mat" is judged right,
+    /// the game ends on the server with both attempts scored, and the wrap-up shows before the hub comes back.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class SoundBlasterJobTests : HostJobTests
+    {
+        [Fact]
+        public void AWrongWordIsJudgedWrongThenTheRightOneEndsTheGameOnTheServer()
+        {
+            BackendServer server = Run("sound-blaster", out string log);
+
+            int wrong = log.IndexOf("{\"is_correct\":false,\"submit_type\":\"wa\",\"answer_value\":[\"/s/\",\"/a/\",\"/m/\"]", StringComparison.Ordinal);
+            int feedback = log.IndexOf("\"feedback_name\":\"WAF_sb_those_sounds_dont_make_the_word\"", StringComparison.Ordinal);
+            int right = log.IndexOf("{\"is_correct\":true,\"submit_type\":\"wa\",\"answer_value\":[\"/m/\",\"/a/\",\"/t/\"]", StringComparison.Ordinal);
+            Assert.True(wrong > 0 && feedback > wrong && right > feedback);
+            lock (server.Calls)
+            {
+                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
+            }
+            // The end's scoring summary: the round's two attempts, the wrong one scored 0, the right one 1, then the completion.
+            JArray summary = (JArray)server.ActivityEnds.Single(end => (string)end["activity_id"] == "43207")["scoring_summary"];
+            Assert.Equal(new[] { 0, 1 }, summary.Where(e => (string)e["type"] == "activity.scoring").Select(e => (int)e["data"]["scoring_info"]["score"]));
+            Assert.Equal("activity.complete", (string)summary.Last["type"]);
+            Assert.Contains(server.LoggedEvents, e => (string)e["type"] == "activity.feedback");
+            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
+            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
+            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+        }
+    }
+}
