@@ -20,7 +20,7 @@ namespace Host
 {
     /// <summary>
     /// Commands: wait &lt;seconds&gt;, waitfor &lt;object name or text&gt; (an active object of that name, a console line or a
-    /// text on screen; at most 30 seconds), tap &lt;object or sprite name&gt; (UI, else a world object's collider), type &lt;object&gt; &lt;text&gt;, drag &lt;object&gt; &lt;target&gt;,
+    /// text on screen; at most 30 seconds), tap &lt;object or sprite name&gt; (UI, else a world object's collider), type &lt;object&gt; &lt;text&gt;, drag &lt;object&gt; &lt;target&gt; (object "name#k": the k-th of that name; "name#*": the first that takes the drag, if any),
     /// deeplink &lt;uri&gt;, back (the phone's back key), quit. Empty lines and lines starting with # are skipped.
     /// </summary>
     internal sealed class InputScript
@@ -101,9 +101,28 @@ namespace Host
                     {
                         return "drag needs an object and a target";
                     }
+                    // "name#*": the first object of that name that takes the drag (the others locked, e.g. while a game's helping hand
+                    // shows one); when none does, nothing is dragged.
+                    if (parts[0].EndsWith("#*"))
+                    {
+                        int k = 1;
+                        for (; Find(parts[0].Replace("#*", "#" + k), out GameObject one) == null; k++)
+                        {
+                            if (Find(parts[1].Trim(), out GameObject to) == null && UIInput.Drag(one, to, UIInput.ScreenPositionOf(one), UIInput.ScreenPositionOf(to)))
+                            {
+                                return Frame();
+                            }
+                        }
+                        Console.WriteLine("[host] no " + parts[0] + " takes a drag");
+                        return k == 1 ? "no active object " + parts[0] : Frame();
+                    }
                     return Find(parts[0], out GameObject item) ?? Find(parts[1].Trim(), out GameObject target)
                         ?? (UIInput.Drag(item, target, UIInput.ScreenPositionOf(item), UIInput.ScreenPositionOf(target)) ? Frame() : "nothing on " + parts[0] + " takes a drag");
                 }
+                case "seed":
+                    // The engine's random numbers repeat from here (a shuffle the script must know, e.g. the order words are asked in).
+                    UnityEngine.Random.InitState(int.Parse(rest, CultureInfo.InvariantCulture));
+                    return null;
                 case "deeplink":
                     // Unity's event (phones) and the deep-link plugin's (desktop players); the app listens to the one of its platform.
                     Application.RaiseDeepLink(rest);

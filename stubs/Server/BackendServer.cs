@@ -237,7 +237,7 @@ namespace Server
             string contentType = "application/json";
             try
             {
-                if (method == "GET" && path.StartsWith(CdnPath))
+                if ((method == "GET" || method == "HEAD") && path.StartsWith(CdnPath))
                 {
                     body = CdnFile(path.Substring(CdnPath.Length));
                 }

@@ -339,6 +339,9 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.WordUnguided
                         LearningAnalyticsService.LogTap(bone.Position, bone.IsDraggableEnabled, "bone");
                     }
                     break;
+                case DraggableEventArgs.EventType.Enter:
+                case DraggableEventArgs.EventType.Exit:
+                    break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
