@@ -37,5 +37,35 @@ namespace CYDAVIK.Tests
             Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
             Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
         }
+
+        /// <summary>
+        /// Word Bird Two (038, CID 53609) from the hub's second box (host/inputs/word-bird-two.txt): "sum" filled into the
+        /// tray for "sun", blended with the slider and submitted is judged wrong (its feedback plays), then "sun" is right
+        /// at the retry (no score) and "map" at the first try (score 1); the game ends the activity on the server once,
+        /// then the wrap-up screen and the hub show.
+        /// </summary>
+        [Fact]
+        public void WordBirdTwoJudgesTheTrayWordAndEndsTheActivityAfterItsRounds()
+        {
+            BackendServer server = Run("word-bird-two", out string log);
+
+            int wrong = log.IndexOf("{\"is_correct\":false,\"submit_type\":\"correct\",\"answer_value\":[\"s\",\"u\",\"m\"],\"target_value\":\"sun\"", StringComparison.Ordinal);
+            int feedback = log.IndexOf("\"feedback_name\":\"WAF_ThatDoesntSoundRight\",\"feedback_level\":1", StringComparison.Ordinal);
+            int right = log.IndexOf("{\"is_correct\":true,\"submit_type\":\"incorrect\",\"answer_value\":[\"s\",\"u\",\"n\"],\"target_value\":\"sun\"", StringComparison.Ordinal);
+            int retried = log.IndexOf("\"score\":0,\"unit_name\":\"unknown_round\",\"unit_seq\":0,", StringComparison.Ordinal);
+            int second = log.IndexOf("{\"is_correct\":true,\"submit_type\":\"correct\",\"answer_value\":[\"m\",\"a\",\"p\"],\"target_value\":\"map\"", StringComparison.Ordinal);
+            int scored = log.IndexOf("\"score\":1,\"unit_name\":\"unknown_round\",\"unit_seq\":1,", StringComparison.Ordinal);
+            Assert.True(wrong > 0 && feedback > wrong && right > feedback && retried > right && second > retried && scored > second);
+            lock (server.Calls)
+            {
+                Assert.Equal(3, server.LoggedEvents.Count(e => (string)e["type"] == "activity.scoring" && (string)e["data"]["activity_id"] == "53609"));
+                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
+                Assert.Single(server.ActivityEnds, end => (string)end["activity_id"] == "53609"
+                    && end["scoring_summary"].Any(e => (string)e["type"] == "activity.complete"));
+            }
+            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
+            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
+            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+        }
     }
 }
