@@ -36,5 +36,30 @@ namespace CYDAVIK.Tests
             Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
             Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
         }
+
+        /// <summary>
+        /// The deletion game (CID 43214, host/inputs/sound-blaster-deletion.txt) from the second hub box: "at" right at once
+        /// earns the first word card on the hidden sound sheet and its practice plays, the next round starts; there "pi" is
+        /// judged wrong with its feedback, then "in" right, and the game ends on the server with the three attempts scored.
+        /// </summary>
+        [Fact]
+        public void TheDeletionGameEarnsACardThenJudgesAWrongAndARightWordToItsEnd()
+        {
+            BackendServer server = Run("sound-blaster-deletion", out string log);
+
+            int first = log.IndexOf("{\"is_correct\":true,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"a\",\"t\"]", StringComparison.Ordinal);
+            int earned = log.IndexOf("\"score\":1,\"unit_name\":\"gameplay_round\",\"unit_seq\":0", StringComparison.Ordinal);
+            int next = log.IndexOf("\"unit_name_seq\":\"gameplay_round_1\"", StringComparison.Ordinal);
+            int wrong = log.IndexOf("{\"is_correct\":false,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"p\",\"i\"]", StringComparison.Ordinal);
+            int feedback = log.IndexOf("\"feedback_name\":\"WAF_sb_those_sounds_dont_make_the_word\"", StringComparison.Ordinal);
+            int right = log.IndexOf("{\"is_correct\":true,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"i\",\"n\"]", StringComparison.Ordinal);
+            Assert.True(first > 0 && earned > first && next > earned && wrong > next && feedback > wrong && right > feedback);
+            JArray summary = (JArray)server.ActivityEnds.Single(end => (string)end["activity_id"] == "43214")["scoring_summary"];
+            Assert.Equal(new[] { 1, 0, 1 }, summary.Where(e => (string)e["type"] == "activity.scoring").Select(e => (int)e["data"]["scoring_info"]["score"]));
+            Assert.Equal("activity.complete", (string)summary.Last["type"]);
+            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
+            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
+            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+        }
     }
 }

@@ -59,7 +59,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.SoundSheet
             SoundSheetCardWords[_wordsEarned] = word;
             // Bonus cards show no text label. Their image is moved to a separate Y position
             // instead.
-            _soundSheetCardTransforms[_wordsEarned].GetComponentInChildren<TextMeshPro>().text = word == "bonus" ? "" : word;
+            _soundSheetCardTransforms[_wordsEarned].GetComponentInChildren<TextMeshPro>(true).text = word == "bonus" ? "" : word;
             GameObject obj = _soundSheetCardTransforms[_wordsEarned].GetChildGameObject(_viewData.CardImagePath, true);
             Renderer rendererOfObj = obj.GetComponent<Renderer>();
             rendererOfObj.material.SetTexture(_viewData.MainTextureString, textureToAssign);
