@@ -21,7 +21,7 @@ namespace Host
     /// <summary>
     /// Commands: wait &lt;seconds&gt;, waitfor &lt;object name or text&gt; (an active object of that name, a console line or a
     /// text on screen; at most 30 seconds), tap &lt;object or sprite name&gt; (UI, else a world object's collider), type &lt;object&gt; &lt;text&gt;, drag &lt;object&gt; &lt;target&gt; (object "name#k": the k-th of that name; "name#*": the first that takes the drag, if any),
-    /// deeplink &lt;uri&gt;, back (the phone's back key), quit. Empty lines and lines starting with # are skipped.
+    /// waittap &lt;object or text&gt; (tap once it can be tapped; at most 30 seconds), seed &lt;n&gt; (the random numbers repeat from there), deeplink &lt;uri&gt;, back (the phone's back key), quit. Empty lines and lines starting with # are skipped.
     /// </summary>
     internal sealed class InputScript
     {
@@ -88,6 +88,13 @@ namespace Host
                     return WaitFor(rest);
                 case "tap":
                     return Find(rest, out GameObject tapped) ?? (UIInput.Click(tapped) ? Frame() : TapWorld(tapped));
+                case "waittap":
+                    // A tap once the object can be found (a text: on an enabled collider, e.g. a moving tile that turns tappable).
+                    for (Stopwatch clock = Stopwatch.StartNew(); Find(rest, out _) != null && clock.Elapsed.TotalSeconds < WaitForSeconds && !EngineLoop.QuitRequested;)
+                    {
+                        Frame();
+                    }
+                    return Find(rest, out GameObject ready) ?? (UIInput.Click(ready) ? Frame() : TapWorld(ready));
                 case "type":
                 {
                     string[] parts = rest.Split(' ', 2);

@@ -130,6 +130,12 @@ namespace UnityEngine
             {
                 controller._states.AddRange(states.ToObject<List<RuntimeAnimatorController.State>>());
             }
+            // Its declared parameters (names) come from the same file's "parameters": [...].
+            if (placeholder is RuntimeAnimatorController declared && File.Exists(full + ".json")
+                && JObject.Parse(File.ReadAllText(full + ".json"))["parameters"] is JArray parameters)
+            {
+                declared._parameters.AddRange(parameters.Select(p => new AnimatorControllerParameter { name = (string)p }));
+            }
             return placeholder;
         }
 

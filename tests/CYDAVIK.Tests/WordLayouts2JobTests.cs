@@ -1,0 +1,91 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Server;
+using Xunit;
+
+namespace CYDAVIK.Tests
+{
+    /// <summary>
+    /// The word-layout template rounds WordCompleter, Elkonin (substitution) and TimedWordID (070 on 061/063) opened from the
+    /// hub's boxes by host/inputs/word-completer.txt, elkonin-layout.txt and timed-word-id.txt: each workspace judges a wrong
+    /// answer wrong (its wrong-answer feedback, the retry) and the right one right (its correct-answer feedback); the one-round
+    /// activity then ends on the server once, and the wrap-up and the hub follow.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class WordLayouts2JobTests : HostJobTests
+    {
+        [Fact]
+        public void WordCompleterJudgesReHappyWrongAndUnhappyRight()
+        {
+            BackendServer server = Run("word-completer", out string log);
+
+            // (attempt index, score): the first attempt wrong, the retry right.
+            AssertScores(server, "0/0", "1/1");
+            AssertInOrder(log, "audio WC_WAF1_Global", "> drag un PrefixZone", "audio WC_CAF_Global");
+            AssertEndThenWrapUpThenHub(server, log, "7021");
+        }
+
+        [Fact]
+        public void ElkoninJudgesTheHSoundOnTheLastBoxWrongAndOnTheFirstBoxRight()
+        {
+            BackendServer server = Run("elkonin-layout", out string log);
+
+            AssertScores(server, "0/0", "1/1");
+            // The wrong word is read sound by sound ("c a h"), its feedback plays and "c a t" is read again for the retry; the right
+            // one is read as "h a t".
+            AssertInOrder(log, "audio WordLayouts2_ph_h", "audio SFXIncorrectSubmit", "audio Elkonin_Test_WAFB_ThatDoesntSoundRightTryAgain",
+                "audio WordLayouts2_ph_t", "> drag CABlurt Box0", "audio WordLayouts2_ph_h", "audio WordLayouts2_ph_a", "audio WordLayouts2_ph_t",
+                "audio WordLayouts2_vo_hat", "audio SFXCorrectSubmit");
+            AssertEndThenWrapUpThenHub(server, log, "7022");
+        }
+
+        [Fact]
+        public void TimedWordIDJudgesATapOnDogWrongAndATapOnCatRightAndEndsARoundOfThreeWrongTaps()
+        {
+            BackendServer server = Run("timed-word-id", out string log);
+
+            // Round 1: a wrong tap plays its feedback (the prompt again) and the round goes on; the right tap ends it (score 1).
+            // Round 2: the third wrong tap ends it with the third feedback (the right word shown), three retries (score 0) and
+            // the move on.
+            AssertScores(server, "0/1", "0/0", "1/0", "2/0", "3/1");
+            AssertInOrder(log, "> waittap dog", "audio SFXIncorrectSubmit", "audio WordLayouts2_vo_find_cat", "> waittap cat", "audio SFXCorrectSubmit",
+                "audio WordLayouts2_vo_find_hen", "> waittap fox", "audio SFXIncorrectSubmit", "audio TimedWordID_WAF3_Global", "audio WordLayouts2_vo_hen");
+            AssertEndThenWrapUpThenHub(server, log, "7023");
+        }
+
+        private static void AssertScores(BackendServer server, params string[] attemptsAndScores)
+        {
+            JObject[] scores;
+            lock (server.Calls)
+            {
+                scores = server.LoggedEvents.Where(e => (string)e["type"] == "activity.scoring").ToArray();
+            }
+            Assert.Equal(attemptsAndScores, scores.Select(e => $"{e["data"]["scoring_info"]["attempt_index"]}/{e["data"]["scoring_info"]["score"]}"));
+        }
+
+        private static void AssertInOrder(string log, params string[] lines)
+        {
+            int at = 0;
+            foreach (string line in lines)
+            {
+                at = log.IndexOf(line, at, StringComparison.Ordinal);
+                Assert.True(at >= 0, line + " missing or out of order");
+                at += line.Length;
+            }
+        }
+
+        private static void AssertEndThenWrapUpThenHub(BackendServer server, string log, string activityId)
+        {
+            lock (server.Calls)
+            {
+                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
+            }
+            JObject end = Assert.Single(server.ActivityEnds);
+            Assert.Equal(activityId, (string)end["activity_id"]);
+            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
+            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
+            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+        }
+    }
+}
