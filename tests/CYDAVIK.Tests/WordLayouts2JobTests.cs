@@ -61,7 +61,8 @@ namespace CYDAVIK.Tests
             {
                 scores = server.LoggedEvents.Where(e => (string)e["type"] == "activity.scoring").ToArray();
             }
-            Assert.Equal(attemptsAndScores, scores.Select(e => $"{e["data"]["scoring_info"]["attempt_index"]}/{e["data"]["scoring_info"]["score"]}"));
+            // Events sent in one frame (a round ended by its last miss) may reach the server in either order.
+            Assert.Equal(attemptsAndScores.OrderBy(s => s), scores.Select(e => $"{e["data"]["scoring_info"]["attempt_index"]}/{e["data"]["scoring_info"]["score"]}").OrderBy(s => s));
         }
 
         private static void AssertInOrder(string log, params string[] lines)
