@@ -53,5 +53,29 @@ namespace CYDAVIK.Tests
             Assert.Equal(0, exit);
             return server;
         }
+
+        /// <summary>
+        /// The wrap-up screen loads after the activity's end on the server, and the hub after the wrap-up.
+        /// </summary>
+        protected static void AssertWrapUpAfterTheEndThenTheHub(string log)
+        {
+            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
+            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
+            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+        }
+
+        /// <summary>
+        /// Each line appears in the log after the one before it.
+        /// </summary>
+        protected static void AssertInOrder(string log, params string[] lines)
+        {
+            int at = 0;
+            foreach (string line in lines)
+            {
+                int next = log.IndexOf(line, at, StringComparison.Ordinal);
+                Assert.True(next >= 0, line + " not seen after the lines before it");
+                at = next + line.Length;
+            }
+        }
     }
 }

@@ -35,9 +35,7 @@ namespace CYDAVIK.Tests
             JObject end = Assert.Single(server.ActivityEnds);
             Assert.Equal("47903", (string)end["activity_id"]);
             Assert.Equal(3, end["scoring_summary"].Count(e => (string)e["type"] == "activity.scoring"));
-            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
-            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+            AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
 }

@@ -38,9 +38,7 @@ namespace CYDAVIK.Tests
             Assert.Equal(new[] { 0, 1 }, roundScores);
 
             Assert.Contains(server.ActivityEnds, end => (string)end["activity_id"] == "48938" && (string)end["profile_id"] == "profile-slime-time");
-            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
-            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+            AssertWrapUpAfterTheEndThenTheHub(log);
         }
 
         [Fact]

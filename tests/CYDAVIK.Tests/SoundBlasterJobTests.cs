@@ -32,9 +32,7 @@ namespace CYDAVIK.Tests
             Assert.Equal(new[] { 0, 1 }, summary.Where(e => (string)e["type"] == "activity.scoring").Select(e => (int)e["data"]["scoring_info"]["score"]));
             Assert.Equal("activity.complete", (string)summary.Last["type"]);
             Assert.Contains(server.LoggedEvents, e => (string)e["type"] == "activity.feedback");
-            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
-            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+            AssertWrapUpAfterTheEndThenTheHub(log);
         }
 
         /// <summary>
@@ -57,9 +55,7 @@ namespace CYDAVIK.Tests
             JArray summary = (JArray)server.ActivityEnds.Single(end => (string)end["activity_id"] == "43214")["scoring_summary"];
             Assert.Equal(new[] { 1, 0, 1 }, summary.Where(e => (string)e["type"] == "activity.scoring").Select(e => (int)e["data"]["scoring_info"]["score"]));
             Assert.Equal("activity.complete", (string)summary.Last["type"]);
-            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
-            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+            AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
 }

@@ -36,9 +36,7 @@ namespace CYDAVIK.Tests
             {
                 Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
             }
-            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
-            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+            AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
 }

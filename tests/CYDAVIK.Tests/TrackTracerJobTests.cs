@@ -32,9 +32,7 @@ namespace CYDAVIK.Tests
                 Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
             }
             Assert.Contains(server.ActivityEnds, end => (string)end["activity_id"] == "48948" && (string)end["profile_id"] == "profile-track-tracer");
-            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
-            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+            AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
 }

@@ -33,9 +33,7 @@ namespace CYDAVIK.Tests
                 Assert.Single(server.ActivityEnds, end => (string)end["activity_id"] == "45094"
                     && end["scoring_summary"].Any(e => (string)e["type"] == "activity.complete"));
             }
-            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
-            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+            AssertWrapUpAfterTheEndThenTheHub(log);
         }
 
         /// <summary>
@@ -63,9 +61,7 @@ namespace CYDAVIK.Tests
                 Assert.Single(server.ActivityEnds, end => (string)end["activity_id"] == "53609"
                     && end["scoring_summary"].Any(e => (string)e["type"] == "activity.complete"));
             }
-            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
-            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+            AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
 }

@@ -65,16 +65,6 @@ namespace CYDAVIK.Tests
             Assert.Equal(attemptsAndScores.OrderBy(s => s), scores.Select(e => $"{e["data"]["scoring_info"]["attempt_index"]}/{e["data"]["scoring_info"]["score"]}").OrderBy(s => s));
         }
 
-        private static void AssertInOrder(string log, params string[] lines)
-        {
-            int at = 0;
-            foreach (string line in lines)
-            {
-                at = log.IndexOf(line, at, StringComparison.Ordinal);
-                Assert.True(at >= 0, line + " missing or out of order");
-                at += line.Length;
-            }
-        }
 
         private static void AssertEndThenWrapUpThenHub(BackendServer server, string log, string activityId)
         {
@@ -84,9 +74,7 @@ namespace CYDAVIK.Tests
             }
             JObject end = Assert.Single(server.ActivityEnds);
             Assert.Equal(activityId, (string)end["activity_id"]);
-            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
-            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+            AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
 }

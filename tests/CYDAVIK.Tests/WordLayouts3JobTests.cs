@@ -50,16 +50,6 @@ namespace CYDAVIK.Tests
             AssertScoresAndEnd(server, log, "7303", new[] { "0/0", "0/1" }, false);
         }
 
-        private static void AssertInOrder(string log, params string[] lines)
-        {
-            int at = 0;
-            foreach (string line in lines)
-            {
-                int next = log.IndexOf(line, at, StringComparison.Ordinal);
-                Assert.True(next >= 0, line + " not seen after the lines before it");
-                at = next + line.Length;
-            }
-        }
 
         private static void AssertScoresAndEnd(BackendServer server, string log, string activityId, string[] attemptScores, bool wrapUp)
         {

@@ -56,9 +56,7 @@ namespace CYDAVIK.Tests
             JObject end = Assert.Single(server.ActivityEnds);
             Assert.Equal(activityId, (string)end["activity_id"]);
             Assert.Equal(2, end["scoring_summary"].Count(e => (string)e["type"] == "activity.scoring"));
-            int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
-            Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+            AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
 }
