@@ -25,7 +25,7 @@ namespace CYDAVIK.Tests
             int second = log.IndexOf("{\"is_correct\":true,\"submit_type\":\"FirstAttempt\",\"answer_value\":[\"/u/\",\"/p/\"]", StringComparison.Ordinal);
             Assert.True(feedback > 0 && wrong > 0 && right > Math.Max(wrong, feedback) && second > right);
             Assert.Contains("Round data added: {\"word_id\":\"at\",\"answer\":[\"/a/\",\"/t/\"],\"action\":1,\"position\":1,\"attempts\":[{\"selected_phonemes\":[\"/a/\"]},{\"selected_phonemes\":[\"/t/\"]}]}", log);
-            AssertEndedOnceThenWrapUpAndHub(server, log, "40974");
+            Assert.Contains(AssertEndedOnceThenWrapUpAndHub(server, log, "40974")["scoring_summary"], e => (string)e["type"] == "activity.complete");
         }
 
         [Fact]
@@ -44,18 +44,7 @@ namespace CYDAVIK.Tests
             Assert.Equal(6, log.Split("{\"is_correct\":false,").Length - 1);
             Assert.Matches("Round data added: \\{\"word_id\":\"cat\",\"answer\":\\[\"/k/\",\"/a/\",\"/t/\"\\],\"action\":3,\"position\":0,\"attempts\":\\[(\\{\"selected_phonemes\":\\[[^]]*\\]\\},){3}\\{\"selected_phonemes\":\\[\"/k/\",\"/a/\",\"/t/\"\\]\\}\\]\\}", log);
             Assert.Equal(2, log.Split("\"trigger_type\":\"UnitEnd_Round\",\"scaffolding\":true,\"attempts\":4").Length - 1);
-            AssertEndedOnceThenWrapUpAndHub(server, log, "40975");
-        }
-
-        private static void AssertEndedOnceThenWrapUpAndHub(BackendServer server, string log, string activityId)
-        {
-            lock (server.Calls)
-            {
-                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
-                Assert.Single(server.ActivityEnds, end => (string)end["activity_id"] == activityId
-                    && end["scoring_summary"].Any(e => (string)e["type"] == "activity.complete"));
-            }
-            AssertWrapUpAfterTheEndThenTheHub(log);
+            Assert.Contains(AssertEndedOnceThenWrapUpAndHub(server, log, "40975")["scoring_summary"], e => (string)e["type"] == "activity.complete");
         }
     }
 }

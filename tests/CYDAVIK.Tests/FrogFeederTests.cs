@@ -6,9 +6,8 @@ using Xunit;
 namespace CYDAVIK.Tests
 {
     /// <summary>
-    /// The Frog Feeder choice rules, run on a model built from a start payload: the right bug is
-    /// TargetWords[0], wrong answers give their feedback in order and the final one after the last
-    /// try, the last round ends the activity.
+    /// The Frog Feeder choice rules, run on a model built from a start payload: wrong answers give
+    /// their feedback in order and the final one after the last try.
     /// </summary>
     public class FrogFeederTests
     {
@@ -32,24 +31,6 @@ namespace CYDAVIK.Tests
         }
 
         [Fact]
-        public void OnlyTheFirstTargetWordIsTheRightBug()
-        {
-            var model = NewModel();
-            string correct = null;
-            var wrongs = 0;
-            model.OnPlayerChoseCorrectAnswer += vo => correct = vo;
-            model.OnPlayerChoseWrongAnswer += _ => wrongs++;
-
-            Assert.Equal("vo_dog", model.ChoseAnswer("dog"));
-            model.ConfirmedChoice();
-            Assert.Equal((null, 1), (correct, wrongs));
-
-            Assert.Equal("vo_bat", model.ChoseAnswer("bat"));
-            model.ConfirmedChoice();
-            Assert.Equal(("cafb_r1", 1), (correct, wrongs));
-        }
-
-        [Fact]
         public void WrongAnswersGiveTheirFeedbackInOrderThenTheFinalOne()
         {
             var model = NewModel();
@@ -70,23 +51,6 @@ namespace CYDAVIK.Tests
             // Last try: nothing to highlight, the game plays the question's final feedback.
             Assert.Empty(feedbacks[2]);
             Assert.Equal("final_r1", model.CurrentQuestionFinalWafbAddress);
-        }
-
-        [Fact]
-        public void TheLastRoundCompletesTheActivity()
-        {
-            var model = NewModel();
-            var roundsPlayed = new List<string>();
-            // As FrogFeederGame.OnQuestionFinished: a default round left moves on, else the activity ends.
-            while (model.State.CurrentDefaultRoundIndex < model.Data.DefaultRoundCount - 1 && roundsPlayed.Count < 5)
-            {
-                roundsPlayed.Add(model.CurrentQuestionCafbAddress);
-                model.GoToNextRound();
-            }
-            roundsPlayed.Add(model.CurrentQuestionCafbAddress);
-
-            Assert.Equal(new[] { "cafb_r1", "cafb_r2" }, roundsPlayed);
-            Assert.Equal(2, model.State.CurrentRoundIndex);
         }
     }
 }

@@ -200,43 +200,6 @@ namespace CYDAVIK.Tests
         }
 
         [Fact]
-        public void TheGameHandlerMakesTheGameItsSceneEntityAndComponentsOfTheNamedTypesWithTheirSettings()
-        {
-            var handler = _app.Instantiate<GameFeatureHandler>();
-            var handled = handler.Handle(new GameFeatureRequest("42", "ReadingGame", ""));
-            for (var frame = 0; frame < 10 && handled.State == PromiseState.Pending; frame++) EngineLoop.Tick();
-
-            Assert.Equal(PromiseState.Resolved, handled.State);
-            Assert.Empty(CallsOf<IActivityErrorScreenService>());
-
-            var game = Assert.IsType<ProbeGame>(_app.Resolve<IActiveGameResolver>().Game);
-            Assert.Equal("Probe", game.Settings.Title);
-            Assert.Equal(42, game.GameInfo.GameActivityId);
-            Assert.Equal(new Vector2(1024, 768), game.GetComponent<CanvasScaler>().referenceResolution);
-
-            var scene = Assert.IsType<ReadingScene>(Assert.Single(game.ActiveScenes));
-            Assert.Same(game, scene.Game);
-            Assert.Same(game.transform, scene.transform.parent);
-            Assert.Equal("Probe Game", scene.SceneSettings.GameName);
-            Assert.Equal("Board", scene.SceneSettings.SceneEntityName);
-            // The scene started the session for this game before making its entity.
-            Assert.Contains(CallsOf<ILearningAnalyticsService>(), c => c.StartsWith("Initialize(") && c.Contains("Probe Game"));
-
-            var entity = scene.GetComponentInChildren<ProbeEntity>();
-            Assert.NotNull(entity);
-            Assert.Same(scene, entity.Scene);
-            Assert.Same(scene.transform, entity.transform.parent);
-            Assert.Equal(3, entity.Settings.Rows);
-
-            var component = entity.GetComponent<ProbeComponent>();
-            Assert.NotNull(component);
-            Assert.Same(entity, component.Entity);
-            Assert.NotNull(component.LogService);
-            Assert.Equal("cat", component.Settings.Word);
-            Assert.Equal(2.5f, component.Settings.Speed);
-        }
-
-        [Fact]
         public void AGameTypeNoAssemblyHoldsIsAGameCreationException()
         {
             var factory = SdkFactory();

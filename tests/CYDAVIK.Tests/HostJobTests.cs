@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using Server;
 using UnityEngine;
 using Xunit;
@@ -59,9 +60,36 @@ namespace CYDAVIK.Tests
         /// </summary>
         protected static void AssertWrapUpAfterTheEndThenTheHub(string log)
         {
+            int end = log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal);
             int wrapUp = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.True(wrapUp > log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal));
+            Assert.True(end >= 0 && wrapUp > end);
             Assert.True(log.IndexOf("scene MasteryHub loaded", wrapUp, StringComparison.Ordinal) > wrapUp);
+        }
+
+        /// <summary>
+        /// The activity ended once on the server, as activityId, then the wrap-up screen (none when wrapUp is false) and the
+        /// hub came; gives back the end the server saw.
+        /// </summary>
+        protected static JObject AssertEndedOnceThenWrapUpAndHub(BackendServer server, string log, string activityId, bool wrapUp = true)
+        {
+            JObject end;
+            lock (server.Calls)
+            {
+                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
+                end = Assert.Single(server.ActivityEnds);
+            }
+            Assert.Equal(activityId, (string)end["activity_id"]);
+            if (wrapUp)
+            {
+                AssertWrapUpAfterTheEndThenTheHub(log);
+            }
+            else
+            {
+                int ended = log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal);
+                Assert.DoesNotContain("scene MasteryWrapUp loaded", log.Substring(ended));
+                Assert.Contains("scene MasteryHub loaded", log.Substring(ended));
+            }
+            return end;
         }
 
         /// <summary>

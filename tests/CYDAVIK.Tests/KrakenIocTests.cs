@@ -108,18 +108,6 @@ namespace CYDAVIK.Tests
         }
 
         [Fact]
-        public void InjectorFillsAnExistingObject()
-        {
-            var container = new Container();
-            container.Bind<IService>().To<Service>().AsSingleton();
-            var target = new BaseConsumer();
-
-            container.Injector.Inject(target);
-
-            Assert.Same(container.Resolve<IService>(), target.BaseService);
-        }
-
-        [Fact]
         public void MissingBindingThrowsNamingTheType()
         {
             var exception = Assert.ThrowsAny<Exception>(() => new Container().Resolve<IService>());

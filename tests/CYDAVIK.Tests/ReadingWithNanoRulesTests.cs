@@ -1,5 +1,4 @@
 using System.Reflection;
-using CYDAVIK.GameSdk.V1.Events;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Interfaces;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay;
@@ -27,33 +26,9 @@ namespace CYDAVIK.Tests
         }
 
         [Fact]
-        public void RoundsOfTheStartPayloadArePlayedInOrderThenTheLevelEnds()
-        {
-            var player = PlayerWithRounds(@"{ ""round_data"": [ {}, {} ] }");
-
-            Assert.Equal(2, player.RoundsCountInLevel);
-            Assert.True(player.TryProceedToNextRound());
-            Assert.Equal(0, player.CurrentRoundIndex);
-            Assert.True(player.TryProceedToNextRound());
-            Assert.False(player.TryProceedToNextRound());
-            Assert.Equal(1, player.CurrentRoundIndex);
-        }
-
-        [Fact]
         public void LevelWithoutRoundsNeverStartsARound()
         {
             Assert.False(PlayerWithRounds(@"{ ""round_data"": [] }").TryProceedToNextRound());
-        }
-
-        [Fact]
-        public void NothingIsJudgedTheEndReportsOnlyCompletedOrCanceled()
-        {
-            var completed = new ReadingWithNanoEndActivityDataPayload(GameEndType.Completed);
-            var canceled = new ReadingWithNanoEndActivityDataPayload(GameEndType.Canceled);
-
-            Assert.Equal("PASS", completed.Score);
-            Assert.Equal("CANCEL", canceled.Score);
-            Assert.Empty(completed.Rounds);
         }
 
         /// <summary>

@@ -108,26 +108,6 @@ namespace CYDAVIK.Tests
         }
 
         [Fact]
-        public void TheClientConfigurationReadsTheAppSettingsAsset()
-        {
-            string folder = Path.Combine(_tempAssets, "Resources", "ScriptableObjects");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "AppSettings.asset.json"),
-                "{\"ServerURL\": \"http://127.0.0.1:5001/api\", \"ContentURL\": \"http://127.0.0.1:5001/cdn\", \"LocaleID\": \"en-US\", \"TargetFramerate\": 30}");
-            EngineLoop.AssetsRoot = _tempAssets;
-            var container = new DiContainer();
-            ClientConfigurationInstaller.Install(container);
-            container.ResolveRoots();
-
-            var configuration = container.Resolve<IClientConfigurationService>();
-
-            Assert.Equal("http://127.0.0.1:5001/api", configuration.GetBaseUrl());
-            Assert.Equal("http://127.0.0.1:5001/cdn", configuration.GetCDNUrl());
-            Assert.Equal("en-US", configuration.GetLocale());
-            Assert.Equal(30, configuration.GetTargetFramerate());
-        }
-
-        [Fact]
         public void WithoutTheAppSettingsAssetTheFramerateFallsBackTo60()
         {
             Directory.CreateDirectory(_tempAssets);

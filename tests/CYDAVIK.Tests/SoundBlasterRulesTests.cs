@@ -50,7 +50,7 @@ namespace CYDAVIK.Tests
             return playerData;
         }
 
-        private static string Submit(IPlayerDataService playerData, params string[] phonemesInSlots)
+        private static string BoomboxReading(params string[] phonemesInSlots)
         {
             var boombox = new BoomboxController { View = Make<IBoomboxView>(name => name == "get_BlurtSlotPathFormat" ? "Slot{0}" : null) };
             boombox.SetTransform(new GameObject("Boombox").transform);
@@ -100,19 +100,16 @@ namespace CYDAVIK.Tests
             Assert.Equal(new[] { "/m/", "/a/", "/t/" }, playerData.CurrentAnswerWithSlashes);
         }
 
+        /// <summary>
+        /// The substitution game judges a submit by what the boombox reads (SubstitutionGameplayController compares it with the
+        /// answer's sounds run together): its blurts in slot order, an empty slot left out.
+        /// </summary>
         [Fact]
-        public void RightOnlyWhenTheAnswerBoxesReadTheAnswerInOrder()
+        public void TheBoomboxReadsItsBlurtsInSlotOrderLeavingOutEmptySlots()
         {
-            var playerData = PlayerData();
-            playerData.TryProceedToNextRound();
-            playerData.TryProceedToNextRound();
-            playerData.ResetForRound();
-            var answer = string.Concat(playerData.CurrentAnswer);
-
-            Assert.Equal(answer, Submit(playerData, "m", "a", "t", "s", "p", "g"));
-            Assert.NotEqual(answer, Submit(playerData, "s", "a", "t", "m"));
-            Assert.NotEqual(answer, Submit(playerData, "a", "m", "t"));
-            Assert.NotEqual(answer, Submit(playerData, "m", null, "t", "a"));
+            Assert.Equal("mat", BoomboxReading("m", "a", "t"));
+            Assert.Equal("amt", BoomboxReading("a", "m", "t"));
+            Assert.Equal("mt", BoomboxReading("m", null, "t"));
         }
     }
 }

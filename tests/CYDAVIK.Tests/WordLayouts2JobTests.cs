@@ -23,7 +23,7 @@ namespace CYDAVIK.Tests
             // (attempt index, score): the first attempt wrong, the retry right.
             AssertScores(server, "0/0", "1/1");
             AssertInOrder(log, "audio WC_WAF1_Global", "> drag un PrefixZone", "audio WC_CAF_Global");
-            AssertEndThenWrapUpThenHub(server, log, "7021");
+            AssertEndedOnceThenWrapUpAndHub(server, log, "7021");
         }
 
         [Fact]
@@ -37,7 +37,7 @@ namespace CYDAVIK.Tests
             AssertInOrder(log, "audio WordLayouts2_ph_h", "audio SFXIncorrectSubmit", "audio Elkonin_Test_WAFB_ThatDoesntSoundRightTryAgain",
                 "audio WordLayouts2_ph_t", "> drag CABlurt Box0", "audio WordLayouts2_ph_h", "audio WordLayouts2_ph_a", "audio WordLayouts2_ph_t",
                 "audio WordLayouts2_vo_hat", "audio SFXCorrectSubmit");
-            AssertEndThenWrapUpThenHub(server, log, "7022");
+            AssertEndedOnceThenWrapUpAndHub(server, log, "7022");
         }
 
         [Fact]
@@ -51,7 +51,7 @@ namespace CYDAVIK.Tests
             AssertScores(server, "0/1", "0/0", "1/0", "2/0", "3/1");
             AssertInOrder(log, "> waittap dog", "audio SFXIncorrectSubmit", "audio WordLayouts2_vo_find_cat", "> waittap cat", "audio SFXCorrectSubmit",
                 "audio WordLayouts2_vo_find_hen", "> waittap fox", "audio SFXIncorrectSubmit", "audio TimedWordID_WAF3_Global", "audio WordLayouts2_vo_hen");
-            AssertEndThenWrapUpThenHub(server, log, "7023");
+            AssertEndedOnceThenWrapUpAndHub(server, log, "7023");
         }
 
         private static void AssertScores(BackendServer server, params string[] attemptsAndScores)
@@ -63,18 +63,6 @@ namespace CYDAVIK.Tests
             }
             // Events sent in one frame (a round ended by its last miss) may reach the server in either order.
             Assert.Equal(attemptsAndScores.OrderBy(s => s), scores.Select(e => $"{e["data"]["scoring_info"]["attempt_index"]}/{e["data"]["scoring_info"]["score"]}").OrderBy(s => s));
-        }
-
-
-        private static void AssertEndThenWrapUpThenHub(BackendServer server, string log, string activityId)
-        {
-            lock (server.Calls)
-            {
-                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
-            }
-            JObject end = Assert.Single(server.ActivityEnds);
-            Assert.Equal(activityId, (string)end["activity_id"]);
-            AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
 }

@@ -57,17 +57,11 @@ namespace CYDAVIK.Tests
             lock (server.Calls)
             {
                 scores = server.LoggedEvents.Where(e => (string)e["type"] == "activity.scoring").ToArray();
-                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
             }
             Assert.Equal(attemptScores, scores.Select(e => $"{e["data"]["scoring_info"]["attempt_index"]}/{e["data"]["scoring_info"]["score"]}"));
 
-            JObject end = Assert.Single(server.ActivityEnds);
-            Assert.Equal(activityId, (string)end["activity_id"]);
+            JObject end = AssertEndedOnceThenWrapUpAndHub(server, log, activityId, wrapUp);
             Assert.Equal(attemptScores.Length, end["scoring_summary"].Count(e => (string)e["type"] == "activity.scoring"));
-            int ended = log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal);
-            int wrapUpAt = log.IndexOf("scene MasteryWrapUp loaded", StringComparison.Ordinal);
-            Assert.Equal(wrapUp, wrapUpAt > ended);
-            Assert.True(log.IndexOf("scene MasteryHub loaded", Math.Max(ended, wrapUpAt), StringComparison.Ordinal) > ended);
         }
     }
 }

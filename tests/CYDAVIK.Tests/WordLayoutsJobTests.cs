@@ -45,7 +45,6 @@ namespace CYDAVIK.Tests
             lock (server.Calls)
             {
                 scores = server.LoggedEvents.Where(e => (string)e["type"] == "activity.scoring").ToArray();
-                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
             }
             // (attempt, score): the first attempt (0) wrong, the retry right.
             Assert.Equal(new[] { "0/0", "1/1" }, scores.Select(e => $"{e["data"]["scoring_info"]["attempt_index"]}/{e["data"]["scoring_info"]["score"]}"));
@@ -53,10 +52,8 @@ namespace CYDAVIK.Tests
             int right = log.IndexOf(rightFeedback, StringComparison.Ordinal);
             Assert.True(wrong > 0 && right > wrong);
 
-            JObject end = Assert.Single(server.ActivityEnds);
-            Assert.Equal(activityId, (string)end["activity_id"]);
+            JObject end = AssertEndedOnceThenWrapUpAndHub(server, log, activityId);
             Assert.Equal(2, end["scoring_summary"].Count(e => (string)e["type"] == "activity.scoring"));
-            AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
 }

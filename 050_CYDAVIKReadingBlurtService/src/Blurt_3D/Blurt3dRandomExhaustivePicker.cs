@@ -11,6 +11,11 @@ namespace CYDAVIK.Reading.BlurtService.Blurt_3D
         /// </summary>
         protected override BlurtType3d GetRandomElement => BlurtType3d.Random;
 
+        /// <summary>
+        /// The characters only: the word layouts' own types after Strawberry are asked for by name.
+        /// </summary>
+        protected override bool IsPickable(BlurtType3d value) => value > BlurtType3d.Random && value <= BlurtType3d.Strawberry;
+
         #endregion
     }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 namespace CYDAVIK.Reading.BlurtService.Shared
 {
     /// <summary>
-    /// Hands out every value of the enum but the random placeholder once, in random order, before
+    /// Hands out every pickable value of the enum (IsPickable) once, in random order, before
     /// any value repeats. The list is refilled and reshuffled when it runs out or on Reset.
     /// </summary>
     public abstract class RandomExhaustivePicker<T> where T : Enum
@@ -22,6 +22,18 @@ namespace CYDAVIK.Reading.BlurtService.Shared
         /// The placeholder value that asks for a random pick and is never picked itself.
         /// </summary>
         protected abstract T GetRandomElement { get; }
+
+        #endregion
+
+        #region Protected Methods
+
+        /// <summary>
+        /// Every value but the random placeholder.
+        /// </summary>
+        protected virtual bool IsPickable(T value)
+        {
+            return !value.Equals(GetRandomElement);
+        }
 
         #endregion
 
@@ -51,7 +63,7 @@ namespace CYDAVIK.Reading.BlurtService.Shared
         {
             _remaining.Clear();
             _remaining.AddRange(Enum.GetValues(typeof(T)).Cast<T>()
-                .Where(value => !value.Equals(GetRandomElement))
+                .Where(IsPickable)
                 .OrderBy(_ => UnityEngine.Random.value));
         }
 

@@ -53,14 +53,17 @@ namespace CYDAVIK.Reading.TilesService.Helpers
         }
 
         /// <summary>
-        /// Random is a placeholder value and AnimalToken is excluded, so neither can be picked as a
-        /// random color.
+        /// Random is a placeholder value, and AnimalToken and the word layouts' own materials are
+        /// excluded, so none of them can be picked as a random color.
         /// </summary>
         private void RemoveInvalidItemsForRandom()
         {
             var invalidPickItems = new List<TileMaterialColor>();
             invalidPickItems.Add(TileMaterialColor.Random);
             invalidPickItems.Add(TileMaterialColor.AnimalToken);
+            invalidPickItems.Add(TileMaterialColor.Wood);
+            invalidPickItems.Add(TileMaterialColor.ETaxi);
+            invalidPickItems.Add(TileMaterialColor.Neutral);
 
             foreach (var invalidItem in invalidPickItems)
             {

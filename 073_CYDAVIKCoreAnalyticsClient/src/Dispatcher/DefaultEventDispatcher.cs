@@ -13,7 +13,6 @@ namespace CYDAVIK.Core.Analytics.Client.Dispatcher
         private ServiceClient.ServiceClient _serviceClient;
         private string _requestUri;
         private string _profile;
-        private IEventDataFormatter _eventDataFormatter = new DefaultEventDataFormatter();
 
         public event EventHandler<EventLogRequestEventArgs> OnEventLogRequest;
 
@@ -53,7 +52,7 @@ namespace CYDAVIK.Core.Analytics.Client.Dispatcher
                 {
                     Type = data.EventType,
                     ClientContext = ClientContextCombined,
-                    Data = _eventDataFormatter.GetEventData(sessionInfoProvider, data),
+                    Data = data,
                     Timestamp = DateTimeOffset.Now.ToUnixTimeMilliseconds()
                 });
                 

@@ -3,6 +3,7 @@ using CYDAVIK.TemplatesMultipleChoiceReading.Widgets.ItemFactory;
 using System;
 using System.Collections.Generic;
 using CYDAVIK.TemplatesMultipleChoiceReading.Exceptions;
+using CYDAVIK.Mastery.Reading.Utilities;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using Zenject;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CYDAVIK.ApiServices.V1.Defaults;
 
 #nullable enable
 namespace CYDAVIK.SessionServices.V1.Interfaces

@@ -1,5 +1,4 @@
 using System;
-using CYDAVIK.ApiServices.V1.Defaults;
 
 #nullable enable
 namespace CYDAVIK.SessionServices.V1.Interfaces

@@ -1,4 +1,3 @@
-using CYDAVIK.ApiServices.V1.Defaults;
 
 #nullable enable
 namespace CYDAVIK.SessionServices.V1.Interfaces

@@ -4,12 +4,10 @@ using CYDAVIK.Promises.V1.Interfaces;
 namespace CYDAVIK.Mastery.Reading.TrackTracer.GameData
 {
     /// <summary>
-    /// Keeps the level, blend and blurt texture data; a later setter call replaces the earlier data.
+    /// Keeps the level and blurt texture data (the blend values are not kept); a later setter call replaces the earlier data.
     /// </summary>
     internal class GameDataService : IGameDataService
     {
-        private PhonemeBlendDataPayload _phonemeBlendData;
-
         public LevelDataPayload LevelDataPayload { get; private set; }
         public BlurtAnimatedTextureDataPayload BlurtAnimatedTextureDataPayload { get; private set; }
 
@@ -21,7 +19,6 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameData
 
         public IPromise SetPhonemeBlendValues(PhonemeBlendDataPayload phonemeBlendData)
         {
-            _phonemeBlendData = phonemeBlendData;
             return Promise.Resolved();
         }
 

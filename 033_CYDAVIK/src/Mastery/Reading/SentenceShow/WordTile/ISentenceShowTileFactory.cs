@@ -9,12 +9,9 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.WordTile
     internal interface ISentenceShowTileFactory
     {
         void Setup(TileSetupInfo tileSetupInfo);
-        GameObject Create(Vector3 spawnPosition, TileSize tileSize, Transform containerTransform = null);
         /// <summary>
         /// An empty or unknown material name gives a random material of the set.
         /// </summary>
         TTile Create<TTile>(Vector3 spawnPosition, TileSize tileSize, Transform containerTransform = null, string material = "") where TTile : Tile;
-        GameObject Create(Vector3 spawnPosition, string phoneme, Transform containerTransform = null);
-        TTile Create<TTile>(Vector3 spawnPosition, string phoneme, Transform containerTransform = null, string material = "") where TTile : Tile;
     }
 }

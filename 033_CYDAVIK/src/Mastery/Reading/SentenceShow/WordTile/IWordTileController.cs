@@ -1,6 +1,4 @@
-using CYDAVIK.Mastery.Reading.SentenceShow.GameWorld;
 using CYDAVIK.SpruceMVC.Interfaces;
-using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.SentenceShow.WordTile
 {
@@ -9,8 +7,6 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.WordTile
     /// </summary>
     internal interface IWordTileController : IController<IWordTileModel, IWordTileView>
     {
-        Transform MyTransform { get; set; }
-        IGameWorldController WorldController { get; set; }
         void Reset();
         void SetTrigger(string trigger);
     }

@@ -1,14 +1,12 @@
 using CYDAVIK.SpruceMVC.Interfaces;
-using UnityEngine;
 
 namespace CYDAVIK.Mastery.Reading.SentenceShow.WordTile
 {
     /// <summary>
-    /// A word tile's animator; TextGameObject holds the word text.
+    /// A word tile's animator.
     /// </summary>
     internal interface IWordTileView : IView<IWordTileModel>
     {
-        GameObject TextGameObject { get; }
         void Reset();
         void SetTrigger(string trigger);
     }

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace CYDAVIK.Mastery.Reading.WordBird.Chickadee
 {
     /// <summary>
@@ -16,11 +14,9 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Chickadee
     }
 
     /// <summary>
-    /// View configuration of the chickadee: animator parameter and tag names by
-    /// ChickadeeAnimationNames member name; a member not listed uses its own name.
+    /// View configuration of the chickadee (its data sets none).
     /// </summary>
     internal class ChickadeeViewData
     {
-        public Dictionary<string, string> AnimationNames { get; set; } = new Dictionary<string, string>();
     }
 }

@@ -71,6 +71,6 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Chickadee
 		public bool IsCurrentTag(string tag) => _animator.GetCurrentAnimatorStateInfo(0).IsTag(tag);
 
 		public string GetChickeeAnimString(ChickadeeAnimationNames animName)
-			=> Model.ViewData.AnimationNames.TryGetValue(animName.ToString(), out var name) ? name : animName.ToString();
+			=> animName.ToString();
 	}
 }

@@ -13,7 +13,6 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Utilities
     {
         public RandomAnimBehaviorData BehaviorData { get; private set; }
         public AnimatorStateMachine AnimatorStateMachine { get; private set; }
-        public string AnimatorPath { get; private set; }
 
         /// <summary>
         /// Registers a one-time injector step that fills the next injected view's
@@ -25,7 +24,6 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Utilities
         {
             BehaviorData = behaviorData;
             AnimatorStateMachine = animatorStateMachine;
-            AnimatorPath = animatorPath;
             unityViewInjector.RegisterMiddleware(new AnimatorPathMiddleware(animatorPath));
         }
 

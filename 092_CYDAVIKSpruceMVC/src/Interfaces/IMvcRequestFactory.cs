@@ -1,0 +1,7 @@
+namespace CYDAVIK.SpruceMVC.Interfaces
+{
+    public interface IMvcRequestFactory
+    {
+        IMvcRequest Create();
+    }
+}

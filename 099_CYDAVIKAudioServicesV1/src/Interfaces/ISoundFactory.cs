@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace CYDAVIK.AudioServices.V1.Interfaces
+{
+    public interface ISoundFactory
+    {
+        ISound Create(ISoundConfig config, AudioClip[] clips);
+    }
+}

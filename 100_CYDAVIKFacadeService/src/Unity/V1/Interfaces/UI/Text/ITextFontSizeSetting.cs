@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+using CYDAVIK.FacadeService.Unity.V1.Interfaces.UI.Text;
+
+namespace CYDAVIK.FacadeService.Unity.V1.Interfaces.UI.Text
+{
+    public interface ITextFontSizeSetting
+    {
+    }
+}

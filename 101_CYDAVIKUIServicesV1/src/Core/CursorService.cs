@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using CYDAVIK.UIServices.V1.Interfaces;
+
+namespace CYDAVIK.UIServices.V1.Core
+{
+    public class CursorService : ICursorService
+    {
+    }
+}
