@@ -14,12 +14,13 @@ namespace Host
 {
     internal static class Program
     {
-        private const string Usage = "usage: host shell <input script> [--keep-prefs] [--content-down]";
+        private const string Usage = "usage: host shell|phonics-assessment <input script> [--keep-prefs] [--content-down]";
 
-        // Each program the host starts; the shell is the app.
+        // Each program the host starts; the shell is the app, phonics-assessment the game's part that calls 031's tool.
         private static readonly Dictionary<string, Action<string, bool>> _programs = new Dictionary<string, Action<string, bool>>
         {
             { "shell", ShellStart.Run },
+            { "phonics-assessment", PhonicsAssessmentStart.Run },
         };
 
         private static int Main(string[] args)

@@ -31,7 +31,7 @@ namespace CYDAVIK.Tests
         /// Runs host/inputs/{script}.txt to its end; the log is what the app and the host printed. A second run in one
         /// test starts on a fresh engine, as a new start of the app would (the saved PlayerPrefs stay with keepPrefs).
         /// </summary>
-        protected BackendServer Run(string script, out string log, bool keepPrefs = false, bool contentDown = false)
+        protected BackendServer Run(string script, out string log, bool keepPrefs = false, bool contentDown = false, string program = "shell")
         {
             if (_ran)
             {
@@ -41,7 +41,7 @@ namespace CYDAVIK.Tests
             string[] lines = File.ReadAllLines(Path.Combine(EngineLoop.AssetsRoot, "..", "host", "inputs", script + ".txt"));
             StringWriter output = new StringWriter();
             Console.SetOut(TextWriter.Synchronized(output));
-            int exit = Host.Program.Run("shell", lines, keepPrefs, contentDown, out BackendServer server);
+            int exit = Host.Program.Run(program, lines, keepPrefs, contentDown, out BackendServer server);
             // Answers still on their way land in this run's world, not the next one's.
             for (int frame = 0; frame < 30; frame++)
             {
