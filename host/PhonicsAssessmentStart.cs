@@ -67,7 +67,8 @@ namespace Host
                     Console.WriteLine("[phonics] tray " + now);
                 }
                 tray = now;
-                bool sad = box.TrayTiles.Concat(box.DraggableTiles).Any(t => t != null && t.View.TileAnimator.GetCurrentAnimatorStateInfo(0).IsName(PhonicsAssessmentToolConstants.TileDisappointedAnimTrigger));
+                bool sad = box.TrayTiles.Concat(box.DraggableTiles)
+                    .Any(t => t != null && t.View.TileAnimator.GetCurrentAnimatorStateInfo(0).IsName(PhonicsAssessmentToolConstants.TileDisappointedAnimTrigger));
                 if (sad && !disappointed)
                 {
                     Console.WriteLine("[phonics] wrong: the tiles are disappointed");
