@@ -1,0 +1,61 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Server;
+using Xunit;
+
+namespace CYDAVIK.Tests
+{
+    /// <summary>
+    /// The word-layout template workspaces of the word-layouts-5 hubs (070 on 061/063), each opened from its hub box by its
+    /// host/inputs script: the workspace judges a wrong answer wrong (score 0, its wrong-answer feedback, the retry) and the
+    /// right one right (score 1); the one-round activity then ends on the server once, and the wrap-up and the hub follow.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class WordLayouts5JobTests : HostJobTests
+    {
+        [Fact]
+        public void SortingWordFamiliesJudgesCatUnderOgWrongAndUnderAtRight()
+        {
+            BackendServer server = Run("sorting-word-families", out string log);
+
+            // The columns' blurts read their families after the prompt; "dog" already under "-og" counts as partly right.
+            AssertInOrder(log, "audio WordLayouts5_vo_at", "audio WordLayouts5_vo_og", "> drag cat Column2", "audio SFXIncorrectSubmit",
+                "audio Sorting_WAFB1_PartialCorrect", "audio Sorting_WAFB1_Continue", "> drag cat Column1", "audio Sorting_CAF_Global");
+            AssertWrongThenRightThenEnd(server, log, "7501");
+        }
+
+        [Fact]
+        public void SortingLongShortVowelsJudgesTheCakeBlurtUnderShortAWrongAndUnderLongARight()
+        {
+            BackendServer server = Run("sorting-long-short-vowels", out string log);
+
+            AssertInOrder(log, "audio WordLayouts5_vo_long_a", "> drag Draggable#* Column1", "audio WordLayouts5_word_cake", "audio SFXIncorrectSubmit",
+                "audio Sorting_WAFB1_Continue", "> drag Draggable#* Column2", "audio SFXCorrectSubmit", "audio Sorting_CAF_Global");
+            AssertWrongThenRightThenEnd(server, log, "7502");
+        }
+
+        [Fact]
+        public void SortingSyllablePatternsJudgesBaUnderClosedWrongAndUnderOpenRight()
+        {
+            BackendServer server = Run("sorting-syllable-patterns", out string log);
+
+            AssertInOrder(log, "audio WordLayouts5_vo_open", "> drag ba Column1", "audio SFXIncorrectSubmit", "audio Sorting_WAFB1_PartialCorrect",
+                "> drag ba Column2", "audio SFXCorrectSubmit", "audio Sorting_CAF_Global");
+            AssertWrongThenRightThenEnd(server, log, "7503");
+        }
+
+        private static void AssertWrongThenRightThenEnd(BackendServer server, string log, string activityId)
+        {
+            JObject[] scores;
+            lock (server.Calls)
+            {
+                scores = server.LoggedEvents.Where(e => (string)e["type"] == "activity.scoring").ToArray();
+                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
+            }
+            // (attempt index, score): the first attempt wrong, the retry right.
+            Assert.Equal(new[] { "0/0", "1/1" }, scores.Select(e => $"{e["data"]["scoring_info"]["attempt_index"]}/{e["data"]["scoring_info"]["score"]}"));
+            Assert.Equal(activityId, (string)Assert.Single(server.ActivityEnds)["activity_id"]);
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+    }
+}
