@@ -44,6 +44,40 @@ namespace CYDAVIK.Tests
             AssertWrongThenRightThenEnd(server, log, "7503");
         }
 
+        [Fact]
+        public void ElkoninDeletionJudgesTakingOutTheAWrongAndTakingOutTheHRight()
+        {
+            BackendServer server = Run("elkonin-deletion", out string log);
+
+            // What is left is read sound by sound: "h t" wrong (its feedback, "hat" read again), "a t" right, then "at" whole.
+            AssertInOrder(log, "> drag Blurt1 Options", "audio WordLayouts5_ph_h", "audio WordLayouts5_ph_t", "audio SFXIncorrectSubmit",
+                "audio Elkonin_Test_WAFB_ThatDoesntSoundRightTryAgain", "audio WordLayouts5_vo_hat_elongated", "> drag Blurt0 Options",
+                "audio WordLayouts5_ph_a", "audio WordLayouts5_ph_t", "audio WordLayouts5_vo_at", "audio SFXCorrectSubmit");
+            AssertWrongThenRightThenEnd(server, log, "7504");
+        }
+
+        [Fact]
+        public void ElkoninBlendingSegmentingDealsTheSoundsOutOfOrderAndJudgesPUWrongAndUPRight()
+        {
+            BackendServer server = Run("elkonin-blending-segmenting", out string log);
+
+            AssertInOrder(log, "> drag Blurt0 Box0", "audio WordLayouts5_ph_p", "> drag Blurt1 Box1", "audio WordLayouts5_ph_u", "audio SFXIncorrectSubmit",
+                "audio Elkonin_Test_WAFB_ThatDoesntSoundRightTryAgain", "> drag Blurt1 Box0", "audio WordLayouts5_ph_u", "audio WordLayouts5_vo_up",
+                "audio SFXCorrectSubmit");
+            AssertWrongThenRightThenEnd(server, log, "7505");
+        }
+
+        [Fact]
+        public void ElkoninSubstitution3WordJudgesTheNSoundOnTheFirstBoxWrongAndOnTheLastBoxRight()
+        {
+            BackendServer server = Run("elkonin-substitution-3-word", out string log);
+
+            AssertInOrder(log, "> drag CABlurt Box0", "audio WordLayouts5_ph_n", "audio WordLayouts5_ph_i", "audio WordLayouts5_ph_g", "audio SFXIncorrectSubmit",
+                "audio Elkonin_Test_WAFB_ThatDoesntSoundRightTryAgain", "> drag CABlurt Box2", "audio WordLayouts5_ph_p", "audio WordLayouts5_ph_i",
+                "audio WordLayouts5_ph_n", "audio WordLayouts5_vo_pin", "audio SFXCorrectSubmit");
+            AssertWrongThenRightThenEnd(server, log, "7506");
+        }
+
         private static void AssertWrongThenRightThenEnd(BackendServer server, string log, string activityId)
         {
             JObject[] scores;
