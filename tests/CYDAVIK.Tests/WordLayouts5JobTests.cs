@@ -14,6 +14,17 @@ namespace CYDAVIK.Tests
     public class WordLayouts5JobTests : HostJobTests
     {
         [Fact]
+        public void SilentEWordBuilderJudgesCkWrongAndSplitsTheAETileAroundKRight()
+        {
+            BackendServer server = Run("silent-e-word-builder", out string log);
+
+            // The wrong tiles are read back one by one; the right word is read elongated, then whole.
+            AssertInOrder(log, "> drag k Slot1", "audio WordLayouts5_ph_c", "audio WordLayouts5_ph_k", "audio WordBuilder_WAF1_Global",
+                "> drag a_e Slot1", "> drag k Slot4", "audio WordLayouts5_vo_cake_elongated", "audio SFXCorrectSubmit", "audio WordBuilder_CAF_Global");
+            AssertWrongThenRightThenEnd(server, log, "7507");
+        }
+
+        [Fact]
         public void SortingWordFamiliesJudgesCatUnderOgWrongAndUnderAtRight()
         {
             BackendServer server = Run("sorting-word-families", out string log);

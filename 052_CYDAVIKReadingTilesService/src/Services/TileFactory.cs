@@ -74,7 +74,8 @@ namespace CYDAVIK.Reading.TilesService.Services
             }
 
             //create from factory (so zenject can inject).
-            ITile tile = _gameObjectFactory.Create(tileGO, parentTransform).GetComponentInChildren<ITile>();
+            // A tile may be made under a hidden parent (a silent-e group's zones are shown once their tiles exist), so inactive ones count.
+            ITile tile = _gameObjectFactory.Create(tileGO, parentTransform).GetComponentInChildren<ITile>(true);
             if (tile == null)
             {
                 throw new TileServiceInvalidTileSizeAddressableKeyException(tileAddressableKey);
