@@ -25,6 +25,17 @@ namespace CYDAVIK.Tests
         }
 
         [Fact]
+        public void WordCompleterCompoundJudgesRainCupWrongAndRainbowRight()
+        {
+            BackendServer server = Run("word-completer-compound", out string log);
+
+            // The wrong part's own feedback, then the prompt again for the retry; the right word is read with its meaning.
+            AssertInOrder(log, "> drag cup SuffixZone", "audio WordLayouts5_vo_cup_feedback", "audio WC_Prompt_Global", "> drag bow SuffixZone",
+                "audio WordLayouts5_vo_rainbow", "audio WordLayouts5_vo_rainbow_is");
+            AssertWrongThenRightThenEnd(server, log, "7508");
+        }
+
+        [Fact]
         public void SortingWordFamiliesJudgesCatUnderOgWrongAndUnderAtRight()
         {
             BackendServer server = Run("sorting-word-families", out string log);
