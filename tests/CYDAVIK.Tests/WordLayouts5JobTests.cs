@@ -106,12 +106,10 @@ namespace CYDAVIK.Tests
             lock (server.Calls)
             {
                 scores = server.LoggedEvents.Where(e => (string)e["type"] == "activity.scoring").ToArray();
-                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
             }
             // (attempt index, score): the first attempt wrong, the retry right.
             Assert.Equal(new[] { "0/0", "1/1" }, scores.Select(e => $"{e["data"]["scoring_info"]["attempt_index"]}/{e["data"]["scoring_info"]["score"]}"));
-            Assert.Equal(activityId, (string)Assert.Single(server.ActivityEnds)["activity_id"]);
-            AssertWrapUpAfterTheEndThenTheHub(log);
+            AssertEndedOnceThenWrapUpAndHub(server, log, activityId);
         }
     }
 }
