@@ -1,0 +1,33 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Server;
+using Xunit;
+
+namespace CYDAVIK.Tests
+{
+    /// <summary>
+    /// The multiple-choice template's other widgets and answer kinds (062), each played from a box of the
+    /// multiple-choice@example.com hub by host/inputs/mc-widgets-*.txt: a wrong answer and its feedback, the right one, the
+    /// end on the server, the wrap-up, the hub.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class MultipleChoiceWidgetsJobTests : HostJobTests
+    {
+        private static int[] Scores(BackendServer server, string activityId)
+        {
+            JObject end = Assert.Single(server.ActivityEnds);
+            Assert.Equal(activityId, (string)end["activity_id"]);
+            return end["scoring_summary"].Where(e => (string)e["type"] == "activity.scoring").Select(e => (int)e["data"]["scoring_info"]["score"]).ToArray();
+        }
+
+        [Fact]
+        public void TheTextArtWidgetShowsItsPromptAndJudgesAPictureWrongThenRight()
+        {
+            BackendServer server = Run("mc-widgets-textart", out string log);
+
+            Assert.Equal(new[] { 0, 1 }, Scores(server, "1622"));
+            AssertInOrder(log, "> tap mc_dog", "audio Global_WAF1_HmmThatsNotRight", "> tap mc_sun", "audio Global_CAF_Thats_right");
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+    }
+}
