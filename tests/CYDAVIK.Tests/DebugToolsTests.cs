@@ -72,11 +72,11 @@ namespace CYDAVIK.Tests
         [Fact]
         public void ATemplateActivityWithAMissingWidgetKeyFailsValidationNamingTheKey()
         {
-            ActivityValidationReport report = Validate("mc-template-002");
+            ActivityValidationReport report = Validate("mc-template-003");
 
             Assert.False(report.Success);
-            Assert.StartsWith("mc-template-002: VALIDATION FAILED", report.Report);
-            Assert.Contains("MultipleChoice_ArtTextWidget", report.Report);
+            Assert.StartsWith("mc-template-003: VALIDATION FAILED", report.Report);
+            Assert.Contains("MultipleChoice_TextSelectWidget", report.Report);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Server;
+using UnityEngine;
 using Xunit;
 
 namespace CYDAVIK.Tests
@@ -27,6 +28,19 @@ namespace CYDAVIK.Tests
 
             Assert.Equal(new[] { 0, 1 }, Scores(server, "1622"));
             AssertInOrder(log, "> tap mc_dog", "audio Global_WAF1_HmmThatsNotRight", "> tap mc_sun", "audio Global_CAF_Thats_right");
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+
+        [Fact]
+        public void TheArtTextWidgetShowsItsRoundsPictureAndJudgesTilesWrongThenRight()
+        {
+            bool promptShown = false;
+            EngineLoop.Update += () => promptShown |= Object.FindObjectsOfType<SpriteRenderer>().Any(r => r.name == "Prompt" && r.sprite?.name == "mc_hat");
+            BackendServer server = Run("mc-widgets-arttext", out string log);
+
+            Assert.True(promptShown);
+            Assert.Equal(new[] { 0, 1 }, Scores(server, "1621"));
+            AssertInOrder(log, "> tap cat", "audio Global_WAF1_HmmThatsNotRight", "> tap hat", "audio Global_CAF_Thats_right");
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
