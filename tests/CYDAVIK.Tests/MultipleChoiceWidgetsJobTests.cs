@@ -7,9 +7,10 @@ using Xunit;
 namespace CYDAVIK.Tests
 {
     /// <summary>
-    /// The multiple-choice template's other widgets and answer kinds (062), each played from a box of the
-    /// multiple-choice@example.com hub by host/inputs/mc-widgets-*.txt: a wrong answer and its feedback, the right one, the
-    /// end on the server, the wrap-up, the hub.
+    /// The multiple-choice template's other widgets and answer kinds (062), played from the three boxes of the
+    /// multiple-choice@example.com hub by host/inputs/mc-widgets-*.txt: ArtText with tiles, TextArt with pictures, NoVisual
+    /// then NoVisualRoomba with blurts; a wrong answer and its feedback, the right one, the end on the server, the wrap-up,
+    /// the hub.
     /// </summary>
     [Collection("EngineLoop")]
     public class MultipleChoiceWidgetsJobTests : HostJobTests
@@ -41,6 +42,24 @@ namespace CYDAVIK.Tests
             Assert.True(promptShown);
             Assert.Equal(new[] { 0, 1 }, Scores(server, "1621"));
             AssertInOrder(log, "> tap cat", "audio Global_WAF1_HmmThatsNotRight", "> tap hat", "audio Global_CAF_Thats_right");
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+
+        [Fact]
+        public void TheNoVisualWidgetsShowTheThreeSeatSpotAndJudgeBlurtsWithTheirOwnSoundsAndFeedback()
+        {
+            bool threeSeatsOnly = false;
+            EngineLoop.Update += () =>
+            {
+                GameObject[] seats = Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.name.StartsWith("DinoMouth_Dino:seat_x")).ToArray();
+                threeSeatsOnly |= seats.Length == 2 && seats.All(g => g.activeSelf == (g.name == "DinoMouth_Dino:seat_x3"));
+            };
+            BackendServer server = Run("mc-widgets-novisual", out string log);
+
+            Assert.True(threeSeatsOnly);
+            Assert.Equal(new[] { 0, 1, 0, 0 }, Scores(server, "1623"));
+            AssertInOrder(log, "audio sfx_WA_Dino", "audio Global_WAF1_HmmThatsNotRight", "audio sfx_CA_Dino", "audio Global_CAF_Thats_right",
+                "audio Global_WAF1_HmmThatsNotRight", "audio Global_WAF2_NiceTry", "POST /Activity/End/ -> 200");
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
