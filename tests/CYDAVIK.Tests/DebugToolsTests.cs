@@ -4,9 +4,9 @@ namespace CYDAVIK.Tests
 {
     /// <summary>
     /// The debug tools (078, 079, 083) from the app's start by host/inputs/debug-options.txt: the debug panel starts an
-    /// activity by its CID (its state loads with the activity's data, as from the hub), then validates two template
-    /// activities against the server stand-in (Assets/Server/activities/mc-template-00*.json): one whose keys all exist
-    /// passes, one with a missing widget key fails naming the key.
+    /// activity by its CID (its state loads with the activity's data, as from the hub), then validates three template
+    /// activities against the server stand-in (Assets/Server/activities/mc-template-00*.json): those whose keys all exist
+    /// pass, one with a missing widget key fails naming the key.
     /// </summary>
     [Collection("EngineLoop")]
     public class DebugToolsTests : HostJobTests
@@ -17,7 +17,7 @@ namespace CYDAVIK.Tests
             Run("debug-options", out string log);
 
             AssertInOrder(log, "scene MultipleChoice loaded", "[SRDebugger] bug report sheet:", "mc-template-001: VALIDATION PASSED",
-                "mc-template-002: VALIDATION FAILED", "MultipleChoice_ArtTextWidget");
+                "mc-template-002: VALIDATION PASSED", "mc-template-003: VALIDATION FAILED", "MultipleChoice_TextSelectWidget");
         }
     }
 }
