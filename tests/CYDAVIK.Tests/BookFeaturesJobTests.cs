@@ -7,7 +7,7 @@ namespace CYDAVIK.Tests
 {
     /// <summary>
     /// The book player's other question kinds and page features (057) from the app, each book from its box on the
-    /// book-player@example.com hub: host/inputs/book-embedded.txt (book-010).
+    /// book-player@example.com hub: host/inputs/book-embedded.txt (book-010), book-topic-retell.txt (book-011).
     /// </summary>
     [Collection("EngineLoop")]
     public class BookFeaturesJobTests : HostJobTests
@@ -38,6 +38,25 @@ namespace CYDAVIK.Tests
                 "[host] audio book-010_q2_context", "[host] audio book-010_q2_answer", "[host] audio book-010_you_did_it",
                 "> tap FinishBookButton");
             Assert.Equal(new[] { 0, 1, 0, 0 }, Scores(server, "book-010"));
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+
+        [Fact]
+        public void ATopicAndRetellQuizTakesTheRightTopicAfterAWrongOneAndAWrongDetailOpensItsPageInTheQuickNav()
+        {
+            Run("book-topic-retell", out string log);
+
+            // Page 0's think-aloud plays its two clips before Next turns the page.
+            AssertInOrder(log, "> tap ThinkAloudButton", "[host] audio book-011_think_aloud_a", "[host] audio book-011_think_aloud_b",
+                "> tap NextButton");
+            // Topic: a wrong option and its feedback, then the right one; detail: a wrong option, its feedback, the
+            // context read over page 0 opened in the quick-nav panel (its label and text box found), the answer.
+            AssertInOrder(log, "[host] audio book-011_topic_question", "[host] audio book-011_quicknav_reminder",
+                "> drag TopicBus DropzonePanel", "[host] audio book-011_incorrect_sfx", "[host] audio book-011_topicbus_waf",
+                "> drag TopicFox DropzonePanel", "[host] audio book-011_correct_sfx", "[host] audio book-011_detail_question",
+                "> drag DetailTree DropzonePanel", "[host] audio book-011_incorrect_sfx", "[host] audio book-011_detail_waf",
+                "[host] audio book-011_detail_context", "[host] audio book-011_detail_answer", "[host] audio book-011_you_did_it",
+                "[host] audio book-011_close_sfx", "> tap FinishBookButton");
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
