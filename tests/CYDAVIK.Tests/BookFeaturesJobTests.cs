@@ -7,7 +7,8 @@ namespace CYDAVIK.Tests
 {
     /// <summary>
     /// The book player's other question kinds and page features (057) from the app, each book from its box on the
-    /// book-player@example.com hub: host/inputs/book-embedded.txt (book-010), book-topic-retell.txt (book-011).
+    /// book-player@example.com hub: host/inputs/book-embedded.txt (book-010), book-topic-retell.txt (book-011) and
+    /// book-page-features.txt (book-012).
     /// </summary>
     [Collection("EngineLoop")]
     public class BookFeaturesJobTests : HostJobTests
@@ -57,6 +58,25 @@ namespace CYDAVIK.Tests
                 "> drag DetailTree DropzonePanel", "[host] audio book-011_incorrect_sfx", "[host] audio book-011_detail_waf",
                 "[host] audio book-011_detail_context", "[host] audio book-011_detail_answer", "[host] audio book-011_you_did_it",
                 "[host] audio book-011_close_sfx", "> tap FinishBookButton");
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+
+        [Fact]
+        public void APageTimerHoldsNextUntilItEndsAndAVideoThinkAloudPlaysItsVideoBeforeTheEnd()
+        {
+            BackendServer server = Run("book-page-features", out string log);
+
+            // Next while the timer runs replays its reminder and keeps the page; the second Next turns it; the
+            // think-aloud's video is fetched when it is tapped.
+            AssertInOrder(log, "> tap NextButton", "[host] audio book-012_timer_reset", "> tap NextButton", "> tap ThinkAloudButton",
+                "HEAD /cdn/books/book-012/think_aloud.mp4 -> 200", "> tap FinishBookButton");
+            string[] types;
+            lock (server.LoggedEvents)
+            {
+                types = server.LoggedEvents.Where(e => (string)e["data"]?["activity_id"] == "book-012").Select(e => (string)e["type"]).ToArray();
+            }
+            Assert.Equal(2, types.Count(t => t == "activity.page.start"));
+            Assert.InRange(System.Array.IndexOf(types, "video.start"), 0, System.Array.IndexOf(types, "video.complete"));
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }

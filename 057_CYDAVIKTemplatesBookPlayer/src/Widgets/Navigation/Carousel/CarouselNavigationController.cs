@@ -7,8 +7,8 @@ using Zenject;
 namespace CYDAVIK.TemplatesBookPlayer.Widgets.Navigation.Carousel
 {
     /// <summary>
-    /// Turns the cards on a horizontal carousel: each card gets a slot under the carousel's
-    /// content, is loaded when turned to and unloaded when left. A swipe turns only while
+    /// Turns the cards on a horizontal or vertical carousel: each card gets a slot under the
+    /// carousel's content, is loaded when turned to and unloaded when left. A swipe turns only while
     /// navigation is on, forward only once the card has finished; a forward swipe on the finished
     /// last card completes the carousel.
     /// </summary>
@@ -21,7 +21,7 @@ namespace CYDAVIK.TemplatesBookPlayer.Widgets.Navigation.Carousel
         public event Action OnComplete;
 
         [SerializeField]
-        private CarouselScrollSnapHorizontal _carousel;
+        private UnityEngine.UI.Extensions.CarouselScrollSnap _carousel;
         [SerializeField]
         private RectTransform _cardContainer;
 
@@ -45,7 +45,14 @@ namespace CYDAVIK.TemplatesBookPlayer.Widgets.Navigation.Carousel
         public void Init(bool navigationEnabled)
         {
             _navigationEnabled = navigationEnabled;
-            _carousel.SwipeNavigationAttempted += OnSwipe;
+            if (_carousel is CarouselScrollSnapVertical vertical)
+            {
+                vertical.SwipeNavigationAttempted += OnSwipe;
+            }
+            else
+            {
+                ((CarouselScrollSnapHorizontal)_carousel).SwipeNavigationAttempted += OnSwipe;
+            }
             _carousel.OnSelectionChangeEndEvent.AddListener(OnTurnEnded);
         }
 
