@@ -43,20 +43,23 @@ namespace CYDAVIK.Tests
         }
 
         [Fact]
-        public void ATopicAndRetellQuizTakesTheRightTopicAfterAWrongOneAndAWrongDetailOpensItsPageInTheQuickNav()
+        public void ATopicAndRetellQuizGivesItsTwoTopicFeedbacksAndAWrongDetailOpensItsPageInTheQuickNav()
         {
             Run("book-topic-retell", out string log);
 
             // Page 0's think-aloud plays its two clips before Next turns the page.
             AssertInOrder(log, "> tap ThinkAloudButton", "[host] audio book-011_think_aloud_a", "[host] audio book-011_think_aloud_b",
                 "> tap NextButton");
-            // Topic: a wrong option and its feedback, then the right one; detail: a wrong option, its feedback, the
-            // context read over page 0 opened in the quick-nav panel (its label and text box found), the answer.
+            // Topic: a wrong option and its feedback, a second one and the second feedback (the right topic placed);
+            // detail: a wrong option, its feedback, the context read over page 0 opened in the quick-nav panel (its label
+            // and text box found), the answer; the last detail right.
             AssertInOrder(log, "[host] audio book-011_topic_question", "[host] audio book-011_quicknav_reminder",
                 "> drag TopicBus DropzonePanel", "[host] audio book-011_incorrect_sfx", "[host] audio book-011_topicbus_waf",
-                "> drag TopicFox DropzonePanel", "[host] audio book-011_correct_sfx", "[host] audio book-011_detail_question",
+                "> drag TopicCake DropzonePanel", "[host] audio book-011_incorrect_sfx", "[host] audio book-011_topic_mostly_about",
+                "[host] audio book-011_topic_answer", "[host] audio book-011_detail_question",
                 "> drag DetailTree DropzonePanel", "[host] audio book-011_incorrect_sfx", "[host] audio book-011_detail_waf",
-                "[host] audio book-011_detail_context", "[host] audio book-011_detail_answer", "[host] audio book-011_you_did_it",
+                "[host] audio book-011_detail_context", "[host] audio book-011_detail_answer", "[host] audio book-011_color_question",
+                "> drag ColorRed DropzonePanel", "[host] audio book-011_correct_sfx", "[host] audio book-011_you_did_it",
                 "[host] audio book-011_close_sfx", "> tap FinishBookButton");
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
