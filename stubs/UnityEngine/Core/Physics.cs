@@ -21,14 +21,27 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool isKinematic { get; set; }
+        private bool _isKinematic;
+        private float _wokeAt = float.NegativeInfinity;
+
+        // A body that stops being kinematic wakes up.
+        public bool isKinematic
+        {
+            get { return _isKinematic; }
+            set
+            {
+                if (_isKinematic && !value) _wokeAt = Time.time;
+                _isKinematic = value;
+            }
+        }
+
         public bool useGravity { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
 
-        // Nothing moves bodies here, so every body is at rest.
+        // Nothing moves bodies here: an awake body falls asleep once its wake counter (PhysX's 0.4 s) runs out at rest.
         public bool IsSleeping()
         {
-            return true;
+            return Time.time - _wokeAt >= 0.4f;
         }
     }
 

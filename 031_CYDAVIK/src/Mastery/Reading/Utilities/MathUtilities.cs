@@ -9,16 +9,14 @@ namespace CYDAVIK.Mastery.Reading.Utilities
     /// </summary>
     public static class MathUtilities
     {
-        private static readonly Random _random = new Random();
-
         public static int GetRandom(int inclusiveMin, int exclusiveMax)
         {
-            return exclusiveMax <= inclusiveMin ? inclusiveMin : _random.Next(inclusiveMin, exclusiveMax);
+            return exclusiveMax <= inclusiveMin ? inclusiveMin : UnityEngine.Random.Range(inclusiveMin, exclusiveMax);
         }
 
         public static float GetRandom(float inclusiveMin, float exclusiveMax)
         {
-            return inclusiveMin + (float)_random.NextDouble() * (exclusiveMax - inclusiveMin);
+            return UnityEngine.Random.Range(inclusiveMin, exclusiveMax);
         }
 
         /// <summary>
@@ -35,7 +33,7 @@ namespace CYDAVIK.Mastery.Reading.Utilities
                     allowed.Add(i);
                 }
             }
-            return allowed.Count == 0 ? inclusiveMin : allowed[_random.Next(allowed.Count)];
+            return allowed.Count == 0 ? inclusiveMin : allowed[UnityEngine.Random.Range(0, allowed.Count)];
         }
 
         public static bool IsApproximately(float a, float b, float tolerance = 0.0001f)
