@@ -63,5 +63,33 @@ namespace CYDAVIK.Tests
             }
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
+
+        /// <summary>
+        /// Word Bird Two's other round kinds (CID 53610, the hub's third box, host/inputs/word-bird-two-rounds.txt): the
+        /// isolate tutorial's guided "p" makes "map" at the first try; the isolate round's "a" for the middle of "sun" and
+        /// the boss round's word "sum" are judged wrong with their feedback, then "sun" is right at the retry; the bonus
+        /// card's button scores; two points, the activity ends once, the wrap-up, the hub.
+        /// </summary>
+        [Fact]
+        public void WordBirdTwosIsolateTutorialIsolateBossAndBonusRoundsPlayToTheEnd()
+        {
+            BackendServer server = Run("word-bird-two-rounds", out string log);
+
+            const string feedback = "\"feedback_name\":\"WAF_ThatDoesntSoundRight\",\"feedback_level\":1";
+            AssertInOrder(log,
+                "{\"is_correct\":true,\"submit_type\":\"correct\",\"answer_value\":[\"m\",\"a\",\"p\"],\"target_value\":\"map\"",
+                "\"score\":1,\"unit_name\":\"unknown_round\",\"unit_seq\":0,",
+                "{\"is_correct\":false,\"submit_type\":\"correct\",\"answer_value\":[\"s\",\"a\",\"n\"],\"target_value\":\"sun\"", feedback,
+                "{\"is_correct\":true,\"submit_type\":\"incorrect\",\"answer_value\":[\"s\",\"u\",\"n\"],\"target_value\":\"sun\"",
+                "{\"is_correct\":false,\"submit_type\":\"correct\",\"answer_value\":[\"sum\"],\"target_value\":\"sun\"", feedback,
+                "{\"is_correct\":true,\"submit_type\":\"incorrect\",\"answer_value\":[\"sun\"],\"target_value\":\"sun\"",
+                "{\"is_correct\":true,\"submit_type\":\"AutoClick\",\"answer_value\":[\"bonus\"]",
+                "\"score\":2,\"unit_name\":\"WordBirdTwo\"");
+            lock (server.Calls)
+            {
+                Assert.Single(server.ActivityEnds, end => (string)end["activity_id"] == "53610");
+            }
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
     }
 }

@@ -232,7 +232,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                         return Promise.Resolved();
                     }
                         
-                    _elkoninBoxController.GetTrayTileForCafb().View.TileAnimator.SetBool(WordBirdAnimationData.WordBirdTileAnimationBools.Celebrate.ToString(), true);
+                    _elkoninBoxController.GetTrayTileForCafb(0, false).View.TileAnimator.SetBool(WordBirdAnimationData.WordBirdTileAnimationBools.Celebrate.ToString(), true);
 
                     // Play sound for the corresponding tile.
                     _audioManager.Play(Audio.SoundEffects.CafbTileDance);
@@ -309,7 +309,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 () => _waitPromiseService.Run(0.5f),
                 () =>
                 {
-                    _elkoninBoxController.GetTrayTileForCafb().View.TileAnimator
+                    _elkoninBoxController.GetTrayTileForCafb(0, false).View.TileAnimator
                         .SetBool(WordBirdAnimationData.WordBirdTileAnimationBools.Celebrate.ToString(), false);
                     _birdHouseController.View.BirdHouseAnimator.SetBool(WordBirdAnimationData.BirdHouseAnimationBools.Hatch_Open.ToString(), true);
 
