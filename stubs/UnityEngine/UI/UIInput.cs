@@ -205,6 +205,10 @@ namespace UnityEngine.EventSystems
         {
             var canvas = target != null ? target.GetComponentInParent<Canvas>() : null;
             var raycaster = canvas != null ? canvas.GetComponent<BaseRaycaster>() : null;
+            // Where no canvas raycaster takes it, a physics raycaster whose camera sees the object's layer (one holding it first).
+            if (raycaster == null && target != null)
+                raycaster = Object.FindObjectsOfType<PhysicsRaycaster>().Where(r => r.isActiveAndEnabled && r.eventCamera != null
+                    && (r.eventCamera.cullingMask & (1 << target.layer)) != 0).OrderByDescending(r => target.transform.IsChildOf(r.transform)).FirstOrDefault();
             return new RaycastResult { gameObject = target, module = raycaster, screenPosition = position };
         }
 
