@@ -37,6 +37,19 @@ namespace CYDAVIK.Tests
             AssertScoresThenEnd(server, log, "7402", "0/0", "1/1", "0/0", "1/1");
         }
 
+        [Fact]
+        public void WordLabelerJudgesTheTokensSwappedOnCatWrongThenRightAndKeepsTheRightVowelOnHop()
+        {
+            BackendServer server = Run("word-labeler", out string log);
+
+            // "cat" on WordLabelerRoundController: both tokens go back and are placed again; "hop" on WordLayout2DRoundController:
+            // the vowel on "o" is locked by the feedback, only the consonant is placed again.
+            AssertInOrder(log, "> drag Consonant1 Zone1", "> drag Vowel1 Zone2", "audio SFXIncorrectSubmit", "audio CVLabeler_WAF1_Global_1",
+                "audio CVLabeler_WAF1_Global_2", "> drag Vowel2 Zone1", "> drag Consonant2 Zone2", "audio CVLabeller_CAF", "audio WordLayouts4_vo_label_hop",
+                "> drag Vowel2 Zone2", "audio CVLabeler_WAF1_Global_2", "> drag Consonant1 Zone2", "audio CVLabeller_CAF");
+            AssertScoresThenEnd(server, log, "7403", "0/0", "1/1", "0/0", "1/1");
+        }
+
         // (attempt index, score) of each answer in order, then one end on the server, the wrap-up and the hub.
         private static void AssertScoresThenEnd(BackendServer server, string log, string activityId, params string[] attemptsAndScores)
         {
