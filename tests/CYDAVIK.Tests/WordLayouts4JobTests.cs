@@ -24,7 +24,19 @@ namespace CYDAVIK.Tests
             AssertInOrder(log, "> drag Divider SplitZone0", "audio SyllableSplitter_PlayButton", "audio SFXIncorrectSubmit",
                 "audio SyllableSplitter_WAF1_Global", "> drag Divider SplitZone1", "audio SyllableSplitter_CAF_Global", "audio WordLayouts4_vo_rab",
                 "audio WordLayouts4_vo_bit", "audio WordLayouts4_vo_rabbit");
-            AssertScoresThenEnd(server, log, "7401", "0/0", "1/1");
+            // The WordBreaker round that follows is solved at once.
+            AssertScoresThenEnd(server, log, "7401", "0/0", "1/1", "0/1");
+        }
+
+        [Fact]
+        public void WordBreakerJudgesCupcakBrokenFromEWrongAndCupBrokenFromCakeRight()
+        {
+            BackendServer server = Run("word-breaker", out string log);
+
+            AssertInOrder(log, "audio SyllableSplitter_CAF_Global", "audio WordLayouts4_vo_break_cupcake", "> drag Breaker Word", "audio SFXIncorrectSubmit",
+                "audio GlobalVo_NiceTryTryAgain", "audio WordLayouts4_vo_break_cupcake", "> drag Breaker QuestionRight", "audio SFXCorrectSubmit",
+                "audio WordLayouts4_vo_cup_cake");
+            AssertScoresThenEnd(server, log, "7401", "0/1", "0/0", "1/1");
         }
 
         [Fact]

@@ -640,7 +640,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             // Entry [0] is always taken. Returned tiles are only reparented under the pool parent,
             // never removed from the list, so the same object is reused on the next request.
             _leftTile = _tilePool[leftTileText][0];
-            var leftMeshBounds = _leftTile.GameObject.GetComponentInChildren<SkinnedMeshRenderer>();
+            var leftMeshBounds = _leftTile.GameObject.GetComponentInChildren<SkinnedMeshRenderer>(true);
             float leftTileMeshWidthInScreenCoords = _activityCamera.WorldToScreenPoint(leftMeshBounds.bounds.max).x - _activityCamera.WorldToScreenPoint(leftMeshBounds.bounds.min).x;
 
             // The left half is centred half a gap plus half its width to the left of the break.
@@ -671,7 +671,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             if (_rightTile == _leftTile)
                 _rightTile = _tilePool[rightTileText][1];
 
-            var rightMeshBounds = _rightTile.GameObject.GetComponentInChildren<SkinnedMeshRenderer>();
+            var rightMeshBounds = _rightTile.GameObject.GetComponentInChildren<SkinnedMeshRenderer>(true);
             float rightTileMeshWidthInScreenCoords = _activityCamera.WorldToScreenPoint(rightMeshBounds.bounds.max).x - _activityCamera.WorldToScreenPoint(rightMeshBounds.bounds.min).x;
         
             // This mirrors the left half: the centre is half a gap plus half its width to the
