@@ -1,5 +1,4 @@
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using Server;
 using Xunit;
 
@@ -69,11 +68,8 @@ namespace CYDAVIK.Tests
             {
                 Assert.Equal(attemptsAndScores, server.LoggedEvents.Where(e => (string)e["type"] == "activity.scoring")
                     .Select(e => $"{e["data"]["scoring_info"]["attempt_index"]}/{e["data"]["scoring_info"]["score"]}"));
-                Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
             }
-            JObject end = Assert.Single(server.ActivityEnds);
-            Assert.Equal(activityId, (string)end["activity_id"]);
-            AssertWrapUpAfterTheEndThenTheHub(log);
+            AssertEndedOnceThenWrapUpAndHub(server, log, activityId);
         }
     }
 }
