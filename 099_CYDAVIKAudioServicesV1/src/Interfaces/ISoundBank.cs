@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace CYDAVIK.AudioServices.V1.Interfaces
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using CYDAVIK.UIServices.V1.Interfaces;
 
 namespace CYDAVIK.UIServices.V1.Core

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace CYDAVIK.FacadeService.V1.Interfaces

@@ -1,7 +1,3 @@
-using System;
-using UnityEngine;
-using UnityEngine.EventSystems;
-
 namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
 {
     /// <summary>

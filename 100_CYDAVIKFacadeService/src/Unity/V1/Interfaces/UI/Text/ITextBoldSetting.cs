@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using CYDAVIK.FacadeService.Unity.V1.Interfaces.UI.Text;
 
 namespace CYDAVIK.FacadeService.Unity.V1.Interfaces.UI.Text
