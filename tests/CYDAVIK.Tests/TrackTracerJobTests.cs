@@ -34,5 +34,20 @@ namespace CYDAVIK.Tests
             Assert.Contains(server.ActivityEnds, end => (string)end["activity_id"] == "48948" && (string)end["profile_id"] == "profile-track-tracer");
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
+
+        /// <summary>
+        /// host/inputs/track-tracer-quit.txt: once the helping hand shows how to paint the crab, the home button ends the
+        /// game as an exit: the activity is canceled, no wrap-up, the hub.
+        /// </summary>
+        [Fact]
+        public void TheHomeButtonCancelsTheActivityBackToTheHub()
+        {
+            BackendServer server = Run("track-tracer-quit", out string log);
+
+            Assert.Contains(server.LoggedEvents, e => (string)e["type"] == "activity.cancel");
+            Assert.DoesNotContain(server.LoggedEvents, e => (string)e["type"] == "activity.complete");
+            Assert.DoesNotContain("scene MasteryWrapUp loaded", log);
+            AssertInOrder(log, "> tap HomeButton", "\"status\":\"CANCEL\"", "scene MasteryHub loaded");
+        }
     }
 }

@@ -108,6 +108,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
             var promises = new Func<IPromise>[] {
                 ValidateData,
                 SetupCameras,
+                SetupHomeButton,
                 SetupShadowFactory,
                 SetupUppercaseLetter,
                 SetupLowercaseLetter,
@@ -150,6 +151,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
             }
 
             _camera = camera.GetComponent<Camera>();
+            _paintCanvasRef.Initialize(_camera);
 
             return Promise.Resolved();
         }

@@ -118,6 +118,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.Gameplay
             {
                 SetupWorldData, //SetupWorldData MUST be first
                 SetupWorldController, //SetupWorldData MUST be before this
+                SetupHelpingHand,
                 SetupAudioMixers,
                 SetupSounds,
                 StartGameSession,
@@ -567,13 +568,10 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.Gameplay
         protected abstract IPromise PlayRoundIntroSequence();
         protected abstract IPromise PlayQuestionSequence();
 
-        /// <summary>
-        /// Dispose is called without ending the session.
-        /// </summary>
         private void OnHomeButtonClicked(object sender, ClickableEventArgs args)
         {
-            Dispose();
-            Debug.Log("Game is ending here");
+            LearningAnalyticsService.LogEndActivity(GameEndType.Exit, null);
+            GameEnd(new GameEndedEventArgs(GameEndType.Exit));
         }
 
         private void OnActivityEndedSuccessfully(ReadingActivityEndResponse response)
