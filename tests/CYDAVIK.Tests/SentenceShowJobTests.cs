@@ -37,5 +37,43 @@ namespace CYDAVIK.Tests
             Assert.Equal(3, end["scoring_summary"].Count(e => (string)e["type"] == "activity.scoring"));
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
+
+        /// <summary>
+        /// host/inputs/sentence-show-tutorial.txt (CID 47904): the intro round is no round of its own; the tutorial round
+        /// is built word by word after the helping hand, then the practice round is judged wrong once and then right.
+        /// </summary>
+        [Fact]
+        public void TheIntroIsSkippedTheTutorialRoundIsGuidedAndThePracticeRoundJudged()
+        {
+            BackendServer server = Run("sentence-show-tutorial", out string log);
+
+            Assert.Equal(new[] { "0/1/1", "1/1/0", "1/2/1" }, Scores(server, "47904"));
+            AssertInOrder(log, "\"unit_name\":\"tutorial_round\",\"unit_seq\":0", "Answer correct.",
+                "\"unit_name\":\"gameplay_round\",\"unit_seq\":1", "Answer wrong.", "WAF_LETS_TRY_AGAIN", "Answer correct.");
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+
+        /// <summary>
+        /// host/inputs/sentence-show-boss.txt (CID 47905, boss_level): the intro round is skipped and the five-light meter
+        /// shows; round 1 wrong then right, round 2 right; the show ends on the server once.
+        /// </summary>
+        [Fact]
+        public void TheBossLevelSkipsItsIntroAndJudgesItsRounds()
+        {
+            BackendServer server = Run("sentence-show-boss", out string log);
+
+            Assert.Equal(new[] { "0/1/0", "0/2/1", "1/1/1" }, Scores(server, "47905"));
+            Assert.Equal("47905", (string)Assert.Single(server.ActivityEnds)["activity_id"]);
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+
+        private static string[] Scores(BackendServer server, string activityId)
+        {
+            lock (server.Calls)
+            {
+                return server.LoggedEvents.Where(e => (string)e["type"] == "activity.scoring" && (string)e["data"]["activity_id"] == activityId)
+                    .Select(e => $"{e["data"]["round_index"]}/{e["data"]["scoring_info"]["attempt_index"]}/{e["data"]["scoring_info"]["score"]}").ToArray();
+            }
+        }
     }
 }
