@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using CYDAVIK.Mastery.Reading.BumperTiles;
 using Newtonsoft.Json.Linq;
 using Server;
 using UnityEngine;
 using UnityEngine.Playables;
+using TMPro;
 using Xunit;
 
 namespace CYDAVIK.Tests
@@ -57,6 +59,45 @@ namespace CYDAVIK.Tests
                 Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
             }
             Assert.Equal(new[] { "Stars3" }, _starTimelines);
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+
+        private float _topWheelSpeed;
+        private bool _signShowedTheLetter;
+
+        private void WatchCarsAndSign()
+        {
+            foreach (BumperTilesCar car in UnityEngine.Object.FindObjectsOfType<BumperTilesCar>())
+            {
+                foreach (Animator animator in car.GetComponentsInChildren<Animator>())
+                {
+                    _topWheelSpeed = Math.Max(_topWheelSpeed, animator.GetFloat("WheelSpeed"));
+                }
+            }
+            foreach (BumperTilesBitsy bitsy in UnityEngine.Object.FindObjectsOfType<BumperTilesBitsy>())
+            {
+                _signShowedTheLetter |= bitsy.transform.Find("Sign/Letter").GetComponent<TextMeshPro>().text == "b";
+            }
+        }
+
+        /// <summary>
+        /// host/inputs/bumper-tiles-tutorial.txt (CID 48610, Tutorial) and bumper-tiles-boss.txt (CID 48611, Boss): the
+        /// tutorial's cars drive slowest and its sign shows the letter, the boss's cars drive fastest and its sign never
+        /// does; each judges the d car wrong, ends on the server and returns to the hub.
+        /// </summary>
+        [Theory]
+        [InlineData("bumper-tiles-tutorial", "48610", 0.0125f, true)]
+        [InlineData("bumper-tiles-boss", "48611", 0.06f, false)]
+        public void TheTutorialAndBossDifficultiesSetTheCarsSpeedAndTheSign(string script, string cid, float topSpeed, bool signShowsLetter)
+        {
+            EngineLoop.Update += WatchCarsAndSign;
+            BackendServer server = Run(script, out string log);
+
+            Assert.Equal(topSpeed, _topWheelSpeed, 4);
+            Assert.Equal(signShowsLetter, _signShowedTheLetter);
+            Assert.Contains("\"is_correct\":false,\"submit_type\":\"Default\",\"answer_value\":\"d\",\"target_value\":\"b\"", log);
+            Assert.Matches("\"status\":\"COMPLETE\",\"duration\":\\d+,\"score\":2,\"unit_name\":\"BumperTiles\"", log);
+            Assert.Equal(cid, (string)Assert.Single(server.ActivityEnds)["activity_id"]);
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
