@@ -57,5 +57,43 @@ namespace CYDAVIK.Tests
             Assert.Equal("activity.complete", (string)summary.Last["type"]);
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
+
+        /// <summary>
+        /// The substitution tutorial (CID 43208, host/inputs/sound-blaster-tutorial.txt) from the third hub box: its
+        /// tutorial_substitute round (pig -> pin) guides /g/ out and /n/ in and is judged right, then the substitute round
+        /// judges "sam" wrong with its feedback and "mat" right; the game ends on the server with the three attempts scored.
+        /// </summary>
+        [Fact]
+        public void TheSubstitutionTutorialGuidesItsWordThenAWrongAndARightWordEndTheGame()
+        {
+            BackendServer server = Run("sound-blaster-tutorial", out string log);
+
+            AssertInOrder(log, "\"unit_name_seq\":\"tutorial_round_0\"", "\"actionevent_name\":\"MOVE\",\"selected_value\":\"/g/\"",
+                "\"actionevent_name\":\"INSERT\",\"selected_value\":\"/n/\"", "{\"is_correct\":true,\"submit_type\":\"wa\",\"answer_value\":[\"/p/\",\"/i/\",\"/n/\"]",
+                "\"unit_name_seq\":\"gameplay_round_1\"", "{\"is_correct\":false,\"submit_type\":\"wa\",\"answer_value\":[\"/s/\",\"/a/\",\"/m/\"]",
+                "\"feedback_name\":\"WAF_sb_those_sounds_dont_make_the_word\"", "{\"is_correct\":true,\"submit_type\":\"wa\",\"answer_value\":[\"/m/\",\"/a/\",\"/t/\"]");
+            JArray summary = (JArray)server.ActivityEnds.Single(end => (string)end["activity_id"] == "43208")["scoring_summary"];
+            Assert.Equal(new[] { 1, 0, 1 }, summary.Where(e => (string)e["type"] == "activity.scoring").Select(e => (int)e["data"]["scoring_info"]["score"]));
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+
+        /// <summary>
+        /// The deletion tutorial (CID 43215, host/inputs/sound-blaster-deletion-tutorial.txt) from the fourth hub box: its
+        /// tutorial_remove round (cat -> ca) guides /t/ out and is judged right, the bonus_card round earns the bonus card
+        /// with no answer, then "pi" is judged wrong with its feedback and "in" right, and the game ends on the server.
+        /// </summary>
+        [Fact]
+        public void TheDeletionTutorialThenABonusCardThenAWrongAndARightWordEndTheGame()
+        {
+            BackendServer server = Run("sound-blaster-deletion-tutorial", out string log);
+
+            AssertInOrder(log, "\"unit_name_seq\":\"tutorial_round_0\"", "{\"is_correct\":true,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"c\",\"a\"]",
+                "\"possible_choices\":[\"/b/\"],\"target_word\":\"bonus\"", "\"score\":1,\"unit_name\":\"gameplay_round\",\"unit_seq\":1",
+                "{\"is_correct\":false,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"p\",\"i\"]",
+                "\"feedback_name\":\"WAF_sb_those_sounds_dont_make_the_word\"", "{\"is_correct\":true,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"i\",\"n\"]");
+            JArray summary = (JArray)server.ActivityEnds.Single(end => (string)end["activity_id"] == "43215")["scoring_summary"];
+            Assert.Equal("activity.complete", (string)summary.Last["type"]);
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
     }
 }
