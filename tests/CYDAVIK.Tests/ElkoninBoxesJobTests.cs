@@ -47,6 +47,24 @@ namespace CYDAVIK.Tests
             AssertEndedOnceThenWrapUpAndHub(server, log, "40975");
         }
 
+        /// <summary>
+        /// The single guided tutorial (CID 40979, host/inputs/elkonin-boxes-tutorial.txt) from the third hub box: its
+        /// tutorial_isolate_phoneme round has each blurt touched in turn before the asked one may be dragged, and is judged
+        /// right; the next word is judged wrong then right, the last right, and the level ends.
+        /// </summary>
+        [Fact]
+        public void SingleGuidedTutorialHasEachBlurtTouchedThenTheAskedOneDraggedBeforeTheRoundsGoOn()
+        {
+            BackendServer server = Run("elkonin-boxes-tutorial", out string log);
+
+            AssertInOrder(log, "\"unit_name_seq\":\"tutorial_round_0\"", "\"prompt_name\":\"IP_TapBlurts\"", "\"prompt_name\":\"IP_DragBlurt\"",
+                "Round data added: {\"word_id\":\"at\",\"answer\":[\"/a/\",\"/t/\"],\"action\":0,\"position\":1,\"attempts\":[{\"selected_phonemes\":[\"/t/\"]}]}",
+                "\"feedback_name\":\"ListenThenDragSound\",\"feedback_level\":1", "{\"is_correct\":false,\"submit_type\":\"FirstAttempt\",\"answer_value\":[\"/u/\"]",
+                "{\"is_correct\":true,\"submit_type\":\"FirstAttempt\",\"answer_value\":[\"/u/\",\"/p/\"]",
+                "Round data added: {\"word_id\":\"at\",\"answer\":[\"/a/\",\"/t/\"],\"action\":1,\"position\":0");
+            AssertEndedOnceThenWrapUpAndHub(server, log, "40979");
+        }
+
         private static void AssertEndedOnceThenWrapUpAndHub(BackendServer server, string log, string activityId)
         {
             lock (server.Calls)

@@ -365,7 +365,7 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Blurts
                 blurtShuffleMotions[i] = () =>
                 {
                     blurt.IsRigidBodyEnabled = true;
-                    return blurt.RotateToValue(Quaternion.identity, 0);
+                    return blurt.RotateToValue(Quaternion.identity, 0).Then(shuffleCompleted.Resolve);
                 };
 
                 shuffleCompletedPromises.Add(shuffleCompleted);
