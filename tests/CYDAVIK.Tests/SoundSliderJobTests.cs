@@ -38,5 +38,22 @@ namespace CYDAVIK.Tests
             }
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
+
+        /// <summary>
+        /// Phoneme teaching (CID 43244, host/inputs/sound-slider-teaching.txt, should_teach_phonemes) from the second hub box:
+        /// each round letter's teaching token waits for its tap and teaches it before the next; then the rounds are played and
+        /// the activity ends.
+        /// </summary>
+        [Fact]
+        public void TeachingTokensAreTappedOneByOneBeforeTheRoundsThenTheGameEnds()
+        {
+            BackendServer server = Run("sound-slider-teaching", out string log);
+
+            AssertInOrder(log, "\"object_name\":\"letter_tile_m\"", "\"object_name\":\"letter_tile_s\"", "\"unit_name_seq\":\"soundslider_round_0\"",
+                "\"is_correct\":false,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"t\",\"target_value\":\"m\"", "\"feedback_name\":\"WAF_UhOh\"",
+                "\"is_correct\":true,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"s\",\"target_value\":\"s\"");
+            Assert.Equal("43244", (string)Assert.Single(server.ActivityEnds)["activity_id"]);
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
     }
 }

@@ -91,7 +91,7 @@ namespace CYDAVIK.Mastery.Reading.SoundSlider
         /// </summary>
         public IPromise TeachLetter()
         {
-            IPromise audioPromise = new Promise();
+            IPromise audioPromise = Promise.Resolved();
             return PromiseUtilities.Sequence(
 
                 () => ShowAnimal(),
