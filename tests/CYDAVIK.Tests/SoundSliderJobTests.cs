@@ -41,18 +41,36 @@ namespace CYDAVIK.Tests
 
         /// <summary>
         /// Phoneme teaching (CID 43244, host/inputs/sound-slider-teaching.txt, should_teach_phonemes) from the second hub box:
-        /// each round letter's teaching token waits for its tap and teaches it before the next; then the rounds are played and
-        /// the activity ends.
+        /// the rounds' letter's teaching token waits for its tap and teaches it; then the rounds are played and the activity
+        /// ends.
         /// </summary>
         [Fact]
-        public void TeachingTokensAreTappedOneByOneBeforeTheRoundsThenTheGameEnds()
+        public void TheTeachingTokenWaitsForItsTapAndTeachesItsLetterBeforeTheRoundsThenTheGameEnds()
         {
             BackendServer server = Run("sound-slider-teaching", out string log);
 
-            AssertInOrder(log, "\"object_name\":\"letter_tile_m\"", "\"object_name\":\"letter_tile_s\"", "\"unit_name_seq\":\"soundslider_round_0\"",
+            AssertInOrder(log, "\"object_name\":\"letter_tile_m\"", "\"unit_name_seq\":\"soundslider_round_0\"",
                 "\"is_correct\":false,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"t\",\"target_value\":\"m\"", "\"feedback_name\":\"WAF_UhOh\"",
-                "\"is_correct\":true,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"s\",\"target_value\":\"s\"");
+                "\"is_correct\":true,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"m\",\"target_value\":\"m\"");
             Assert.Equal("43244", (string)Assert.Single(server.ActivityEnds)["activity_id"]);
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+
+        /// <summary>
+        /// The forced mechanical tutorial (CID 43245, host/inputs/sound-slider-tutorial.txt) from the third hub box: the first
+        /// round waits for the sound to be touched, then its slide into the shown lane is the tutorial's (MECHANICAL) match; the
+        /// next round judges a wrong lane then the right one, and the game ends.
+        /// </summary>
+        [Fact]
+        public void TheForcedMechanicalTutorialGuidesTheFirstRoundThenTheRoundsArePlayed()
+        {
+            BackendServer server = Run("sound-slider-tutorial", out string log);
+
+            AssertInOrder(log, "\"unit_name_seq\":\"soundslider_round_0\"", "\"name\":\"drag_begin\"",
+                "\"is_correct\":true,\"submit_type\":\"MECHANICAL\",\"answer_value\":\"m\"", "\"unit_name_seq\":\"soundslider_round_1\"",
+                "\"is_correct\":false,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"t\",\"target_value\":\"m\"", "\"feedback_name\":\"WAF_UhOh\"",
+                "\"is_correct\":true,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"m\"");
+            Assert.Equal("43245", (string)Assert.Single(server.ActivityEnds)["activity_id"]);
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
     }
