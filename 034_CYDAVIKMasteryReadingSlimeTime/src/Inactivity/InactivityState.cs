@@ -16,6 +16,6 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Inactivity
         WA0Immediate,
         WA1Immediate,
         WA2Immediate,
-        Maintain
+        Maintain = None
     }
 }
