@@ -12,6 +12,7 @@ namespace CYDAVIK.Tests
     /// round ends; hi slimed is scored right; the level ends on the server once, then the wrap-up and the hub show. Leaving
     /// mid-round by the back key's exit popup cancels the activity. Level two (48939) from the second box sorts two
     /// words to the flippers and the odd one to the slime seat; the boss (48940) from the third sorts two pairs.
+    /// Level one's tutorial, alliteration and bonus card rounds (48941) play from a second account's hub.
     /// </summary>
     [Collection("EngineLoop")]
     public class SlimeTimeJobTests : HostJobTests
@@ -58,6 +59,17 @@ namespace CYDAVIK.Tests
                 "\"is_correct\":true,\"submit_type\":\"FirstResponseCorrect\",\"answer_value\":{\"chime_0\":[\"sun\",\"sit\"],\"chime_1\":[\"hi\",\"hit\"],\"slime\":\"go\"}");
             // The second chance earns no point, a first-try boss round two.
             Assert.Equal(new[] { 0, 2 }, RoundScores(log));
+        }
+
+        [Fact]
+        public void LevelOnesTutorialAlliterationAndBonusCardRoundsPlayToTheEnd()
+        {
+            string log = PlayToTheHub("slime-time-tutorial", "48941", "WAF_listentothebeginningsoundswhisper",
+                "\"is_correct\":true,\"submit_type\":\"FirstResponseCorrect\",\"answer_value\":{\"chime_0\":[\"go\"],\"slime\":\"hi\"}",
+                "\"is_correct\":false,\"submit_type\":\"FirstResponseCorrect\",\"answer_value\":{\"chime_0\":[\"sun\"],\"slime\":\"sit\"}",
+                "\"is_correct\":true,\"submit_type\":\"FirstResponseIncorrect\"",
+                "\"is_correct\":true,\"submit_type\":\"FirstResponseCorrect\",\"answer_value\":{\"chime_0\":[\"go\",\"toe\"]");
+            Assert.Contains("\"unit_name\":\"tutorial_round\"", log);
         }
 
         [Fact]
