@@ -73,5 +73,21 @@ namespace CYDAVIK.Tests
             Assert.Equal("43245", (string)Assert.Single(server.ActivityEnds)["activity_id"]);
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
+
+        /// <summary>
+        /// Two-letter targets (CID 43246, host/inputs/sound-slider-two-letters.txt) from the sound-slider-2 account's hub box: the
+        /// sound sh slid into the lane of ch is wrong (its feedback), then into sh right; the game ends.
+        /// </summary>
+        [Fact]
+        public void TwoLetterTargetsAreJudgedByTheirWholeLetterPairThenTheGameEnds()
+        {
+            BackendServer server = Run("sound-slider-two-letters", out string log);
+
+            AssertInOrder(log, "\"unit_name_seq\":\"soundslider_round_0\"",
+                "\"is_correct\":false,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"ch\",\"target_value\":\"sh\"", "\"feedback_name\":\"WAF_UhOh\"",
+                "\"is_correct\":true,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"sh\",\"target_value\":\"sh\"", "\"unit_name_seq\":\"soundslider_round_1\"");
+            Assert.Equal("43246", (string)Assert.Single(server.ActivityEnds)["activity_id"]);
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
     }
 }
