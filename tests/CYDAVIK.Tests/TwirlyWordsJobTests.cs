@@ -33,5 +33,25 @@ namespace CYDAVIK.Tests
             Assert.Contains(server.ActivityEnds, end => (string)end["activity_id"] == "49760" && (string)end["profile_id"] == "profile-twirly-words");
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
+
+        /// <summary>
+        /// The identify-a-word round (CID 49761, host/inputs/twirly-words-identify.txt): a tap while "no" rides past is judged
+        /// wrong with the first feedback and kept as the round's slip, four taps on "go" are right; the celebration, extended
+        /// play and the photos lead to the end, once, then the wrap-up and the hub.
+        /// </summary>
+        [Fact]
+        public void IdentifyAWordRoundJudgesTheTapsByTheMascotInFrontAndEnds()
+        {
+            BackendServer server = Run("twirly-words-identify", out string log);
+
+            const string right = "{\"is_correct\":true,\"submit_type\":\"Gameplay\",\"time\"";
+            AssertInOrder(log, "{\"is_correct\":false,\"submit_type\":\"Gameplay\",\"time\"", "\"feedback_name\":\"WAF_1\",\"feedback_level\":1",
+                right, right, right, right, "\"unit_name\":\"identify_bonus\"", "\"status\":\"COMPLETE\"", "\"selected_word\": \"no\"");
+            lock (server.Calls)
+            {
+                Assert.Single(server.ActivityEnds, end => (string)end["activity_id"] == "49761" && (string)end["profile_id"] == "profile-twirly-words-2");
+            }
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
     }
 }

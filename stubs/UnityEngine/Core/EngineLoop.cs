@@ -88,7 +88,7 @@ namespace UnityEngine
             }
         }
 
-        // One frame: posted work, Start, FixedUpdate, Update, coroutines, awaited continuations, LateUpdate,
+        // One frame: posted work, Start, FixedUpdate, triggers, Update, coroutines, awaited continuations, LateUpdate,
         // destroys, end-of-frame coroutines, then the frame count goes up.
         internal static void Tick(float deltaTime = 1f / 30f)
         {
@@ -118,6 +118,7 @@ namespace UnityEngine
             {
                 Time._fixedAccumulator = 0f;
             }
+            Physics.Simulate(_behaviours.ToList());
 
             RunStarts();
             CallAll("Update");

@@ -1,4 +1,4 @@
-// Stand-in for Unity physics queries: colliders are boxes (their world bounds); rays and spheres test against them.
+// Stand-in for Unity physics queries: colliders are boxes (their world bounds); rays and spheres test against them, triggers against each other.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,6 +48,7 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
 
         // World bounds of a unit box on the transform; BoxCollider uses its own center and size.
         public Bounds bounds
@@ -216,6 +217,28 @@ namespace UnityEngine
             int count = Math.Min(found.Length, results.Length);
             Array.Copy(found, results, count);
             return count;
+        }
+
+        // The physics step's triggers: a trigger collider on a script that listens and another collider whose bounds start
+        // (stop) overlapping each get OnTriggerEnter (OnTriggerExit) with the other.
+        private static readonly HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
+
+        internal static void Simulate(IEnumerable<Behaviour> behaviours)
+        {
+            List<Collider> triggers = behaviours.Where(b => b.isActiveAndEnabled && Messages.Find(b.GetType(), "OnTriggerEnter", 1) != null)
+                .SelectMany(b => b.gameObject.ComponentsOf(typeof(Collider)).Cast<Collider>()).Where(c => c.enabled && c.isTrigger).Distinct().ToList();
+            List<Collider> colliders = triggers.Count == 0 ? new List<Collider>() : Colliders(~0).ToList();
+            foreach (Collider trigger in triggers)
+            {
+                foreach (Collider other in colliders.Where(c => c != trigger && c.bounds.Intersects(trigger.bounds) != _touching.Contains((trigger, c))).ToList())
+                {
+                    bool entered = _touching.Add((trigger, other)) || !_touching.Remove((trigger, other));
+                    string message = entered ? "OnTriggerEnter" : "OnTriggerExit";
+                    trigger.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+                    other.gameObject.SendMessage(message, trigger, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+            _touching.RemoveWhere(pair => !triggers.Contains(pair.Item1) || !colliders.Contains(pair.Item2));
         }
 
         private static IEnumerable<Collider> Colliders(int layerMask)
