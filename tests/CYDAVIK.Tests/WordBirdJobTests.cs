@@ -91,5 +91,28 @@ namespace CYDAVIK.Tests
             }
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
+
+        /// <summary>
+        /// Word Bird's practice level (CID 45095, the PracticeGameplayController, host/inputs/word-bird-practice.txt: the
+        /// isolate round's "o" for the middle of "cat") and boss level (CID 45096, the BossGameplayController,
+        /// host/inputs/word-bird-boss.txt: the read round's word "cat" for "dog" in the middle box): the wrong answer is
+        /// judged wrong with its feedback, the right one right; the level ends once, the wrap-up, the hub.
+        /// </summary>
+        [Theory]
+        [InlineData("word-bird-practice", "45095", "[\"c\",\"o\",\"t\"],\"target_value\":\"cat\"", "[\"c\",\"a\",\"t\"],\"target_value\":\"cat\"")]
+        [InlineData("word-bird-boss", "45096", "\"cat\",\"target_value\":\"dog\"", "\"dog\",\"target_value\":\"dog\"")]
+        public void PracticeIsolateAndBossReadRoundsJudgeTheAnswerAndEnd(string script, string cid, string wrong, string right)
+        {
+            BackendServer server = Run(script, out string log);
+
+            AssertInOrder(log, "{\"is_correct\":false,\"submit_type\":\"Normal\",\"answer_value\":" + wrong,
+                "\"feedback_name\":\"WAF_thatDoesntSoundRight\",\"feedback_level\":1",
+                "{\"is_correct\":true,\"submit_type\":\"Normal\",\"answer_value\":" + right);
+            lock (server.Calls)
+            {
+                Assert.Single(server.ActivityEnds, end => (string)end["activity_id"] == cid);
+            }
+            AssertWrapUpAfterTheEndThenTheHub(log);
+        }
     }
 }

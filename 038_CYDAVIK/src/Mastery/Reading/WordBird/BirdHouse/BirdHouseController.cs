@@ -135,7 +135,9 @@ namespace CYDAVIK.Mastery.Reading.WordBird.BirdHouse
         public Transform GetWordTileSnapTransform(int index, List<WordBirdTile> tiles, bool getNormalTransform = false)
             => View.GetWordTileSnapTransform(index, tiles.Count, string.Concat(tiles.Select(t => t.SoundId.Length)), getNormalTransform);
 
-        public TileDropTarget[] GetCurrentRoundTileTargets() => AllDropTargets.Take(_playerData.NumOfTilesNeededThisRound()).ToArray();
+        // A read round's word tile goes to the middle box, where its word tile snaps.
+        public TileDropTarget[] GetCurrentRoundTileTargets()
+            => _playerData.IsReadGame ? GetTargetTileDropTarget(1) : AllDropTargets.Take(_playerData.NumOfTilesNeededThisRound()).ToArray();
         public TileDropTarget[] GetTargetTileDropTarget(int position) => new[] { AllDropTargets[position] };
         public TileDropTarget GetSingleTargetTileDropTarget(int position) => AllDropTargets[position];
         public bool HaveNeededNumberOfTiles() => GetCurrentRoundTileTargets().All(t => t.HasTile);
@@ -152,9 +154,9 @@ namespace CYDAVIK.Mastery.Reading.WordBird.BirdHouse
         /// </summary>
         public void SetTileDropTargetColliders()
         {
-            var needed = _playerData.NumOfTilesNeededThisRound();
-            for (var i = 0; i < AllDropTargets.Length; i++)
-                AllDropTargets[i].gameObject.SetActive(i < needed);
+            var round = GetCurrentRoundTileTargets();
+            foreach (var target in AllDropTargets)
+                target.gameObject.SetActive(round.Contains(target));
         }
 
         public void ReleaseDropZones()
