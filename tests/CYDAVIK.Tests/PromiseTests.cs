@@ -105,7 +105,7 @@ namespace CYDAVIK.Tests
         }
 
         [Fact]
-        public void CancelRequestReachesRunningStepAndStopsTheSequence()
+        public void CancelRequestReachesRunningStepWhichDecidesWhetherTheSequenceGoesOn()
         {
             var log = new List<string>();
             var step1 = new Promise();
@@ -119,8 +119,15 @@ namespace CYDAVIK.Tests
             sequence.RequestCancel();
             step1.Resolve();
 
-            Assert.Equal(new[] { "sequence cancel asked", "step1 cancel asked" }, log);
-            Assert.Equal(PromiseState.Pending, sequence.State);
+            Assert.Equal(new[] { "sequence cancel asked", "step1 cancel asked", "step2 started" }, log);
+            Assert.Equal(PromiseState.Resolved, sequence.State);
+
+            var failing = new Promise();
+            failing.CancelRequested += (sender, args) => failing.Fail(new Exception());
+            var stopped = PromiseUtilities.Sequence(() => failing, () => { log.Add("not started"); return Promise.Resolved(); });
+            stopped.RequestCancel();
+            Assert.Equal(PromiseState.Rejected, stopped.State);
+            Assert.DoesNotContain("not started", log);
         }
 
         [Fact]

@@ -66,9 +66,10 @@ namespace CYDAVIK.Tests
 
         /// <summary>
         /// Word Bird Two's other round kinds (CID 53610, the hub's third box, host/inputs/word-bird-two-rounds.txt): the
-        /// isolate tutorial's guided "p" makes "map" at the first try; the isolate round's "a" for the middle of "sun" and
-        /// the boss round's word "sum" are judged wrong with their feedback, then "sun" is right at the retry; the bonus
-        /// card's button scores; two points, the activity ends once, the wrap-up, the hub.
+        /// isolate tutorial's guided "p" makes "map" at the first try; the build-a-word tutorial only reports the locked
+        /// "t" and goes on letter by letter to "map"; the isolate round's "a" for the middle of "sun" and the boss round's
+        /// word "sum" are judged wrong with their feedback, then "sun" is right at the retry; the bonus card's button
+        /// scores; three points, the activity ends once, the wrap-up, the hub.
         /// </summary>
         [Fact]
         public void WordBirdTwosIsolateTutorialIsolateBossAndBonusRoundsPlayToTheEnd()
@@ -79,12 +80,14 @@ namespace CYDAVIK.Tests
             AssertInOrder(log,
                 "{\"is_correct\":true,\"submit_type\":\"correct\",\"answer_value\":[\"m\",\"a\",\"p\"],\"target_value\":\"map\"",
                 "\"score\":1,\"unit_name\":\"unknown_round\",\"unit_seq\":0,",
+                "\"object_value\":\"t\",\"destination_object_name\":\"answer_box\"",
+                "{\"is_correct\":true,\"submit_type\":\"correct\",\"answer_value\":[\"m\",\"a\",\"p\"],\"target_value\":\"map\"",
                 "{\"is_correct\":false,\"submit_type\":\"correct\",\"answer_value\":[\"s\",\"a\",\"n\"],\"target_value\":\"sun\"", feedback,
                 "{\"is_correct\":true,\"submit_type\":\"incorrect\",\"answer_value\":[\"s\",\"u\",\"n\"],\"target_value\":\"sun\"",
                 "{\"is_correct\":false,\"submit_type\":\"correct\",\"answer_value\":[\"sum\"],\"target_value\":\"sun\"", feedback,
                 "{\"is_correct\":true,\"submit_type\":\"incorrect\",\"answer_value\":[\"sun\"],\"target_value\":\"sun\"",
                 "{\"is_correct\":true,\"submit_type\":\"AutoClick\",\"answer_value\":[\"bonus\"]",
-                "\"score\":2,\"unit_name\":\"WordBirdTwo\"");
+                "\"score\":3,\"unit_name\":\"WordBirdTwo\"");
             lock (server.Calls)
             {
                 Assert.Single(server.ActivityEnds, end => (string)end["activity_id"] == "53610");

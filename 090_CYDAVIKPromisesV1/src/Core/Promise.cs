@@ -314,17 +314,15 @@ namespace CYDAVIK.Promises.V1.Core
 
         /// <summary>
         /// Starts each step when the one before has resolved and resolves this promise after the
-        /// last. A failing step fails it. After a cancel request (passed on to the running step) no
-        /// further step starts and this promise stays pending.
+        /// last. A failing step fails it. A cancel request is passed on to the running step, which
+        /// decides: a step that fails on it stops the sequence, one that still resolves goes on.
         /// </summary>
         public Promise Sequence(IEnumerable<Func<IPromise>> steps)
         {
             var remaining = new Queue<Func<IPromise>>(steps);
-            var canceled = false;
-            CancelRequested += (sender, args) => canceled = true;
             void RunNext()
             {
-                if (canceled || State != PromiseState.Pending)
+                if (State != PromiseState.Pending)
                 {
                     return;
                 }
