@@ -118,7 +118,7 @@ namespace UnityEngine
             {
                 Time._fixedAccumulator = 0f;
             }
-            Physics.Simulate(_behaviours.ToList());
+            Physics.Simulate(_behaviours);
 
             RunStarts();
             CallAll("Update");

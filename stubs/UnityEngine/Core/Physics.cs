@@ -230,10 +230,22 @@ namespace UnityEngine
             List<Collider> colliders = triggers.Count == 0 ? new List<Collider>() : Colliders(~0).ToList();
             foreach (Collider trigger in triggers)
             {
-                foreach (Collider other in colliders.Where(c => c != trigger && c.bounds.Intersects(trigger.bounds) != _touching.Contains((trigger, c))).ToList())
+                foreach (Collider other in colliders)
                 {
-                    bool entered = _touching.Add((trigger, other)) || !_touching.Remove((trigger, other));
-                    string message = entered ? "OnTriggerEnter" : "OnTriggerExit";
+                    bool overlapping = other != trigger && other.bounds.Intersects(trigger.bounds);
+                    if (overlapping == _touching.Contains((trigger, other)))
+                    {
+                        continue;
+                    }
+                    if (overlapping)
+                    {
+                        _touching.Add((trigger, other));
+                    }
+                    else
+                    {
+                        _touching.Remove((trigger, other));
+                    }
+                    string message = overlapping ? "OnTriggerEnter" : "OnTriggerExit";
                     trigger.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
                     other.gameObject.SendMessage(message, trigger, SendMessageOptions.DontRequireReceiver);
                 }
