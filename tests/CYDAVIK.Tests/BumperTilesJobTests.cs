@@ -97,8 +97,7 @@ namespace CYDAVIK.Tests
             Assert.Equal(signShowsLetter, _signShowedTheLetter);
             Assert.Contains("\"is_correct\":false,\"submit_type\":\"Default\",\"answer_value\":\"d\",\"target_value\":\"b\"", log);
             Assert.Matches("\"status\":\"COMPLETE\",\"duration\":\\d+,\"score\":2,\"unit_name\":\"BumperTiles\"", log);
-            Assert.Equal(cid, (string)Assert.Single(server.ActivityEnds)["activity_id"]);
-            AssertWrapUpAfterTheEndThenTheHub(log);
+            AssertEndedOnceThenWrapUpAndHub(server, log, cid);
         }
     }
 }

@@ -63,8 +63,7 @@ namespace CYDAVIK.Tests
             BackendServer server = Run("sentence-show-boss", out string log);
 
             Assert.Equal(new[] { "0/1/0", "0/2/1", "1/1/1" }, Scores(server, "47905"));
-            Assert.Equal("47905", (string)Assert.Single(server.ActivityEnds)["activity_id"]);
-            AssertWrapUpAfterTheEndThenTheHub(log);
+            AssertEndedOnceThenWrapUpAndHub(server, log, "47905");
         }
 
         private static string[] Scores(BackendServer server, string activityId)

@@ -52,8 +52,7 @@ namespace CYDAVIK.Tests
             AssertInOrder(log, "\"object_name\":\"letter_tile_m\"", "\"unit_name_seq\":\"soundslider_round_0\"",
                 "\"is_correct\":false,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"t\",\"target_value\":\"m\"", "\"feedback_name\":\"WAF_UhOh\"",
                 "\"is_correct\":true,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"m\",\"target_value\":\"m\"");
-            Assert.Equal("43244", (string)Assert.Single(server.ActivityEnds)["activity_id"]);
-            AssertWrapUpAfterTheEndThenTheHub(log);
+            AssertEndedOnceThenWrapUpAndHub(server, log, "43244");
         }
 
         /// <summary>
@@ -70,8 +69,7 @@ namespace CYDAVIK.Tests
                 "\"is_correct\":true,\"submit_type\":\"MECHANICAL\",\"answer_value\":\"m\"", "\"unit_name_seq\":\"soundslider_round_1\"",
                 "\"is_correct\":false,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"t\",\"target_value\":\"m\"", "\"feedback_name\":\"WAF_UhOh\"",
                 "\"is_correct\":true,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"m\"");
-            Assert.Equal("43245", (string)Assert.Single(server.ActivityEnds)["activity_id"]);
-            AssertWrapUpAfterTheEndThenTheHub(log);
+            AssertEndedOnceThenWrapUpAndHub(server, log, "43245");
         }
 
         /// <summary>
@@ -86,8 +84,7 @@ namespace CYDAVIK.Tests
             AssertInOrder(log, "\"unit_name_seq\":\"soundslider_round_0\"",
                 "\"is_correct\":false,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"ch\",\"target_value\":\"sh\"", "\"feedback_name\":\"WAF_UhOh\"",
                 "\"is_correct\":true,\"submit_type\":\"ADAPTIVE\",\"answer_value\":\"sh\",\"target_value\":\"sh\"", "\"unit_name_seq\":\"soundslider_round_1\"");
-            Assert.Equal("43246", (string)Assert.Single(server.ActivityEnds)["activity_id"]);
-            AssertWrapUpAfterTheEndThenTheHub(log);
+            AssertEndedOnceThenWrapUpAndHub(server, log, "43246");
         }
     }
 }
