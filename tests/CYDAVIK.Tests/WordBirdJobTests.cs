@@ -88,6 +88,8 @@ namespace CYDAVIK.Tests
                 "{\"is_correct\":true,\"submit_type\":\"incorrect\",\"answer_value\":[\"sun\"],\"target_value\":\"sun\"",
                 "{\"is_correct\":true,\"submit_type\":\"AutoClick\",\"answer_value\":[\"bonus\"]",
                 "\"score\":3,\"unit_name\":\"WordBirdTwo\"");
+            // Every sound these rounds play is in WordBirdTwoAudio's bank.
+            Assert.DoesNotContain("Failed to get SoundBank", log);
             lock (server.Calls)
             {
                 Assert.Single(server.ActivityEnds, end => (string)end["activity_id"] == "53610");
