@@ -90,6 +90,11 @@ namespace UnityEngine
                 Vector2 size = new Vector2(
                     _sizeDelta.x + (_anchorMax.x - _anchorMin.x) * p.width,
                     _sizeDelta.y + (_anchorMax.y - _anchorMin.y) * p.height);
+                // The engine sizes a top-level Screen Space canvas to the screen.
+                if (GetComponent<Canvas>() is Canvas canvas && canvas.renderMode != RenderMode.WorldSpace && canvas.rootCanvas == canvas)
+                {
+                    size = new Vector2(Screen.width, Screen.height);
+                }
                 return new Rect(-_pivot.x * size.x, -_pivot.y * size.y, size.x, size.y);
             }
         }

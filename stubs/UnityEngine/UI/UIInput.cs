@@ -247,7 +247,7 @@ namespace UnityEngine.EventSystems
         {
             if (target == null)
                 return Vector2.zero;
-            var canvas = target.transform is RectTransform ? target.GetComponentInParent<Canvas>() : null;
+            var canvas = target.transform is RectTransform ? target.GetComponentInParent<Canvas>()?.rootCanvas : null; // a nested canvas draws as its root does
             var camera = canvas == null ? SceneCamera(target) : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
             var rect = target.transform as RectTransform;
             var centre = rect != null ? rect.TransformPoint(rect.rect.center) : target.transform.position;
