@@ -9,8 +9,8 @@ namespace CYDAVIK.TemplatesBookPlayer.Widgets.Navigation.Carousel
     /// <summary>
     /// Turns the cards on a horizontal or vertical carousel: each card gets a slot under the
     /// carousel's content, is loaded when turned to and unloaded when left. A swipe turns only while
-    /// navigation is on, forward only once the card has finished; a forward swipe on the finished
-    /// last card completes the carousel.
+    /// navigation is on (it comes on as each card starts, unless disabled for good), forward only
+    /// once the card has finished; a forward swipe on the finished last card completes the carousel.
     /// </summary>
     public class CarouselNavigationController : MonoBehaviour
     {
@@ -80,6 +80,7 @@ namespace CYDAVIK.TemplatesBookPlayer.Widgets.Navigation.Carousel
 
         public void StartCurrentCard()
         {
+            EnableNavigation();
             CurrentCard.OnComplete = card => OnCompleteCard?.Invoke(card);
             CurrentCard.Run().Forget();
         }
