@@ -22,7 +22,7 @@ namespace CYDAVIK.AddressableLoadingFramework.Factories
         public AddressableAssetFactory(IAddressableLoader addressableLoader, List<string> labels, Addressables.MergeMode mergeMode)
         {
             _addressableLoader = addressableLoader;
-            _labels = labels;
+            _labels = labels != null ? new List<string>(labels) : null;
             _mergeMode = mergeMode;
         }
 
@@ -75,8 +75,8 @@ namespace CYDAVIK.AddressableLoadingFramework.Factories
         }
 
         /// <summary>
-        /// Releases no assets; those stay with the loader. Clear also empties the list shared with
-        /// the resolver's serialized _labels.
+        /// Releases no assets; those stay with the loader. Clear empties only this factory's own
+        /// copy of the labels.
         /// </summary>
         public void Dispose()
         {

@@ -25,7 +25,7 @@ namespace CYDAVIK.AnimatedCharacters.Internal
 		public CharacterAssetLoader(IAddressableLoader loader, List<string> labels, Addressables.MergeMode mergeMode)
 		{
 			_loader = loader;
-			_labels = labels;
+			_labels = labels != null ? new List<string>(labels) : null;
 			_mergeMode = mergeMode;
 		}
 
@@ -80,7 +80,7 @@ namespace CYDAVIK.AnimatedCharacters.Internal
 		{
 			_loader = null;
 
-			// Clears the list shared with the resolver's serialized _labels.
+			// Clears only this loader's own copy of the resolver's labels.
 			_labels.Clear();
 			_labels = null;
 		}

@@ -27,7 +27,7 @@ namespace CYDAVIK.ThemeService.Internal
         {
             _themeService = themeService;
 
-            _labels = labels;
+            _labels = labels != null ? new List<string>(labels) : null;
 
             _mergeMode = mergeMode;
         }
@@ -81,7 +81,7 @@ namespace CYDAVIK.ThemeService.Internal
         {
             _themeService = null;
 
-            // This empties the list object passed in by the owner, not a copy.
+            // This empties only this loader's own copy of the labels.
             _labels.Clear();
             _labels = null;
         }

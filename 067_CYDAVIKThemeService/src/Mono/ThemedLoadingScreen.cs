@@ -32,7 +32,7 @@ namespace CYDAVIK.ThemeService.Mono
         {
             _themeService = themeService;
 
-            // The labels list is shared with the loader, and disposing the loader clears it.
+            // The loader copies the labels list, so disposing it leaves this list intact.
             _themedAssetLoader = new ThemedAssetLoader(_themeService, _labels, _mergeMode);
 
             LocateResources();
@@ -69,7 +69,7 @@ namespace CYDAVIK.ThemeService.Mono
 
         protected virtual void OnDestroy()
         {
-            // The loader clears the shared labels list when disposed.
+            // The loader clears only its own copy of the labels when disposed.
             _themedAssetLoader?.Dispose();
 
             _themedAssetLoader = null;

@@ -21,8 +21,7 @@ namespace CYDAVIK.AnimatedCharacters.Resolvers.Mono
             _characterAssetLoader?.Dispose();
             _characterAssetLoader = null;
 
-            // _labels is passed by reference, and disposing the loader clears this same serialized
-            // list.
+            // The loader copies _labels, so disposing it leaves this serialized list intact.
             _characterAssetLoader = new CharacterAssetLoader(addressableLoader, _labels, _mergeMode);
 
             LocateResources();

@@ -29,8 +29,8 @@ namespace CYDAVIK.ThemeService.Mono.Resolvers
         {
             _themeService = themeService;
 
-            // Re-injection disposes the previous loader before building a new one, which clears
-            // the shared labels list first.
+            // Re-injection disposes the previous loader before building a new one; the loader
+            // keeps its own copy of the labels.
             _themedAssetLoader?.Dispose();
 
             _themedAssetLoader = new ThemedAssetLoader(_themeService, _labels, _mergeMode);
