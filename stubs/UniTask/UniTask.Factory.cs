@@ -28,6 +28,16 @@ namespace Cysharp.Threading.Tasks
             return new UniTask(promise);
         }
 
+        /// <summary>Runs the action in the frame loop's next Update; callable from any thread.</summary>
+        public static void Post(Action action, PlayerLoopTiming timing = PlayerLoopTiming.Update)
+        {
+            FrameLoop.Add(() =>
+            {
+                action();
+                return false;
+            });
+        }
+
         public static UniTask Create(Func<UniTask> factory)
         {
             return factory();

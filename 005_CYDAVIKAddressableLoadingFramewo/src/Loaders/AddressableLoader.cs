@@ -16,12 +16,16 @@ namespace CYDAVIK.AddressableLoadingFramework.Loaders
         private AddressableLoaderImp _addressableLoaderImp;
 
         /// <summary>
-        /// The finalizer runs on the GC thread, and the release it triggers calls Unity APIs from
-        /// there.
+        /// The finalizer runs on the GC thread, so the release it triggers is posted to the player
+        /// loop and calls Unity APIs from the main thread.
         /// </summary>
         ~AddressableLoader()
         {
-            _addressableLoaderImp.Dispose();
+            var addressableLoaderImp = _addressableLoaderImp;
+            if (addressableLoaderImp != null)
+            {
+                UniTask.Post(() => addressableLoaderImp.Dispose());
+            }
         }
 
         /// <summary>
