@@ -36,11 +36,12 @@ namespace CYDAVIK.AddressableLoadingFramework.Mono
 
         /// <summary>
         /// Zenject calls this at injection time, which may come before Awake fills _resolver, in
-        /// which case the call does nothing.
+        /// which case the resolver on the same object is looked up here.
         /// </summary>
         [Inject]
         protected void ConfigureResolver(T addressableLoader)
         {
+            if (_resolver == null) { _resolver = GetComponent<BaseResolver>(); }
             if (_resolver == null) { return; }
             _resolver.Configure(addressableLoader);
         }
