@@ -29,6 +29,7 @@ namespace CYDAVIK.AddressableLoadingFramework.Mono.Resolvers
         [Zenject.Inject]
         private async void SetDefaultLoader(AddressableLoader addressableLoader)
         {
+            if (_assetFactory != null) { return; }
             await Configure(addressableLoader);
         }
 
