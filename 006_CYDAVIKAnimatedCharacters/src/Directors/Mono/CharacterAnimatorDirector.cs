@@ -36,9 +36,11 @@ namespace CYDAVIK.AnimatedCharacters.Directors.Mono
 
 			// The enter handler subscribes after the trigger is set; the next state entry from any
 			// source is taken as the sequence state.
+			_isPlayingAnimation = true;
 			_animatorComponent.SetTrigger(sequenceIdentifier);
+			_animatorStateProcessor.AnimatorStateEnterEvent -= OnAnimatorStateEnterEvent;
 			_animatorStateProcessor.AnimatorStateEnterEvent += OnAnimatorStateEnterEvent;
-			// Waits until _isPlayingAnimation is false, and that flag is only set on state entry.
+			// Waits until _isPlayingAnimation is false; the flag is set above and cleared when the entered state exits.
 			await Cysharp.Threading.Tasks.UniTask.WaitUntil(() => _isPlayingAnimation == false);
 		}
 
@@ -56,10 +58,11 @@ namespace CYDAVIK.AnimatedCharacters.Directors.Mono
 				return;
 			}
 
-			// A second call before completion replaces the earlier callback, which then never
-			// runs.
-			_cachedCallback = sequenceCompleteCallback;
+			// A second call before completion adds its callback to the earlier one; all run when
+			// the tracked state exits.
+			_cachedCallback += sequenceCompleteCallback;
 			_animatorComponent?.SetTrigger(sequenceIdentifier);
+			_animatorStateProcessor.AnimatorStateEnterEvent -= OnAnimatorStateEnterEvent;
 			_animatorStateProcessor.AnimatorStateEnterEvent += OnAnimatorStateEnterEvent;
 		}
 
@@ -88,6 +91,7 @@ namespace CYDAVIK.AnimatedCharacters.Directors.Mono
 			_animatorStateProcessor.AnimatorStateEnterEvent -= OnAnimatorStateEnterEvent;
 			_currentStateHash = arg2.shortNameHash;
 			_isPlayingAnimation = true;
+			_animatorStateProcessor.AnimatorStateExitEvent -= OnAnimatorStateExitEvent;
 			_animatorStateProcessor.AnimatorStateExitEvent += OnAnimatorStateExitEvent;
 		}
 
