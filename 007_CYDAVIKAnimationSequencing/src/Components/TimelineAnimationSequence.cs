@@ -304,6 +304,11 @@ namespace CYDAVIK.AnimationSequencing.Components
             // Clearing the lists drops references to the listeners once the object is gone.
             ClearListenerCallbacks();
             
+            if (_beginAnimationSignalHandler == null)
+            {
+                return;
+            }
+            
             _beginAnimationSignalHandler.SignalListener -= InvokeAnimationBeginListener;
             _onCompleteSignalHandler.SignalListener -= InvokeAnimationCompleteListener;
             _loadNextScreenSignalHandler.SignalListener -= InvokeLoadNextScreenListener;
