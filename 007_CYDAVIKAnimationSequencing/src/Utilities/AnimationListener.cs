@@ -58,8 +58,7 @@ namespace CYDAVIK.AnimationSequencing.Utilities
         /// </summary>
         public void ClearCallbacks()
         {
-            // Invoked stays true after clearing, so callbacks added later still trigger a replay
-            // check, using a null sequence.
+            // The last sequence is dropped, so callbacks added after clearing are not replayed.
             _listener = null;
             _animationSequence = null;
         }
@@ -85,10 +84,10 @@ namespace CYDAVIK.AnimationSequencing.Utilities
         {
             // After an invoke, a newly added callback that is not yet registered runs at once with
             // the last sequence. Already-registered ones are not run again.
-            if (Invoked && _listener != null)
+            if (Invoked && _animationSequence != null)
             {
                 var invokeList = callback.GetInvocationList();
-                var currentInvokeList = _listener.GetInvocationList();
+                var currentInvokeList = _listener?.GetInvocationList() ?? new Delegate[0];
                 var nonRepeatingInstances = invokeList.Except(currentInvokeList).ToArray();
                 if (nonRepeatingInstances.Length > 0)
                 {
