@@ -40,9 +40,17 @@ namespace CYDAVIK.ApplicationStateLoader
                 var instantiatedLoadingScreen = await _loadingScreenActions.ShowAndReturnLoadingScreen(loadingScreen);
 
                     // The loading screen receives download progress through IProgress<float>;
-                    // autoReleaseHandle is false and the handle is not released here.
-                    await Addressables.DownloadDependenciesAsync(configuration.MainScene, false).ToUniTask(
-                    instantiatedLoadingScreen, cancellationToken: cancellationToken);
+                    // autoReleaseHandle is false and the handle is released once the download ends.
+                    var downloadHandle = Addressables.DownloadDependenciesAsync(configuration.MainScene, false);
+                    try
+                    {
+                        await downloadHandle.ToUniTask(
+                        instantiatedLoadingScreen, cancellationToken: cancellationToken);
+                    }
+                    finally
+                    {
+                        Addressables.Release(downloadHandle);
+                    }
 
                 // Single mode replaces every loaded scene; the loading screen parent is expected
                 // to be kept across it.
@@ -79,8 +87,15 @@ namespace CYDAVIK.ApplicationStateLoader
                 if (!loadingScreenReference.IsValid() ||
                     loadingScreenReference.OperationHandle.Status != AsyncOperationStatus.Succeeded)
                 {
-                    await Addressables.DownloadDependenciesAsync(loadingScreenReference, false)
-                        .ToUniTask(cancellationToken: cancellationToken);
+                    var downloadHandle = Addressables.DownloadDependenciesAsync(loadingScreenReference, false);
+                    try
+                    {
+                        await downloadHandle.ToUniTask(cancellationToken: cancellationToken);
+                    }
+                    finally
+                    {
+                        Addressables.Release(downloadHandle);
+                    }
                     loadingScreenPrefab =
                         await loadingScreenReference.LoadAssetAsync<GameObject>().ToUniTask(
                             cancellationToken: cancellationToken);
