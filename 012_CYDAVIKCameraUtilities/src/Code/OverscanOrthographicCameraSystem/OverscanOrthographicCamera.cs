@@ -42,12 +42,13 @@ namespace CYDAVIK.CameraUtilities.Code.OverscanOrthographicCameraSystem
         public float CameraZoom
         {
             get => _cameraZoom;
-            // Divides the current size again instead of recomputing from the base. Setting zoom 2
-            // twice quarters the size until UpdateCameraSize runs.
+            // Removes the previous zoom from the current size before applying the new one. The
+            // cameras receive the new size when UpdateCameraSize runs.
             set
             {
+                var baseCameraSize = _cameraSize * Mathf.Clamp(_cameraZoom, 0.001f, 2000f);
                 _cameraZoom = value;
-                _cameraSize = CalculateCameraZoomedSize(_cameraSize, _cameraZoom);
+                _cameraSize = CalculateCameraZoomedSize(baseCameraSize, _cameraZoom);
             }
         }
 
