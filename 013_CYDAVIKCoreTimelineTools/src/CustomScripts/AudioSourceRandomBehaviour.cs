@@ -41,6 +41,7 @@ namespace CYDAVIK.Core.TimelineTools.CustomScripts
         {
             // The integer overload excludes the upper bound, so three clips give an index from 0
             // to 2.
+            if (AudioClipList.Count == 0) return;
             var randomIndex = Random.Range(0, AudioClipList.Count);
             _audioSource.clip = AudioClipList[randomIndex];
             _audioSource.Play();

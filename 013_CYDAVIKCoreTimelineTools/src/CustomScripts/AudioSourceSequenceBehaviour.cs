@@ -51,6 +51,7 @@ namespace CYDAVIK.Core.TimelineTools.CustomScripts
 
         private void PlayClip(int index, float currentTime)
         {
+            if (AudioClipSequence.Count == 0) return;
             var clipAtIndex = AudioClipSequence[index];
             _audioSource.clip = clipAtIndex;
             _audioSource.Play();
