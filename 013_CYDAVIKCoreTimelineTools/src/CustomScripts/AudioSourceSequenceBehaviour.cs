@@ -65,7 +65,7 @@ namespace CYDAVIK.Core.TimelineTools.CustomScripts
             }
             
             //Set next switch time
-            _switchTime = currentTime + clipAtIndex.length + ClipPadding;
+            _switchTime = currentTime + (clipAtIndex != null ? clipAtIndex.length : 0f) + ClipPadding;
                 
             //Increment next clip index
             _nextClipIndex += 1;
