@@ -123,9 +123,11 @@ namespace CYDAVIK.Mastery.DragAndDrop.Code.DragAndDropSchemas.Implementations.Dr
                 dragItem.TweenScale(_schemaConfiguration.TweenTime, _schemaConfiguration.DefaultScale);
 
                 ReturnDragItemToOrigin(dragItem, _schemaConfiguration.TweenTime, SingleDragItemNoDone);                
+                raycastDragInstance.EnableColliders(true);
+                raycastDragInstance.Dispose();
             }
-            // The instances are not disposed here, so their tweeners and disabled colliders are
-            // not restored by this path.
+            // Each instance restores its colliders and is disposed before the dictionary is
+            // cleared.
             _raycastDragInstances.Clear();
         }
 
