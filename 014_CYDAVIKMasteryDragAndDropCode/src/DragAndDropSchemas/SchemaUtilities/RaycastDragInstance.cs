@@ -98,7 +98,7 @@ namespace CYDAVIK.Mastery.DragAndDrop.Code.DragAndDropSchemas.SchemaUtilities
                 {
                     // This fallback does not check the drop set id, unlike OnDropZonePointerEnter
                     // in the schema.
-                    var dropZone = raycastResult.gameObject.GetComponentInChildren<IDropZone>();
+                    var dropZone = raycastResult.gameObject.GetComponentInParent<IDropZone>();
                     if (dropZone != null)
                     {
                         (dropZone as DropZoneBase)?.OnPointerEnter(pointerEventData);
