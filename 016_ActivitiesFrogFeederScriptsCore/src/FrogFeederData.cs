@@ -86,6 +86,7 @@ namespace Activities.FrogFeeder.Scripts.Core
                     foreach (var wordData in question.PromptWords)
                     {
                         vos.Add(wordData.VoAddress);
+                        vos.Add(wordData.AltVoAddress);
                         images.Add(wordData.ImageAddress);
                     }
 
@@ -98,8 +99,8 @@ namespace Activities.FrogFeeder.Scripts.Core
                     foreach (var wordData in question.DistractorWords)
                     {
                         vos.Add(wordData.VoAddress);
-                        // Only distractors add alt and wrong-answer audio, yet ConfirmedChoice
-                        // also plays alt audio for prompt words, which is not gathered here.
+                        // Distractors add alt and wrong-answer audio; prompt words add alt audio
+                        // above, since ConfirmedChoice also plays it.
                         vos.Add(wordData.AltVoAddress);
                         vos.Add(wordData.WafVoAddress);
                         images.Add(wordData.ImageAddress);
