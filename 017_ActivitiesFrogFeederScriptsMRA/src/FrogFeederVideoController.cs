@@ -81,6 +81,7 @@ namespace Activities.FrogFeeder.Scripts.MRA
             if (_videoUrl != videoUrl)
             {
                 await SetVideoUrl(videoUrl);
+                if (_videoUrl != videoUrl) return;
             }
             
             _videoPlayer.FullScreenToggle(true);
@@ -111,6 +112,7 @@ namespace Activities.FrogFeeder.Scripts.MRA
             catch (Exception e)
             {
                 Debug.LogException(e);
+                _videoPlayer.FullScreenToggle(false);
                 // A load failure is logged and treated like the end of the video, so the activity
                 // can still proceed.
                 ReturnFromVideo();
