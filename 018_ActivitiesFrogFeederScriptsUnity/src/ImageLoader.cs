@@ -21,12 +21,17 @@ namespace Activities.FrogFeeder.Scripts.Unity
         }
 
         /// <summary>
-        /// Runs on the finalizer thread whenever the garbage collector gets to it.
+        /// Runs on the finalizer thread whenever the garbage collector gets to it, and hands the
+        /// sprites to the main thread to be destroyed.
         /// </summary>
         ~ImageLoader()
         {
-            foreach (var sprite in _loadedImages.Values)
-                Object.Destroy(sprite);
+            var sprites = new List<Sprite>(_loadedImages.Values);
+            UniTask.Post(() =>
+            {
+                foreach (var sprite in sprites)
+                    Object.Destroy(sprite);
+            });
         }
         
         /// <summary>
