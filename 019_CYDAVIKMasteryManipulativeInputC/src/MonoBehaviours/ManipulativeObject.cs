@@ -154,8 +154,9 @@ namespace CYDAVIK.Mastery.ManipulativeInputColliderEventSystem.MonoBehaviours
         private void AddEventListener<TEventHandler>(Action<GameObject> callback) where TEventHandler : InputEventHandler
         {
             InputEventHandler eventHandler;
+            TEventHandler handler = GetActiveHandler<TEventHandler>();
 
-            if (gameObject.TryGetComponent(out TEventHandler handler))
+            if (handler != null)
             {
                 eventHandler = handler;
             }
@@ -168,12 +169,32 @@ namespace CYDAVIK.Mastery.ManipulativeInputColliderEventSystem.MonoBehaviours
         }
 
         /// <summary>
+        /// Returns the handler that still has listeners, skipping one already queued for destruction.
+        /// </summary>
+        private TEventHandler GetActiveHandler<TEventHandler>() where TEventHandler : InputEventHandler
+        {
+            TEventHandler[] handlers = GetComponents<TEventHandler>();
+
+            for (int i = 0; i < handlers.Length; i++)
+            {
+                if (handlers[i].ListenerCount > 0)
+                {
+                    return handlers[i];
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
         /// Destroys the handler once its last listener is gone so idle objects do not catch pointer
         /// events.
         /// </summary>
         private void RemoveEventListener<TEventHandler>(Action<GameObject> callback) where TEventHandler : InputEventHandler
         {
-            if (gameObject.TryGetComponent(out TEventHandler handler))
+            TEventHandler handler = GetActiveHandler<TEventHandler>();
+
+            if (handler != null)
             {
                 handler.RemoveListener(callback);
 
