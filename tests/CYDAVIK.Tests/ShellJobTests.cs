@@ -73,7 +73,9 @@ namespace CYDAVIK.Tests
         [Fact]
         public void ANewPicturePasswordIsSavedOrItsRefusalShown()
         {
-            Run("set-password", out _);
+            Run("set-password", out string log);
+            // The confirmation's voice prompt plays once when the view first shows.
+            Assert.Single(log.Split('\n'), l => l.Trim() == "[host] audio narr_WantPicture");
             Run("set-password-fails", out _);
         }
 

@@ -32,6 +32,7 @@ namespace CYDAVIK.Mastery.ChildSelection.PicturePassword.SetPasswordConfirmation
         private PicturePasswordAPIProcessor _picturePasswordAPIProcessor;
         private IMasteryUIAvatarButtonService _masteryUIAvatarButtonService;
         private SoundPlayInstance _wantPictureVoSoundPlayInstance;
+        private bool _started;
 
         [Inject]
         private void InjectDependencies(AddressableLoader addressableLoader, DiContainer container, PicturePasswordEvents picturePasswordEvents, AudioService.AudioService audioService,
@@ -63,6 +64,7 @@ namespace CYDAVIK.Mastery.ChildSelection.PicturePassword.SetPasswordConfirmation
             }
             _studentIconController.SetupStudentProfile(_userSession.SelectedProfile);
             
+            _started = true;
             OnEnable();
         }
 
@@ -72,6 +74,10 @@ namespace CYDAVIK.Mastery.ChildSelection.PicturePassword.SetPasswordConfirmation
         /// </summary>
         private async void OnEnable()
         {
+            if (!_started)
+            {
+                return;
+            }
             var wantPictureVo = await _addressableLoader.LoadAssetAsync<AudioClip>(_wantPictureVoAddressableKey);
             _wantPictureVoSoundPlayInstance = _audioService.PlaySound(wantPictureVo, MixerGroupNames.VO);
             _view.PicturePassImage.sprite = _view.ConfirmationImage;
