@@ -49,9 +49,11 @@ namespace CYDAVIK.Mastery.ChildSelection.PicturePassword.SetPasswordMenu
             _view.CloseButton.onClick.AddListener(OnClose);
 
             Sprite[] sprites = await LoadAllPasswords();
+            if (this == null) return;
             SetupPictures(sprites);
 
             var setPasswordVo = await _addressableLoader.LoadAssetAsync<AudioClip>(_setPasswordVoAddressableKey);
+            if (this == null) return;
             _setPasswordVoSoundPlayInstance = _audioService.PlaySound(setPasswordVo, MixerGroupNames.VO);
         }
 
