@@ -156,12 +156,13 @@ namespace CYDAVIK.MasteryAnimationBehaviours
                         time = (stateInfo.normalizedTime * stateInfo.length) % (stateInfo.length);
                         break;
                 }
+                if (newIteration) { Initialize(); }
                 if (m_values != null)
                 {
                     for (int i = 0, imax = m_values.Count; i < imax; i++)
                     {
                         // Stops at the first point that fires, so the later points are not checked
-                        // or re-armed on that update.
+                        // on that update.
                         if (m_values[i].Triggered(stateInfo, newIteration, time))
                         {
                             return true;
