@@ -4,7 +4,7 @@ using UnityEngine;
 namespace CYDAVIK.MasteryAnimationBehaviours
 {
     /// <summary>
-    /// Restarts the state at a random point of its clip, on layer 0.
+    /// Restarts the state at a random point of its clip, on its own layer.
     /// </summary>
     public class RandomPlayPositionBehaviour : BaseBehaviour
     {
@@ -22,7 +22,7 @@ namespace CYDAVIK.MasteryAnimationBehaviours
 
                 // Play jumps within the current state; FirstTimeOnly guards against a re-entry
                 // loop on each enter.
-                animator.Play(stateInfo.fullPathHash, 0, UnityEngine.Random.Range(0f, 1f));
+                animator.Play(stateInfo.fullPathHash, layerIndex, UnityEngine.Random.Range(0f, 1f));
             }
         }
     }
