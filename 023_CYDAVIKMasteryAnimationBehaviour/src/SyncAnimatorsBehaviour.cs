@@ -89,9 +89,9 @@ namespace CYDAVIK.MasteryAnimationBehaviours
         {
             for (int i = 0, imax = GetAnimators(animator).Count; i < imax; i++)
             {
-                // Unlike Sync, these methods do not skip destroyed animators held in a cached
+                // Like Sync, these methods skip destroyed animators held in a cached
                 // list.
-                if (m_animators[i].gameObject.activeSelf)
+                if (m_animators[i] != null && m_animators[i].gameObject.activeSelf)
                 {
                     m_animators[i].SetTrigger(trigger);
                 }
@@ -102,7 +102,7 @@ namespace CYDAVIK.MasteryAnimationBehaviours
         {
             for (int i = 0, imax = GetAnimators(animator).Count; i < imax; i++)
             {
-                if (m_animators[i].gameObject.activeSelf)
+                if (m_animators[i] != null && m_animators[i].gameObject.activeSelf)
                 {
                     m_animators[i].SetInteger(name, value);
                 }
@@ -113,7 +113,7 @@ namespace CYDAVIK.MasteryAnimationBehaviours
         {
             for (int i = 0, imax = GetAnimators(animator).Count; i < imax; i++)
             {
-                if (m_animators[i].gameObject.activeSelf)
+                if (m_animators[i] != null && m_animators[i].gameObject.activeSelf)
                 {
                     m_animators[i].SetBool(name, value);
                 }
@@ -124,7 +124,7 @@ namespace CYDAVIK.MasteryAnimationBehaviours
         {
             for (int i = 0, imax = GetAnimators(animator).Count; i < imax; i++)
             {
-                if (m_animators[i].gameObject.activeSelf)
+                if (m_animators[i] != null && m_animators[i].gameObject.activeSelf)
                 {
                     m_animators[i].SetFloat(name, value);
                 }
@@ -135,7 +135,7 @@ namespace CYDAVIK.MasteryAnimationBehaviours
         {
             for (int i = 0, imax = GetAnimators(animator).Count; i < imax; i++)
             {
-                if (m_animators[i].gameObject.activeSelf)
+                if (m_animators[i] != null && m_animators[i].gameObject.activeSelf)
                 {
                     m_animators[i].speed = speed;
                 }
