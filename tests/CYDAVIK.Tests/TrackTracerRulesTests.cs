@@ -107,6 +107,33 @@ namespace CYDAVIK.Tests
             Assert.Equal(3, _painter.CurrentPathPoints.Count);
         }
 
+        private static Transform Stroke(params float[] xs)
+        {
+            var root = new GameObject("Trackers").transform;
+            foreach (var x in xs)
+            {
+                var gate = new GameObject("Tracker").transform;
+                gate.position = new Vector3(x, 2f, 0f);
+                gate.SetParent(root);
+            }
+            return root;
+        }
+
+        [Fact]
+        public void EachGateFacesAlongItsStrokeAndADotStrokeGetsItsOneGate()
+        {
+            var stroke = Stroke(5f, 6f, 7f);
+            _painter.SetupTrackers(stroke, 1);
+            foreach (Transform gate in stroke)
+            {
+                Assert.True(gate.forward.x > 0.99f, gate.position + " faces " + gate.forward);
+            }
+
+            var dot = Stroke(5f);
+            _painter.SetupTrackers(dot, 2);
+            Assert.NotNull(dot.GetChild(0).GetComponent<TraceTracker>());
+        }
+
         [Fact]
         public void AFinishedActivityEndsAsPassAndLeavingEndsAsCancel()
         {

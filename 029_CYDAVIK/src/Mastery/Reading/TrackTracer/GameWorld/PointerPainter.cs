@@ -1010,24 +1010,23 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
 
                     // Each tracker is aimed at the next child. The last child has no next one, so
                     // it looks back at the one before it and flips the direction, so it still
-                    // points along the stroke. With a single child, i - 1 is -1 and GetChild
-                    // throws.
+                    // points along the stroke. A single child has no neighbour, so it keeps its
+                    // current facing.
                     currentTargetIndex = i + 1;
 
                     if (currentTargetIndex < rootTrans.childCount)
                     {
                         lookAtTarget = (rootTrans.GetChild(currentTargetIndex).position - currentTrans.position).normalized;
                     }
-                    else
+                    else if (i > 0)
                     {
                         currentTargetIndex = i - 1;
                         lookAtTarget = (rootTrans.GetChild(currentTargetIndex).position - currentTrans.position).normalized * -1f;
                     }
 
-                    // LookAt takes a world point, but lookAtTarget is a unit direction, so the
-                    // tracker turns toward that direction taken as a position near the world
-                    // origin.
-                    currentTrans.LookAt(lookAtTarget, -Vector3.forward);
+                    // LookAt takes a world point, so the unit direction is added to the tracker's
+                    // own position.
+                    currentTrans.LookAt(currentTrans.position + lookAtTarget, -Vector3.forward);
 
                     currentTrackerScript = currentTrans.GetComponent<TraceTracker>();
 
