@@ -455,7 +455,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.Gameplay
 
         public void TurnHelpingHandOn()
         {
-            WorldController.HelpingHand.Hide();
+            WorldController.HelpingHand.Show(PaintCanvasRef._blurtMover.transform.position, false);
         }
 
         public void TurnHelpingHandOff()
