@@ -154,8 +154,8 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.HelpingHand
                 var toPositionScreen = _gameCamera.WorldToScreenPoint(worldTransform.position);
                 Vector2 toPositionScreenLocal;
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(_pointerRectTransform, toPositionScreen, _gameCamera, out toPositionScreenLocal);
-                // Here the local point is assigned, not added.
-                _pointerRectTransform.localPosition = toPositionScreenLocal;
+                // As in HoverWorldPoint, the local point is an offset from the pointer, so it is added.
+                _pointerRectTransform.localPosition += (Vector3)toPositionScreenLocal;
                 if (!follow)
                     break;
                 yield return 0f;
@@ -166,6 +166,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.HelpingHand
         public void StopHover()
         {
             _isHoveringWorldTransform = false;
+            Timing.KillCoroutines("HelpingHandFollow");
         }
 
         //HELPER functions

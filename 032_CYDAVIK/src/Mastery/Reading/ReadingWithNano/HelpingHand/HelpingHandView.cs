@@ -183,7 +183,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.HelpingHand
 
         public void StopHover()
         {
-            
+            _coroutineService.KillAll("HelpingHandFollow");
         }
 
         /// <summary>
