@@ -35,10 +35,24 @@ namespace CYDAVIK.Tests
             }
         }
 
+        private readonly HashSet<BumperTilesCar> _carsOnTheCrane = new HashSet<BumperTilesCar>();
+
+        private void WatchCrane()
+        {
+            foreach (BumperTilesCar car in UnityEngine.Object.FindObjectsOfType<BumperTilesCar>())
+            {
+                if (car.transform.parent != null && car.transform.parent.GetComponentInParent<BumperTilesCrane>() != null)
+                {
+                    _carsOnTheCrane.Add(car);
+                }
+            }
+        }
+
         [Fact]
         public void AWrongCarIsASlipWithAHintThreeRightCarsEndEachRoundAndTheGameEndsBackToTheHub()
         {
             EngineLoop.Update += WatchStars;
+            EngineLoop.Update += WatchCrane;
             BackendServer server = Run("bumper-tiles", out string log);
 
             Assert.Contains("\"is_correct\":false,\"submit_type\":\"Default\",\"answer_value\":\"d\",\"target_value\":\"b\"", log);
@@ -59,6 +73,8 @@ namespace CYDAVIK.Tests
                 Assert.Single(server.Calls, c => c.StartsWith("POST /Activity/End/ -> 200"));
             }
             Assert.Equal(new[] { "Stars3" }, _starTimelines);
+            // The crane lifts each right car it is sent, not the first one again.
+            Assert.True(_carsOnTheCrane.Count >= 3, _carsOnTheCrane.Count + " cars on the crane");
             AssertWrapUpAfterTheEndThenTheHub(log);
         }
 

@@ -179,6 +179,7 @@ namespace CYDAVIK.Mastery.Reading.BumperTiles
 
                 car.SetAnimTrigger("ContactMagnet");
                 _animator.SetTrigger("Contact");
+                _collectingIndex++;
 
                 return _waitPromiseService.Run(0.2f);
             });
