@@ -214,14 +214,18 @@ namespace CYDAVIK.Mastery.Reading.BumperTiles
         private IPromise CreateCars()
         {
             // Only the first round's letter list is shuffled, and the cars are built in that
-            // order, so car i carries letter i of round 0.
+            // order, so car i carries letter i of round 0; cars past round 0's letters take
+            // letter i of the largest round.
             CollectionUtilities.Shuffle(GameData.RoundData[0].AllLetters);
+            var firstLetters = GameData.RoundData[0].AllLetters;
+            BumperTilesRoundDataPayload largest = GameData.RoundData[0];
             int max = 0;
             foreach (BumperTilesRoundDataPayload data in GameData.RoundData)
             {
                 if (max < data.AllLetters.Count)
                 {
                     max = data.AllLetters.Count;
+                    largest = data;
                 }
             }
             bool toggle = true;
@@ -241,7 +245,7 @@ namespace CYDAVIK.Mastery.Reading.BumperTiles
                     newBumpCar.transform.SetParent(_arena.transform);
                     BumperTilesTile newTile = _tileFactory.Create<BumperTilesTile>(Vector3.zero, Tile.Size.Small, null);
                     Injector.Inject(newBumpCar);
-                    newBumpCar.Init(newTile, GameData.RoundData[0].AllLetters[i]);
+                    newBumpCar.Init(newTile, i < firstLetters.Count ? firstLetters[i] : largest.AllLetters[i]);
                     // Materials are taken in the order their loads completed, since LoadMaterials
                     // adds them from parallel callbacks, so the colour each car gets is not fixed
                     // by the asset names.
@@ -256,7 +260,7 @@ namespace CYDAVIK.Mastery.Reading.BumperTiles
                     newBumpCar.transform.SetParent(_arena.transform);
                     BumperTilesTile newTile = _tileFactory.Create<BumperTilesTile>(Vector3.zero, Tile.Size.Small, null);
                     Injector.Inject(newBumpCar);
-                    newBumpCar.Init(newTile, GameData.RoundData[0].AllLetters[i]);
+                    newBumpCar.Init(newTile, i < firstLetters.Count ? firstLetters[i] : largest.AllLetters[i]);
                     newBumpCar.SetMats(_vehicle2Mats[red]);
                     red++;
                     _cars.Add(newBumpCar);
@@ -384,7 +388,7 @@ namespace CYDAVIK.Mastery.Reading.BumperTiles
                 // The wipe hides the scene for 0.45 s before the previous round is stopped and the
                 // colours are reshuffled. The intro comes before any round exists, so no round is
                 // stopped there.
-                if (_roundIndex > 0)
+                if (_rounds.Count > 0)
                 {
                     // Bitsy is reset only when moving into a round that is not the last. The outro
                     // also passes through here with the index on the final round, so that round is
@@ -393,7 +397,7 @@ namespace CYDAVIK.Mastery.Reading.BumperTiles
                     {
                         _arena.Bitsy.TriggerReset();
                     }
-                    _rounds[_roundIndex-1].StopUpdating();
+                    _rounds[_rounds.Count - 1].StopUpdating();
                 }
 
                 if (_shuffle)
