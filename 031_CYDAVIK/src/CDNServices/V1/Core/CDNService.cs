@@ -398,7 +398,7 @@ namespace CYDAVIK.CDNServices.V1.Core
 
         private void DownloadToAndLoadAudioClipFromCache(ICDNRequest request, IAssetManifestResult result, string cacheKey, IPromise<AudioClip> promise)
         {
-            var bytesPromise = CacheBytes(request.Path, request.Key)
+            var bytesPromise = CacheBytes(request)
                 .Then(cacheFile =>
                 {
                     // The cache file is looked up again by cache key after CacheBytes resolves, so
@@ -525,6 +525,7 @@ namespace CYDAVIK.CDNServices.V1.Core
                     {
                         _cacheService.Remove(cacheFile);
                         _cacheService.Save();
+                        RemoveCachedCacheBytesPromise(request);
                     }
                 });
             
@@ -651,6 +652,7 @@ namespace CYDAVIK.CDNServices.V1.Core
                     {
                         _logService.Fatal(exception.Message);
                         promise.Fail(exception);
+                        RemoveCachedCacheBytesPromise(request);
                     });
                 })
                 .Catch(e =>
