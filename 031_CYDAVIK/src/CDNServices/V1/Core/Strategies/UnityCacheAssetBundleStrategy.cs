@@ -213,7 +213,7 @@ namespace CYDAVIK.CDNServices.V1.Core.Strategies
 
     /// <summary>
     /// The promise is read from the dictionary by key. If an unload removed the entry before this
-    /// coroutine ran, the lookup throws KeyNotFoundException.
+    /// coroutine ran, no request is sent.
     /// </summary>
     private IEnumerator<float> DownloadOrLoadFromCache(string cacheKey, string bundleFullPath, string crc, string promiseKey)
     {
@@ -223,11 +223,16 @@ namespace CYDAVIK.CDNServices.V1.Core.Strategies
 
       Caching.ClearOtherCachedVersions(cacheKey, bundleVersionHash);
       
+      IPromise<AssetBundle> promise;
+      if (!_cachedBundlePromises.TryGetValue(promiseKey, out promise))
+      {
+        yield break;
+      }
+
       _logger?.InfoFormat("CdnService: Asset Bundle Request <color=olive>{0}</color>", bundleFullPath);
       var webRequest = UnityWebRequestAssetBundle.GetAssetBundle(bundleFullPath, cachedBundle, Convert.ToUInt32(crc));
       var asyncOperation = webRequest.SendWebRequest();
       
-      var promise = _cachedBundlePromises[promiseKey];
       bool isCancelled = false;
       promise.CancelRequested += (sender, args) =>
       {
@@ -247,6 +252,22 @@ namespace CYDAVIK.CDNServices.V1.Core.Strategies
         }
         promise.SetProgress(asyncOperation.progress);
         yield return 0.0f;
+      }
+
+      IPromise<AssetBundle> currentPromise;
+      if (!_cachedBundlePromises.TryGetValue(promiseKey, out currentPromise) || currentPromise != promise)
+      {
+        // The entry was unloaded or replaced while the download ran, so the bundle is not kept.
+        if (webRequest.error == null)
+        {
+          var staleBundle = DownloadHandlerAssetBundle.GetContent(webRequest);
+          if (staleBundle != null)
+          {
+            staleBundle.Unload(true);
+          }
+        }
+        promise.Fail(new PromiseCanceledException());
+        yield break;
       }
 
       // Your download is done! Unword the pun in this function's title!
