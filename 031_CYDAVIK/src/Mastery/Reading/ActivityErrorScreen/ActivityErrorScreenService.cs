@@ -78,12 +78,13 @@ namespace CYDAVIK.Mastery.Reading.ActivityErrorScreen
         }
 
         /// <summary>
-        /// _controller is left set, so a later Initialize would return early without recreating the
-        /// screen.
+        /// _controller is cleared, so a later Initialize recreates the screen.
         /// </summary>
         public IPromise Destroy()
         {
             Object.Destroy(_controller.View.ActivityErrorScreenPrefab);
+            _controller.BackButtonSelected -= OnBackButtonSelected;
+            _controller = null;
             return Promise.Resolved();
         }
     }
