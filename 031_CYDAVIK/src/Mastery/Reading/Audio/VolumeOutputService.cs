@@ -28,7 +28,7 @@ namespace CYDAVIK.Mastery.Reading.Audio
 
         /// <summary>
         /// Injected fields are not yet set while the constructor runs, so the failure branch below
-        /// relies on them being available already.
+        /// also logs to the Unity console and only uses them when they are available.
         /// </summary>
         public VolumeOutputService()
         {
@@ -36,8 +36,9 @@ namespace CYDAVIK.Mastery.Reading.Audio
             if (_masterOutputMixer == null)
             {
                 string message = "Could not initialize master output mixer.";
-                _logService.Fatal(message);
-                _activityService.ReportError(ErrorSeverity.ERROR, message, "", null);
+                Debug.LogError(message);
+                _logService?.Fatal(message);
+                _activityService?.ReportError(ErrorSeverity.ERROR, message, "", null);
             }
         }
 
