@@ -33,7 +33,7 @@ namespace CYDAVIK.Mastery.Reading.Games
             var manifestPath = GetManifestPath();
 
             //unload the loaded bundles
-            foreach (var kvp in _bundlePromises)
+            foreach (var kvp in new List<KeyValuePair<string, IPromise<AssetBundle>>>(_bundlePromises))
             {
                 // A bundle still loading is cancelled rather than unloaded, since there is nothing
                 // loaded yet to release.
