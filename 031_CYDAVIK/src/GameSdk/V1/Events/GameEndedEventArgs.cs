@@ -3,7 +3,7 @@ using System;
 namespace CYDAVIK.GameSdk.V1.Events
 {
     /// <summary>
-    /// Arguments for a game ending; Exception is set only by the exception constructor.
+    /// Arguments for a game ending; Exception is set only by the constructors that take one.
     /// </summary>
     public class GameEndedEventArgs : EventArgs
     {
@@ -14,6 +14,12 @@ namespace CYDAVIK.GameSdk.V1.Events
         public GameEndedEventArgs(GameEndType endType)
         {
             EndType = endType;
+        }
+
+        public GameEndedEventArgs(GameEndType endType, Exception exception)
+        {
+            EndType = endType;
+            Exception = exception;
         }
 
         public GameEndedEventArgs(Exception exception)

@@ -32,15 +32,15 @@ namespace CYDAVIK.Mastery.Reading.Games
         }
 
         /// <summary>
-        /// This overload accepts an exception but passes only the end type to the base, so
-        /// Exception on the result is not set from this argument.
+        /// This overload accepts an exception and passes it with the end type to the base, so
+        /// Exception on the result is set from this argument.
         /// </summary>
         public ReadingGameEndEventArgs(
             ReadingActivityStartResponse startPayload,
             string forcedCid,
             AdaptiveScoringResultsPayload adaptiveScoringResults,
             GameEndType gameEndType,
-            Exception exception) : base(gameEndType)
+            Exception exception) : base(gameEndType, exception)
         {
             StartPayload = startPayload;
             ForcedCid = forcedCid;
