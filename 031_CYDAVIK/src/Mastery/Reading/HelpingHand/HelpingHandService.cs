@@ -152,12 +152,12 @@ namespace CYDAVIK.Mastery.Reading.HelpingHand
 
         public void Dispose()
         {
-            // Dispose leaves _controller set, so a later Initialize returns at once rather than
-            // building a new hand.
+            // Dispose clears _controller, so a later Initialize builds a new hand.
             if (_controller != null && _controller.View != null)
             {
                 _controller.View.Dispose();
             }
+            _controller = null;
         }
 
         public void Pause()
