@@ -282,19 +282,18 @@ namespace CYDAVIK.Mastery.Reading.HelpingHand
                 _handTransform.position = fromWorldPoint;
             });
             
-            // Tweens appended from inside a callback go onto a sequence that is already playing,
-            // so whether they run depends on DOTween's handling of that; they are not part of the
-            // sequence as it was first built.
+            // The optional pulse is added while the sequence is built, so it plays in order
+            // before the drag gesture starts.
+            if (continuePulsing)
+            {
+                moveSequence.Append(_handTransform.DOScale(Vector3.Scale(_pulseMaxScale,  _scaleOffset), _pulseBulgeDuration).SetEase(Ease.OutQuad))
+                    .Append(_handTransform.DOScale(Vector3.Scale(_pulseMinScale, _scaleOffset), _pulseShrinkDuration).SetEase(Ease.OutQuad))
+                    .Append(_handTransform.DOScale(_scaleOffset, _pulseRevertDuration).SetEase(Ease.OutQuad))
+                    .AppendCallback(ResetHandScale);
+            }
+
             moveSequence.AppendCallback(() =>
             {
-                if (continuePulsing)
-                {
-                    moveSequence.Append(_handTransform.DOScale(Vector3.Scale(_pulseMaxScale,  _scaleOffset), _pulseBulgeDuration).SetEase(Ease.OutQuad))
-                        .Append(_handTransform.DOScale(Vector3.Scale(_pulseMinScale, _scaleOffset), _pulseShrinkDuration).SetEase(Ease.OutQuad))
-                        .Append(_handTransform.DOScale(_scaleOffset, _pulseRevertDuration).SetEase(Ease.OutQuad))
-                        .AppendCallback(ResetHandScale);
-                }
-                
                 AnimationManager.PlayGesture(HelpingHandAnimationManager.Gesture.Drag);
             });
             
@@ -322,7 +321,11 @@ namespace CYDAVIK.Mastery.Reading.HelpingHand
             {
                 moveSequence.AppendCallback(() =>
                 {
+                    // The promise is held aside during Hide so that OnComplete can resolve it.
+                    IPromise movementPromise = _movementPromise;
+                    _movementPromise = null;
                     Hide();
+                    _movementPromise = movementPromise;
                 });
             }
 
@@ -435,7 +438,11 @@ namespace CYDAVIK.Mastery.Reading.HelpingHand
             {
                 moveSequence.AppendCallback(() =>
                 {
+                    // The promise is held aside during Hide so that OnComplete can resolve it.
+                    IPromise movementPromise = _movementPromise;
+                    _movementPromise = null;
                     Hide();
+                    _movementPromise = movementPromise;
                 });
             }
             
