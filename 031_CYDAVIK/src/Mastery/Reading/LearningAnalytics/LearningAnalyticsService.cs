@@ -145,8 +145,8 @@ namespace CYDAVIK.Mastery.Reading.LearningAnalytics
             }
             else
             {
-                // Needs an earlier LogPause(true), which is what sets _activityPauseInfo.
-                var unpauseEvent = new ActivityUnpauseEvent((long)(DateTime.Now - _activityPauseInfo.Item2).TotalMilliseconds);
+                // The duration comes from an earlier LogPause(true), which is what sets _activityPauseInfo; without one it is 0.
+                var unpauseEvent = new ActivityUnpauseEvent(_activityPauseInfo != null ? (long)(DateTime.Now - _activityPauseInfo.Item2).TotalMilliseconds : 0);
                 _activityPauseInfo = null;
                 AddAnalyticsEvent(unpauseEvent);
             }
