@@ -77,8 +77,7 @@ namespace CYDAVIK.Mastery.Reading.LoadingScreen
         }
 
         /// <summary>
-        /// Destroys only the instance. _controller stays set, so later calls reuse a controller
-        /// whose view is gone.
+        /// Destroys the instance and clears _controller, so a later show creates the screen again.
         /// </summary>
         public IPromise Destroy()
         {
@@ -86,6 +85,8 @@ namespace CYDAVIK.Mastery.Reading.LoadingScreen
             {
                 GameObject.Destroy(_controller.View.LoadingScreenPrefab);
             }
+
+            _controller = null;
 
             return Promise.Resolved();
         }
