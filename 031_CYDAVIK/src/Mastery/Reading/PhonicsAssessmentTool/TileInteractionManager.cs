@@ -407,12 +407,15 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
                     }
                 };
 
-                var newPromise = idleBreakList.Sequence().Chain(() =>
+                IPromise newPromise = null;
+                newPromise = idleBreakList.Sequence().Chain(() =>
                 {
-                    if (tileController != null && _tileIdleBreakPromises.ContainsKey(tileController))
+                    if (tileController != null && _tileIdleBreakPromises.ContainsKey(tileController)
+                        && _tileIdleBreakPromises[tileController] == newPromise)
                     {
-                        // The loop reschedules itself only while the entry still exists, so
-                        // cancelling ends the loop even if the old promise still resolves.
+                        // The loop reschedules itself only while its own promise is the tile's
+                        // entry, so a cancelled or replaced loop ends even if its wait still
+                        // resolves.
                         SetTileIdleBreakSequencePromise(tileController, true);
                     }
                     return Promise.Resolved();
@@ -424,9 +427,9 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
                 }
                 else
                 {
-                    // Restarting replaces the stored promise without cancelling the old one. The
-                    // old chain keeps running, and since the entry still exists it also
-                    // reschedules.
+                    // Restarting cancels the stored promise and replaces it; the old loop then
+                    // stops, as its promise is no longer the entry.
+                    _tileIdleBreakPromises[tileController].RequestCancel();
                     _tileIdleBreakPromises[tileController] = newPromise;
                 }
             }
