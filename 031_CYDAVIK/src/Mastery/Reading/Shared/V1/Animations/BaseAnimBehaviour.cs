@@ -241,6 +241,13 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Animations {
         }
 
         if (_values != null) {
+          // All markers re-arm at the start of a new loop, including those not reached below.
+          if (newIteration) {
+            for (int i = 0; i < _valuesCount; i++) {
+              _values[i].Initialize();
+            }
+          }
+
           for (int i = 0; i < _valuesCount; i++) {
             // Returns after the first marker that fires, so later markers wait until the next
             // frame.
