@@ -285,7 +285,9 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Audio
         private IPromise OnSoundPlaybackCompleted(RuntimeGameSound runtimeGameSound)
         {
             // Stop may already have removed the entry, so completion then has nothing to clean up.
-            if (!_currentlyPlayingSounds.ContainsKey(runtimeGameSound.Key))
+            RuntimeGameSound trackedSound;
+            if (!_currentlyPlayingSounds.TryGetValue(runtimeGameSound.Key, out trackedSound) ||
+                !ReferenceEquals(trackedSound, runtimeGameSound))
             {
                 return Promise.Resolved();
             }
@@ -302,7 +304,12 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Audio
 
         private void OnSoundPlaybackFailed(RuntimeGameSound runtimeGameSound)
         {
-            _currentlyPlayingSounds.Remove(runtimeGameSound.Key);
+            RuntimeGameSound trackedSound;
+            if (_currentlyPlayingSounds.TryGetValue(runtimeGameSound.Key, out trackedSound) &&
+                ReferenceEquals(trackedSound, runtimeGameSound))
+            {
+                _currentlyPlayingSounds.Remove(runtimeGameSound.Key);
+            }
         }
 
         public void SetVolumeForChannel(GameAudioOutputChannel outputChannel, float volume)
