@@ -277,6 +277,7 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.ContentLoading
                 _logService.Fatal(error);
                 _activityService.ReportError(ErrorSeverity.ERROR, error);
                 promise.Fail(new Exception(error));
+                return;
             }
             promise.Resolve(parsed);
         }
