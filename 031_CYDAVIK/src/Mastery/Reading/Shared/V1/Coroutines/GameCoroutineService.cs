@@ -158,7 +158,7 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Coroutines
 
         public float WaitUntilDone(IEnumerator<float> nestedCoroutine)
         {
-            return _coroutineService.WaitUntilDone(_coroutineService.RunCoroutine(nestedCoroutine));
+            return _coroutineService.WaitUntilDone(_coroutineService.RunCoroutine(nestedCoroutine, _renderedDefaultTag));
         }
 
         public float WaitUntilDone(WWW wwwObject)
