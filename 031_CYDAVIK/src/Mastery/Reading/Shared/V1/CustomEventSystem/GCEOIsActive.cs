@@ -17,11 +17,17 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.CustomEventSystem
 		protected override void OnEnable()
 		{
 			base.OnEnable();
-			if(_useSelf)
+			if(_useSelf && System.Array.IndexOf(_targets, gameObject) < 0)
 			{
-				// _useSelf overwrites slot 0 of the inspector array in place, and an empty array
-				// throws here.
-				_targets[0] = gameObject;
+				// _useSelf puts this object in the first empty slot, or appends it, keeping every
+				// target listed in the inspector.
+				int slot = System.Array.IndexOf(_targets, null);
+				if(slot < 0)
+				{
+					System.Array.Resize(ref _targets, _targets.Length + 1);
+					slot = _targets.Length - 1;
+				}
+				_targets[slot] = gameObject;
 			}
 			_length = _targets.Length;
 		}
