@@ -41,7 +41,7 @@ namespace UnityEngine
             }
         }
 
-        public void Stop()
+        public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
         {
             _playing = false;
             _paused = false;
@@ -186,5 +186,11 @@ namespace UnityEngine
 
             public Color color { get { return _colorMax; } }
         }
+    }
+
+    public enum ParticleSystemStopBehavior
+    {
+        StopEmittingAndClear,
+        StopEmitting
     }
 }

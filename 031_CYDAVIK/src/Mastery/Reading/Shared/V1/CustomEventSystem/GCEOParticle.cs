@@ -60,7 +60,7 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.CustomEventSystem
 					localref = _particles[i];
 					// A system is stopped before its duration changes, since the duration cannot
 					// be set while it plays; the later play or restart steps start it again.
-					localref.Stop();
+					localref.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
 					part = localref.main;
 					part.duration = _setDuration;
 				}
