@@ -35,9 +35,11 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.CustomEventSystem
 		}
 		protected override void OnDisable()
 		{
-			// _localRefEvent is only set once the event has fired, so disabling before the first
-			// trigger meets an unset reference.
-			_localRefEvent.ClearCustomEvent();
+			// _localRefEvent is only set once the event has fired, so it may still be unset here.
+			if(_localRefEvent != null)
+			{
+				_localRefEvent.ClearCustomEvent();
+			}
 			base.OnDisable();
 		}
 		public override void TriggerMyLocalEvent()
