@@ -88,14 +88,19 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.CustomEventSystem
         protected virtual void OnDestroy()
         {
             ClearEventRef();
-            // Clears every listener on the shared asset, not just this one's.
-            _eventReference.ClearCustomEvent();
         }
 
         public virtual void ChangeAction(GameCustomEventAsset newEvent)
         {
-            // Does not move subscriptions; the new asset is used only from the next enable.
+            // While enabled, moves this object's subscription to the new asset.
+            bool wasSubscribed = isActiveAndEnabled;
+            if (wasSubscribed) ClearEventRef();
             _eventReference = newEvent;
+            if (wasSubscribed && _eventReference != null)
+            {
+                if (_useOnCompleteInstead) _eventReference.AddToOnCompleteEvent(TriggerMyLocalEvent);
+                else _eventReference.AddToCustomEvent(TriggerMyLocalEvent, this);
+            }
         }
 
         public virtual void TriggerMyLocalEvent()
