@@ -68,9 +68,9 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.GameSession
 
         public virtual IPromise Initialize(IGame game, string gameName)
         {
-            // A second call while a game is already held fails here and keeps the first game;
-            // _game is never cleared in the code shown, so one instance serves one session.
-            if (_game != null)
+            // A null game fails here; a later call with a new game replaces the one held,
+            // so one instance can serve more than one session.
+            if (game == null)
             {
                 _logService.Fatal(_gameNotFoundExceptionMessage);
                 _activityService.ReportError(ErrorSeverity.ERROR, _gameNotFoundExceptionMessage);
@@ -181,16 +181,20 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.GameSession
                 // only a cancel or other non-complete end raises the cancel event.
                 if (!_startActivityShouldForcePlayNextCID)
                 {
-                    ZenjectContainer.Resolve<ActivityEvents>()?.ActivityEndEvent.RaiseEvent();
+                    ZenjectContainer?.Resolve<ActivityEvents>()?.ActivityEndEvent.RaiseEvent();
 
                 }
             }
             else
             {
-                ZenjectContainer.Resolve<ActivityEvents>()?.ActivityCancelEvent.RaiseEvent();
+                ZenjectContainer?.Resolve<ActivityEvents>()?.ActivityCancelEvent.RaiseEvent();
             }
 
-            await ZenjectContainer.Resolve<IActivityRemoteLoaderService>().UnloadAndEndActivity();
+            var remoteLoaderService = ZenjectContainer?.Resolve<IActivityRemoteLoaderService>();
+            if (remoteLoaderService != null)
+            {
+                await remoteLoaderService.UnloadAndEndActivity();
+            }
 
             // The loading screen is destroyed only after the remote loader has finished unloading,
             // so it stays visible for the whole teardown.
