@@ -144,7 +144,10 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Inactivity
             {
                 // After the last non-repeating prompt the timer stops fully and all counters
                 // reset.
+                IPromise lastPrompt = _currentPrompt;
+                _currentPrompt = null;
                 CancelTimer();
+                _currentPrompt = lastPrompt;
             }
         }
 
