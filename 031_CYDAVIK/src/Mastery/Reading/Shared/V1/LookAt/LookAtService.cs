@@ -108,11 +108,11 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.LookAt
         private void OnViewersListUpdated()
         {
             _viewerCount = _viewers.Count;
-            // Any add or remove re-subscribes when viewers remain, so a list change also ends a
-            // pause.
+            // Any add or remove re-subscribes when viewers remain, unless the service is
+            // paused.
             _updateService.OnLateUpdate -= UpdateViewers;
 
-            if (_viewerCount > 0)
+            if (_viewerCount > 0 && !_isPaused)
                 _updateService.OnLateUpdate += UpdateViewers;
         }
 
