@@ -21,6 +21,7 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.LookAt
 
         private Vector3 _defaultFaceOffSetFromAnchor;
         private float _currentTime;
+        private float _lastElapsedTime;
 
         /// <summary>
         /// Must run before UpdateFace; the rest offset is captured once from the current pose of
@@ -74,9 +75,11 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.LookAt
 
             Vector3 newFacePosition = _staticFaceAnchor.position + _defaultFaceOffSetFromAnchor + faceOffset;
 
-            // elapsedTime is already a running total from the controller, so this sum grows much
-            // faster than real time.
-            _currentTime += elapsedTime;
+            // elapsedTime is already a running total from the controller, so only its change since
+            // the last call is added.
+            float elapsedDelta = elapsedTime - _lastElapsedTime;
+            _lastElapsedTime = elapsedTime;
+            _currentTime += Mathf.Max(0f, elapsedDelta);
 
             // Blends only inside the window after DelayTime; before it and after it the face snaps
             // straight to the computed position.
