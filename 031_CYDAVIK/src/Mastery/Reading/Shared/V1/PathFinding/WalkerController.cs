@@ -48,8 +48,8 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.PathFinding
         /// </summary>
         private Collider[] _targetColliders;
         /// <summary>
-        /// Up to five hits are kept from the downward ray; the landing point is taken from the last
-        /// one filled.
+        /// Up to five hits are kept from the downward ray; the landing point is taken from the
+        /// nearest one.
         /// </summary>
         private RaycastHit[] _targetRaycastHits;
         private float _currentDelayTime;
@@ -167,12 +167,13 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.PathFinding
         }
 
         /// <summary>
-        /// Stop does not remove the walker from the service; the current step still plays out, and
+        /// Stop does not remove the walker from the service; the current step ends where it is, and
         /// the service then sees IsWalking false and leaves it idle.
         /// </summary>
         public void Stop()
         {
             IsWalking = false;
+            IsStepInProgress = false;
             WalkState = WalkState.WalkCancelled;
         }
 
@@ -235,7 +236,7 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.PathFinding
                     // upright rotation over the PostJump window.
                     if (_currentStep.IsFinalStep || !IsWalking)
                     {
-                        View.Rotation = Quaternion.Lerp(_lastRotation, Quaternion.Euler(0,0,0), (_currentDelayTime - _currentStep.Delays.y) / (_currentStep.Delays.z - _currentStep.Delays.y));
+                        View.Rotation = Quaternion.Lerp(_currentStep.TargetRotation, Quaternion.Euler(0,0,0), (_currentDelayTime - _currentStep.Delays.y) / (_currentStep.Delays.z - _currentStep.Delays.y));
                     }
 
                     break;
@@ -315,7 +316,15 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.PathFinding
                 var hits = Physics.RaycastNonAlloc(target, Vector3.down, _targetRaycastHits);
                 if (hits > 0)
                 {
-                    target = _targetRaycastHits[hits - 1].point;
+                    var nearest = 0;
+                    for (var i = 1; i < hits; i++)
+                    {
+                        if (_targetRaycastHits[i].distance < _targetRaycastHits[nearest].distance)
+                        {
+                            nearest = i;
+                        }
+                    }
+                    target = _targetRaycastHits[nearest].point;
                 }
             }
 
