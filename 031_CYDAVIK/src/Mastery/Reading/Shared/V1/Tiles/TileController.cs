@@ -136,6 +136,10 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Tiles
             
             _randomAnimationControllers?.Clear();
             _randomAnimationControllers = null;
+            if( _lookAtTargetController != null ) {
+                _lookAtTargetController.IsEnabled = false;
+                _lookAtService.RemoveViewer( _lookAtTargetController );
+            }
             _lookAtTargetController = null;
 
             if( _draggable != null ) { 
