@@ -77,6 +77,7 @@ namespace CYDAVIK.Mastery.Reading.Ui.Clickables
         /// </summary>
         private void SetEnabled(bool value)
         {
+            SetPressed(false);
             _isEnabled = value;
 
             if (_clickableMono != null)
