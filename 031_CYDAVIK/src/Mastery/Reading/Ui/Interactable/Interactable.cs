@@ -259,6 +259,7 @@ namespace CYDAVIK.Mastery.Reading.Ui.Interactable
             {
                 _waitingToBreakThreshold = false;
                 _isDragging = true;
+                _canBeTap = false;
                 _dragTime = 0f;
                 // The current depth is captured so the object keeps its z while following the
                 // pointer, overwriting any DraggingZ set earlier.
