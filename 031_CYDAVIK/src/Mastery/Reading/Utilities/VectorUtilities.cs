@@ -80,11 +80,11 @@ namespace CYDAVIK.Mastery.Reading.Utilities
         /// <param name="localUpDirection">The direction to be the resulting +Y direction in the resulting rotation.</param>
         public static Quaternion RotationWithXLookingAt(Vector3 unitDirection, Vector3 localUpDirection)
         {
-            // LookRotation aims +Z along the direction. The extra 90° turn about Y then maps local
+            // LookRotation aims +Z along the direction. The extra -90° turn about Y then maps local
             // +X onto the direction, applying the yaw in local space. Example: unitDirection
-            // (1,0,0) with up Vector3.up gives a 180° turn about Y, which sends +X to (-1,0,0)
-            // rather than along the direction.
-            return Quaternion.LookRotation(unitDirection, localUpDirection) * Quaternion.Euler(new Vector3(0, 90, 0));
+            // (1,0,0) with up Vector3.up gives no net turn, which leaves +X at (1,0,0),
+            // along the direction.
+            return Quaternion.LookRotation(unitDirection, localUpDirection) * Quaternion.Euler(new Vector3(0, -90, 0));
         }
     }
 }
