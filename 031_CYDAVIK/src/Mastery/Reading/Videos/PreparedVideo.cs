@@ -164,8 +164,8 @@ namespace CYDAVIK.Mastery.Reading.Videos
                 }
             }
 
-            // Clearing the request afterwards lets Download start again after a failure or after
-            // Dispose.
+            // Clearing the request afterwards lets Download start again after a failure; Dispose
+            // clears it itself.
             _downloadRequest = null;
         }
         
@@ -231,6 +231,7 @@ namespace CYDAVIK.Mastery.Reading.Videos
             if (_downloadRequest != null)
             {
                 _downloadRequest.Abort();
+                _downloadRequest = null;
             }
 
             // Delete the file from disk if it has been downloaded.
