@@ -59,10 +59,12 @@ namespace CYDAVIK.Mastery.Reading.Videos
         private bool _replayEnabled;
         private bool _skippableActiveOnPause;
         /// <summary>
-        /// Relies on Dictionary keeping insertion order while only Add and Remove are used:
-        /// ElementAt then picks the next waiting download in request order.
+        /// Request order is kept in _videoDownloadOrder alongside this map, so indexing that list
+        /// picks the next waiting download in request order.
         /// </summary>
         private Dictionary<PreparedVideo, IPromise> _videoDownloadQueue = new Dictionary<PreparedVideo, IPromise>();
+        private List<PreparedVideo> _videoDownloadOrder = new List<PreparedVideo>();
+        private RenderTexture _placeholderTexture;
         private bool _isUsingDefaultUI = true;
 
         public int MaxSimultaneousDownloadCount = 1;
@@ -178,13 +180,15 @@ namespace CYDAVIK.Mastery.Reading.Videos
         {
             IPromise newPromise = new Promise();
             _videoDownloadQueue.Add(video, newPromise);
+            _videoDownloadOrder.Add(video);
             // The new entry is already counted. With the default of 1, only the first queued video
             // starts here, and the rest start from DownloadVideoThenUpdateQueue.
             if (_videoDownloadQueue.Count <= MaxSimultaneousDownloadCount)
             {
                 DownloadVideoThenUpdateQueue(video);
             }
-            return newPromise.Catch(e => { Debug.LogError("Failed download: "+e); });
+            newPromise.Catch(e => { Debug.LogError("Failed download: "+e); });
+            return newPromise;
         }
 
         private void DownloadVideoThenUpdateQueue(PreparedVideo video)
@@ -195,12 +199,13 @@ namespace CYDAVIK.Mastery.Reading.Videos
                     Debug.LogError("catch: "+ video.VideoID);
                     _videoDownloadQueue[video].Fail(e);
                     _videoDownloadQueue.Remove(video);
+                    _videoDownloadOrder.Remove(video);
                     // After removal, index MaxSimultaneousDownloadCount - 1 is the first entry not
                     // yet started. With Max = 1 and three queued, finishing A leaves [B, C], so B
                     // (index 0) starts next. An empty queue starts nothing.
                     if (_videoDownloadQueue.Count >= MaxSimultaneousDownloadCount)
                     { 
-                        DownloadVideoThenUpdateQueue(_videoDownloadQueue.ElementAt(MaxSimultaneousDownloadCount - 1).Key);
+                        DownloadVideoThenUpdateQueue(_videoDownloadOrder[MaxSimultaneousDownloadCount - 1]);
                     }
                 })
                 .Then(() =>
@@ -209,9 +214,10 @@ namespace CYDAVIK.Mastery.Reading.Videos
                     // does not stall the ones behind it.
                     _videoDownloadQueue[video].Resolve();
                     _videoDownloadQueue.Remove(video);
+                    _videoDownloadOrder.Remove(video);
                     if (_videoDownloadQueue.Count >= MaxSimultaneousDownloadCount)
                     {
-                        DownloadVideoThenUpdateQueue(_videoDownloadQueue.ElementAt(MaxSimultaneousDownloadCount - 1).Key);
+                        DownloadVideoThenUpdateQueue(_videoDownloadOrder[MaxSimultaneousDownloadCount - 1]);
                     }
                 });
         }
@@ -263,16 +269,16 @@ namespace CYDAVIK.Mastery.Reading.Videos
                 throw new InvalidOperationException("videoID cannot be null");
             }
 
+            // The old screen is cleaned before the new one, and both happen before _latestVideoID
+            // is overwritten, so the previous video's entry is the one disposed.
+            DestroyRemnantPlayer(_videoScreen);
+            DestroyRemnantPlayer(videoScreen);
             if (!_replayPreparedVideos.ContainsKey(videoID))
             {
                 Debug.LogWarning("No prepared video with id: " + videoID + ".  Trying to prepare video now.  Use PrepareVideo(videoID) to prepare before playing.");
                 PrepareVideo(videoID);
             }
             var video = _replayPreparedVideos[videoID].Video;
-            // The old screen is cleaned before the new one, and both happen before _latestVideoID
-            // is overwritten, so the previous video's entry is the one disposed.
-            DestroyRemnantPlayer(_videoScreen);
-            DestroyRemnantPlayer(videoScreen);
             _videoScreen = videoScreen;
             _started = started;
             _finished = finished;
@@ -339,9 +345,11 @@ namespace CYDAVIK.Mastery.Reading.Videos
 
             _videoScreen.gameObject.SetActive(true);
 
+            var readyFailed = false;
             video.WaitUntilVideoIsReady(_videoPlayerUI.LoadingBar)
                 .Catch(e =>
                 {
+                    readyFailed = true;
                     var errMsg = video.VideoID + " automatically skipped: " + e;
                     Debug.LogError(errMsg);
                     _activityService.ReportError(ErrorSeverity.ERROR, errMsg, "", null);
@@ -351,6 +359,7 @@ namespace CYDAVIK.Mastery.Reading.Videos
                 })
                 .Then(() =>
                 {
+                    if (readyFailed) return;
                     // Removing before adding keeps exactly one handler on the player, even when
                     // the same player instance handles it again.
                     _mediaPlayer.Events.RemoveListener(OnMediaPlayerEvent);
@@ -383,7 +392,13 @@ namespace CYDAVIK.Mastery.Reading.Videos
             {UnityEngine.Object.Destroy(_mediaPlayer.gameObject); }
             // This texture is only the placeholder shown before the first frame. SetScreenWidth
             // later reads its 960x540 ratio.
+            if (_placeholderTexture != null)
+            {
+                _placeholderTexture.Release();
+                UnityEngine.Object.Destroy(_placeholderTexture);
+            }
             RenderTexture rt = new RenderTexture(960, 540, 32);
+            _placeholderTexture = rt;
             _mediaPlayer = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AVProVideoMediaPlayer").GetComponent<MediaPlayer>());
             GameObject maskTransform = null;
             // For the "ThinkAloud" video the parent Mask is removed during setup and then restored
@@ -771,6 +786,12 @@ namespace CYDAVIK.Mastery.Reading.Videos
             if (_mediaPlayer != null)
             {UnityEngine.Object.Destroy(_mediaPlayer.gameObject);}
             _mediaPlayer = null;
+            if (_placeholderTexture != null)
+            {
+                _placeholderTexture.Release();
+                UnityEngine.Object.Destroy(_placeholderTexture);
+                _placeholderTexture = null;
+            }
             _mediaPlayerUgui = null;
             _videoScreen = null;
             _videoPlayerUI = null;
