@@ -28,16 +28,19 @@ namespace CYDAVIK.Core.TimelineTools.CustomScripts
 		private AudioClip _originalAudioClip;
 		private double _originalTimelineClipDuration;
 		/// <summary>
-		/// The setter records the original audio and duration before replacing the clip.
-		/// TriggeringClip must be assigned before the setter is used.
+		/// The first assignment since the last reset records the original audio and duration before
+		/// replacing the clip. TriggeringClip must be assigned before the setter is used.
 		/// </summary>
 		public AudioClip AudioClip
 		{
 			get => _audioClip;
 			set
 			{
-				_originalTimelineClipDuration = TriggeringClip.duration;
-				SaveOriginalClip();
+				if (!OriginalAudioClipModified)
+				{
+					_originalTimelineClipDuration = TriggeringClip.duration;
+					SaveOriginalClip();
+				}
 				_audioClip = value;
 			}
 		}

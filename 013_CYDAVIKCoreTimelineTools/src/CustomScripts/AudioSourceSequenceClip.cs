@@ -20,11 +20,10 @@ namespace CYDAVIK.Core.TimelineTools.CustomScripts
             get => _audioClipSequence;
             set
             {
-                // Records the duration on every assignment, but saves the original list only on
-                // the first change.
-                _originalClipDuration = TriggeringClip.duration;
+                // Saves the original duration and list only on the first change.
                 if(OriginalAudioClipsModified == false)
                 {
+                    _originalClipDuration = TriggeringClip.duration;
                     SaveOriginalClips();
                     OriginalAudioClipsModified = true;   
                 }

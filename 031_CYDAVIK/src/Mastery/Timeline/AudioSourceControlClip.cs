@@ -27,10 +27,12 @@ namespace CYDAVIK.Mastery.Timeline {
 		public AudioClip AudioClip {
 			get { return _audioClip; }
 			set {
-				_originalTimelineClipDuration = TriggeringClip.duration;
-				// Every assignment saves the current clip as the original, so a second swap before
-				// a reset makes the first swap the restore target.
-				SaveOriginalClip();
+				// Only the first assignment since the last reset saves the current clip and duration
+				// as the original, so later swaps keep the same restore target.
+				if ( !OriginalAudioClipModified ) {
+					_originalTimelineClipDuration = TriggeringClip.duration;
+					SaveOriginalClip();
+				}
 				_audioClip = value;
 			}
 		}

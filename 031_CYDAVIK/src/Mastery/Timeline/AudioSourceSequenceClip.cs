@@ -21,10 +21,9 @@ namespace CYDAVIK.Mastery.Timeline {
 		public List<AudioClip> AudioClipSequence {
 			get { return _audioClipSequence; }
 			set {
-				// The duration is saved on every set, but the clips only on the first change since
-				// a reset.
-				_originalClipDuration = TriggeringClip.duration;
+				// The duration and the clips are saved only on the first change since a reset.
 				if( !OriginalAudioClipsModified ) {
+					_originalClipDuration = TriggeringClip.duration;
 					SaveOriginalClips();
 					OriginalAudioClipsModified = true;
 				}
