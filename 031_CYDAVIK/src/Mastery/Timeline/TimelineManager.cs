@@ -42,6 +42,8 @@ namespace CYDAVIK.Mastery.Timeline
 		/// </summary>
 		public ITimelineObjectPlayer CreateTimeline( string timelineKey, TimelineMetadata timelineMetadata = null, bool destroyOnComplete = true ) {
 			if ( _timelineMap.ContainsKey( timelineKey ) ) {
+				// Set before the factory call because the decoder is passed into Create.
+				_decoder.SetTimelineKey( timelineKey );
 				
 				//Generate the playable director and object player bundles.
 				ITimelineObjectPlayer objectPlayer = _timelineCreatorFactory.Create( _timelineMap[ timelineKey ], _rootTransform, _decoder, timelineMetadata, destroyOnComplete );
@@ -113,8 +115,7 @@ namespace CYDAVIK.Mastery.Timeline
 		}
 		
 		/// <summary>
-		/// Same setup as CreateTimeline, except the decoder is first given the key and the player
-		/// is started at once.
+		/// Same setup as CreateTimeline, except the player is started at once.
 		/// </summary>
 		public IPromise PlayTimeline ( string timelineKey, TimelineMetadata timelineMetadata = null, bool destroyOnComplete = true ) {
 
