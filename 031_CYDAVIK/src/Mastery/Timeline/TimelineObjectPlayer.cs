@@ -81,12 +81,10 @@ namespace CYDAVIK.Mastery.Timeline
             if (!IsPlaying)
             {
                 _playingPromise = new Promise();
-                // A new handler is attached on every Play and none is ever removed, so replaying
-                // the same player adds extra TimelineDone calls.
-                _playableDirector.stopped += (playableDirector) =>
-                {
-                    TimelineDone();
-                };
+                // The handler is removed before it is attached, so replaying the same player
+                // keeps a single TimelineDone call.
+                _playableDirector.stopped -= OnDirectorStopped;
+                _playableDirector.stopped += OnDirectorStopped;
                 IsPlaying = true;
                 _playableDirector.Play();
                 return _playingPromise;
@@ -120,7 +118,7 @@ namespace CYDAVIK.Mastery.Timeline
                 //in some cases we need to iterate to fully EVALUATE the graphe, reaching a point past halfway it seem (not done 1/4)
                 while (_playableDirector.time < trackDuration)
                 {
-                    _playableDirector.time += Time.deltaTime;
+                    _playableDirector.time += Time.unscaledDeltaTime;
                     _playableDirector.Evaluate();
                 }
                 //Finally ensure we hit the last frame
@@ -144,8 +142,9 @@ namespace CYDAVIK.Mastery.Timeline
         {
             if (IsPlaying)
             {
-                // Stop is not expected to raise the stopped event here: IsPlaying is cleared and
-                // the promise resolved directly after it.
+                // Stop raises the stopped event, so the handler is detached first: IsPlaying is
+                // cleared and the promise resolved directly after it.
+                _playableDirector.stopped -= OnDirectorStopped;
                 _playableDirector.Stop();
                 IsPlaying = false;
                 _playingPromise.Resolve();
@@ -169,6 +168,11 @@ namespace CYDAVIK.Mastery.Timeline
             {
                 Dispose();
             }
+        }
+
+        private void OnDirectorStopped(PlayableDirector playableDirector)
+        {
+            TimelineDone();
         }
     }
 }
