@@ -62,9 +62,15 @@ namespace CYDAVIK.Reading.Shell
             CdnService.SetVariable("{platform}", GetPlatform());
             CdnService.SetVariable("{videoExtension}", "mp4");
             
-            var cidToLaunch = GetCidToLaunch();
+            string cidToLaunch;
+            try{
+                cidToLaunch = GetCidToLaunch();
+            }catch(Exception ex){
+                OnGameLoadException(ex);
+                return;
+            }
             // GetCidToLaunch throws rather than returning empty when configuration data is
-            // missing, so that case escapes this check and the popup.
+            // missing; that case is caught above and also ends in the popup.
             if(string.IsNullOrWhiteSpace(cidToLaunch)){
                 OnGameLoadException(new ArgumentException("No game CID to load found in navigation parameters."));
                 return;
