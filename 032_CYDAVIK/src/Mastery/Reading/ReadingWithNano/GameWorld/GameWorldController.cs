@@ -700,13 +700,15 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.GameWorld
         public void ShowMainArea()
         {
             _camera.enabled = true;
-            _levelEndAreaGo.SetActive(false);
+            if (_levelEndAreaGo != null)
+                _levelEndAreaGo.SetActive(false);
         }
 
         public void ShowLevelEndArea()
         {
             _camera.enabled = false;
-            _levelEndAreaGo.SetActive(true);
+            if (_levelEndAreaGo != null)
+                _levelEndAreaGo.SetActive(true);
         }
 
         private IClickableController _homeButton;
