@@ -394,9 +394,9 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
             Sprite cardSprite = null;
             if (_spriteDictionary.UseDynamicBundles)
             {
-                _gameAssetService.GetAssetBundle(_spriteDictionary.PanelBundleName)
+                _gameAssetService.GetAssetBundle(_spriteDictionary.Entries[name].BundleName)
                     .Then(x => {
-                        x.LoadAssetAsync<SpriteAtlas>(_spriteDictionary.PanelBundleName).completed += z => {
+                        x.LoadAssetAsync<SpriteAtlas>(_spriteDictionary.Entries[name].AssetName).completed += z => {
                             Sprite[] spriteArray = new Sprite[1];
                             ((z as AssetBundleRequest).asset as SpriteAtlas).GetSprites(spriteArray);
                             cardSprite = spriteArray[0];
