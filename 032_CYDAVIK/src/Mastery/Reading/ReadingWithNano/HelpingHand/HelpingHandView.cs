@@ -169,9 +169,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.HelpingHand
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(_pointerRectTransform, screenPoint,
                     _gameCamera,
                     out localPos);
-                // Unlike HoverWorldPoint, the local point is assigned directly instead of added to
-                // the current position.
-                _pointerRectTransform.localPosition = (Vector3)localPos;
+                // As in HoverWorldPoint, the local point is added to the current position.
+                _pointerRectTransform.localPosition = _pointerRectTransform.localPosition + (Vector3)localPos;
 
                 if (!follow)
                 {
