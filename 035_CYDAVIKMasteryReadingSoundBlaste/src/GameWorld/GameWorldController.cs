@@ -1072,7 +1072,8 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.GameWorld
         public void ShowMainArea()
         {
             _camera.enabled = true;
-            _levelEndAreaGo.SetActive(false);
+            if (_levelEndAreaGo != null)
+                _levelEndAreaGo.SetActive(false);
         }
 
         public void Pause()

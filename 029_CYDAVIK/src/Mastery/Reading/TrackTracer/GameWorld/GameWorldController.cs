@@ -268,18 +268,20 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
 
         /// <summary>
         /// _levelEndAreaGo is only ever read here and in ShowLevelEndArea, never assigned, so both
-        /// methods depend on it being set elsewhere.
+        /// methods skip it while it is unset.
         /// </summary>
         public void ShowMainArea()
         {
             _camera.enabled = true;
-           _levelEndAreaGo.SetActive(false);
+           if (_levelEndAreaGo != null)
+               _levelEndAreaGo.SetActive(false);
         }
 
         public void ShowLevelEndArea()
         {
             _camera.enabled = false;
-            _levelEndAreaGo.SetActive(true);
+            if (_levelEndAreaGo != null)
+                _levelEndAreaGo.SetActive(true);
         }
     }
 }

@@ -511,7 +511,8 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.GameWorld
         public void ShowMainArea()
         {
             _camera.enabled = true;
-            _levelEndAreaGo.SetActive(false);
+            if (_levelEndAreaGo != null)
+                _levelEndAreaGo.SetActive(false);
         }
         
         /// <summary>
@@ -628,7 +629,8 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.GameWorld
         public void ShowLevelEndArea()
         {
             _camera.enabled = false;
-            _levelEndAreaGo.SetActive(true);
+            if (_levelEndAreaGo != null)
+                _levelEndAreaGo.SetActive(true);
         }
     }
 }

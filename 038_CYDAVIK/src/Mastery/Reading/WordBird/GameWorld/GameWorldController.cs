@@ -544,19 +544,21 @@ namespace CYDAVIK.Mastery.Reading.WordBird.GameWorld
         }
 
         /// <summary>
-        /// Switches between the main camera and the level end area. These need _levelEndAreaGo to
-        /// have been assigned.
+        /// Switches between the main camera and the level end area. _levelEndAreaGo is never
+        /// assigned, so it is skipped while unset.
         /// </summary>
         public void ShowMainArea()
         {
             _camera.enabled = true;
-            _levelEndAreaGo.SetActive(false);
+            if (_levelEndAreaGo != null)
+                _levelEndAreaGo.SetActive(false);
         }
         
         public void ShowLevelEndArea()
         {
             _camera.enabled = false;
-            _levelEndAreaGo.SetActive(true);
+            if (_levelEndAreaGo != null)
+                _levelEndAreaGo.SetActive(true);
         }
         
         /// <summary>
