@@ -58,7 +58,10 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.Gameplay
             // Must be assigned before SetupTextureController, because SetupData deserializes
             // through it.
             _jsonService = jsonService;
-            _animator.SetTrigger("Reset");
+            if (_animator != null)
+            {
+                _animator.SetTrigger("Reset");
+            }
             SetupTextureController();
         }
 
