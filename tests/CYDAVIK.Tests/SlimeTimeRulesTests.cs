@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using CYDAVIK.KrakenIoc.Core.V1;
+using CYDAVIK.LogServices.Interfaces.V1.Interfaces;
+using MaterialDictionary = CYDAVIK.Mastery.Reading.Shared.V1.Blurts.MaterialDictionary;
+using MaterialInfo = CYDAVIK.Mastery.Reading.Shared.V1.Blurts.MaterialInfo;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Interfaces;
 using CYDAVIK.Mastery.Reading.Shared.V1.Coroutines;
 using CYDAVIK.Mastery.Reading.Shared.V1.WaitPromises;
@@ -12,6 +17,8 @@ using CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine;
 using CYDAVIK.Mastery.Reading.SlimeTime.PlayerData;
 using CYDAVIK.Mastery.Reading.Ui.Clickables;
 using CYDAVIK.Mastery.Reading.Ui.Draggables;
+using CYDAVIK.SpruceMVC.Interfaces;
+using CYDAVIK.SpruceMVC.Unity.Interfaces;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
@@ -186,6 +193,32 @@ namespace CYDAVIK.Tests
             Place(board.GetDropTargetByName(DropTargetNames.SlimeTrigger), "dog");
             board.UpdateDoneButton();
             Assert.Equal(new[] { false }, _doneButtonCalls);
+        }
+
+        /// <summary>
+        /// Three blurt prefabs and three blurts a round: each new blurt still gets a prefab not among the newest two, so
+        /// making the level's six blurts ends.
+        /// </summary>
+        [Fact]
+        public void BlurtsAreMadeWhenARoundHasAsManyBlurtsAsThereArePrefabs()
+        {
+            IUnityMvcRequest request = null;
+            request = Make<IUnityMvcRequest>((name, args) => name.StartsWith("With") ? request : null);
+            var container = new Container();
+            container.Bind<IUnityMvcRequestFactory>().FromFactoryMethod(_ => Make<IUnityMvcRequestFactory>((name, args) => request));
+            container.Bind<IMvcFactory>().FromFactoryMethod(_ => Make<IMvcFactory>((name, args) => Make<IBlurtController>()));
+            container.Bind<ILogService>().FromFactoryMethod(_ => Make<ILogService>());
+            container.Bind<IPlayerDataService>().FromFactoryMethod(_ => Make<IPlayerDataService>());
+            container.Bind<IBlurtFactory>().To<BlurtFactory>();
+            var factory = container.Resolve<IBlurtFactory>();
+            var materials = ScriptableObject.CreateInstance<MaterialDictionary>();
+            materials.Entries = Enumerable.Range(0, 5).Select(i => new MaterialInfo { Key = "m" + i }).ToArray();
+            factory.Setup(new[] { new GameObject("A"), new GameObject("B"), new GameObject("C") }, new GameObject("Blurts").transform, materials, new string[0]);
+
+            var making = Task.Run(() => factory.CreateBlurts(null, 6, "gameplay", 3));
+
+            Assert.True(making.Wait(TimeSpan.FromSeconds(10)), "the blurts were never made");
+            Assert.Equal(6, making.Result.Length);
         }
     }
 }

@@ -77,12 +77,12 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Blurts
             {
                 var localBlurtViewData = blurtViewData;
 
-                // This loops forever unless there are more prefabs than blurtsPerRound. For
-                // example, with 3 prefabs and a window of 3, no index is ever free.
+                // Only the newest entries of the window are checked, at most one fewer than the
+                // prefab count, so some index is always free.
                 do
                 {
                     spawnIndex = UnityEngine.Random.Range(0, _prefabs.Length);
-                } while (lastUsedIndexes.Contains(spawnIndex));
+                } while (lastUsedIndexes.Skip(lastUsedIndexes.Length - Math.Min(lastUsedIndexes.Length, _prefabs.Length - 1)).Contains(spawnIndex));
 
                 // Shifts the window left and appends the newest index. For example, [-1,-1,2]
                 // becomes [-1,2,5].
