@@ -283,7 +283,8 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Blurts
                 shuffleSequence[b] = () =>
                 {
                     blurt.IsRigidBodyEnabled = true;
-                    return blurt.WalkToTarget(DefaultPositions[blurt]);
+                    return blurt.WalkToTarget(DefaultPositions[blurt])
+                        .Then(() => shuffleCompleted.Resolve());
                 };
                 shufflePromises.Add(shuffleCompleted);
             }
