@@ -45,6 +45,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.HelpingHand {
         }
 
         public void Show(bool toShow) {
+            GameCoroutineService.KillAll("HelpingHandFollow");
             KillPunchAndGrow();
             if (toShow) {
                 _gameObject.SetActive(true);
@@ -109,6 +110,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.HelpingHand {
         }
 
         public void HoverWorldPoint(Vector3 worldPoint, bool punch) {
+            GameCoroutineService.KillAll("HelpingHandFollow");
             KillPunchAndGrow();
             if (punch) PunchScale(true, -1);
             else PunchScale(false, 0);
@@ -127,6 +129,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.HelpingHand {
         public void HoverWorldTransform(Transform worldTransform, bool punch, bool follow) {
             // Runs under the tag HelpingHandFollow, which the coroutine service can use to stop
             // the follow loop.
+            GameCoroutineService.KillAll("HelpingHandFollow");
             GameCoroutineService.Run(HowerWorldTransformCoRoutine(worldTransform, punch, follow), "HelpingHandFollow");
         }
 
@@ -135,14 +138,15 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.HelpingHand {
             if (punch) PunchScale(true, -1);
             else PunchScale(false, 0);
             while (true) {
+                if (worldTransform == null) yield break;
                 Vector3 screenPoint = _gameCamera.WorldToScreenPoint(worldTransform.position);
                 _ = RectTransformUtility.ScreenPointToLocalPointInRectangle(
-                    _pointerRectTransform,
+                    (RectTransform)_pointerRectTransform.parent,
                     screenPoint,
                     _gameCamera,
                     out var localPoint
                 );
-                // Assigned instead of added, unlike the other moves.
+                // The point is taken in the parent's space, so it is assigned as the position.
                 _pointerRectTransform.localPosition = localPoint;
                 // Without follow the loop places the pointer once and exits.
                 if (!follow) break;

@@ -45,6 +45,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.HelpingHand
         //PUBLIC----------------
         public void Show(bool toShow)
         {
+            Timing.KillCoroutines("HelpingHandFollow");
             KillPunchAndGrow();
             if (toShow)
             {
@@ -116,6 +117,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.HelpingHand
 
         public void HoverWorldPoint(Vector3 worldPoint, bool punch)
         {
+            Timing.KillCoroutines("HelpingHandFollow");
             // Killing first stops any running punch from fighting the new scale.
             KillPunchAndGrow();
             if (punch)
@@ -135,6 +137,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.HelpingHand
         {
             // Runs under the "HelpingHandFollow" tag, so only a kill with that tag stops a
             // following hover.
+            Timing.KillCoroutines("HelpingHandFollow");
             Timing.RunCoroutine(HowerWorldTransformCoRoutine(worldTransform, punch, follow), "HelpingHandFollow");
         }
 

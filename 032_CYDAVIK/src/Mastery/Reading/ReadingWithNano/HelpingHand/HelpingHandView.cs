@@ -46,6 +46,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.HelpingHand
 
         public void Show(bool toShow)
         {
+            _coroutineService.KillAll("HelpingHandFollow");
             // Any running punch or scale animation is stopped and scale reset to one before
             // visibility changes.
             KillPunchAndGrow();
@@ -119,6 +120,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.HelpingHand
 
         public void HoverWorldPoint(Vector3 worldPoint, bool punch)
         {
+            _coroutineService.KillAll("HelpingHandFollow");
             // Clears earlier animation first so a new hover starts from scale one.
             KillPunchAndGrow();
 
@@ -143,6 +145,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.HelpingHand
         /// </summary>
         public void HoverWorldTransform(Transform worldTransform, bool punch, bool follow)
         {
+            _coroutineService.KillAll("HelpingHandFollow");
             _coroutineService
                 .Run(HowerWorldTransformCoRoutine(worldTransform, punch, follow), "HelpingHandFollow");
         }
