@@ -51,12 +51,12 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime
             pos += new Vector2(xVal * _fXSpeed, yVal * _fYSpeed);
             // Wraps the offset back into the texture scale, e.g. scale 1 and offset 2.3 becomes
             // 0.3; negative offsets are never wrapped and keep growing.
-            while (pos.y > _materialRef.mainTextureScale.y)
+            while (_materialRef.mainTextureScale.y > 0f && pos.y > _materialRef.mainTextureScale.y)
             {
                 pos.y -= _materialRef.mainTextureScale.y;
             }
 
-            while (pos.x > _materialRef.mainTextureScale.x)
+            while (_materialRef.mainTextureScale.x > 0f && pos.x > _materialRef.mainTextureScale.x)
             {
                 pos.x -= _materialRef.mainTextureScale.x;
             }

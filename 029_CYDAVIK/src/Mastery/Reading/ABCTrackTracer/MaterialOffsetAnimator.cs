@@ -50,11 +50,11 @@ namespace CYDAVIK.Mastery.Reading.ABCTrackTracer
 
             newOffset += new Vector2(xVal * _fXSpeed, yVal * _fYSpeed);
 
-            while (newOffset.y > _materialRef.mainTextureScale.y)
+            while (_materialRef.mainTextureScale.y > 0f && newOffset.y > _materialRef.mainTextureScale.y)
             {
                 newOffset.y -= _materialRef.mainTextureScale.y;
             }
-            while (newOffset.x > _materialRef.mainTextureScale.x)
+            while (_materialRef.mainTextureScale.x > 0f && newOffset.x > _materialRef.mainTextureScale.x)
             {
                 newOffset.x -= _materialRef.mainTextureScale.x;
             }
