@@ -66,12 +66,12 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Blurts
                 BlurtViewData blurtViewDataClone = blurtViewData;
 
                 int index;
-                // Rejects any of the last three prefab picks; with four or fewer prefabs this loop
-                // can never end.
+                // Rejects any of the last three prefab picks, as many as the prefab count allows
+                // while leaving at least one choice.
                 do
                 {
                     index = UnityEngine.Random.Range(0, _prefabs.Length);
-                } while ((index == lastIndex) || (index == secondToLastIndex) || (index == thirdToLastIndex));
+                } while ((_prefabs.Length > 1 && index == lastIndex) || (_prefabs.Length > 2 && index == secondToLastIndex) || (_prefabs.Length > 3 && index == thirdToLastIndex));
 
                 thirdToLastIndex = secondToLastIndex;
                 secondToLastIndex = lastIndex;
