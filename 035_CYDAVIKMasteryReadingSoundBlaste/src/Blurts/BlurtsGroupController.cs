@@ -322,14 +322,14 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Blurts
                 walkToPromises[i] = () =>
                 {
                     blurt.IsRigidBodyEnabled = true;
-                    return blurt.WalkToTarget(DefaultPositions[blurt]);
+                    return blurt.WalkToTarget(DefaultPositions[blurt]).Then(() => shuffleCompletedPromise.Resolve());
                 };
                 shuffleCompletedPromiseList.Add(shuffleCompletedPromise);
             }
             walkToPromises.Sequence();
             
-            // The returned promise waits on the shuffleCompleted promises, which are separate from
-            // the walk sequence above.
+            // The returned promise waits on the shuffleCompleted promises, which are resolved as
+            // each walk in the sequence above finishes.
             return shuffleCompletedPromiseList.All().Chain(() =>
             {
                 // Unrotate blurts so that round-initial order is unchanged
