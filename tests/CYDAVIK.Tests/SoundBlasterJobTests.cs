@@ -45,10 +45,10 @@ namespace CYDAVIK.Tests
         {
             BackendServer server = Run("sound-blaster-deletion", out string log);
 
-            int first = log.IndexOf("{\"is_correct\":true,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"a\",\"t\"]", StringComparison.Ordinal);
+            int first = log.IndexOf("{\"is_correct\":true,\"submit_type\":\"FirstTry\",\"answer_value\":[\"a\",\"t\"]", StringComparison.Ordinal);
             int earned = log.IndexOf("\"score\":1,\"unit_name\":\"gameplay_round\",\"unit_seq\":0", StringComparison.Ordinal);
             int next = log.IndexOf("\"unit_name_seq\":\"gameplay_round_1\"", StringComparison.Ordinal);
-            int wrong = log.IndexOf("{\"is_correct\":false,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"p\",\"i\"]", StringComparison.Ordinal);
+            int wrong = log.IndexOf("{\"is_correct\":false,\"submit_type\":\"FirstTry\",\"answer_value\":[\"p\",\"i\"]", StringComparison.Ordinal);
             int feedback = log.IndexOf("\"feedback_name\":\"WAF_sb_those_sounds_dont_make_the_word\"", StringComparison.Ordinal);
             int right = log.IndexOf("{\"is_correct\":true,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"i\",\"n\"]", StringComparison.Ordinal);
             Assert.True(first > 0 && earned > first && next > earned && wrong > next && feedback > wrong && right > feedback);
@@ -87,9 +87,9 @@ namespace CYDAVIK.Tests
         {
             BackendServer server = Run("sound-blaster-deletion-tutorial", out string log);
 
-            AssertInOrder(log, "\"unit_name_seq\":\"tutorial_round_0\"", "{\"is_correct\":true,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"c\",\"a\"]",
+            AssertInOrder(log, "\"unit_name_seq\":\"tutorial_round_0\"", "{\"is_correct\":true,\"submit_type\":\"FirstTry\",\"answer_value\":[\"c\",\"a\"]",
                 "\"possible_choices\":[\"/b/\"],\"target_word\":\"bonus\"", "\"score\":1,\"unit_name\":\"gameplay_round\",\"unit_seq\":1",
-                "{\"is_correct\":false,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"p\",\"i\"]",
+                "{\"is_correct\":false,\"submit_type\":\"FirstTry\",\"answer_value\":[\"p\",\"i\"]",
                 "\"feedback_name\":\"WAF_sb_those_sounds_dont_make_the_word\"", "{\"is_correct\":true,\"submit_type\":\"RetainActivity\",\"answer_value\":[\"i\",\"n\"]");
             JArray summary = (JArray)server.ActivityEnds.Single(end => (string)end["activity_id"] == "43215")["scoring_summary"];
             Assert.Equal("activity.complete", (string)summary.Last["type"]);

@@ -232,6 +232,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
             roundStartEvent.SetPossibleChoices(WorldController.PinballMachine.GetShelfConfiguration());
             roundStartEvent.SetShownValue(new string[] { PlayerDataService.CurrentRhymePairs[0][0], PlayerDataService.CurrentRhymePairs[1][1] });
             LearningAnalyticsService.AddAnalyticsEvent(roundStartEvent);
+            _roundStartTime = Time.time;
 
             // The extended walkthrough of flippers and slime seat runs only in the first round.
             // Later rounds go straight to the listen prompt.

@@ -234,6 +234,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			roundStartEvent.SetPossibleChoices(WorldController.PinballMachine.GetShelfConfiguration());
 			roundStartEvent.SetShownValue(GetStartingAnswersLevelOne());
 			LearningAnalyticsService.AddAnalyticsEvent(roundStartEvent);
+			_roundStartTime = Time.time;
 			yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Listen);
 			WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperLeft);
 			// The right flipper light is only used when the trigger index has passed 3, meaning
@@ -295,6 +296,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			roundStartEvent.SetPossibleChoices(WorldController.PinballMachine.GetShelfConfiguration());
 			roundStartEvent.SetShownValue(GetStartingAnswersLevelOne());
 			LearningAnalyticsService.AddAnalyticsEvent(roundStartEvent);
+			_roundStartTime = Time.time;
 			// This counter is incremented here and subtracted in StartRoundIntro, so that gameplay
 			// round numbering starts at 0 after the tutorial.
 			_numOfTutorialRoundsDone++;

@@ -223,6 +223,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
             es.SetTargetValue(GetCorrectAnswerConfigurationNonBoss());
             es.SetPossibleChoices(WorldController.PinballMachine.GetShelfConfiguration());
             LearningAnalyticsService.AddAnalyticsEvent(es);
+            _roundStartTime = Time.time;
           
             yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Listen, 0.25f);
             yield return GameCoroutineService.WaitUntilDone(WorldController.PinballMachine.BlurtsOnShelfReciteWords(false));

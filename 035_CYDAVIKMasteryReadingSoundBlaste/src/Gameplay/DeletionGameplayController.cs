@@ -254,10 +254,9 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
             // phonemes joined with no separator, so order matters; for example "c","a","t" must
             // read "cat".
             isCorrect = WorldController.BoomBox.GetBlurtCombinedString() == combinedStr;
-			// Full credit is reported only when the round has reached the third hint level, the
-			// one where the learner was walked through the answer; any other level is reported as
-			// retained activity.
-			var fullCredit = WaLevel == 3;
+			// First try is reported only when no hint has been given yet (hint level 0); any other
+			// level is reported as retained activity.
+			var fullCredit = WaLevel == 0;
 			var submitEvent = new SubmitEvent(isCorrect, fullCredit ? SubmitEvent.EventType.FirstTry :  SubmitEvent.EventType.RetainActivity , GetSelectedValue(false), valueList);
 			LearningAnalyticsService.AddAnalyticsEvent(submitEvent);
 			WorldController.AllowBlurtInput(false);
@@ -474,6 +473,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
         /// </summary>
         IEnumerator<float> StartNextRound()
         {
+            _roundStartTime = Time.time;
             ScoreService.ResetForRound();
             PlayerDataService.TryProceedToNextRound();
             PlayerDataService.ResetForRound();
@@ -1152,24 +1152,33 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 				yield return WorldController.WaitUntilSoundDone(Settings.CardVoKeys.CardVoFormat + PlayerDataService.CurrentCorrectWord);
 				yield return GameCoroutineService.WaitUntilDone(WorldController.WaitForAdditionalTime(1f));
 
-                // Runs even when the lookup above returned null, so this line and the hand tween
-                // and input calls below take wrongBlurt as found; the null branch only logs.
-                wrongBlurt.PlayExpression(BlurtExpression.Aghast);
+                // When the lookup above returned null, this line and the hand tween, drag gate
+                // and input calls below are skipped.
+                if (wrongBlurt != null)
+                {
+                    wrongBlurt.PlayExpression(BlurtExpression.Aghast);
+                }
 
                 yield return GameCoroutineService.WaitForSeconds(1f);
 				yield return WorldController.WaitUntilSoundDone (Settings.NarratorVoKeys.DragThisSoundOutOfTheBox);
 				yield return GameCoroutineService.WaitUntilDone(WorldController.WaitForAdditionalTime(2f));
-                WorldController.HelpingHand.TweenFromTo(wrongBlurt.CenterPosition, WorldController.BoomBox.BlurtSlots[4].position, 0.5f);
-                WorldController.AllowSpecificBlurtInput(true, wrongBlurt);
+                if (wrongBlurt != null)
+                {
+                    WorldController.HelpingHand.TweenFromTo(wrongBlurt.CenterPosition, WorldController.BoomBox.BlurtSlots[4].position, 0.5f);
+                    WorldController.AllowSpecificBlurtInput(true, wrongBlurt);
+                }
                 // Same gate as the tutorial: the third hint waits each frame until the wrong blurt
                 // has been dragged to slot 3 or higher, and only that blurt accepts input
                 // meanwhile.
-                while (wrongBlurt.SlotOccupied < 3)
+                while (wrongBlurt != null && wrongBlurt.SlotOccupied < 3)
                 {
                     yield return 0;
                 }
                 WorldController.HelpingHand.Hide();
-                WorldController.AllowSpecificBlurtInput(false, wrongBlurt);
+                if (wrongBlurt != null)
+                {
+                    WorldController.AllowSpecificBlurtInput(false, wrongBlurt);
+                }
                 KillInactivitySequence();
 				yield return WorldController.WaitUntilSoundDone(Settings.NarratorVoKeys.TapTheCheckmarkButton);
 				yield return GameCoroutineService.WaitUntilDone(WorldController.WaitForAdditionalTime(1.5f));
