@@ -470,6 +470,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 
 		private IEnumerator<float> StartNextRound()
 		{
+			_roundStartTime = Time.time;
 			ScoreService.ResetForRound();
 
 			PlayerDataService.TryProceedToNextRound();
@@ -1262,6 +1263,8 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 				else
 				{
 					Debug.Log("Couldnt find the blurt with the phoneme " + WrongBlurtString);
+					// CorrectSlot is the answer slot that holds the sound to be replaced.
+					wrongBlurt = WorldController.BoomBox.GetBlurtInSlot(CorrectSlot);
 				}
 
 				//ISN'T A SOUND IN THE
