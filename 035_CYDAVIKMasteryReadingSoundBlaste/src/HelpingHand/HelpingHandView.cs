@@ -56,6 +56,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.HelpingHand
       {
          // Any running punch or grow is stopped first so a tween cannot rescale the hand after it
          // is hidden or reshown.
+         GameCoroutineService.KillAll("HelpingHandFollow");
          KillPunchAndGrow();
          
          if (toShow)
@@ -120,6 +121,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.HelpingHand
 
       public void HoverWorldPoint(Vector3 worldPoint, bool punch)
       {
+         GameCoroutineService.KillAll("HelpingHandFollow");
          KillPunchAndGrow();
 
          // Punch ?
@@ -143,6 +145,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.HelpingHand
       public void HoverWorldTransform(Transform worldTransform, bool punch, bool follow)
       {
          // Runs under the tag "HelpingHandFollow" so a following loop can be found by that name.
+         GameCoroutineService.KillAll("HelpingHandFollow");
          GameCoroutineService.Run(HowerWorldTransformCoRoutine(worldTransform, punch, follow), "HelpingHandFollow");
       }
 
@@ -166,8 +169,8 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.HelpingHand
          {
             Vector3 screenPoint = _gameCamera.WorldToScreenPoint(worldTransform.position);
             RectTransformUtility.ScreenPointToLocalPointInRectangle(_pointerRectTransform, screenPoint, _gameCamera, out Vector2 point);
-            // Assigned, not added, unlike the other hover paths.
-            _pointerRectTransform.localPosition = point;
+            // Added, as in the other hover paths, because the converted point is relative to the pointer.
+            _pointerRectTransform.localPosition += (Vector3)point;
             
             if(!follow)
                break;
