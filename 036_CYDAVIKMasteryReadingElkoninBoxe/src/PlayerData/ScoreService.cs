@@ -39,8 +39,8 @@ namespace CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.PlayerData
         
         public bool HasPlayerPassedLevel()
         {
-            // Passing needs a perfect score on all rounds but one, e.g. 4 perfect rounds out of 5.
-            return LevelScore == _playerDataService.RoundsCountInLevel - 1;
+            // Passing needs a perfect score on at least all rounds but one, e.g. 4 perfect rounds out of 5.
+            return LevelScore >= _playerDataService.RoundsCountInLevel - 1;
         }
 
         public void ResetForRound()
