@@ -500,9 +500,13 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
             // Setup the target (end) mascot. This is the target where the catcher knows to end on using its different layout group. Also figure out who the target is in identify mode.
             try
             {
-                // If the lookup misses, TryGetValue sets letters to null, and the loop below then
-                // dereferences it.
+                // If the lookup misses, TryGetValue sets letters to null, so it falls back to an
+                // empty array.
                 roundData.Phonemes.TryGetValue(finalWordTiles[0].SoundId, out letters);
+                if (letters == null)
+                {
+                    letters = new LetterData[] { };
+                }
             }
             catch
             {
@@ -1001,8 +1005,8 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
 
             // Duration is the angle difference divided by 75 degrees per second. For example,
             // going from 100 to 240 takes 140/75 ≈ 1.87 seconds. If the target is behind the
-            // current angle, the difference is negative.
-            float duration = (currentXRotation - originalXRotation) / CONSTANTROTATIONSPEED;
+            // current angle, the absolute difference is used.
+            float duration = Mathf.Abs(currentXRotation - originalXRotation) / CONSTANTROTATIONSPEED;
 
             Ease ease = Ease.OutCubic;
 
