@@ -114,8 +114,8 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
                     _audioManager.Play(_gameAudioData.SFXKeys.SfxButtonReveal);
                 }
 
-                // Cleared before the animation so a repeat Hide mid-animation does nothing; that
-                // call returns a promise that never resolves.
+                // Cleared before the animation so a repeat Hide mid-animation does not start it
+                // again; that call resolves at once.
                 _isVisible = false;
 
                 transform.DOScaleY(0.1f, 0.1f).SetEase(Ease.Linear).OnComplete
@@ -128,6 +128,17 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
                         helpingHandPromise.Resolve();
                     }
                 );
+            }
+            else
+            {
+                // Finish any tray slide still running; a Show that completes here is hidden again.
+                _tray.transform.DOKill(true);
+                if (_isVisible)
+                {
+                    return Hide(playSFX);
+                }
+
+                helpingHandPromise.Resolve();
             }
 
             return helpingHandPromise;
