@@ -65,6 +65,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
         public void Init(string soundID, string text = null, ITwirlyWordsTile ghostTile = null)
         {
             SoundID = soundID;
+            Text = text;
 
             _collider = GetComponent<BoxCollider>();
             _tile = null;
@@ -137,7 +138,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
         public bool HasCorrectAnswer()
         {
             // The comparison ignores case, matching the "i" to "I" change made when the ghost text
-            // is set; Text stays null without a ghost tile, which throws once a tile is placed.
+            // is set; Text stays null when Init got no text, which throws once a tile is placed.
             if (HasTile && _tile.Text.ToLower().Equals(Text.ToLower()))
             {
                 return true;
