@@ -167,6 +167,11 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
         {
             LogBuildSubmit = true;
 
+            if (_numOfTotalRotations == 0)
+            {
+                _roundScore = 0;
+            }
+
             string[] tileLabels = new string[Tiles.Count];
 
             for (int i = 0; i < Tiles.Count; i++)
