@@ -265,7 +265,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
             }
 
             GameAudioService.PauseAll();
-            WorldController.Pause();
+            WorldController?.Pause();
             GameCoroutineService.PauseAll();
             DOTween.PauseAll();
         }
@@ -296,7 +296,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
             _animatorsToResume.Clear();
 
             GameAudioService.ResumeAll();
-            WorldController.Resume();
+            WorldController?.Resume();
             GameCoroutineService.ResumeAll();
             DOTween.PlayAll();
         }

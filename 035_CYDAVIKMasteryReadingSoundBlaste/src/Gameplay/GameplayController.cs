@@ -389,7 +389,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
             }
 
             GameAudioService.PauseAll();
-            WorldController.Pause();
+            WorldController?.Pause();
             GameCoroutineService.PauseAll();
             DOTween.PauseAll();
         }
@@ -423,7 +423,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 
             _animatorsToResume.Clear();
             GameAudioService.ResumeAll();
-            WorldController.Resume();
+            WorldController?.Resume();
             GameCoroutineService.ResumeAll();
             DOTween.PlayAll();
         }

@@ -165,7 +165,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Gameplay
                 _animatorsToResume.Add(anim);
             }
             GameAudioService.PauseAll();
-            WorldController.Pause();
+            WorldController?.Pause();
             GameCoroutineService.PauseAll();
             DOTween.PauseAll();
         }
@@ -193,7 +193,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Gameplay
             }
             _animatorsToResume.Clear();
             GameAudioService.ResumeAll();
-            WorldController.Resume();
+            WorldController?.Resume();
             GameCoroutineService.ResumeAll();
             DOTween.PlayAll();
         }
