@@ -51,6 +51,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.HelpingHand
         public void Show(bool toShow)
         {
             KillPunchAndGrow();
+            GameCoroutineService.KillAll("HelpingHandFollow");
             if (toShow)
                 _gameObject.SetActive(true);
             else
@@ -125,6 +126,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.HelpingHand
         /// </summary>
         public void HoverWorldPoint(Vector3 worldPoint, bool punch)
         {
+            GameCoroutineService.KillAll("HelpingHandFollow");
             KillPunchAndGrow();
             if (punch)
             {
@@ -142,6 +144,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.HelpingHand
         {
              // The coroutine is tagged "HelpingHandFollow", so it can be stopped by that tag. With
              // follow set, it tracks the target every frame until killed.
+             GameCoroutineService.KillAll("HelpingHandFollow");
              GameCoroutineService.Run(HowerWorldTransformCoRoutine(worldTransform, punch, follow), "HelpingHandFollow");
         }
 
@@ -158,7 +161,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.HelpingHand
             while (true)
             {
                 var screenPoint = _gameCamera.WorldToScreenPoint(worldTransform.position);
-                RectTransformUtility.ScreenPointToLocalPointInRectangle(_pointerRectTransform, screenPoint, _gameCamera, out var localPoint);
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(_pointerRectTransform.parent as RectTransform, screenPoint, _gameCamera, out var localPoint);
                  _pointerRectTransform.localPosition = (Vector3) localPoint;
 
                  if (!follow)
