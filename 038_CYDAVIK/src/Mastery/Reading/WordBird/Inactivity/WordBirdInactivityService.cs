@@ -62,8 +62,8 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Inactivity
 		/// <param name="sequence"></param>
 		public void SetStateSequence(InactivityState state, Func<IPromise> sequence)
 		{
-			// Dictionary.Add throws if a sequence is already registered for the same state.
-			_stateSequenceDict.Add(state, sequence);
+			// Replaces any sequence already registered for the same state.
+			_stateSequenceDict[state] = sequence;
 		}
 		
 		// The current inactivity state
