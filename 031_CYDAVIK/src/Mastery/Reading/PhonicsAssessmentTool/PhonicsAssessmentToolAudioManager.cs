@@ -105,8 +105,8 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
         }
      
         /// <summary>
-        /// Unlike Play, this does not remove slashes, so a slashed phoneme builds a different clip
-        /// name from the one that was played.
+        /// Like Play, this removes slashes, so a slashed phoneme builds the clip name that was
+        /// played.
         /// </summary>
         public void Stop(PhonemeSoundKeys key, string variable)
         {
@@ -115,7 +115,7 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
                 return;
             }
          
-            Stop(_phonemeSoundKeyStringIds[key], variable);
+            Stop(_phonemeSoundKeyStringIds[key], variable.Replace("/", ""));
         }
 
         private void Stop(string soundName, string variable)

@@ -172,7 +172,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Audio
 		public void Stop( PhonemeSoundKeys key, string variable )
 		{
 			if( !string.IsNullOrEmpty( variable ) ) {
-				this.Stop( this._phonemeSoundKeyStringIds[key], variable );
+				this.Stop( this._phonemeSoundKeyStringIds[key], variable.Replace( "/", "" ) );
 			}
 		}
 
