@@ -31,6 +31,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
         private InactivityState _inactivityState;
 
         private IPromise _tutorialDragSequencePromise;
+        private IPromise _tutorialIntroSequencePromise;
         private SkipBool _skipBool;
 
         public override void ForceEnd()
@@ -54,6 +55,11 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             if (_cancelableVoSequence is { State: PromiseState.Pending })
             {
                 _cancelableVoSequence.RequestCancel();
+            }
+
+            if (_tutorialIntroSequencePromise is { State: PromiseState.Pending })
+            {
+                _tutorialIntroSequencePromise.RequestCancel();
             }
 
             foreach (var tile in _draggableTiles)
@@ -234,7 +240,8 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 }
 
                 _chickadeeController.ToggleChickadeeIdleBreaks(true);
-                _cancelableVoSequence = TutorialIntroPrompt();
+                _tutorialIntroSequencePromise = TutorialIntroPrompt();
+                _cancelableVoSequence = _tutorialIntroSequencePromise;
             }
 
             return _onRoundCompletePromise;
