@@ -57,6 +57,14 @@ namespace CYDAVIK.Tests
         }
 
         [Fact]
+        public void AnSsoCodeWithBase64PaddingIsSentWhole()
+        {
+            Run("sso-padded-code", out string log);
+
+            Assert.Contains("<- {\"provider\":\"clever\",\"code\":\"bm90LWEtY29kZQ==\"}", log);
+        }
+
+        [Fact]
         public void ForgotPasswordOpensThePasswordPage()
         {
             Run("forgot-password", out _);

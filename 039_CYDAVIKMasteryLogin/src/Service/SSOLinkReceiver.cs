@@ -154,9 +154,9 @@ namespace CYDAVIK.MasteryLogin.Service
 
             foreach (var component in components)
             {
-                // Empty pieces are dropped, so "a=" and "a" both map to empty, and "a=b=c" has
-                // three parts and also maps to empty.
-                string[] pair = component.Split(new string[] { ComponentPairSplitKey }, StringSplitOptions.RemoveEmptyEntries);
+                // Only the first "=" separates key from value, so "a=" and "a" both map to empty,
+                // and "a=b=c" maps "a" to "b=c".
+                string[] pair = component.Split(new string[] { ComponentPairSplitKey }, 2, StringSplitOptions.None);
 
                 if (pair.Length == 2)
                 {
