@@ -50,9 +50,9 @@ namespace CYDAVIK.MasteryReadingHub.Components.DailyMeter
 
             float maxBarDelta = CalculateMaxBarDelta();
             float bubbleScale = _progressRamp.Evaluate(ProgressPercent / 100.0f);
-            // The width is the minimum width (the scaler's rect) plus the ramp's share of the
+            // The width is the minimum width (the minimum sizer's rect) plus the ramp's share of the
             // spare room. The spare room is the root width minus the minimum sizer's width.
-            _barSizer.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, maxBarDelta * bubbleScale + _barScaler.rect.width);
+            _barSizer.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, maxBarDelta * bubbleScale + _barMinSizer.rect.width);
 
             // The centre takes whatever width the two caps leave. The cap widths are read after
             // the sizer has been resized above.
