@@ -243,7 +243,7 @@ namespace CYDAVIK.MasteryReadingHub
 
         /// <summary>
         /// The meter starts at the previous value so the fill animation can run up to the current
-        /// one. If progress went down, for example from 80 to 20, the meter starts at 0 instead.
+        /// one. If progress went down, for example from 80 to 20, the meter shows the current value instead.
         /// </summary>
         private void SetupDailyMeter()
         {
@@ -254,7 +254,7 @@ namespace CYDAVIK.MasteryReadingHub
             }
             else
             {
-                _dailyMeter.SetProgressPercent(0f);
+                _dailyMeter.SetProgressPercent(_hubInfo.DailyMeterInfo.CurrentPercentage);
             }
         }
 
