@@ -57,6 +57,13 @@ namespace CYDAVIK.MasteryReadingWrapUpScreen
                 return;
             }
 
+            if (_wrapUpScreenData == null)
+            {
+                Debug.LogError("Failed to get wrap-up data; short circuiting back to the hub", this);
+                EndWrapUpScreen();
+                return;
+            }
+
             PlayStarTimeline();
             await _loadingScreenActions.DismissLoadingScreen(false);
         }
