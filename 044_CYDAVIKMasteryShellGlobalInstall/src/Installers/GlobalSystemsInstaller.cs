@@ -75,9 +75,13 @@ namespace CYDAVIK.MasteryShellGlobalInstallers.Installers
 
             InstallBindingsAfter();
 
-            // Not awaited. InstallBindings returns straight away, and the startup steps continue
-            // on later frames.
-            InitializeAsync();
+            // Not awaited. InstallBindings returns straight away, and the startup steps begin on a
+            // later frame, once every installer has bound.
+            UniTask.Create(async () =>
+            {
+                await UniTask.Yield();
+                InitializeAsync();
+            }).Forget();
         }
 
         private void ApplicationArchitectureInstallers()
