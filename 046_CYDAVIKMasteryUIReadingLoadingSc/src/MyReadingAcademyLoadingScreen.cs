@@ -28,7 +28,8 @@ namespace CYDAVIK.MasteryUIReading.LoadingScreen
 
         public override async UniTask Show()
         {
-            _loadingTextCancellationTokenSource = new CancellationTokenSource();
+            _loadingTextCancellationTokenSource?.Cancel();
+            _loadingTextCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(this.GetCancellationTokenOnDestroy());
             // The loop is not awaited, so Show continues to the slide-in while the dots animate.
             AnimateLoadingTextEllipses()
                 .AttachExternalCancellation(_loadingTextCancellationTokenSource.Token);
@@ -68,12 +69,18 @@ namespace CYDAVIK.MasteryUIReading.LoadingScreen
         private async UniTask AnimateLoadingTextEllipses()
         {
             var maxEllipsesCount = 3;
+            var token = _loadingTextCancellationTokenSource.Token;
             var i = 0;
 
             while(true)
             {
-                var ellipsesDelayTask = UniTask.Delay(TimeSpan.FromSeconds(_loadingEllipsesDelay));
-                await ellipsesDelayTask;
+                var ellipsesDelayTask = UniTask.Delay(TimeSpan.FromSeconds(_loadingEllipsesDelay), cancellationToken: token);
+                if(await ellipsesDelayTask.SuppressCancellationThrow())
+                {
+                    if(_loadingText != null)
+                        _loadingText.text = _loadingText.text.Substring(0, _loadingText.text.Length - i);
+                    return;
+                }
 
                 // Each tick is 0.25 s, so three dots build over 0.75 s and the fourth tick strips
                 // them, giving a one-second cycle.
