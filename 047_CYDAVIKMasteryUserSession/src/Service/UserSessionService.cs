@@ -51,11 +51,11 @@ namespace CYDAVIK.MasteryUserSession.Service
 				throw new UserSessionRequestException();
 			}
 			
-			Dictionary<string, object> args = arguments ?? new Dictionary<string, object>();
+			Dictionary<string, object> args = arguments != null ? new Dictionary<string, object>(arguments) : new Dictionary<string, object>();
 			
-			// When arguments are given, this key is added to the caller's dictionary;
-			// Dictionary.Add throws if "profile_id" is already there.
-			args.Add("profile_id", _userSession.SelectedProfile.Id);
+			// This key is set on a copy of the caller's dictionary;
+			// an existing "profile_id" entry is replaced.
+			args["profile_id"] = _userSession.SelectedProfile.Id;
 			
 			return await _serviceClient.Request<T>(resource, args, profile);
 		}
