@@ -86,10 +86,16 @@ namespace CYDAVIK.Reading.BlurtService.SequencePlayer
         public override async UniTask PlaySequence(CancellationToken cancellationToken = default)
         {
             SetupBlurtHandsAndCacheColor();
-            await BlurtLinkUpAnimationSequenceAsync(cancellationToken);
-            await PlayAnimationsAsync(cancellationToken);
-            await BlurtUnLinkAnimationSequenceAsync(cancellationToken);
-            TurnOffBlurtHandsAndResetColor();
+            try
+            {
+                await BlurtLinkUpAnimationSequenceAsync(cancellationToken);
+                await PlayAnimationsAsync(cancellationToken);
+                await BlurtUnLinkAnimationSequenceAsync(cancellationToken);
+            }
+            finally
+            {
+                TurnOffBlurtHandsAndResetColor();
+            }
         }
 
         #endregion

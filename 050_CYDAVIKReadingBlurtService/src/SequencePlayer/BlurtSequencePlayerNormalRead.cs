@@ -64,10 +64,16 @@ namespace CYDAVIK.Reading.BlurtService.SequencePlayer
             // Colours are cached before PlayAnimationsAsync recolours the blurts, so they can be
             // restored afterwards.
             SetupHandLinkingAndCacheColors();
-            await BlurtLinkUpAnimationSequenceAsync(cancellationToken);
-            await PlayAnimationsAsync(cancellationToken);
-            await BlurtUnLinkAnimationSequenceAsync(cancellationToken);
-            ClearHandLinkingAndResetColor();
+            try
+            {
+                await BlurtLinkUpAnimationSequenceAsync(cancellationToken);
+                await PlayAnimationsAsync(cancellationToken);
+                await BlurtUnLinkAnimationSequenceAsync(cancellationToken);
+            }
+            finally
+            {
+                ClearHandLinkingAndResetColor();
+            }
         }
 
         #endregion
