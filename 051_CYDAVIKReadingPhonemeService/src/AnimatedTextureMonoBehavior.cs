@@ -96,9 +96,10 @@ namespace CYDAVIK.Reading.PhonemeService
                          //if z has changed, swap material
                          if (i.Offset.z != _updatedOffsetZ)
                          {
-                             // The material is swapped after the offset is set, so the new sheet
-                             // does not receive this frame's offset until a later change.
+                             // The material is swapped after the offset is set, so the offset is
+                             // set again on the new sheet.
                              SwapMaterial(i.Renderer, (int)_updatedOffsetZ);
+                             i.Renderer.material.SetTextureOffset(i.TexturePropertyName, _updatedOffset);
                          }
                          
                          // The offset is stored only after both steps, so an unchanged frame does
