@@ -19,6 +19,7 @@ namespace CYDAVIK.Reading.TilesService.SequencePlayer
         private SoundPlayInstance _activeSoundInstance;
         private float _audioStartTime;
         private float _audioDuration;
+        private bool _isDeInitialized;
 
         private const float SecondsToMilliseconds = 1000f;
         
@@ -29,6 +30,7 @@ namespace CYDAVIK.Reading.TilesService.SequencePlayer
         internal override void Init(TileSequenceDataElongatedRead tileSequenceData)
         {
             base.Init(tileSequenceData);
+            _isDeInitialized = false;
 
             // Throws if the counts differ, either list is empty, the clip is null, or NewColor is
             // Random, since nothing would resolve Random here.
@@ -47,7 +49,8 @@ namespace CYDAVIK.Reading.TilesService.SequencePlayer
         /// </summary>
         public override void DeInit()
         {
-            // Stops only the sound; tile colours and animations are left as they are.
+            // Stops the sound and marks the player inactive; tile colours and animations are left as they are.
+            _isDeInitialized = true;
             if (_activeSoundInstance != null)
             {
                 _activeSoundInstance.Stop();
@@ -62,6 +65,10 @@ namespace CYDAVIK.Reading.TilesService.SequencePlayer
         {
             //resets all tiles to idle before starting the sequence as they could be playing random animations.
             await SetAllTilesToIdle();
+            if (!StillActive())
+            {
+                return;
+            }
             // cache colors first - set color is triggered by the sequence
             CacheTileColor();
             // starts audio to play immediately.
@@ -162,6 +169,10 @@ namespace CYDAVIK.Reading.TilesService.SequencePlayer
                             delay = _tileSequenceData.TimeStamps[i]-_tileSequenceData.TimeStamps[i - 1];
                         }
                         await UniTask.Delay(Mathf.RoundToInt(SecondsToMilliseconds * delay));
+                        if (!StillActive())
+                        {
+                            return;
+                        }
                         activeTile.Color = _tileSequenceData.NewColor;
                         // Tapped animations are collected without being awaited, so each one
                         // starts right away while the loop moves on to the next timestamp.
@@ -197,8 +208,8 @@ namespace CYDAVIK.Reading.TilesService.SequencePlayer
         /// <returns>True if is still active, false if the class is shut down via DeInit.</returns>
         private bool StillActive()
         {
-            // Reports false when the data or its tile list is null or empty.
-            if (_tileSequenceData != null && _tileSequenceData.Tiles != null && _tileSequenceData.Tiles.Count > 0 )
+            // Reports false after DeInit, or when the data or its tile list is null or empty.
+            if (!_isDeInitialized && _tileSequenceData != null && _tileSequenceData.Tiles != null && _tileSequenceData.Tiles.Count > 0 )
             {
                 return true;
             }

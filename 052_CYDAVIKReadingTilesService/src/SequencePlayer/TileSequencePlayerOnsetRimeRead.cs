@@ -23,6 +23,7 @@ namespace CYDAVIK.Reading.TilesService.SequencePlayer
         private List<UniTask> _animationTasks = new List<UniTask>();
         private float _audioStartTime = 0;
         private float _audioDuration;
+        private bool _isDeInitialized;
         #endregion
         
         #region Methods
@@ -30,6 +31,7 @@ namespace CYDAVIK.Reading.TilesService.SequencePlayer
         internal override void Init(TileSequenceDataOnsetRimeRead tileSequenceData)
         {
             base.Init(tileSequenceData);
+            _isDeInitialized = false;
             
             // Timestamps and steps are paired by index, so a count mismatch would either skip a
             // step or index past the end.
@@ -45,6 +47,7 @@ namespace CYDAVIK.Reading.TilesService.SequencePlayer
         
         public override void DeInit()
         {
+            _isDeInitialized = true;
             if (_activeSoundInstance != null)
             {
                 _activeSoundInstance.Stop();
@@ -165,11 +168,11 @@ namespace CYDAVIK.Reading.TilesService.SequencePlayer
         }
 
         /// <summary>
-        /// Guards against the data being cleared or emptied while the sequence was awaiting.
+        /// Guards against DeInit, or the data being cleared or emptied, while the sequence was awaiting.
         /// </summary>
         private bool StillActive()
         {
-            if (_tileSequenceData != null && _tileSequenceData.Tiles != null && _tileSequenceData.Tiles.Count > 0)
+            if (!_isDeInitialized && _tileSequenceData != null && _tileSequenceData.Tiles != null && _tileSequenceData.Tiles.Count > 0)
             {
                 return true;
             }
