@@ -64,6 +64,7 @@ namespace CYDAVIK.Reading.TilesService.Services
         private const string OutlinePowerShaderPropertyName = "Vector1_f4ac323d85f3410dab03dab331473a86";
 
         private TilesAnimationType _currentAnimationType;
+        private int _animationPlayId;
 
         /// <summary>
         /// Order matters: the Text setter writes into _tileData, so _tileData must be assigned
@@ -199,6 +200,7 @@ namespace CYDAVIK.Reading.TilesService.Services
             // one starts, so effects from the last animation do not carry over.
             ResetCurrentTrigger();
             TileAnimationInfo animationInfo =  GetAnimationInfoForAnimationType(animationType);
+            int playId = ++_animationPlayId;
             if (!string.IsNullOrEmpty(animationInfo.AnimatorKey))
             {
                 _animator.SetTrigger(animationInfo.AnimatorKey);
@@ -222,7 +224,7 @@ namespace CYDAVIK.Reading.TilesService.Services
                 await UniTask.Delay(Mathf.RoundToInt(animationInfo.Duration * MillisecondsInSecond));
                 // After the delay the tile may have been destroyed; Unity's overloaded null check
                 // catches this and skips the reset.
-                if (this != null)
+                if (this != null && playId == _animationPlayId)
                 {
                     switch (animationInfo.SequenceEndOptions)
                     {
