@@ -41,6 +41,8 @@ namespace CYDAVIK.ReadingTaxiToyTheme
 
         private bool _isPaused;
 
+        private bool _isDeinitialized;
+
         /// <summary>
         /// Required initialization.
         /// </summary>
@@ -55,8 +57,9 @@ namespace CYDAVIK.ReadingTaxiToyTheme
         /// </summary>
         public void Deinitialize()
         {
-            // Blocks new spawns and stops running SpawnCar loops from advancing their timers.
+            // Blocks new spawns and ends running SpawnCar loops.
             _isPaused = true;
+            _isDeinitialized = true;
 
             foreach (var car in _perimeterCarPool)
             {
@@ -122,7 +125,7 @@ namespace CYDAVIK.ReadingTaxiToyTheme
 
             car.GetComponent<Animator>().Play("PerimeterLoop");
 
-            while (timer < finishTime)
+            while (timer < finishTime && !_isDeinitialized)
             {
                 if (!_isPaused)
                 {
