@@ -32,6 +32,7 @@ namespace CYDAVIK.Reading.TokensService.Services
         private TokenData _tokenData;
         private Material _faceMaterial;
         private Material _backMaterial;
+        private int _playVersion;
         /// <summary>
         /// Used internally to set references and configure the Token
         /// </summary>
@@ -151,6 +152,7 @@ namespace CYDAVIK.Reading.TokensService.Services
             // Clears the trigger of the animation in progress first, so it cannot fire after the
             // new one starts.
             ResetCurrentTrigger();
+            var playVersion = ++_playVersion;
 
             var info = GetAnimationInfoForAnimationType(animationType);
             // None has no key, so playing None only clears the current animation.
@@ -172,8 +174,8 @@ namespace CYDAVIK.Reading.TokensService.Services
             // 1.633 waits 1633 ms, then returns to Idle.
             await UniTask.Delay(Mathf.RoundToInt(info.Duration * MillisecondsInSecond));
 
-            // If another animation was played during the delay, this still resets that one to
-            // Idle.
+            // If another animation was played during the delay, that one is left as it is.
+            if (playVersion != _playVersion) return;
             ResetToIdle();
         }
         /// <summary>
