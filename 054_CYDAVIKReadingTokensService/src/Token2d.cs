@@ -59,6 +59,8 @@ namespace CYDAVIK.Reading.TokensService
 
         private TokenAnimationType _currentAnimationType;
 
+        private int _animationPlayId;
+
         /// <summary>
         /// Selected and submitted states enlarge the base by 10%.
         /// </summary>
@@ -145,6 +147,7 @@ namespace CYDAVIK.Reading.TokensService
         public async UniTask PlayAnimation(
             TokenAnimationType animationType)
         {
+            var playId = ++_animationPlayId;
             // Clears the previous trigger so it cannot fire after the new one.
             ResetCurrentTrigger();
 
@@ -165,6 +168,7 @@ namespace CYDAVIK.Reading.TokensService
             // The duration in seconds becomes milliseconds. For example, WrongAnswer at 3.6 waits
             // 3600 ms.
             await UniTask.Delay(Mathf.RoundToInt(info.Duration * MillisecondsInSecond));
+            if (playId != _animationPlayId) return;
 
             ResetToIdle();
         }
