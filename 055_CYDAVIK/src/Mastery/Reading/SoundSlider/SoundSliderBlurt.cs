@@ -301,7 +301,7 @@ namespace CYDAVIK.Mastery.Reading.SoundSlider
             // clamp the board raycast end drag position necessary because with some devices, 
             // the drag positions were too high and low on the screen
             var dragPos = (Vector3)args.DragPosition;
-            var top = _camera.WorldToScreenPoint(_startPos).y;
+            var top = _startPos.y;
             var bottom = _camera.WorldToScreenPoint(_gutterAnchor.transform.position).y;
             // Keeps the screen y between the drag start and the gutter so the projected board
             // point stays on the board.
