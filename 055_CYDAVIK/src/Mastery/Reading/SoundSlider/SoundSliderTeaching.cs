@@ -252,7 +252,7 @@ namespace CYDAVIK.Mastery.Reading.SoundSlider
             // the wait ends.
             return _waitPromiseService.Run(speed, null).Then(() =>
             {
-                for (int i = 1; i < _tokens.Count; i++)
+                for (int i = 0; i < _tokens.Count; i++)
                 {
                     GameObject.Destroy(_tokens[i].gameObject);
                 }
