@@ -257,6 +257,7 @@ namespace CYDAVIK.TemplatesBookPlayer
             // First wrong try: only the chosen option is removed, and the rest become selectable
             // again for another attempt.
             await DismissIncorrectOptions(true);
+            _currentSelection = null;
             foreach (var option in _answerOptions)
             {
                 option.ToggleInteractivityIfInPlay(true);

@@ -43,5 +43,18 @@ namespace CYDAVIK.Tests
                 Assert.Contains("POST /Activity/End/ -> 200 sentry-trace", server.Calls);
             }
         }
+
+        [Fact]
+        public void AfterAWrongAnswerAndReopeningTheQuizSubmitWaitsForANewPick()
+        {
+            Run("book-quiz-reopen", out string log);
+            int reopened = log.IndexOf("> tap MiracleButton");
+            int pick = log.IndexOf("> tap Q1Fish");
+
+            Assert.True(reopened >= 0 && pick > reopened);
+            // The tap on submit before a new pick sends nothing: no second feedback for the option already taken out.
+            Assert.DoesNotContain("audio book-002_look_back", log.Substring(reopened, pick - reopened));
+            Assert.True(log.IndexOf("audio book-002_correct_sfx", pick) > pick);
+        }
     }
 }
