@@ -43,7 +43,10 @@ namespace CYDAVIK.TemplatesBookPlayer
 
         private void ToggleBackButton(bool isVisible)
         {
-            _backButton?.gameObject.SetActive(isVisible);
+            if (_backButton != null)
+            {
+                _backButton.gameObject.SetActive(isVisible);
+            }
         }
     }
 }

@@ -39,7 +39,10 @@ namespace CYDAVIK.TemplatesBookPlayer
             
             // The button is hidden as soon as initialization has been started, before any feature
             // finishes. When no button is assigned, this step is skipped.
-            _button?.gameObject.SetActive(false);
+            if (_button != null)
+            {
+                _button.gameObject.SetActive(false);
+            }
             
             // This completes only once every feature has finished. With no features the array is
             // empty and it completes at once.
