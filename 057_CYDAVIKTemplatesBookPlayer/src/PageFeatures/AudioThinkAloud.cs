@@ -78,14 +78,16 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
                 await NanoWaitAndListen();
                 await PlayAndVisualizeAudio(_audioClipB);
 
-                // Normal is restored only on success. If an exception reaches the catch block, the
-                // snapshot stays on UIFocus and EndTask is not awaited.
+                // Normal is restored here on success. If an exception reaches the catch block, the
+                // snapshot is restored there and EndTask is awaited.
                 _audioService.TransitionToSnapshot(Snapshots.Normal, _backgroundMusicFadeTime);
                 await EndTask();
             }
             catch (Exception e)
             {
                 Debug.LogError(e);
+                _audioService.TransitionToSnapshot(Snapshots.Normal, _backgroundMusicFadeTime);
+                await EndTask();
             }
         }
 
@@ -155,7 +157,7 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
             bool soundComplete = false;
             _soundplayInstance = await _templatesAudioService.PlayAudio(audioClip);
             // If PlayAudio returns null, no listener is added and soundComplete never becomes
-            // true. The loop below then never exits.
+            // true. The loop below then exits after one pass.
             _soundplayInstance?.AddSoundCompleteListener((SoundPlayInstance soundInstance) =>
             {
                 soundComplete = true;
@@ -170,7 +172,7 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
                 UpdateAudioBars(audioSamples);
                 await UniTask.Yield();
             }
-            while (!soundComplete);
+            while (!soundComplete && _soundplayInstance != null);
         }
 
         private async UniTask NanoWaitAndListen()
