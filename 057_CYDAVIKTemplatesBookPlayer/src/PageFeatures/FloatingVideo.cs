@@ -20,6 +20,8 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
         private RawImage _rawImage;
         private RenderTexture _renderTexture;
         private bool _thumbnailObtained;
+        private bool _thumbnailFailed;
+        private bool _wasPlaying;
         private bool _play;
         private BookSettingsContainer _bookSettingsContainer;
         
@@ -46,13 +48,15 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
                 _videoPlayer.Stop();
                 _videoPlayer.prepareCompleted += OnPrepareCompleted;
                 _videoPlayer.frameReady += GrabThumbnail;
+                _thumbnailFailed = false;
+                _videoPlayer.errorReceived += OnVideoError;
                 _videoPlayer.sendFrameReadyEvents = true;
                 _videoPlayer.Prepare();
-            }
 
-            while (!_thumbnailObtained)
-            {
-                await UniTask.Yield();
+                while (!_thumbnailObtained && !_thumbnailFailed)
+                {
+                    await UniTask.Yield();
+                }
             }
 #endif
         }
@@ -79,9 +83,18 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
         {
             _videoPlayer.prepareCompleted -= OnPrepareCompleted;
             _videoPlayer.frameReady -= this.GrabThumbnail;
+            _videoPlayer.errorReceived -= OnVideoError;
             source.frame = frameIdx+1;
             Graphics.Blit(source.texture, _renderTexture);
             _thumbnailObtained = true;
+        }
+
+        private void OnVideoError(VideoPlayer source, string message)
+        {
+            _videoPlayer.errorReceived -= OnVideoError;
+            _videoPlayer.prepareCompleted -= OnPrepareCompleted;
+            _videoPlayer.frameReady -= this.GrabThumbnail;
+            _thumbnailFailed = true;
         }
 
         private void OnPrepareCompleted(VideoPlayer source)
@@ -111,11 +124,21 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
         public override void Pause()
         {
             base.Pause();
+            if (_videoPlayer.isPlaying)
+            {
+                _wasPlaying = true;
+                _videoPlayer.Pause();
+            }
         }
 
         public override void Resume()
         {
             base.Resume();
+            if (_wasPlaying)
+            {
+                _wasPlaying = false;
+                _videoPlayer.Play();
+            }
         }
 
         private void CleanUpVideo()

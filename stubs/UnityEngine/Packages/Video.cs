@@ -25,9 +25,12 @@ namespace UnityEngine.Video
 
         public delegate void FrameReadyEventHandler(VideoPlayer source, long frameIdx);
 
+        public delegate void ErrorEventHandler(VideoPlayer source, string message);
+
         public event EventHandler prepareCompleted;
         public event EventHandler loopPointReached;
         public event FrameReadyEventHandler frameReady;
+        public event ErrorEventHandler errorReceived;
 
         public VideoSource source { get; set; }
         public VideoClip clip { get; set; }
