@@ -54,13 +54,14 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
                 ToggleInteractivity(false);
                 var soundInst = await _audioService.PlayAudio(_audioClip);
                 _soundplayInstance = soundInst;
-                // The feature ends only when the clip finishes; an exception from PlayAudio is
-                // logged and the feature never ends.
+                // The feature ends when the clip finishes; an exception from PlayAudio is
+                // logged and the feature ends at once.
                 _soundplayInstance.AddSoundCompleteListener(soundInstance => { EndTask(); });
             }
             catch(System.Exception e)
             {
                 Debug.LogError(e);
+                EndTask();
             }
         }
 

@@ -45,13 +45,14 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
                 ToggleInteractivity(false);
                 var soundInst = await _audioService.PlayAudio(_audioClip);
                 _soundplayInstance = soundInst;
-                // Null-conditional here, so a missing sound instance leaves the feature running
-                // without ending.
-                _soundplayInstance?.AddSoundCompleteListener(soundInstance => { EndTask(); });
+                // The feature ends when the clip finishes; a missing sound instance or an
+                // exception from PlayAudio is logged and the feature ends at once.
+                _soundplayInstance.AddSoundCompleteListener(soundInstance => { EndTask(); });
             }
             catch(System.Exception e)
             {
                 Debug.LogError(e);
+                EndTask();
             }
         }
 
