@@ -85,6 +85,7 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
                     return;
                 }
                 Debug.LogError(e);
+                _timer.ResumeTimer();
             }
         }
 
