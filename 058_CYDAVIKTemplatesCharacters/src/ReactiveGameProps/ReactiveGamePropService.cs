@@ -56,12 +56,13 @@ namespace CYDAVIK.TemplatesCharacters.ReactiveGameProps
         }
 
         /// <summary>
-        /// Only destroys the prop; the reference is kept, so later feedback calls still reach the
-        /// destroyed prop unless a new one is created.
+        /// Destroys the prop and clears the reference, so later feedback calls only warn until a
+        /// new one is created.
         /// </summary>
         public void CleanUpGamePropForCurrentRound()
         {
             _currentReactiveGameProp?.Destroy();
+            _currentReactiveGameProp = null;
         }
 
         /// <summary>
