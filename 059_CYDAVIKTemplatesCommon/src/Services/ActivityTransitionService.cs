@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using CYDAVIK.AnimationSequencing.Factories;
 using CYDAVIK.AnimationSequencing.Interfaces;
 using Newtonsoft.Json.Linq;
@@ -330,9 +331,11 @@ namespace  CYDAVIK.TemplatesCommon.Services
                 // The type implements IAnimationSequence! Store a sequence on the Factory!
                 if (implementsIAsset)
                 {
-                    // Even when the type implements IAnimationSequence, what gets stored is
-                    // BlankAnimationSequence, not the resolved type.
-                    _animationSequenceFactory.StoreCodeBasedAnimationSequence<BlankAnimationSequence>(sequenceKey);
+                    // The resolved type is stored as the code-based sequence for this key.
+                    MethodInfo storeMethod = typeof(AnimationSequenceFactory)
+                        .GetMethod(nameof(AnimationSequenceFactory.StoreCodeBasedAnimationSequence), new[] { typeof(string) })
+                        .MakeGenericMethod(transitionType);
+                    storeMethod.Invoke(_animationSequenceFactory, new object[] { sequenceKey });
                 }
 
                 // Invalid - Type doesn't implement IAnimationSequence! Log a warning, store the fallback
