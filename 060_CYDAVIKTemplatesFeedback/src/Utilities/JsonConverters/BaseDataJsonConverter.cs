@@ -37,8 +37,8 @@ namespace CYDAVIK.TemplatesFeedback.Utilities.JsonConverters
         }
 
         /// <summary>
-        /// Only the first element is read and the rest are ignored. For example, a three-item array
-        /// yields a one-element TClass[]. An empty array throws.
+        /// Every element is read in order. For example, a three-item array yields a three-element
+        /// TClass[]. An empty array throws.
         /// </summary>
         private TClass[] ReadJsonArray(JsonSerializer serializer, JArray jArray)
         {
@@ -47,18 +47,24 @@ namespace CYDAVIK.TemplatesFeedback.Utilities.JsonConverters
                 throw new JsonException("Empty array");
             }
 
-            // Each element must be a JSON object; JObject.Load throws on any other token.
-            JObject jObject = JObject.Load(new JTokenReader(jArray[0]));
-            object returnObject = ReadJsonObject(serializer, jObject);
+            TClass[] result = new TClass[jArray.Count];
+            for (int i = 0; i < jArray.Count; i++)
+            {
+                // Each element must be a JSON object; JObject.Load throws on any other token.
+                JObject jObject = JObject.Load(new JTokenReader(jArray[i]));
+                object returnObject = ReadJsonObject(serializer, jObject);
 
-            if (returnObject == null)
-            {
-                return null;
+                if (returnObject == null)
+                {
+                    return null;
+                }
+                else
+                {
+                    result[i] = (TClass)returnObject;
+                }
             }
-            else
-            {
-                return new TClass[] { (TClass)returnObject };
-            }
+
+            return result;
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
