@@ -317,7 +317,7 @@ namespace CYDAVIK.TemplatesGameLogic.API.RoundTemplates
             // by DeactivateGlobalReplayButton.
             if (_replayButtonIsActive)
             {
-                GlobalReplayButtonView.ToggleVisibility(false);
+                GlobalReplayButtonView?.ToggleVisibility(false);
             }
             NextRound?.Invoke();
         }
@@ -472,7 +472,7 @@ namespace CYDAVIK.TemplatesGameLogic.API.RoundTemplates
 
         protected virtual void ToggleReplayButton(bool activate)
         {
-            GlobalReplayButtonView.Toggle(activate);
+            GlobalReplayButtonView?.Toggle(activate);
             // While the replay button is switched off by a sequence, _replayButtonInSequence is
             // true. Unpausing reads this flag so that input is not reopened in the middle of a
             // prompt or a submit.
@@ -488,7 +488,7 @@ namespace CYDAVIK.TemplatesGameLogic.API.RoundTemplates
                 _gameBlockEvent.RaiseEvent(true);
                 if (_replayButtonIsActive)
                 {
-                    GlobalReplayButtonView.Toggle(false);
+                    GlobalReplayButtonView?.Toggle(false);
                 }
                 _roundInactivity?.Stop();
             }
@@ -501,7 +501,7 @@ namespace CYDAVIK.TemplatesGameLogic.API.RoundTemplates
                     _gameBlockEvent.RaiseEvent(false);
                     if (_replayButtonIsActive)
                     {
-                        GlobalReplayButtonView.Toggle(true);
+                        GlobalReplayButtonView?.Toggle(true);
                     }
                 }
                 _roundInactivity?.Start();
