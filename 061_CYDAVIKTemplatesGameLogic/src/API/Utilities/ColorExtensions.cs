@@ -26,9 +26,9 @@ namespace CYDAVIK.TemplatesGameLogic.API.Utilities
 
             string[] components = rgbaString.Split(',');
 
-            // Alpha is not divided by 255, so "(46,204,113,255)" gives r 0.18, g 0.8, b 0.443 and
-            // alpha 255; fewer than four parts throws.
-            return new Color(int.Parse(components[0]) / 255f, int.Parse(components[1]) / 255f, int.Parse(components[2]) / 255f, int.Parse(components[3]));
+            // Alpha is divided by 255 like the other parts, so "(46,204,113,255)" gives r 0.18, g 0.8, b 0.443 and
+            // alpha 1; fewer than four parts throws.
+            return new Color(int.Parse(components[0]) / 255f, int.Parse(components[1]) / 255f, int.Parse(components[2]) / 255f, int.Parse(components[3]) / 255f);
         }
     }
 } //namespace CYDAVIK.TemplatesGameLogic.API.Utilities
