@@ -156,6 +156,10 @@ namespace CYDAVIK.TemplatesGameLogic.Inactivity
                 _triggerIndex = _triggerTimes.Count - 1;
                 _timer.Restart(TimeSpan.FromSeconds((_triggerTimes[_triggerIndex])));
             }
+            else
+            {
+                _timer.Stop();
+            }
         }
 
         /// <summary>
