@@ -11,6 +11,7 @@ namespace CYDAVIK.TemplatesRuntimeData.Services
     internal class RuntimeDataService : IRuntimeDataService
     {
         private List<TemplateRuntimeData> _runtimeDataList;
+        private readonly List<GeneralSettings> _generalSettingsList = new List<GeneralSettings>();
 
         public TemplateRuntimeData RuntimeData
         {
@@ -35,6 +36,7 @@ namespace CYDAVIK.TemplatesRuntimeData.Services
         public void Init(GeneralSettings generalSettings)
         {
             GeneralSettings = generalSettings;
+            _generalSettingsList.Add(generalSettings);
             if (_runtimeDataList == null)
             {
                 _runtimeDataList = new List<TemplateRuntimeData>();
@@ -55,6 +57,9 @@ namespace CYDAVIK.TemplatesRuntimeData.Services
         public void Deinit()
         {
             _runtimeDataList.RemoveAt(_runtimeDataList.Count - 1);
+            _generalSettingsList.RemoveAt(_generalSettingsList.Count - 1);
+            if (_generalSettingsList.Count > 0)
+                GeneralSettings = _generalSettingsList[_generalSettingsList.Count - 1];
         }
     }
 }
