@@ -72,11 +72,11 @@ namespace CYDAVIK.TextMeshProExtensions
                 return true;
             }
 
-            // End is compared against the stripped text length, so an end equal to that length is
-            // accepted even though it is one past the last character.
-            if(endCharacterIndex > textMesh.GetNonRichText().Length)
+            // End is compared against the stripped text length, so it must be a valid index of
+            // the last character or earlier.
+            if(endCharacterIndex >= textMesh.GetNonRichText().Length)
             {
-                Debug.LogError("characterEndIndex cannot be greater than TextMesh.GetNonRichText().Length");
+                Debug.LogError("characterEndIndex must be less than TextMesh.GetNonRichText().Length");
                 return true;
             }
 
@@ -304,8 +304,8 @@ namespace CYDAVIK.TextMeshProExtensions
         /// <returns>List of generated highlights</returns>
         public static List<Highlight> CreateHighlights(this TMP_Text textMesh, RectTransform highlightPrefab, Transform parentContainer)
         {
-            // End is passed as the stripped length, one past the last index.
-            return textMesh.CreateHighlights(highlightPrefab, parentContainer, 0, GetNonRichText(textMesh).Length);
+            // End is passed as the last index of the stripped text.
+            return textMesh.CreateHighlights(highlightPrefab, parentContainer, 0, GetNonRichText(textMesh).Length - 1);
 
         }
 
@@ -442,6 +442,10 @@ namespace CYDAVIK.TextMeshProExtensions
                             highlightsList[j].RectTransform.anchoredPosition += new Vector2(0f, expandNextBy);
                         }
                     }
+                    previousHighlightStart = i + 1;
+                }
+                if (currentHighlight.LineIndex != nextHighlight.LineIndex)
+                {
                     previousHighlightStart = i + 1;
                 }
             }
