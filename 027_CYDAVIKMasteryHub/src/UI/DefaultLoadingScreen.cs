@@ -38,8 +38,7 @@ namespace CYDAVIK.MasteryHub.UI
             var startingAlpha = _canvasGroupComponent.alpha;
             var t = 0f;
             
-            // The last step sets alpha at a t below 1, so the target is approached but not
-            // assigned exactly.
+            // Once t reaches 1 the loop ends and the target is assigned exactly.
             while (t < 1)
             {
                 var r = Mathf.Lerp(startingAlpha, targetAlpha, t);
@@ -48,6 +47,7 @@ namespace CYDAVIK.MasteryHub.UI
                 // Dividing by time makes t reach 1 after that many seconds.
                 t += Time.deltaTime / time;
             }
+            _canvasGroupComponent.alpha = targetAlpha;
         }
     }
 }

@@ -42,8 +42,8 @@ namespace CYDAVIK.MasteryLogin.UI
         {
             var startingAlpha = _canvasGroupComponent.alpha;
             var t = 0f;
-            // The loop ends once t reaches 1, so alpha is last set at Lerp(..., t<1) and may stop
-            // just short of the target; with time 2 at 60 fps t grows about 0.0083 per frame.
+            // The loop ends once t reaches 1, and alpha is then set to the target exactly; with
+            // time 2 at 60 fps t grows about 0.0083 per frame.
             while(t < 1)
             {
                 var newAlpha = Mathf.Lerp(startingAlpha, targetAlpha, t);
@@ -51,6 +51,7 @@ namespace CYDAVIK.MasteryLogin.UI
                 await UniTask.WaitForEndOfFrame();
                 t += Time.deltaTime / time;
             }
+            _canvasGroupComponent.alpha = targetAlpha;
         }
     }
 }

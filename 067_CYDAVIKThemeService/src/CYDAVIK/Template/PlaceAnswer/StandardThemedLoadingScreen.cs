@@ -80,8 +80,7 @@ namespace CYDAVIK.Template.PlaceAnswer
             var startTime = 0.0f;
 
             // Progress runs from 0 to 1 over time seconds, so a fade time of 2 takes about two
-            // seconds; the loop ends before progress reaches 1, so the final alpha can fall
-            // slightly short of the target.
+            // seconds; once the loop ends, alpha is set to the target exactly.
             while (startTime < 1.0f)
             {
                 var value = Mathf.Lerp(startingAlpha, targetAlpha, startTime);
@@ -94,6 +93,8 @@ namespace CYDAVIK.Template.PlaceAnswer
                 // after one frame.
                 startTime += Time.deltaTime / time;
             }
+
+            _canvasGroupComponent.alpha = targetAlpha;
         }
 
         private void OnDestroy()
