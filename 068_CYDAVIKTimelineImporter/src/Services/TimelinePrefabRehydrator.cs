@@ -149,6 +149,11 @@ namespace CYDAVIK.TimelineImporter.Services
                     // The type name is assembly-qualified when saved, so it resolves across
                     // assemblies; a type that cannot be found yields null here.
                     var type      = Type.GetType(serializedComponent.Type);
+                    if (type == null)
+                    {
+                        Debug.LogWarning($"Skipping component, type not found: {serializedComponent.Type}");
+                        continue;
+                    }
                     var component = objectTransform.gameObject.AddComponent(type);
                     var data      = serializedComponent.Data.ToString();
                     Debug.Log($"{type} -> {data}");
@@ -209,10 +214,14 @@ namespace CYDAVIK.TimelineImporter.Services
                 {
                     // Every saved signal is added to every signal track, so two signal tracks each
                     // receive the full list.
+                    foreach (var existing in signalTrack.GetMarkers().OfType<SignalEmitter>().ToArray())
+                    {
+                        signalTrack.DeleteMarker(existing);
+                    }
                     foreach (var signal in signalTrackDatas.Signals)
                     {
-                        // Markers are added on top of existing ones; running this twice on the
-                        // same asset duplicates them.
+                        // Existing emitters are removed first, so running this twice on the same
+                        // asset does not duplicate them.
                         var signalEmitter = signalTrack.CreateMarker<SignalEmitter>(signal.Time);
                         var teaching = await _addressableLoader.LoadAssetAsync<SignalAsset>(signal.AddressableKey, addressableLabels);
                         _addressablesLoaded.Add(teaching);
