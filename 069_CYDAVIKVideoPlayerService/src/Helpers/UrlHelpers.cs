@@ -28,7 +28,14 @@ namespace CYDAVIK.VideoPlayerService.Helpers
             // Requests that take more than 10 seconds end with a non-success result, and this
             // method then returns false.
             request.timeout = TimeoutTimeSeconds;
-            await request.SendWebRequest();
+            try
+            {
+                await request.SendWebRequest();
+            }
+            catch (UnityWebRequestException)
+            {
+                // The result check below reports the error and returns false.
+            }
 
             // Any connection, protocol or HTTP error status counts as not existing; only Success
             // returns true.
