@@ -35,7 +35,7 @@ namespace CYDAVIK.VideoPlayerService.VideoPlayers
         private Action<IVideoPlayer> _onCompleted;
         
         /// <summary>
-        /// Set only by PlayVideoPlayer. Cleared by pause, stop and setting a new URL.
+        /// Set only by PlayVideoPlayer. Cleared by pause, stop, completion and setting a new URL.
         /// </summary>
         private bool _isPlaying;
         private bool _isBuffering;
@@ -75,6 +75,7 @@ namespace CYDAVIK.VideoPlayerService.VideoPlayers
                 
                 case MediaPlayerEvent.EventType.FinishedPlaying:
                     // Gets called when the video play back has reached the end of the video
+                    _isPlaying = false;
                     InvokeOnCompleteEvent();
                     break;
                 
@@ -203,6 +204,10 @@ namespace CYDAVIK.VideoPlayerService.VideoPlayers
                 }
 
                 return videoUrl;
+            }
+            catch (VideoPlayerInvalidUrlException)
+            {
+                throw;
             }
             catch (Exception e)
             {
