@@ -177,6 +177,11 @@ namespace CYDAVIK.Template.SelectAnswerPretest
                 dragItem.TweenTo(0.25f, dragItem.OriginParent, dragItem.OriginLocalOffset);
             }
 
+            if (dragItem == null)
+            {
+                return;
+            }
+
             // Clears the slot only when the given item is the attached one, so removing some other
             // item leaves the attachment in place.
             if (_attached == dragItem)
