@@ -341,6 +341,7 @@ namespace CYDAVIK.Template.SelectAnswerPretest
                         // The highlight is parented to its item so it moves with it, then placed
                         // from the item's own data.
                         GameObject highlight = await CreateGameObject(data, found.GameObject.transform, _highlightLayerOrder);
+                        if (highlight == null) continue;
                         highlight.transform.localPosition = found.CalculateLocalPositionFromData(data, _highlightLayerOrder);
                         found.SetHighlight(highlight);
                         // Highlights start hidden and are shown later through the item's highlight
@@ -358,6 +359,7 @@ namespace CYDAVIK.Template.SelectAnswerPretest
                     if (found != null)
                     {
                         GameObject highlight = await CreateGameObject(data, found.GameObject.transform, _highlightLayerOrder);
+                        if (highlight == null) continue;
                         highlight.transform.localPosition = found.CalculateLocalPositionFromData(data, _highlightLayerOrder);
                         found.SetSelectHighlight(highlight);
                         highlight.SetActive(false);
@@ -373,6 +375,7 @@ namespace CYDAVIK.Template.SelectAnswerPretest
                     if (found != null)
                     {
                         GameObject highlight = await CreateGameObject(data, found.GameObject.transform, _highlightLayerOrder);
+                        if (highlight == null) continue;
                         highlight.transform.localPosition = found.CalculateLocalPositionFromData(data, _highlightLayerOrder);
                         found.SetCAHighlight(highlight);
                         highlight.SetActive(false);
@@ -388,6 +391,7 @@ namespace CYDAVIK.Template.SelectAnswerPretest
                     if (found != null)
                     {
                         GameObject highlight = await CreateGameObject(data, found.GameObject.transform, _highlightLayerOrder);
+                        if (highlight == null) continue;
                         highlight.transform.localPosition = found.CalculateLocalPositionFromData(data, _highlightLayerOrder);
                         found.SetWAHighlight(highlight);
                         highlight.SetActive(false);
