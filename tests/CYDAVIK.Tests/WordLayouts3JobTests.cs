@@ -8,7 +8,8 @@ namespace CYDAVIK.Tests
 {
     /// <summary>
     /// The word-layout template rounds WordFamily, LetterSoundCorrespondence and SelectAnswerPretest (070 on 061/063)
-    /// opened from the hub's boxes by host/inputs/word-family.txt, letter-sound.txt and select-answer-pretest.txt: each
+    /// opened from the hub's boxes by host/inputs/word-family.txt, letter-sound.txt and select-answer-pretest.txt (and
+    /// select-answer-pretest-tap-during-feedback.txt): each
     /// workspace judges a wrong answer wrong (score 0 and its wrong-answer feedback) and the right one right (score 1 and
     /// its correct-answer feedback); the activity then ends on the server once and the wrap-up (none for a pretest) and
     /// the hub follow.
@@ -47,6 +48,17 @@ namespace CYDAVIK.Tests
             // The dog picked for "cat": its feedback, then the next round at once (a pretest does not retry); the sun for "sun".
             AssertInOrder(log, "audio WordLayouts3_vo_dog", "audio WordLayouts3_vo_pretest_feedback_cat", "audio WordLayouts3_vo_pretest_find_sun",
                 "audio WordLayouts3_vo_sun", "audio WordLayouts3_vo_pretest_feedback_sun");
+            AssertScoresAndEnd(server, log, "7303", new[] { "0/0", "0/1" }, false);
+        }
+
+        [Fact]
+        public void SelectAnswerPretestTakesNoTapWhileTheRightAnswerIsHighlightedAndItsFeedbackPlays()
+        {
+            BackendServer server = Run("select-answer-pretest-tap-during-feedback", out string log);
+
+            // The moon tapped right after the sun is submitted is not picked (its word is not said); the sun's feedback plays.
+            AssertInOrder(log, "audio WordLayouts3_vo_sun", "[host] > tap Moon", "audio WordLayouts3_vo_pretest_feedback_sun");
+            Assert.DoesNotContain("audio WordLayouts3_vo_moon", log);
             AssertScoresAndEnd(server, log, "7303", new[] { "0/0", "0/1" }, false);
         }
 

@@ -145,9 +145,9 @@ namespace CYDAVIK.Template.WordLayouts
 
         private async UniTask OnCorrectAnswer()
         {
-            // On a correct answer blocking is raised as false both before and after feedback, so
-            // the game stays unblocked throughout.
-            _gameBlockEvent.RaiseEvent(false);
+            // On a correct answer input is blocked while the highlight and feedback play and
+            // unblocked afterwards.
+            _gameBlockEvent.RaiseEvent(true);
 
             await _workspaceController.OnHighlightCorrectAnswer();
 
