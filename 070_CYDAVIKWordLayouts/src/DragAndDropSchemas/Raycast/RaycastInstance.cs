@@ -84,7 +84,9 @@ namespace CYDAVIK.WordLayouts.DragAndDropSchemas.Raycast
 
         public void EnableColliders(bool enable)
         {
-            this._dragItemColliderEnabler.EnableColliders(enable);
+            // Null once disposed, e.g. when a drop locks input and the cancel has already restored
+            // the colliders.
+            this._dragItemColliderEnabler?.EnableColliders(enable);
         }
 
         /// <summary>

@@ -74,7 +74,11 @@ namespace CYDAVIK.WordLayouts.DragAndDropSchemas.Raycast
                     onComplete?.Invoke();
                 }
             });
-            // When no zone holds a tile this loop never runs, so onComplete is never invoked.
+            // When no zone holds a tile the loop below never runs, so onComplete is invoked here.
+            if (count == 0)
+            {
+                onComplete?.Invoke();
+            }
             for (int i = 0; i < items.Count; i++)
             {
                 var dragItem = items[i];
@@ -84,8 +88,8 @@ namespace CYDAVIK.WordLayouts.DragAndDropSchemas.Raycast
         }
 
         /// <summary>
-        /// Like ClearDropZones, onComplete is invoked only from tween callbacks, so it never fires
-        /// when no drag is active.
+        /// Like ClearDropZones, onComplete is invoked from tween callbacks, or at once when no
+        /// drag is active.
         /// </summary>
         public override void CancelActiveDrags(Action onComplete)
         {
@@ -107,11 +111,17 @@ namespace CYDAVIK.WordLayouts.DragAndDropSchemas.Raycast
                 var dragItem = raycastDragInstance.ActiveDragItem;
                 dragItem.TweenScale(_schemaConfiguration.TweenTime, _schemaConfiguration.DefaultScale);
                 ReturnDragItemToOrigin(dragItem, _schemaConfiguration.TweenTime, completeCallback);
+                raycastDragInstance.EnableColliders(true);
+                raycastDragInstance.Dispose();
             }
 
-            // Instances are dropped without Dispose, so their tweener components and disabled
-            // colliders are left as they are.
+            // Each instance has its colliders restored and is disposed above before clearing.
             _raycastDragInstances.Clear();
+
+            if (count == 0)
+            {
+                onComplete?.Invoke();
+            }
         }
 
         public override void OnDragItemDragBegin(IDragItem dragItem, PointerEventData pointerEventData)

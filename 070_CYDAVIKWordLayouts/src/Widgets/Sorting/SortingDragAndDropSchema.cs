@@ -81,7 +81,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
         }
 
         /// <summary>
-        /// onComplete runs only if a drag is active. With no drag, the callback is never invoked.
+        /// onComplete runs once the active drag has returned, or at once when no drag is active.
         /// </summary>
         public override void CancelActiveDrags(Action onComplete)
         {
@@ -93,6 +93,10 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                 _activeDragItem.TweenScale(_schemaConfiguration.TweenTime, _schemaConfiguration.DefaultScale);
                 ReturnDragItemToOrigin(_activeDragItem, _schemaConfiguration.TweenTime, callback);
                 ClearDragState();
+            }
+            else
+            {
+                callback();
             }
         }
 

@@ -52,6 +52,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
 
         public override void ClearDropZones(IDropZone[] dropZones, System.Action onComplete)
         {
+            onComplete?.Invoke();
         }
 
         /// <summary>
