@@ -144,16 +144,21 @@ namespace CYDAVIK.WordLayouts.RoundControllers.SentenceBuilder
                 var texture2D =
                     await _addressableLoader.LoadAssetAsync<Texture2D>(_roundData.PromptImageAddressableKey);
                 _tabletMaterial.SetTexture(BaseMap, texture2D);
+                _tabletButtonComponent.onClick.AddListener(OnPromptClicked);
+                _tabletButtonComponent.interactable = true;
                 return;
             }
 
-            await _mainResolverComponent.LoadAsset();
-            _toyDirector = _mainResolverComponent.Character;
-            _toyRoot = _mainResolverComponent.transform;
-            // Only the resolver component is destroyed; its transform is kept as the toy root and
-            // its director stays in use.
-            Destroy(_mainResolverComponent);
-            _mainResolverComponent = null;
+            if (_mainResolverComponent != null)
+            {
+                await _mainResolverComponent.LoadAsset();
+                _toyDirector = _mainResolverComponent.Character;
+                _toyRoot = _mainResolverComponent.transform;
+                // Only the resolver component is destroyed; its transform is kept as the toy root and
+                // its director stays in use.
+                Destroy(_mainResolverComponent);
+                _mainResolverComponent = null;
+            }
 
             // Vehicle 
             var toyVehicleResolver = _animatedCharactersService.GetCharacterResolver(VehicleAddressableKey);
