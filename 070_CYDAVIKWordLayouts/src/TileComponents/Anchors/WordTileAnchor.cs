@@ -164,6 +164,7 @@ namespace CYDAVIK.WordLayouts.TileComponents.Anchors
             if (InstancedTile != null)
                 Destroy(InstancedTile.GameObject);
 
+            InstancedTile = null;
             TileTextData = null;
         }
 
