@@ -49,7 +49,7 @@ namespace CYDAVIK.WordLayouts.Utilities
             if (indexDelimiter <= 0)
                 return string.Empty;
             
-            return text.Substring(indexDelimiter + 1);
+            return text.Substring(indexDelimiter + delimiter.Length);
         }
 
         /// <summary>
