@@ -66,11 +66,11 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
                 
             // Reshuffle until the order differs from the given one, so the tokens never start
             // already in answer order. With one option, or all options equal, no other order
-            // exists and this never ends.
+            // exists and a single shuffle is kept.
             do
             {
                 shuffled = Data.AnswerOptionBlurts.OrderBy(_ => random.Next()).ToList();
-            } while (Data.AnswerOptionBlurts.SequenceEqual(shuffled));
+            } while (Data.AnswerOptionBlurts.Distinct().Skip(1).Any() && Data.AnswerOptionBlurts.SequenceEqual(shuffled));
 
             Data.AnswerOptionBlurts = shuffled;
             await base.SetupBlurts();
