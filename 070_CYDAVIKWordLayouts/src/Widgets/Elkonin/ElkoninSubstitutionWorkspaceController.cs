@@ -216,12 +216,13 @@ namespace CYDAVIK.WordLayouts.Widgets.Elkonin
         }
 
         /// <summary>
-        /// Appends to _elongatedTimeStamps on every call. Without an override it adds one 0 per
+        /// Rebuilds _elongatedTimeStamps on every call. Without an override it adds one 0 per
         /// full drop zone, e.g. 3 full zones give [0, 0, 0]; with an override, the data strings are
         /// parsed in order.
         /// </summary>
         private void GenerateTimeStamps()
         {
+            _elongatedTimeStamps.Clear();
             if (!Data.OverrideTimeStamps)
             {
                 for (int i = 0, c = StagingAreaView.DropZones.Count; i < c; i++)
