@@ -134,8 +134,9 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
         private async UniTask UpdateView_ImageAsset()
         {
             ToggleValueTypes(true);
-            // ToggleValueTypes(true) also turns the text on, so old text stays shown beside the
-            // image.
+            // ToggleValueTypes(true) also turns the text on, so it is turned off again here to keep
+            // old text from showing beside the image.
+            ToggleText(false);
             ToggleImage(true);
         }
 
@@ -188,7 +189,7 @@ namespace CYDAVIK.WordLayouts.Widgets.LetterSoundCorrespondence
         private static string ProcessSymbolText(string text)
         {
             return text
-               .Replace("x", "×")
+               ?.Replace("x", "×")
                .Replace("*", "×")
                .Replace("/", "÷")
                .Replace("-", "−");
