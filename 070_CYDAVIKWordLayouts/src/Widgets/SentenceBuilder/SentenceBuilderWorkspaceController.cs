@@ -136,12 +136,22 @@ namespace CYDAVIK.WordLayouts.Widgets.SentenceBuilder
             _gameBlockEvent?.RaiseEvent(true);
             
             _playVoCancellationTokenSource = new CancellationTokenSource();
+            var token = _playVoCancellationTokenSource.Token;
             _playSentenceToggle.interactable = false;
-            // If IsCorrect cancels this token mid-playback, the awaits throw and the lines that
-            // reset the toggle and release the game block are never reached.
-            var audioInstance = await _templatesAudioService.PlayAudio(PlayButtonVoKey, cancellationToken: _playVoCancellationTokenSource.Token).ConfigureAwait(true);
-            await _templatesAudioService.WaitUntilAudioIsDone(audioInstance, _playVoCancellationTokenSource.Token);
-            await _sentenceTileSequencer.VoiceOverHighlight(_playVoCancellationTokenSource.Token);
+            // If IsCorrect cancels this token mid-playback, only the toggle is turned off: the answer
+            // check has taken over the game block, and TriggerEvent decides whether the toggle is
+            // interactable.
+            try
+            {
+                var audioInstance = await _templatesAudioService.PlayAudio(PlayButtonVoKey, cancellationToken: token).ConfigureAwait(true);
+                await _templatesAudioService.WaitUntilAudioIsDone(audioInstance, token);
+                await _sentenceTileSequencer.VoiceOverHighlight(token);
+            }
+            catch (System.OperationCanceledException)
+            {
+                _playSentenceToggle.isOn = false;
+                return;
+            }
             // Turning the toggle off raises onValueChanged with false, which returns at the first
             // guard, so playback does not restart.
             _playSentenceToggle.isOn = false;
@@ -178,9 +188,9 @@ namespace CYDAVIK.WordLayouts.Widgets.SentenceBuilder
             
             for (int i = 0; i < Data.CorrectSequence.Count; i++)
             {
-                // Only the expected text is trimmed, while the response has special characters
-                // removed. If an expected tile holds punctuation itself, it can never match.
-                string correctTileText = Data.CorrectSequence[i].Text.ToLower().Trim();
+                // Both the expected text and the response have special characters removed, so
+                // they are compared the same way.
+                string correctTileText = Data.CorrectSequence[i].Text.RemoveSpecialCharacters().ToLower().Trim();
                 string responseTileText = _sentenceTileSequencer.ResponseSequence[i].InstancedTile.Text.RemoveSpecialCharacters().ToLower();
                 //Remove punctuation so we can compare better (in the past we had issues with punctuation being counted as a letter in comparison and it would fail)
                 if (!string.Equals(correctTileText, responseTileText, System.StringComparison.OrdinalIgnoreCase)) { return false; }
