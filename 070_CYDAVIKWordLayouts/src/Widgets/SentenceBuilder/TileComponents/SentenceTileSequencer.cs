@@ -245,6 +245,7 @@ namespace CYDAVIK.WordLayouts.Widgets.SentenceBuilder.TileComponents
             }
 
             var unusedTileAnchors = new HashSet<WordTileAnchor>(_availableTileAnchors);
+            unusedTileAnchors.ExceptWith(ResponseSequence.OfType<WordTileAnchor>());
             // Starts after the tiles already placed, so only the missing tail is filled; placed
             // tiles are not checked against the answer.
             for (var i = ResponseSequence.Count; i < correctSequence.Count; i++)
