@@ -247,6 +247,11 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder.TileComponents
             if (emptyDropzones.Count < 3)
             {
                 Debug.LogError("Not Enough Dropzones");
+                _splitTileSequencer.ReturnReserveAnchor(_leftTileAnchor);
+                _splitTileSequencer.ReturnReserveAnchor(_rightTileAnchor);
+                _leftTileAnchor = null;
+                _rightTileAnchor = null;
+                _gameBlockEvent?.RaiseEvent(false);
                 return;
             }
             else
@@ -502,14 +507,25 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder.TileComponents
             _mergeEffectParent = null;
             _mergeEffect = null;
 
+            while (_trackedDropzones?.Count > 0)
+                _trackedDropzones.Dequeue().DragItemAdded -= OnEmptyDropzoneFilled;
+
+            _trackedDropzones = null;
+
+            if (_leftTileAnchor != null)
+                _leftTileAnchor.TileClickedEvent -= OnTileClickedEvent;
+
+            if (_rightTileAnchor != null)
+                _rightTileAnchor.TileClickedEvent -= OnTileClickedEvent;
+
             if (LeftDropzone != null)
-                LeftDropzone.DragItemRemoved -= OnDragItemReturned;
+                LeftDropzone.DragItemReturned -= OnDragItemReturned;
 
             if (CenterDropzone != null)
                 CenterDropzone.DragItemRemoved -= OnDragItemReturned;
 
             if (RightDropzone != null)
-                RightDropzone.DragItemRemoved -= OnDragItemReturned;
+                RightDropzone.DragItemReturned -= OnDragItemReturned;
 
             _splitTileSequencer = null;
             _originalTile = null;
