@@ -237,11 +237,11 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder.TileComponents
                 else
                 {
                     await emptyDropzone.SetTile(nextTile, _tileTweenDuration);
-                    if (nextTile.IsSilentETile())
+                    if (nextTile.IsSilentETile() && _silentEGroup != null)
                     {
                         // Waits until the silent-e group has assembled, so the next step's check
                         // on Assembled sees the new group. If the group is never created, for
-                        // example when there are too few free zones, this wait never ends.
+                        // example when there are too few free zones, there is nothing to wait for.
                         await UniTask.WaitUntil(() => _silentEGroup is { Assembled: true });
                     }
                 }
