@@ -58,7 +58,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                 currentDraggables.AddRange(dropzone.RemoveAllDraggables());
             }
             
-            // With no draggables, no callback runs, so onComplete is never called.
+            // With no draggables, no callback runs, so onComplete is called once the zones are organized.
             int targetCount = currentDraggables.Count;
             int count = 0;
             foreach (SortingDraggable draggable in currentDraggables)
@@ -78,6 +78,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
             {
                 dropzone.Organize();
             }
+            if (targetCount == 0) onComplete?.Invoke();
         }
 
         /// <summary>
