@@ -61,6 +61,7 @@ namespace CYDAVIK.WordLayouts.Widgets.TimedWordID.WordTile
         private bool _initialized;
         private Coroutine _currentResumeAfterDelay;
         private TaxiToyDirector _toyDirector;
+        private Transform _tileFrameRootParent;
         
         public ITile Tile { get; private set; }
         public LaneView LaneView { get; private set; }
@@ -126,6 +127,7 @@ namespace CYDAVIK.WordLayouts.Widgets.TimedWordID.WordTile
             // Reset needs Tile and LaneView, so it runs before they are cleared.
             await Reset();
 
+            _tileFrameRootTransform.SetParent(_tileFrameRootParent, false);
             Destroy(Tile.GameObject);
 
             ManipulativeObject = null;
@@ -316,7 +318,7 @@ namespace CYDAVIK.WordLayouts.Widgets.TimedWordID.WordTile
         {
             // Aims the handle back toward the camera on every tween update, so the word stays
             // readable while the vehicle turns.
-            _handleTransform.LookAt(-_camera.transform.forward, Vector3.up);
+            _handleTransform.LookAt(_handleTransform.position - _camera.transform.forward, Vector3.up);
             
             // The tile_attach child may be absent. In that case the handle keeps its own position.
             if (_pivotTransform != null)
@@ -466,6 +468,7 @@ namespace CYDAVIK.WordLayouts.Widgets.TimedWordID.WordTile
             // scene root.
             var body = FindChild(tileTransform, "ctrl_body");
 
+            _tileFrameRootParent = _tileFrameRootTransform.parent;
             _tileFrameRootTransform.SetParent(body, false);
 
             // The tile is moved to the camera layer that has the raycaster, so clicks on it
