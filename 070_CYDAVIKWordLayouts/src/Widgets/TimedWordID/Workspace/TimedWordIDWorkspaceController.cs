@@ -204,9 +204,9 @@ namespace CYDAVIK.WordLayouts.Widgets.TimedWordID.Workspace
 
         private async UniTask TriggerEventFeedbackThree()
         {
-            // The demonstration always uses the first correct entry and the tile in lane 1,
-            // whatever word was last prompted.
-            var correctWordTileData = Data.CorrectWordTileDatas[0];
+            // The demonstration uses the current correct target, the word last prompted, and
+            // the tile in lane 1.
+            var correctWordTileData = _correctWordTileData;
             var wordTileView = _view.GetWordTileView(1);
             var laneView = wordTileView.LaneView;
             wordTileView.Data = correctWordTileData;
