@@ -37,7 +37,7 @@ namespace CYDAVIK.WordLayouts.Widgets.TimedWordID.Workspace
         public float Speed => Math.Max(1, _speed);
 
         [JsonIgnore]
-        public float SpeedMultiplier => Math.Min(1, _speedMultiplier);
+        public float SpeedMultiplier => Math.Max(1, _speedMultiplier);
 
         /// <summary>
         /// One loop per tile, counting correct and incorrect tiles together.
