@@ -231,6 +231,9 @@ namespace CYDAVIK.WordLayouts.Widgets.WordAssociation {
                 var found = combinedList.Find(item => item.Name == data.Name);
                 if (found != null) {
                     var highlight = await CreateGameObject(data, found.GameObject.transform, _highlightLayerOrder);
+                    if (highlight == null) {
+                        continue;
+                    }
                     // The created object is parented to the item, so its position is recomputed
                     // relative to that item instead of keeping the raw layout X/Y.
                     highlight.transform.localPosition = found.CalculateLocalPositionFromData(data, _highlightLayerOrder);
@@ -243,6 +246,9 @@ namespace CYDAVIK.WordLayouts.Widgets.WordAssociation {
                     var found = combinedList.Find(item => item.Name == data.Name);
                     if (found != null) {
                         var highlight = await CreateGameObject(data, found.GameObject.transform, _highlightLayerOrder);
+                        if (highlight == null) {
+                            continue;
+                        }
                         highlight.transform.localPosition = found.CalculateLocalPositionFromData(data, _highlightLayerOrder);
                         found.SetSelectHighlight(highlight);
                         highlight.SetActive(false);
@@ -255,6 +261,9 @@ namespace CYDAVIK.WordLayouts.Widgets.WordAssociation {
                     var found = combinedList.Find(item => item.Name == data.Name);
                     if (found != null) {
                         var highlight = await CreateGameObject(data, found.GameObject.transform, _highlightLayerOrder);
+                        if (highlight == null) {
+                            continue;
+                        }
                         highlight.transform.localPosition = found.CalculateLocalPositionFromData(data, _highlightLayerOrder);
                         found.SetCAHighlight(highlight);
                         highlight.SetActive(false);
@@ -267,6 +276,9 @@ namespace CYDAVIK.WordLayouts.Widgets.WordAssociation {
                     var found = combinedList.Find(item => item.Name == data.Name);
                     if (found != null) {
                         var highlight = await CreateGameObject(data, found.GameObject.transform, _highlightLayerOrder);
+                        if (highlight == null) {
+                            continue;
+                        }
                         highlight.transform.localPosition = found.CalculateLocalPositionFromData(data, _highlightLayerOrder);
                         found.SetWAHighlight(highlight);
                         highlight.SetActive(false);
@@ -571,7 +583,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordAssociation {
                         item.TweenTo(0.25f, _dropzones[0].GameObject.transform, () => { waitForTween = true; });
                     }
                 }
-                delay = UniTask.WaitUntil(() => waitForTween);
+                delay = UniTask.WaitUntil(() => waitForTween || correctAnswer == null);
                 await delay;
             }
             else {
@@ -582,13 +594,13 @@ namespace CYDAVIK.WordLayouts.Widgets.WordAssociation {
                     }
                 }
             }
-            // This throws if no correct item was built, for example when its image failed to load.
-            correctAnswer.Highlight(HighlightState.CorrectAnswer);
+            // No item is highlighted if no correct item was built, for example when its image failed to load.
+            correctAnswer?.Highlight(HighlightState.CorrectAnswer);
             await _audioService.PlayAudioUntilDone("WordAssociation_WAF3_Global");
             delay = UniTask.Delay(_oneSecondDelay);
             await delay;
             try {
-                if (!string.IsNullOrEmpty(correctAnswer.FeedbackAudioAddressableKey)) {
+                if (correctAnswer != null && !string.IsNullOrEmpty(correctAnswer.FeedbackAudioAddressableKey)) {
                     await _audioService.PlayAudioUntilDone(correctAnswer.FeedbackAudioAddressableKey, new List<string> { _runtimeDataService.RuntimeData.AddressableRoundLabel });
                 }
             }
