@@ -236,7 +236,8 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             // the pause have been lifted.
             var inputValid = !_isBlocked && !_isPaused;
             _dragAndDropService.Interactable = inputValid;
-            _questionTileManipulative.Interactable = inputValid;
+            if (_questionTileManipulative != null)
+                _questionTileManipulative.Interactable = inputValid;
         }
 
         private async UniTask SetupWorkspace()
@@ -303,6 +304,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             //register the tile for tap
             _questionTileManipulative = _manipulativeRegistrationService.RegisterGameObjectAsManipulative(_questionTile.GameObject);
             _questionTileManipulative.AddClickListener(OnTileTapped);
+            _questionTileManipulative.Interactable = !_isBlocked && !_isPaused;
         }
 
         private void SetupMainTileMeshInfo()
