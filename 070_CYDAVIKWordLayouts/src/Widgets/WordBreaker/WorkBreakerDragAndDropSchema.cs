@@ -56,8 +56,8 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
         }
 
         /// <summary>
-        /// onComplete is only invoked once the return tween finishes, and only when a drag is
-        /// active; with no active drag it is never called.
+        /// onComplete is invoked once the return tween finishes when a drag is active; with no
+        /// active drag it is called at once.
         /// </summary>
         public override void CancelActiveDrags(System.Action onComplete)
         {
@@ -68,9 +68,17 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBreaker
             
             if (_activeDragItem != null)
             {
-                _activeDragItem.TweenScale(_wordBreakerDragAndDropSchemaConfigData.TweenTime,
+                var dragItem = _activeDragItem;
+                dragItem.Interactable = true;
+                _dragItemColliderEnabler?.EnableColliders(true);
+                ClearDragState();
+                dragItem.TweenScale(_wordBreakerDragAndDropSchemaConfigData.TweenTime,
                     _wordBreakerDragAndDropSchemaConfigData.DefaultScale);
-                ReturnDragItemToOrigin(_activeDragItem, _wordBreakerDragAndDropSchemaConfigData.TweenTime, onCancelComplete);
+                ReturnDragItemToOrigin(dragItem, _wordBreakerDragAndDropSchemaConfigData.TweenTime, onCancelComplete);
+            }
+            else
+            {
+                onCancelComplete();
             }
         }
 
