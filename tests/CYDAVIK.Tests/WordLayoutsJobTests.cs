@@ -7,10 +7,10 @@ using Xunit;
 namespace CYDAVIK.Tests
 {
     /// <summary>
-    /// The word-layout template rounds (070 on 061/063) opened from the hub's boxes by host/inputs/word-builder.txt,
-    /// sentence-builder.txt and sorting.txt: each round's workspace judges a wrong answer wrong (score 0, its first
-    /// wrong-answer feedback, a retry) and the right one right (score 1, its correct-answer feedback); the one-round
-    /// activity then ends on the server once, and the wrap-up and the hub follow.
+    /// The word-layout template rounds (070 on 061/063) opened from the hub's boxes by host/inputs/word-builder.txt (and
+    /// word-builder-play-then-submit.txt), sentence-builder.txt and sorting.txt: each round's workspace judges a wrong
+    /// answer wrong (score 0, its first wrong-answer feedback, a retry) and the right one right (score 1, its
+    /// correct-answer feedback); the one-round activity then ends on the server once, and the wrap-up and the hub follow.
     /// </summary>
     [Collection("EngineLoop")]
     public class WordLayoutsJobTests : HostJobTests
@@ -20,6 +20,19 @@ namespace CYDAVIK.Tests
         {
             BackendServer server = Run("word-builder", out string log);
 
+            AssertWrongThenRightThenEnd(server, log, "7001", "audio WordBuilder_WAF1_Global", "audio WordBuilder_CAF_Global");
+        }
+
+        [Fact]
+        public void WordBuilderSubmittedWhileThePlayButtonReadsStopsTheReadingAndKeepsTheTilesLockedThroughTheFeedback()
+        {
+            BackendServer server = Run("word-builder-play-then-submit", out string log);
+
+            // The check stops the reading without an error, and the tile dragged during the feedback is not picked up.
+            Assert.DoesNotContain("OperationCanceledException", log);
+            int drag = log.IndexOf("[host] > drag Tile0#* Slot3", StringComparison.Ordinal);
+            Assert.True(drag > 0);
+            Assert.DoesNotContain("SFXManipulativePickup", log.Substring(drag, log.IndexOf("[host] > wait 5", drag, StringComparison.Ordinal) - drag));
             AssertWrongThenRightThenEnd(server, log, "7001", "audio WordBuilder_WAF1_Global", "audio WordBuilder_CAF_Global");
         }
 

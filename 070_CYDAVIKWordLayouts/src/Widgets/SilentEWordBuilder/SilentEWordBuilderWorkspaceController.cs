@@ -137,25 +137,35 @@ namespace CYDAVIK.WordLayouts.Widgets.SilentEWordBuilder
                 return;
             }
 
-            // Blocks drag input for the whole playback; the matching unblock runs only if nothing
-            // below throws.
+            // Blocks drag input for the whole playback; the matching unblock runs at the end unless
+            // the answer check cancelled the playback and took over the block.
             _gameBlockEvent?.RaiseEvent(true);
             _playVoCancellationTokenSource = new CancellationTokenSource();
+            var token = _playVoCancellationTokenSource.Token;
             _playToggle.interactable = false;
+            try
+            {
                 // ConfigureAwait(true) keeps the continuation on the calling context so the Unity
                 // objects below stay reachable.
-                var buttonAudio = await _templatesAudioService.PlayAudio(PlayButtonVoKey, cancellationToken: _playVoCancellationTokenSource.Token).ConfigureAwait(true);
-                await _templatesAudioService.WaitUntilAudioIsDone(buttonAudio, _playVoCancellationTokenSource.Token);
+                var buttonAudio = await _templatesAudioService.PlayAudio(PlayButtonVoKey, cancellationToken: token).ConfigureAwait(true);
+                await _templatesAudioService.WaitUntilAudioIsDone(buttonAudio, token);
             
-            await _splitTileSequencer.VoiceOverHighlight(_playVoCancellationTokenSource.Token);
+                await _splitTileSequencer.VoiceOverHighlight(token);
+            }
+            catch (OperationCanceledException)
+            {
+            }
 
             _playToggle.isOn = false;
-            _playToggle.interactable = true;
+            _playToggle.interactable = !token.IsCancellationRequested;
             // IsCorrect may already have cancelled, disposed and cleared the source, hence the
             // null-conditional.
             _playVoCancellationTokenSource?.Dispose();
             _playVoCancellationTokenSource = null;
-            _gameBlockEvent?.RaiseEvent(false);
+            if (!token.IsCancellationRequested)
+            {
+                _gameBlockEvent?.RaiseEvent(false);
+            }
         }
 
         public override bool IsInputValid()

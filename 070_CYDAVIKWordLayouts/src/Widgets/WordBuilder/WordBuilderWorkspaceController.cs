@@ -135,22 +135,35 @@ namespace CYDAVIK.WordLayouts.Widgets.WordBuilder
             _gameBlockEvent?.RaiseEvent(true);
 
             _playVoCancellationTokenSource = new CancellationTokenSource();
+            CancellationToken token = _playVoCancellationTokenSource.Token;
             _playToggle.interactable = false;
 
-            SoundPlayInstance instance = await _templatesAudioService.PlayAudio(PLAY_BUTTON_VO_KEY, cancellationToken: _playVoCancellationTokenSource.Token).ConfigureAwait(true);
-            await _templatesAudioService.WaitUntilAudioIsDone(instance, _playVoCancellationTokenSource.Token);
+            try
+            {
+                SoundPlayInstance instance = await _templatesAudioService.PlayAudio(PLAY_BUTTON_VO_KEY, cancellationToken: token).ConfigureAwait(true);
+                await _templatesAudioService.WaitUntilAudioIsDone(instance, token);
 
-            await _wordTileSequencer.VoiceOverHighlight(_playVoCancellationTokenSource.Token);
+                await _wordTileSequencer.VoiceOverHighlight(token);
+            }
+            catch (OperationCanceledException)
+            {
+            }
+            finally
+            {
+                // Resetting isOn re-enters OnPlayToggle with false, which returns at once.
+                _playToggle.isOn = false;
+                _playToggle.interactable = !token.IsCancellationRequested;
 
-            // Resetting isOn re-enters OnPlayToggle with false, which returns at once.
-            _playToggle.isOn = false;
-            _playToggle.interactable = true;
+                // IsCorrect may already have disposed and cleared the source, hence the null checks.
+                _playVoCancellationTokenSource?.Dispose();
+                _playVoCancellationTokenSource = null;
 
-            // IsCorrect may already have disposed and cleared the source, hence the null checks.
-            _playVoCancellationTokenSource?.Dispose();
-            _playVoCancellationTokenSource = null;
-
-            _gameBlockEvent?.RaiseEvent(false);
+                // On a cancel the answer check has taken over the block, and the round lifts it.
+                if (!token.IsCancellationRequested)
+                {
+                    _gameBlockEvent?.RaiseEvent(false);
+                }
+            }
         }
 
         public override bool IsInputValid()
