@@ -239,7 +239,7 @@ namespace CYDAVIK.Mastery.Reading.App
 
 		/// <summary>
 		/// A failed enumeration is logged and reported as critical, and then handled here, so
-		/// ProceedToNextArea is reached only through the success path.
+		/// Setup still goes on to ProceedToNextArea with the API host it already had.
 		/// </summary>
 		private void OnResourcesEnumerateFailed(Exception exception)
 		{
