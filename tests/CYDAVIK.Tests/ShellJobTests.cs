@@ -57,6 +57,14 @@ namespace CYDAVIK.Tests
         }
 
         [Fact]
+        public void AnSsoCodeWithBase64PaddingIsSentWhole()
+        {
+            Run("sso-padded-code", out string log);
+
+            Assert.Contains("<- {\"provider\":\"clever\",\"code\":\"bm90LWEtY29kZQ==\"}", log);
+        }
+
+        [Fact]
         public void ForgotPasswordOpensThePasswordPage()
         {
             Run("forgot-password", out _);
@@ -73,7 +81,9 @@ namespace CYDAVIK.Tests
         [Fact]
         public void ANewPicturePasswordIsSavedOrItsRefusalShown()
         {
-            Run("set-password", out _);
+            Run("set-password", out string log);
+            // The confirmation's voice prompt plays once when the view first shows.
+            Assert.Single(log.Split('\n'), l => l.Trim() == "[host] audio narr_WantPicture");
             Run("set-password-fails", out _);
         }
 

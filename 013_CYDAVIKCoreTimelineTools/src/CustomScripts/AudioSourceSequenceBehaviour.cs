@@ -51,6 +51,7 @@ namespace CYDAVIK.Core.TimelineTools.CustomScripts
 
         private void PlayClip(int index, float currentTime)
         {
+            if (AudioClipSequence.Count == 0) return;
             var clipAtIndex = AudioClipSequence[index];
             _audioSource.clip = clipAtIndex;
             _audioSource.Play();
@@ -64,7 +65,7 @@ namespace CYDAVIK.Core.TimelineTools.CustomScripts
             }
             
             //Set next switch time
-            _switchTime = currentTime + clipAtIndex.length + ClipPadding;
+            _switchTime = currentTime + (clipAtIndex != null ? clipAtIndex.length : 0f) + ClipPadding;
                 
             //Increment next clip index
             _nextClipIndex += 1;

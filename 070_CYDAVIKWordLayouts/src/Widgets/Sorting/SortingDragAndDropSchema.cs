@@ -58,7 +58,7 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                 currentDraggables.AddRange(dropzone.RemoveAllDraggables());
             }
             
-            // With no draggables, no callback runs, so onComplete is never called.
+            // With no draggables, no callback runs, so onComplete is called once the zones are organized.
             int targetCount = currentDraggables.Count;
             int count = 0;
             foreach (SortingDraggable draggable in currentDraggables)
@@ -78,10 +78,11 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
             {
                 dropzone.Organize();
             }
+            if (targetCount == 0) onComplete?.Invoke();
         }
 
         /// <summary>
-        /// onComplete runs only if a drag is active. With no drag, the callback is never invoked.
+        /// onComplete runs once the active drag has returned, or at once when no drag is active.
         /// </summary>
         public override void CancelActiveDrags(Action onComplete)
         {
@@ -93,6 +94,10 @@ namespace CYDAVIK.WordLayouts.Widgets.Sorting
                 _activeDragItem.TweenScale(_schemaConfiguration.TweenTime, _schemaConfiguration.DefaultScale);
                 ReturnDragItemToOrigin(_activeDragItem, _schemaConfiguration.TweenTime, callback);
                 ClearDragState();
+            }
+            else
+            {
+                callback();
             }
         }
 

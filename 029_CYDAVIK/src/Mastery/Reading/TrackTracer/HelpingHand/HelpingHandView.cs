@@ -45,6 +45,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.HelpingHand
         //PUBLIC----------------
         public void Show(bool toShow)
         {
+            Timing.KillCoroutines("HelpingHandFollow");
             KillPunchAndGrow();
             if (toShow)
             {
@@ -116,6 +117,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.HelpingHand
 
         public void HoverWorldPoint(Vector3 worldPoint, bool punch)
         {
+            Timing.KillCoroutines("HelpingHandFollow");
             // Killing first stops any running punch from fighting the new scale.
             KillPunchAndGrow();
             if (punch)
@@ -135,6 +137,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.HelpingHand
         {
             // Runs under the "HelpingHandFollow" tag, so only a kill with that tag stops a
             // following hover.
+            Timing.KillCoroutines("HelpingHandFollow");
             Timing.RunCoroutine(HowerWorldTransformCoRoutine(worldTransform, punch, follow), "HelpingHandFollow");
         }
 
@@ -154,8 +157,8 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.HelpingHand
                 var toPositionScreen = _gameCamera.WorldToScreenPoint(worldTransform.position);
                 Vector2 toPositionScreenLocal;
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(_pointerRectTransform, toPositionScreen, _gameCamera, out toPositionScreenLocal);
-                // Here the local point is assigned, not added.
-                _pointerRectTransform.localPosition = toPositionScreenLocal;
+                // As in HoverWorldPoint, the local point is an offset from the pointer, so it is added.
+                _pointerRectTransform.localPosition += (Vector3)toPositionScreenLocal;
                 if (!follow)
                     break;
                 yield return 0f;
@@ -166,6 +169,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.HelpingHand
         public void StopHover()
         {
             _isHoveringWorldTransform = false;
+            Timing.KillCoroutines("HelpingHandFollow");
         }
 
         //HELPER functions

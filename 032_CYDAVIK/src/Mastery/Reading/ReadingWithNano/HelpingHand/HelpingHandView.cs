@@ -46,6 +46,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.HelpingHand
 
         public void Show(bool toShow)
         {
+            _coroutineService.KillAll("HelpingHandFollow");
             // Any running punch or scale animation is stopped and scale reset to one before
             // visibility changes.
             KillPunchAndGrow();
@@ -119,6 +120,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.HelpingHand
 
         public void HoverWorldPoint(Vector3 worldPoint, bool punch)
         {
+            _coroutineService.KillAll("HelpingHandFollow");
             // Clears earlier animation first so a new hover starts from scale one.
             KillPunchAndGrow();
 
@@ -143,6 +145,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.HelpingHand
         /// </summary>
         public void HoverWorldTransform(Transform worldTransform, bool punch, bool follow)
         {
+            _coroutineService.KillAll("HelpingHandFollow");
             _coroutineService
                 .Run(HowerWorldTransformCoRoutine(worldTransform, punch, follow), "HelpingHandFollow");
         }
@@ -169,9 +172,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.HelpingHand
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(_pointerRectTransform, screenPoint,
                     _gameCamera,
                     out localPos);
-                // Unlike HoverWorldPoint, the local point is assigned directly instead of added to
-                // the current position.
-                _pointerRectTransform.localPosition = (Vector3)localPos;
+                // As in HoverWorldPoint, the local point is added to the current position.
+                _pointerRectTransform.localPosition = _pointerRectTransform.localPosition + (Vector3)localPos;
 
                 if (!follow)
                 {
@@ -183,7 +185,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.HelpingHand
 
         public void StopHover()
         {
-            
+            _coroutineService.KillAll("HelpingHandFollow");
         }
 
         /// <summary>
