@@ -23,6 +23,7 @@ namespace CYDAVIK.WordLayouts.Widgets.WordSplitter
         public List<RefCarrier> CContainers;
         public List<RefCarrier> VContainers;
         public List<RefCarrier> UsedCVContainers;
+        private readonly HashSet<RefCarrier> vTokens = new HashSet<RefCarrier>();
 
         public GameObject Splitter;
         public GameObject ButtonPlayingIamge;
@@ -108,7 +109,12 @@ namespace CYDAVIK.WordLayouts.Widgets.WordSplitter
 
         public RefCarrier GetVToken()
         {
-            return GetUnusedContainer(VContainers, UsedCVContainers);
+            RefCarrier token = GetUnusedContainer(VContainers, UsedCVContainers);
+            if (token != null)
+            {
+                vTokens.Add(token);
+            }
+            return token;
         }
 
         /// <summary>
@@ -128,11 +134,11 @@ namespace CYDAVIK.WordLayouts.Widgets.WordSplitter
         }
 
         /// <summary>
-        /// Every returned token goes back to the C list, even one taken with GetVToken.
+        /// A token taken with GetVToken goes back to the V list; every other token goes back to the C list.
         /// </summary>
         public void ReturnCV(RefCarrier refCarrier)
         {
-            ReturnContainer(refCarrier, CContainers, UsedCVContainers);
+            ReturnContainer(refCarrier, vTokens.Contains(refCarrier) ? VContainers : CContainers, UsedCVContainers);
         }
 
         /// <summary>
