@@ -184,6 +184,10 @@ namespace CYDAVIK.AudioService
 					}
 				}
 			}
+			else
+			{
+				return;
+			}
 
 
 			// Sets the exact target in case the last lerp step stopped short of it.
