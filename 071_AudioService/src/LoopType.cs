@@ -1,5 +1,6 @@
 /// <summary>
-/// Read from the SoundConfig when a sound completes, to decide whether it is cleared or restarted.
+/// Copied from the SoundConfig to SoundPlayInstance.LoopType on each play; that field is read when a sound
+/// completes, to decide whether it is cleared or restarted.
 /// </summary>
 public enum LoopType
 {

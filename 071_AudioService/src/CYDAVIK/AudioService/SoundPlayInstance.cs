@@ -53,7 +53,7 @@ namespace CYDAVIK.AudioService
             }
             // Pitch is clamped to 0.1..3 and applied as the clip timeScale, so it changes both
             // playback speed and tone.
-            set => SetPitch(Mathf.Clamp(value, 0.1f, 3f));
+            set => SetPitchAndTiming(Mathf.Clamp(value, 0.1f, 3f));
         }
         /// <summary>
         /// Gets the current playback position of the sound in seconds.
@@ -238,9 +238,8 @@ namespace CYDAVIK.AudioService
         private void OnSoundComplete()
         {
             _soundState = SoundState.Complete;
-            // The loop type is read before the callbacks run, because a NoLoop clear sets
-            // SoundConfig to null.
-            var loopType = SoundConfig.LoopType;
+            // The loop type is read before the callbacks run.
+            var loopType = LoopType;
             _onSoundPlayComplete?.Invoke(this);
             switch (loopType)
             {
@@ -286,6 +285,16 @@ namespace CYDAVIK.AudioService
             _audioTrackClip.timeScale = pitchToUse;
         }
 
+        private void SetPitchAndTiming(float? pitch = null)
+        {
+            double oldTimeScale = _audioTrackClip.timeScale;
+            SetPitch(pitch);
+            double ratio = oldTimeScale / _audioTrackClip.timeScale;
+            _audioTrackClip.duration *= ratio;
+            _audioTrackClip.easeInDuration *= ratio;
+            _audioTrackClip.easeOutDuration *= ratio;
+        }
+
         /// <summary>
         /// Resumes playback of a paused sound.
         /// </summary>
@@ -328,9 +337,9 @@ namespace CYDAVIK.AudioService
 
             if (recalculatePitch)
             {
-                // The new pitch is applied to the clip only, so easing and duration keep their
-                // values from setup.
-                SetPitch();
+                // The new pitch is applied to the clip, and easing and duration are rescaled to
+                // match it.
+                SetPitchAndTiming();
             }
 
             _soundState = SoundState.Playing;
