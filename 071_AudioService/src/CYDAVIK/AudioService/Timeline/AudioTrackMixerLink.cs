@@ -14,7 +14,7 @@ namespace CYDAVIK.AudioService.Timeline
         /// <summary>
         /// Null when the track is missing or destroyed.
         /// </summary>
-        public string TrackName => Track?.name;
+        public string TrackName => Track != null ? Track.name : null;
         public MixerGroupNames MixerGroupName;
         /// <summary>
         /// If true then AudioServce will change the output mixer group on this audio track to the track name provided on startup of the AudioService. There won't be any modification to the value of the MixerGroupName on this link data, so it will slightly affect whatever is provided in the editor and what is overridden at run-time.
