@@ -24,8 +24,7 @@ namespace CYDAVIK.AssetServices.V1.Core
             // HEAD fetches only the headers, so the file body is never downloaded.
             var webRequest = _webRequestFactory.Create(request.Uri, HttpMethod.Head);
             var requestPromise = _webService.Request(webRequest);
-            // No failure status is checked and no Catch is attached, so a request failure never
-            // reaches this promise.
+            // No failure status is checked; a Catch forwards a request failure to this promise.
             requestPromise.Then(webResponse =>
             {
                 var fileSize = webResponse.GetFirstHeaderValue("Content-Length");
@@ -33,6 +32,7 @@ namespace CYDAVIK.AssetServices.V1.Core
                 // int.MaxValue, about 2 GB.
                 promise.Resolve(Convert.ToInt32(fileSize));
             });
+            requestPromise.Catch(exception => promise.Fail(exception));
 
             // Unlike the other methods, cancel is forwarded regardless of the inner request's
             // state.
