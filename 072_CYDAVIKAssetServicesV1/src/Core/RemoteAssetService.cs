@@ -57,7 +57,7 @@ namespace CYDAVIK.AssetServices.V1.Core
 
             var webRequest = _webRequestFactory.Create(request.Uri, HttpMethod.Get);
             var requestPromise = _webService.Request(webRequest);
-            // A null response falls through to the 404 check, which reads StatusCode on it.
+            // A null response is reported as an unexpected failure without a status code.
             requestPromise.Then(webResponse =>
             {
                 // Success
@@ -69,7 +69,7 @@ namespace CYDAVIK.AssetServices.V1.Core
                 // Do not log an error for missing text assets.
                 // This happens when a web page is not found or web
                 // resource is not available.
-                else if (webResponse.StatusCode == 404)
+                else if (webResponse != null && webResponse.StatusCode == 404)
                 {
                     var errorMessage = string.Format("Could not find text at {0}", request.Uri);
                     _logService.Warn(errorMessage);
@@ -81,7 +81,7 @@ namespace CYDAVIK.AssetServices.V1.Core
                     var errorMessage = string.Format(
                         _unexpectedResponseErrorFormat,
                         request.Uri,
-                        webResponse.StatusCode);
+                        webResponse != null ? (object)webResponse.StatusCode : "none");
                     _logService.Fatal(errorMessage);
                     promise.Fail(new AssetRequestFailedException(request.Uri, errorMessage));
                 }
@@ -316,7 +316,7 @@ namespace CYDAVIK.AssetServices.V1.Core
                 // Do not log an error for missing text assets.
                 // This happens when a web page is not found or web
                 // resource is not available.
-                else if (webResponse.StatusCode == 404)
+                else if (webResponse != null && webResponse.StatusCode == 404)
                 {
                     var errorMessage = string.Format(
                         "Could not find data at {0}", request.Uri);
@@ -329,7 +329,7 @@ namespace CYDAVIK.AssetServices.V1.Core
                     var errorMessage = string.Format(
                         _unexpectedResponseErrorFormat,
                         request.Uri,
-                        webResponse.StatusCode);
+                        webResponse != null ? (object)webResponse.StatusCode : "none");
                     _logService.Fatal(errorMessage);
                     promise.Fail(new AssetRequestFailedException(request.Uri, errorMessage));
                 }
@@ -410,6 +410,11 @@ namespace CYDAVIK.AssetServices.V1.Core
                     }
                     promise.SetProgress(www.downloadProgress);
                     yield return 0;
+                }
+                if (isCancelled)
+                {
+                    promise.Fail(new PromiseCanceledException());
+                    yield break;
                 }
                 // Reports the final progress once more, because the loop exits before sending its
                 // last value.
