@@ -36,6 +36,8 @@ namespace CYDAVIK.JsonServices.Newtonsoft.Json.V1.Core
         private T GetValueFromJObject<T>(string propertyName)
         {
             var tObject = JObject.GetValue(propertyName);
+            if (tObject == null)
+                return default(T);
 
             // Asking for an IDynamicObject wraps the child token instead of converting it, so
             // nested values can be read by name again.
@@ -48,6 +50,8 @@ namespace CYDAVIK.JsonServices.Newtonsoft.Json.V1.Core
         private T GetValueFromJToken<T>(string propertyName)
         {
             var tObject = JToken.Value<JToken>(propertyName);
+            if (tObject == null)
+                return default(T);
 
             if (typeof(IDynamicObject).IsAssignableFrom(typeof(T)))
                 return (T)(object)new DynamicObject(_jsonService) { JToken = tObject };

@@ -1,5 +1,6 @@
 using CYDAVIK.Core.SerializationService.Json;
 using CYDAVIK.JsonServices.V1.Attributes;
+using CYDAVIK.JsonServices.V1.Interfaces;
 using Xunit;
 using JsonService = CYDAVIK.JsonServices.Newtonsoft.Json.V1.Core.JsonService;
 
@@ -57,6 +58,15 @@ namespace CYDAVIK.Tests
 
             Assert.Throws<JsonDeserializationException>(() => service.Deserialize<Owner>("{\"pet\": "));
             Assert.ThrowsAny<JsonException>(() => service.Deserialize("{\"pet\": [1,"));
+        }
+
+        [Fact]
+        public void AMissingPropertyReadsAsNothingSoTheRequestTokenIsLookedForAtTheRoot()
+        {
+            var service = new JsonService();
+
+            Assert.Null(service.Deserialize("{\"request_token\": \"t\"}").GetValue<IDynamicObject>("payload"));
+            Assert.Null(service.Deserialize("{\"payload\": {}}").GetValue<IDynamicObject>("payload").GetValue<string>("request_token"));
         }
     }
 }
