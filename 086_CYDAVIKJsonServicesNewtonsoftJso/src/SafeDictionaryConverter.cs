@@ -152,7 +152,13 @@ namespace CYDAVIK.JsonServices.Newtonsoft.Json.V1.Core
             // Convert.ChangeType turns a JSON integer read as long into the declared type, for
             // example long 5 into int 5.
             if (propertyType.IsValueType)
+            {
+                var underlyingType = Nullable.GetUnderlyingType(propertyType);
+                if (underlyingType != null)
+                    return value == null ? null : Convert.ChangeType(value, underlyingType);
+
                 return Convert.ChangeType(value, propertyType);
+            }
 
             return value;
         }
