@@ -77,8 +77,8 @@ namespace CYDAVIK.CDNServices.V1.Core.Strategies
       var webRequest = UnityWebRequestAssetBundle.GetAssetBundle(fullBundlePath, cachedBundle, Convert.ToUInt32(crc));
       var asyncOperation = webRequest.SendWebRequest();
       bool isCancelled = false;
-      // This only aborts while the promise is still pending. The loop below then sees the flag on
-      // its next frame and fails the promise as cancelled.
+      // This only aborts while the promise is still pending. The loop below, or the check after it
+      // once the aborted request is done, sees the flag and fails the promise as cancelled.
       promise.CancelRequested += (sender, args) =>
       {
         if( promise.State == PromiseState.Pending )
@@ -97,6 +97,11 @@ namespace CYDAVIK.CDNServices.V1.Core.Strategies
         promise.SetProgress(asyncOperation.progress);
         // The loop yields once per frame while the request runs, reporting Unity's 0–1 progress.
         yield return 0.0f;
+      }
+      if( isCancelled )
+      {
+        promise.Fail(new PromiseCanceledException());
+        yield break;
       }
 
       // Your download is done! Unword the pun in this function's title!
@@ -267,6 +272,11 @@ namespace CYDAVIK.CDNServices.V1.Core.Strategies
           }
         }
         promise.Fail(new PromiseCanceledException());
+        yield break;
+      }
+      if( isCancelled )
+      {
+        OnFetchBundleFailed(new PromiseCanceledException(), promiseKey);
         yield break;
       }
 
