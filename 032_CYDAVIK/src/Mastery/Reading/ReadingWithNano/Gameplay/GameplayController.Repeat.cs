@@ -2,17 +2,23 @@ using System.Collections.Generic;
 using System.Linq;
 using CYDAVIK.GameSdk.V1.Events;
 using CYDAVIK.GameSdk.V1.Interfaces;
+using CYDAVIK.GameSdk.V1.Settings;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.KrakenIoc.Core.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.Activities;
 using CYDAVIK.Mastery.Reading.BackButton;
+using CYDAVIK.Mastery.Reading.Gameplay;
 using CYDAVIK.Mastery.Reading.HelpingHand.Interfaces;
+using CYDAVIK.Mastery.Reading.LearningAnalytics.Data;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Events;
 using CYDAVIK.Mastery.Reading.LearningAnalytics.Interfaces;
 using CYDAVIK.Mastery.Reading.LoadingScreen;
+using CYDAVIK.Mastery.Reading.ReadingWithNano.Enums;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.GameData;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.GameWorld;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.GameWorld.Data;
+using CYDAVIK.Mastery.Reading.ReadingWithNano.GameWorld.Interfaces;
+using CYDAVIK.Mastery.Reading.ReadingWithNano.Interfaces;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.PlayerData;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.ScriptableDictionaries;
 using CYDAVIK.Mastery.Reading.Shared.V1.ActivityServices;
@@ -25,20 +31,26 @@ using CYDAVIK.Mastery.Reading.Shared.V1.Shadows;
 using CYDAVIK.Mastery.Reading.Shared.V1.Tiles;
 using CYDAVIK.Mastery.Reading.Shared.V1.WaitPromises;
 using CYDAVIK.JsonServices.V1.Interfaces;
+using CYDAVIK.Mastery.Reading.Gameplay;
+using CYDAVIK.Mastery.Reading.GameSdk.V1;
+using CYDAVIK.Mastery.Reading.ReadingWithNano.Extensions;
+using CYDAVIK.Mastery.Reading.ReadingWithNano.PlayerData;
 using CYDAVIK.Mastery.Reading.Utilities;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Promise = CYDAVIK.Promises.V1.Core.Promise;
 using CYDAVIK.GameSdk.V1.Entities;
+using CYDAVIK.GameSdk.V1.Settings;
 using CYDAVIK.Promises.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay;
+using UnityEngine.Diagnostics;
 
 namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
 {
     /// <summary>
-    /// Shared activity flow. It loads data, sound, lighting, input and helping hand in a fixed
-    /// order, and subclasses provide the story and sequence steps.
+    /// Base flow for the activity. Setup runs a fixed async load-and-start sequence, and subclasses
+    /// supply the story, intro, outro, round and inactivity behaviour.
     /// </summary>
     internal abstract class GameplayController<TData> : EntityComponent<TData> where TData : IGameplaySettings
     {
@@ -122,8 +134,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         private List<Animator> _animatorsToResume = new List<Animator>();
 
         /// <summary>
-        /// The setup sequence keeps running after this method returns, because its promise is
-        /// dropped.
+        /// SetupAsync's promise is not returned, so Setup finishes before loading does. Callers
+        /// cannot wait on the sequence through this method.
         /// </summary>
         public override void Setup(TData entityComponentSettings)
         {
@@ -133,13 +145,15 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
 
         private IPromise SetupAsync()
         {
-            // Requires at least one content set in the scene payload, and only index 0 is used.
+            // Only the first content set is used, and the scene payload must contain at least one
+            // or this index throws.
             ContentSet = Entity.Scene.ScenePayload.ContentSets[0];
 
-            // Dependencies set this order. GameWorldData feeds the world controller's Setup.
-            // WorldController must exist before the helping hand and card sprite steps. The
-            // lighting snapshot precedes the overrides. HideLoadingScreen waits for the first
-            // round or outro promise.
+            // The order matters. World data must load before the world controller, because its
+            // Setup reads GameWorldData. The controller must exist before the helping hand is
+            // assigned to it and before card sprites go to its ProjectorController. Lighting is
+            // captured before it is overwritten. The loading screen hides only after the first
+            // round or outro promise resolves.
             return PromiseUtilities.Sequence
                 (
                     SetupWorldData,
@@ -168,6 +182,10 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
             ContentLoadingService.LoadContentItem<SpriteDictionary>(ContentSet, Settings.CardSpritesDictionaryName)
                 .Chain(WorldController.ProjectorController.SetSprites);
 
+        /// <summary>
+        /// Chain target for the loaded JSON; stores the data so later steps in the sequence can
+        /// read it.
+        /// </summary>
         private IPromise SetGameWorldData(GameWorldData worldData)
         {
             GameWorldData = worldData;
@@ -176,7 +194,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
 
         /// <summary>
-        /// WorldController stays null until this resolve, so steps before it must not use it.
+        /// The controller is resolved here rather than injected, so it exists only after this step;
+        /// earlier steps must not touch WorldController.
         /// </summary>
         protected virtual IPromise SetupWorldController()
         {
@@ -190,7 +209,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
 
         /// <summary>
-        /// Caches a runtime content item per key, then waits for every bank load to resolve.
+        /// Registers and loads each sound bank, and resolves only when every bank load resolves.
         /// </summary>
         private IPromise SetupSounds()
         {
@@ -198,8 +217,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
 
             foreach (var soundBankKey in Settings.SoundBankKeys)
             {
-                // For example, the key "Intro" becomes "Intro-SoundBank", which is used as the
-                // payload's first two arguments.
+                // Content key derivation example: a bank key of "Story1" gives the key
+                // "Story1-SoundBank".
                 var key = $"{soundBankKey}-SoundBank";
                 IContentItemPayload soundBankContentItemPayload = new RuntimeContentItemPayload(key, key, soundBankKey, "AssetBundle");
                 GameSoundBankLocator.CacheContentItem(soundBankKey, soundBankContentItemPayload);
@@ -207,8 +226,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
                 promises.Add(GameSoundBankLocator.LoadBank(soundBankKey));
             }
 
-            // An empty key list resolves immediately instead of waiting on an empty combined
-            // promise.
+            // With no keys there are no promises to combine, so this resolves at once.
             if (promises.Count == 0)
             {
                 Debug.Log("no sound banks to load");
@@ -224,10 +242,11 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
             .Chain(_gameDataService.SetPhonemeBlendValues);
 
         /// <summary>
-        /// Depends on SetupWorldController having run, because it sets WorldController.HelpingHand.
+        /// Runs after SetupWorldController, because it writes to WorldController.HelpingHand.
         /// </summary>
         private IPromise SetupHelpingHand()
         {
+            // Uniform 0.6 scale on all three axes.
             _helpingHandService.SetScaleOffset(new Vector3(0.6f, .6f, .6f));
 
             WorldController.HelpingHand = _helpingHandService;
@@ -236,8 +255,9 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
 
         /// <summary>
-        /// Three prompts at 10, 20 and 30, with true only on the last. The immediate CancelTimer
-        /// means none fire until the timer is restarted elsewhere.
+        /// Registers three prompts at thresholds 10, 20 and 30, all handled by
+        /// OnInactiveThresholdReached; only the last passes true. The timer is cancelled straight
+        /// away, so no prompt fires until something restarts it.
         /// </summary>
         protected virtual IPromise SetupInactivityService()
         {
@@ -251,8 +271,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
 
         /// <summary>
-        /// Events are wired only after Initialize resolves. Back pauses, Cancel and No resume, and
-        /// Yes ends the game as Canceled.
+        /// Handlers are attached only after Initialize resolves. Both Cancel and No resume the
+        /// game, while Yes ends it as Canceled.
         /// </summary>
         private IPromise SetupBackButton()
         {
@@ -270,8 +290,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
         
         /// <summary>
-        /// Re-collects child animators on every call and disables only the enabled ones,
-        /// remembering them for OnResume.
+        /// Freezes animators, audio, coroutines, all DOTween tweens and the helping hand. Animators
+        /// are collected fresh on each call, so ones added since the last pause are included.
         /// </summary>
         protected void OnPause()
         {
@@ -280,14 +300,16 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
             LearningAnalyticsService.LogPause(true);
             
             _isPaused = true;
-            // Marks this as a user pause; the app-pause handler sets _autoPaused afterwards when
-            // it triggered the pause.
+            // Clearing _autoPaused marks this as a user pause. OnApplicationPause sets the flag
+            // back to true only when it triggered the pause itself.
             _autoPaused = false;
 
             _animatorsToResume.Clear();
 
             foreach (Animator animator in AnimatorsToPause)
             {
+                // Only animators that were running are recorded, so resume does not switch on
+                // animators that were already disabled.
                 if(animator.enabled)
                 {
                     animator.enabled = false;
@@ -300,8 +322,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
 
             DOTween.PauseAll();
             
-            // The null check covers pauses that arrive before the world controller or helping hand
-            // exists.
+            // The helping hand is null-checked because the app can pause before SetupHelpingHand
+            // has run.
             if(WorldController != null && WorldController.HelpingHand != null)
             {
                 WorldController.HelpingHand.Pause();
@@ -309,7 +331,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
         
         /// <summary>
-        /// Re-enables exactly the animators that OnPause disabled, then resumes audio, coroutines,
+        /// Undoes OnPause: re-enables only the recorded animators and resumes audio, coroutines,
         /// tweens and the helping hand.
         /// </summary>
         protected void OnResume()
@@ -338,11 +360,12 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
 
         /// <summary>
-        /// Overrides the black ambient set by ApplyBaseLightSettings; ambientIntensity stays at 0.
+        /// Runs after ApplyBaseLightSettings, so the flat colour replaces the black it set, while
+        /// ambientIntensity stays at the 0 set there.
         /// </summary>
         protected IPromise HandleAmbientLighting()
         {
-            SetAmbientLighting("E2E2E2", AmbientMode.Flat);
+            SetAmbientLighting("E2E2E2");
             return Promise.Resolved();
         }
         
@@ -360,7 +383,7 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
 
         /// <summary>
-        /// When TryProceedToNextRound returns false, the outro plays as unsuccessful.
+        /// If no round is left, the outro plays with isSuccess false.
         /// </summary>
         protected IPromise TryStartNextRound()
         {
@@ -386,8 +409,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         protected abstract IPromise PlayQuestionSequence();
 
         /// <summary>
-        /// Analytics are logged before EndGame is called, and Dispose runs last to stop the tagged
-        /// coroutines.
+        /// Order: build the payload, log analytics, report to the session service, then Dispose to
+        /// kill the tagged coroutines.
         /// </summary>
         protected void GameEnd(GameEndedEventArgs quitArgs)
         {
@@ -396,8 +419,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
 
             Debug.Log("End Activity Request: " + _jsonService.Serialize(endActivityPayload));
             
-            LearningAnalyticsService.LogEndActivity(quitArgs.EndType, null);
-            _gameSessionService.EndGame(quitArgs, endActivityPayload, null);
+            LearningAnalyticsService.LogEndActivity(quitArgs.EndType);
+            _gameSessionService.EndGame(quitArgs, endActivityPayload);
             
             Dispose();
             
@@ -405,7 +428,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
         
         /// <summary>
-        /// Pause length in milliseconds. For example, a pause from 3.0 to 4.25 seconds gives 1250.
+        /// Measures how long the app was paused, in milliseconds. For example, pausing at Time.time
+        /// 12.5 and returning at 15.0 gives (15.0 - 12.5) * 1000 = 2500.
         /// </summary>
         protected void OnApplicationPause(bool pause)
         {
@@ -422,8 +446,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
                 LearningAnalyticsService.AddAnalyticsEvent(unpauseEvent);
                 _pauseTime = 0;
             }
-            // Auto-pause applies only if the game is not already user-paused, and on return only
-            // an auto-pause is undone.
+            // The game is auto-paused only when the user has not already paused it. Returning to
+            // the app resumes only an auto-pause, so a menu pause stays in place.
             if (pause && !_isPaused)
             {
                 OnPause();
@@ -436,7 +460,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
 
         }
         /// <summary>
-        /// Background time is logged in whole milliseconds; the cast to long drops any fraction.
+        /// Background duration in milliseconds, cast to long, which truncates the fractional part.
+        /// For example, a span of 1.2345 seconds gives 1234.
         /// </summary>
         protected void OnApplicationFocus(bool focus)
         {
@@ -455,8 +480,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
 
         /// <summary>
-        /// Snapshot taken before ApplyBaseLightSettings and HandleAmbientLighting overwrite these
-        /// values.
+        /// Must run before ApplyBaseLightSettings so that it captures the scene's own ambient mode
+        /// and colour.
         /// </summary>
         private IPromise SavePreviousLightingSettings()
         {
@@ -473,8 +498,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
         
         /// <summary>
-        /// Expects a hex string without '#'. If parsing fails, the default all-zero Color is
-        /// applied after the error is logged.
+        /// The '#' is added here, so pass the hex without it, for example "E2E2E2". If parsing
+        /// fails, the error is logged and the default Color (all zeros) is still applied.
         /// </summary>
         protected void SetAmbientLighting(string colorHex, AmbientMode ambientMode = AmbientMode.Flat)
         {
@@ -495,8 +520,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
         
         /// <summary>
-        /// Zeroes reflection and ambient intensity and clears the custom reflection; the ambient
-        /// colour is replaced in the next step.
+        /// Clears the custom reflection and zeroes ambient and reflection intensity; the ambient
+        /// colour is set again later in the sequence.
         /// </summary>
         private IPromise ApplyBaseLightSettings()
         {
@@ -510,7 +535,8 @@ namespace CYDAVIK.Mastery.Reading.ReadingWithNano.Gameplay
         }
 
         /// <summary>
-        /// Stops coroutines under the two tags shown; overrides should call the base method.
+        /// Kills coroutines under the two tags shown; subclasses that override this should call the
+        /// base method.
         /// </summary>
         public virtual void Dispose()
         {
