@@ -162,7 +162,7 @@ namespace CYDAVIK.Tests
                 foreach (var node in new[] { "_tileNode", "_vehicle", "_centerNode", "_widthNode", "_heightNode", "_spinTransform" })
                 {
                     var child = Child(car.transform, node);
-                    Set(car, node, node == "_vehicle" ? (object)child.gameObject : child);
+                    Set(car, node, node == "_vehicle" ? child.gameObject : child);
                 }
                 car.transform.Find("_vehicle").gameObject.AddComponent<Animator>();
                 car.transform.Find("_widthNode").localPosition = Vector3.right;

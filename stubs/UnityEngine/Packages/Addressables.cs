@@ -214,7 +214,7 @@ namespace UnityEngine.AddressableAssets
                     : mode == MergeMode.Union ? found.SelectMany(l => l).Distinct()
                     : mode == MergeMode.Intersection ? found.Skip(1).Aggregate((IEnumerable<IResourceLocation>)found[0], (all, next) => all.Intersect(next))
                     : found.FirstOrDefault(l => l.Count > 0) ?? new List<IResourceLocation>();
-                return (IList<IResourceLocation>)result.ToList();
+                return result.ToList();
             }));
         }
 
