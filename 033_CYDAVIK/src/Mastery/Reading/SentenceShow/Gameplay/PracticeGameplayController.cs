@@ -1447,7 +1447,7 @@ namespace CYDAVIK.Mastery.Reading.SentenceShow.Gameplay
 
 		public void GetSpawnLocations()
 		{
-			SpawnLocations = GameObject.FindObjectOfType<SpawnLocator>() as SpawnLocator;
+			SpawnLocations = GameObject.FindObjectOfType<SpawnLocator>();
 		}
 
 		void ToggleAllGreenLights(bool toggle)
