@@ -103,7 +103,7 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
         {
             UnitStartFields unitStartFields = base.PopulateUnitStartFields(RoundStartInfo);
             var roundEndEvent =
-                new RoundEndEvent(unitStartFields.Duration, (int?)(isCorrect ? 1 : 0),
+                new RoundEndEvent(unitStartFields.Duration, (isCorrect ? 1 : 0),
                     unitStartFields.UnitName, unitStartFields.UnitUuid, unitStartFields.UnitSequenceIndex);
             roundEndEvent.SetUsedScaffolding(usedScaffolding);
             roundEndEvent.SetAttempts(attempts);
