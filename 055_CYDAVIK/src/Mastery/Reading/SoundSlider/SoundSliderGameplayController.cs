@@ -233,7 +233,7 @@ namespace CYDAVIK.Mastery.Reading.SoundSlider
                 // Interaction starts off; the round is expected to switch it on for its own blurt.
                 blurt.AllowInteractions = false;
                 _blurts.Add(blurt);
-                _tilesRef.Add((blurt as SoundSliderBlurt).Tile);
+                _tilesRef.Add(blurt.Tile);
             }
 
             return Promise.Resolved();

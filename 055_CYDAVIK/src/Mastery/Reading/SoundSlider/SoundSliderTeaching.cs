@@ -172,7 +172,7 @@ namespace CYDAVIK.Mastery.Reading.SoundSlider
             {
                 // Staggers each token by 0.1 s and 0.05 in z. For three tokens the last starts at
                 // 0.2 s, and the wait is 1 + 0.3 = 1.3 s.
-                Component c = token as Component;
+                Component c = token;
                 c.transform.DOLocalMoveY(_tileFloatPos.y, speed).SetEase(Ease.OutExpo).SetDelay(delay);
                 c.transform.DOLocalMoveZ(_tileFloatPos.z + extraZ, speed).SetEase(Ease.OutQuad).SetDelay(delay);
                 delay += 0.1f;
