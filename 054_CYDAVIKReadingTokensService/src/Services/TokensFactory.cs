@@ -56,7 +56,7 @@ namespace CYDAVIK.Reading.TokensService.Services
 
             // Loads the prefab by key alone. A null list of labels means no label filtering.
             var loadedToken = await _addressableLoader.LoadAssetAsync<GameObject>(tokenAddressableKey,
-                (List<string>)null, Addressables.MergeMode.Intersection);
+                null, Addressables.MergeMode.Intersection);
             // A null result means the key did not resolve to a prefab.
             if (loadedToken == null)
             {
