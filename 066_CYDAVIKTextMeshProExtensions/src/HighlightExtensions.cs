@@ -213,7 +213,7 @@ namespace CYDAVIK.TextMeshProExtensions
             int lineNumber = textMesh.textInfo.characterInfo[charStart].lineNumber;
 
             // Instantiate a prefab that is under the canvas, get the rect transform, and then covert it into a highlight
-            RectTransform rt = ((GameObject)UnityEngine.Object.Instantiate(highlightPrefab.gameObject, textMesh.transform)).GetComponent<RectTransform>();
+            RectTransform rt = UnityEngine.Object.Instantiate(highlightPrefab.gameObject, textMesh.transform).GetComponent<RectTransform>();
             Highlight current = new Highlight(rt, lineNumber, subText);
 
             // Position the instantiated prefab
