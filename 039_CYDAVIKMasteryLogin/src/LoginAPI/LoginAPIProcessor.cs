@@ -395,7 +395,7 @@ namespace CYDAVIK.MasteryLogin.LoginAPI
             var userSession = new UserSession(loginPayload.LoginUserInfo.UserID,
                 loginPayload.LoginUserInfo.UserType, isSSOLogin, loginPayload.Token, profileName,
                 profiles);
-            ((IUserSession)userSession).SetProfile(((IUserSession)userSession).Profiles.Find(x => x.Id == profileId).Id);
+            userSession.SetProfile(userSession.Profiles.Find(x => x.Id == profileId).Id);
 
             return userSession;
         }
