@@ -326,10 +326,10 @@ namespace  CYDAVIK.TemplatesCommon.Services
             // The type is valid
             if (transitionType != null)
             {
-                bool implementsIAsset = SystemTypeUtilities.TypeImplementsInterface<IAnimationSequence>(transitionType);
+                bool implementsIAnimationSequence = SystemTypeUtilities.TypeImplementsInterface<IAnimationSequence>(transitionType);
 
                 // The type implements IAnimationSequence! Store a sequence on the Factory!
-                if (implementsIAsset)
+                if (implementsIAnimationSequence)
                 {
                     // The resolved type is stored as the code-based sequence for this key.
                     MethodInfo storeMethod = typeof(AnimationSequenceFactory)
