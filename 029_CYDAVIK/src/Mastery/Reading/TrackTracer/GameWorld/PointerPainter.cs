@@ -73,7 +73,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
 
         private readonly List<TrailRenderer> _activeTrails = new List<TrailRenderer>();
         private readonly List<GameObject> _trailMeshGameObjects = new List<GameObject>();
-        private float TRAIL_WIDTH = (float) 300;
+        private float TRAIL_WIDTH = 300f;
         private bool _tracedInOrder = true;
         public bool PawprintsEnabled = false;
 
@@ -767,7 +767,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
                 emitterPosition.position = new Vector3(mousePos.x, mousePos.y, 0);
                 // The animal trail sets the shared width to 120, and that width stays for every
                 // trail made afterwards, including hidden ones.
-                TRAIL_WIDTH = (float) 120;
+                TRAIL_WIDTH = 120f;
             }
             else
             {
