@@ -84,23 +84,23 @@ namespace CYDAVIK.AnimatedCharacters.Directors.Mono
 		}
 
 
-		void OnAnimatorStateEnterEvent(Animator arg1, AnimatorStateInfo arg2, int arg3)
+		void OnAnimatorStateEnterEvent(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
 			// One-shot handler: it unsubscribes at once so only the first entry after the trigger
 			// is tracked.
 			_animatorStateProcessor.AnimatorStateEnterEvent -= OnAnimatorStateEnterEvent;
-			_currentStateHash = arg2.shortNameHash;
+			_currentStateHash = stateInfo.shortNameHash;
 			_isPlayingAnimation = true;
 			_animatorStateProcessor.AnimatorStateExitEvent -= OnAnimatorStateExitEvent;
 			_animatorStateProcessor.AnimatorStateExitEvent += OnAnimatorStateExitEvent;
 		}
 
 
-		void OnAnimatorStateExitEvent(Animator arg1, AnimatorStateInfo arg2, int arg3)
+		void OnAnimatorStateExitEvent(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
 			// Exits of other states, such as those on other layers, are ignored until the recorded
 			// state exits.
-			if (_currentStateHash != arg2.shortNameHash)
+			if (_currentStateHash != stateInfo.shortNameHash)
 			{
 				return;
 			}
