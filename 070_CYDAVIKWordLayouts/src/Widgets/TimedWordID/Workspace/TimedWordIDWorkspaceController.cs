@@ -383,7 +383,7 @@ namespace CYDAVIK.WordLayouts.Widgets.TimedWordID.Workspace
             }
             // Resumes after one second so the tap feedback plays in place; a tile that was
             // cancelled above is not brought back by this.
-            wordTileView.ResumeMove(1f);
+            wordTileView.ResumeMove(_PauseDelay);
         }
 
         private void PlayCorrectSFX()
