@@ -567,7 +567,7 @@ namespace CYDAVIK.TemplatesBookPlayer
             _progressMeter.Disable();
 
             // Fade out the background music before the outro audio
-            _audioService.TransitionToSnapshot(Snapshots.MutedSFX, 0.5f);
+            _audioService.TransitionToSnapshot(Snapshots.MutedSFX, _backgroundMusicFadeTime);
 
             // End of Activity Code/Handoff
             if (!string.IsNullOrEmpty(_bookData.OutroVideoKey))
