@@ -268,7 +268,7 @@ namespace CYDAVIK.TemplatesBookPlayer
                 
                 // Shrinks the bubble back to the 200 width that UpdateQuestionText starts from, so
                 // the next question text grows out of the same size.
-                await _questionBubble.DOSizeDelta(new Vector2(200f, _questionBubble.sizeDelta.y), 0.5f)
+                await _questionBubble.DOSizeDelta(new Vector2(MinQuestionBubbleSize, _questionBubble.sizeDelta.y), 0.5f)
                     .SetEase(Ease.OutBack)
                     .AsyncWaitForCompletion();
                 
@@ -373,7 +373,7 @@ namespace CYDAVIK.TemplatesBookPlayer
         {
             await _questionTextMesh.DOFade(0f, DurationQuarterSecond).AsyncWaitForCompletion();
             
-            _questionBubble.sizeDelta = new Vector2(200f, _questionBubble.sizeDelta.y);
+            _questionBubble.sizeDelta = new Vector2(MinQuestionBubbleSize, _questionBubble.sizeDelta.y);
             
             var questionTextHorizontalLayoutGroup = _questionBubble.GetComponent<HorizontalLayoutGroup>();
             
