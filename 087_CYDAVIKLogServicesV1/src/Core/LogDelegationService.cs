@@ -78,7 +78,7 @@ namespace CYDAVIK.LogServices.V1.Core
 
         public LogSeverity GetSeverityForTag(string tag)
         {
-            LogSeverity severity = (LogSeverity)0;
+            LogSeverity severity = 0;
 
             foreach (ILogWriter writer in _writers)
             {
