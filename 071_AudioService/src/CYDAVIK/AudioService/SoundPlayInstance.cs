@@ -53,7 +53,7 @@ namespace CYDAVIK.AudioService
             }
             // Pitch is clamped to 0.1..3 and applied as the clip timeScale, so it changes both
             // playback speed and tone.
-            set => SetPitchAndTiming(Mathf.Clamp(value, 0.1f, 3f));
+            set => SetPitchAndTiming(Mathf.Clamp(value, SoundConfig.MinAllowedPitch, SoundConfig.MaxAllowedPitch));
         }
         /// <summary>
         /// Gets the current playback position of the sound in seconds.
