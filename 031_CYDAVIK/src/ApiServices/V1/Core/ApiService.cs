@@ -311,7 +311,7 @@ namespace CYDAVIK.ApiServices.V1.Core
                 {
                     if (apiResponse.Success)
                     {
-                        apiProfile.Initialize((IResourceEnumeratePayload) apiResponse.Payload);
+                        apiProfile.Initialize(apiResponse.Payload);
 
                         // Only the default profile resets the clock offset, so enumerating other
                         // profiles never moves server time.
