@@ -73,7 +73,7 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
 	        // Release and drag begin read ClickHoldTimer to decide whether this counter already
 	        // played the sound. Changing the threshold here without changing it there would play
 	        // the sound twice or not at all.
-	        while(data.ClickHoldTimer < 0.25f) {
+	        while(data.ClickHoldTimer < PhonicsAssessmentToolConstants.ClickHoldTimeoutThreshold) {
 	            data.ClickHoldTimer += Time.deltaTime;
 	            yield return 0;
 	        }
@@ -149,7 +149,7 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
 	            var dragDistance = Mathf.Abs(Vector2.Distance(args.DragPosition, tileClickData.ClickStartPos));
 	            // A short tap plays the sound here. A press held for 0.25 seconds or longer
 	            // already played it from the timeout counter.
-	            if (tileClickData.ClickHoldTimer < 0.25f && tileClickData.Interactable)
+	            if (tileClickData.ClickHoldTimer < PhonicsAssessmentToolConstants.ClickHoldTimeoutThreshold && tileClickData.Interactable)
 	            {
 	                PlayTilePhonemeSequence(tileController, true);
 	            }
@@ -168,7 +168,7 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
                 var tileClickData = _tileClickStartData[tileController];
                 _coroutineService.KillCoroutine(tileClickData.ClickTimeoutCoroutine);
                 
-                if (tileClickData.ClickHoldTimer < 0.25f && tileClickData.Interactable)
+                if (tileClickData.ClickHoldTimer < PhonicsAssessmentToolConstants.ClickHoldTimeoutThreshold && tileClickData.Interactable)
                 {
                     PlayTilePhonemeSequence(tileController, false);
                 }
@@ -253,7 +253,7 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
                 if (isInteractable && isTileDragStarted)
                 {
                     var winningPosition = elkoninBoxController.View.DraggableTileParents[tileController.Model.Index];
-                    tileController.JumpToPosition(winningPosition.position, 0.02f, 0.5f);
+                    tileController.JumpToPosition(winningPosition.position, PhonicsAssessmentToolConstants.TileJumpPower, PhonicsAssessmentToolConstants.TileJumpDuration);
                 }
             }
 			
