@@ -518,7 +518,7 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
                     _tilesInTray.RemoveAt(indexToSwap);
                     _tilesInTray.Insert(indexToSwap, otherTileController);
 
-                    otherTileController.JumpToPosition(placementTracker.position, 0.02f, 0.5f);
+                    otherTileController.JumpToPosition(placementTracker.position, PhonicsAssessmentToolConstants.TileJumpPower, PhonicsAssessmentToolConstants.TileJumpDuration);
                 }
                 else
                 {
@@ -545,13 +545,13 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
 
             tileTransform.SetParent(View.TrayParent);
             placementTracker.localPosition = new Vector3(closestPosX, 0, 0);
-            tileController.JumpToPosition(placementTracker.position, 0.02f, 0.5f);
+            tileController.JumpToPosition(placementTracker.position, PhonicsAssessmentToolConstants.TileJumpPower, PhonicsAssessmentToolConstants.TileJumpDuration);
 
             // Positions are recomputed after the swap, because a real tile's collider width can
             // differ from the empty-slot width.
             _trayTileLocalPositions = CalculateTileTrayXPositions(_traySpacingToUse);
 
-            TweenTilesToTrayPositions(0.2f, 0.5f);
+            TweenTilesToTrayPositions(PhonicsAssessmentToolConstants.TileRepositionDuration, 0.5f);
             DetermineTrayFullness();
 
             // Every placement cancels a pending submit, so the slider has to be pulled across the
@@ -570,12 +570,12 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
             // Model.Index is the choice-parent index assigned in SetupElkoninBoxRound, so only
             // tiles created as draggable choices have a valid home here.
             Transform originalTileParent = View.DraggableTileParents[tileController.Model.Index];
-            tileController.JumpToPosition(originalTileParent.position, 0.02f, 0.5f);
+            tileController.JumpToPosition(originalTileParent.position, PhonicsAssessmentToolConstants.TileJumpPower, PhonicsAssessmentToolConstants.TileJumpDuration);
             tileController.View.RootObject.transform.SetParent(originalTileParent);
 
             _trayTileLocalPositions = CalculateTileTrayXPositions(_traySpacingToUse);
 
-            TweenTilesToTrayPositions(0.2f, 0.5f);
+            TweenTilesToTrayPositions(PhonicsAssessmentToolConstants.TileRepositionDuration, 0.5f);
 
             _isTrayFull = false;
             _submitEnabled = false;
@@ -628,7 +628,7 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
             _tilesInTray.Insert(index, null);
 
             tileController.View.RootObject.transform.SetParent(View.DiscardedTileParent);
-            tileController.JumpToPosition(View.DiscardedTileParent.position, 0.02f, 0.5f);
+            tileController.JumpToPosition(View.DiscardedTileParent.position, PhonicsAssessmentToolConstants.TileJumpPower, PhonicsAssessmentToolConstants.TileJumpDuration);
 
             tileController.Model.Interactable = false;
             _discardedTiles.Add(tileController);
@@ -843,12 +843,12 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
             }
 
             Vector3 newPos = new Vector3(View.SliderLeftLimit.position.x, sliderPos.y, sliderPos.z);
-            sliderTransform.DOMove(newPos, 0.2f);
+            sliderTransform.DOMove(newPos, PhonicsAssessmentToolConstants.SliderReturnDuration);
 
             // Tiles bunched by the slider drift back into their slots once the slider is released.
             if (_isTrayFull)
             {
-                TweenTilesToTrayPositions(0.2f);
+                TweenTilesToTrayPositions(PhonicsAssessmentToolConstants.TileRepositionDuration);
             }
         }
 
@@ -1107,7 +1107,7 @@ namespace CYDAVIK.Mastery.Reading.PhonicsAssessmentTool
 
             Vector3 sliderPos = sliderTransform.position;
             float posX = View.SliderLeftLimit.position.x;
-            sliderTransform.DOMove(new Vector3(posX, sliderPos.y, sliderPos.z), 0.2f)
+            sliderTransform.DOMove(new Vector3(posX, sliderPos.y, sliderPos.z), PhonicsAssessmentToolConstants.SliderReturnDuration)
                 .OnComplete(() =>
                 {
                     resetPromise.Resolve();
