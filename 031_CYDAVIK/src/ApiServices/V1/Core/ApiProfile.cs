@@ -53,8 +53,7 @@ namespace CYDAVIK.ApiServices.V1.Core
             _resourceEnumeratePayloadDynamic = payload;
             // The dynamic form is kept too, so GetResourceEnumerate can rebuild richer types from
             // it later.
-            var obj = payload.ToObject<IResourceEnumeratePayload>();
-            Initialize(obj);
+            Initialize(payload.ToObject<IResourceEnumeratePayload>());
         }
 
         public Uri GetDomain(string domainKey)
