@@ -151,7 +151,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 					   int slotToPutDown = WorldController.BoomBox.FindClosestSlot(blurt);
 					   // The drag start point is rebuilt as the end position minus the delta;
 					   // duration is in milliseconds, e.g. 1.2 s becomes 1200.
-					   var dragEndEvent = new DragEndInteractionEvent(new Vector2(args.DragPosition[0], args.DragPosition[1]), new Vector2(args.DragPosition[0] - args.DragDelta[0], args.DragPosition[1] - args.DragDelta[1]), blurt.ObjectName, (long)((Time.time - _dragStartTime) * (float)(1000)));
+					   var dragEndEvent = new DragEndInteractionEvent(new Vector2(args.DragPosition[0], args.DragPosition[1]), new Vector2(args.DragPosition[0] - args.DragDelta[0], args.DragPosition[1] - args.DragDelta[1]), blurt.ObjectName, (long)((Time.time - _dragStartTime) * 1000f));
 					   // Slots 0 to 2 are the answer boxes; any other slot, including none, is
 					   // logged as the shelf.
 					   dragEndEvent.SetDestinationObjectName(slotToPutDown >= 0 && slotToPutDown < 3 ? "answer_box_" + GetAnswerBoxPositionFromInt(slotToPutDown) : "shelf");
@@ -393,7 +393,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 					break;
 				case DraggableEventArgs.EventType.DragEnd:
 					{
-						var dragEndEvent = new DragEndInteractionEvent(new Vector2(args.DragPosition[0], args.DragPosition[1]), new Vector2(args.DragPosition[0] - args.DragDelta[0], args.DragPosition[1] - args.DragDelta[1]), "crank", (long)((Time.time - _dragStartTime) * (float)(1000)));
+						var dragEndEvent = new DragEndInteractionEvent(new Vector2(args.DragPosition[0], args.DragPosition[1]), new Vector2(args.DragPosition[0] - args.DragDelta[0], args.DragPosition[1] - args.DragDelta[1]), "crank", (long)((Time.time - _dragStartTime) * 1000f));
 						LearningAnalyticsService.AddAnalyticsEvent(dragEndEvent);
 					}
 					break;
@@ -722,7 +722,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 			// logged as inactivity prompts.
 			if (startDelay > 0f)
 			{
-				var inactivePromptEvent = new InactivityPromptEvent("IP_" + Settings.NarratorVoKeys.DragTheSoundThatDoesNotBelongInTheWord, (long)((Time.time - CurrentDelay) * (float)(1000)));
+				var inactivePromptEvent = new InactivityPromptEvent("IP_" + Settings.NarratorVoKeys.DragTheSoundThatDoesNotBelongInTheWord, (long)((Time.time - CurrentDelay) * 1000f));
 				LearningAnalyticsService.AddAnalyticsEvent(inactivePromptEvent);
 			}
 			yield return WorldController.WaitUntilSoundDone(Settings.NarratorVoKeys.DragTheSoundThatDoesNotBelongInTheWord);
@@ -1290,7 +1290,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 		{
 		    // ForcedCaCleanup passes false, so a round that needed the full walk-through is
 		    // reported as not passed.
-		    var roundEndEvent = new RoundEndEvent((long)((Time.time - _roundStartTime) * (float)(1000)), passed ? 1 : 0, "gameplay_round", System.Guid.NewGuid().ToString(), RoundNumber);
+		    var roundEndEvent = new RoundEndEvent((long)((Time.time - _roundStartTime) * 1000f), passed ? 1 : 0, "gameplay_round", System.Guid.NewGuid().ToString(), RoundNumber);
             roundEndEvent.SetUsedScaffolding(WaLevel>0);
             // Attempts are one more than the hint level, so a first-try pass reports 1 attempt and
             // a pass after two wrong submits reports 3.
@@ -1356,7 +1356,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
             yield return GameCoroutineService.WaitForSeconds(startDelay);
             if (startDelay > 0f)
             {
-                var inactivePromptEvent = new InactivityPromptEvent("IP_" + Settings.NarratorVoKeys.IfYouThinkThisSound , (long)((Time.time - CurrentDelay) * (float)(1000)));
+                var inactivePromptEvent = new InactivityPromptEvent("IP_" + Settings.NarratorVoKeys.IfYouThinkThisSound , (long)((Time.time - CurrentDelay) * 1000f));
                 LearningAnalyticsService.AddAnalyticsEvent(inactivePromptEvent);
             }
             yield return WorldController.WaitUntilSoundDone(Settings.NarratorVoKeys.IfYouThinkThisSound);
@@ -1415,7 +1415,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
             yield return GameCoroutineService.WaitForSeconds(startDelay);
             if (startDelay > 0f)
             {
-                var inactivePromptEvent = new InactivityPromptEvent("IP_" + Settings.NarratorVoKeys.WhichSoundDoesNotBelongInTheWord, (long)((Time.time - CurrentDelay) * (float)(1000)));
+                var inactivePromptEvent = new InactivityPromptEvent("IP_" + Settings.NarratorVoKeys.WhichSoundDoesNotBelongInTheWord, (long)((Time.time - CurrentDelay) * 1000f));
                 LearningAnalyticsService.AddAnalyticsEvent(inactivePromptEvent);
             }
             yield return WorldController.WaitUntilSoundDone(Settings.NarratorVoKeys.WhichSoundDoesNotBelongInTheWord);
@@ -1470,7 +1470,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
             yield return GameCoroutineService.WaitForSeconds(startDelay);
             if (startDelay > 0f)
             {
-                var inactivePromptEvent = new InactivityPromptEvent("IP_" + Settings.NarratorVoKeys.WhichSoundDoYouNeedToTakeAwayToMakeTheWord, (long)((Time.time - CurrentDelay) * (float)(1000)));
+                var inactivePromptEvent = new InactivityPromptEvent("IP_" + Settings.NarratorVoKeys.WhichSoundDoYouNeedToTakeAwayToMakeTheWord, (long)((Time.time - CurrentDelay) * 1000f));
                 LearningAnalyticsService.AddAnalyticsEvent(inactivePromptEvent);
             }
             yield return WorldController.WaitUntilSoundDone(Settings.NarratorVoKeys.WhichSoundDoYouNeedToTakeAwayToMakeTheWord);
