@@ -1366,7 +1366,7 @@ namespace CYDAVIK.Mastery.Reading.SoundBlaster.Gameplay
 			var blurt = WorldController.BoomBox.FindBlurtOnShelf();
 			if (blurt != null)
 			{
-				(blurt as IBlurtController).PlayExpression(BlurtExpression.Attraction);
+				blurt.PlayExpression(BlurtExpression.Attraction);
 			}
 			else
 			{
