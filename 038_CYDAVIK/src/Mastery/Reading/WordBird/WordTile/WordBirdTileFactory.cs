@@ -44,7 +44,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.WordTile
 
             // The TileSize value is used directly as an index into Prefabs, so the prefab array
             // order must match the enum order.
-            GameObject g = (GameObject)GameObject.Instantiate(_tileSetupInfo.Prefabs[(int)tileSize], spawnPosition, Quaternion.identity, containerTransform);
+            GameObject g = GameObject.Instantiate(_tileSetupInfo.Prefabs[(int)tileSize], spawnPosition, Quaternion.identity, containerTransform);
 
             // Activated here so tiles cloned from inactive scene templates come out visible.
             g.SetActive(true);
@@ -122,7 +122,7 @@ namespace CYDAVIK.Mastery.Reading.WordBird.WordTile
                 num = (_tileSetupInfo.Prefabs.Length - 1);
             }
 
-            GameObject g = (GameObject)GameObject.Instantiate(_tileSetupInfo.Prefabs[num], spawnPosition, Quaternion.identity, containerTransform);
+            GameObject g = GameObject.Instantiate(_tileSetupInfo.Prefabs[num], spawnPosition, Quaternion.identity, containerTransform);
 
             g.SetActive(true);
             return g;
