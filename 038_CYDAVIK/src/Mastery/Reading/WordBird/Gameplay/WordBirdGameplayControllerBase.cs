@@ -876,9 +876,9 @@ namespace CYDAVIK.Mastery.Reading.WordBird.Gameplay
                 WorldController.BirdHouse.GetCombinedTileString() ==
                 PlayerDataService.CurrentCorrectWord || PlayerDataService.IsBonusRound;
 
-            var event2 = new SubmitEvent(isWordCorrect, hasWA ? SubmitEvent.EventType.TakeAwayLetter : SubmitEvent.EventType.Normal, !PlayerDataService.IsReadGame?(object)WorldController.BirdHouse.GetCombinedTileStringArray():WorldController.BirdHouse.GetCombinedTileString(), PlayerDataService.CurrentCorrectWord);
+            var submitEvent = new SubmitEvent(isWordCorrect, hasWA ? SubmitEvent.EventType.TakeAwayLetter : SubmitEvent.EventType.Normal, !PlayerDataService.IsReadGame?(object)WorldController.BirdHouse.GetCombinedTileStringArray():WorldController.BirdHouse.GetCombinedTileString(), PlayerDataService.CurrentCorrectWord);
 
-            _learningAnalyticsService.AddAnalyticsEvent(event2);
+            _learningAnalyticsService.AddAnalyticsEvent(submitEvent);
 
             if (WorldController.BirdHouse.GetCombinedTileString() ==
                 PlayerDataService.CurrentCorrectWord || PlayerDataService.IsBonusRound)

@@ -113,16 +113,16 @@ namespace CYDAVIK.Mastery.Reading.WordBird.WordTile
 
             //we'll use the TextData to figure out how big it should be first...
 
-            int num = _tileSetupInfo.PhonemeToTextData.GetTextFromPhoneme(phoneme).Length-1;
+            int prefabIndex = _tileSetupInfo.PhonemeToTextData.GetTextFromPhoneme(phoneme).Length-1;
 
             // Longer spellings are clamped to the largest prefab, e.g. a text of length 6 with 4
             // prefabs uses Prefabs[3].
-            if(num >= _tileSetupInfo.Prefabs.Length)
+            if(prefabIndex >= _tileSetupInfo.Prefabs.Length)
             {
-                num = (_tileSetupInfo.Prefabs.Length - 1);
+                prefabIndex = (_tileSetupInfo.Prefabs.Length - 1);
             }
 
-            GameObject g = GameObject.Instantiate(_tileSetupInfo.Prefabs[num], spawnPosition, Quaternion.identity, containerTransform);
+            GameObject g = GameObject.Instantiate(_tileSetupInfo.Prefabs[prefabIndex], spawnPosition, Quaternion.identity, containerTransform);
 
             g.SetActive(true);
             return g;
