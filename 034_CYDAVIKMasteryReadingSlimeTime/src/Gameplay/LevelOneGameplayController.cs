@@ -28,7 +28,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			WorldController.PinballMachine.SetBool(PinballMachineAnimationNames.Sun_Out_Flag, false);
 			if (PlayerDataService.IsBonusRound)
 			{
-				GameCoroutineService.Run(StartBonusSequence(), base.Settings.CoreGameCoroutineTag);
+				GameCoroutineService.Run(StartBonusSequence(), Settings.CoreGameCoroutineTag);
 			}
 			WorldController.SetMainCameraZoomedIn(false);
 			yield return GameCoroutineService.WaitForSeconds(0.5f);
@@ -44,15 +44,15 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				{
 					if (PlayerDataService.IsRhymingRound)
 					{
-						yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Letsrhymewithnewwords);
+						yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Letsrhymewithnewwords);
 					}
 					else if (PlayerDataService.IsAlliterationRound)
 					{
-						yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Letsplaywithnewwords);
+						yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Letsplaywithnewwords);
 					}
 					WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Door_HalfOpen);
-					GameAudioService.Play(base.Settings.SfxKeys.Swiveldoor);
-					GameAudioService.Play(base.Settings.SfxKeys.Slimetimeflipperlift);
+					GameAudioService.Play(Settings.SfxKeys.Swiveldoor);
+					GameAudioService.Play(Settings.SfxKeys.Slimetimeflipperlift);
 					WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.LeftLeverResetTrigger);
 					// The right lever only carries blurts once more than two are chained, so it is
 					// reset only in that case. The same threshold is used in LaunchBlurtsToChime.
@@ -68,7 +68,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 					// the door is closed on them.
 					yield return GameCoroutineService.WaitForSeconds(4f);
 					WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Door_Close);
-					GameAudioService.Play(base.Settings.SfxKeys.Swiveldoor);
+					GameAudioService.Play(Settings.SfxKeys.Swiveldoor);
 					yield return GameCoroutineService.WaitForSeconds(1f);
 				}
 				// Blurts of the previous set are detached from their drop targets before being
@@ -106,7 +106,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			}
 			else if (PlayerDataService.CurrentRoundIndex != 0 && !PlayerDataService.IsTutorialRound)
 			{
-				GameAudioService.Play(base.Settings.NarratorVoKeys.Keepgoing);
+				GameAudioService.Play(Settings.NarratorVoKeys.Keepgoing);
 			}
 			IBlurtController targetBlurt = WorldController.GamePlayBlurts[BlurtGroupIndex * 5 + _targetBlurtIndex];
 			IBlurtController blurt0 = null;
@@ -151,7 +151,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				MakeAllBlurtsLookAt(targetBlurt.FaceTransform, notThisblurt: targetBlurt);
 			}
 			WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Door_FullOpen);
-			GameAudioService.Play(base.Settings.SfxKeys.Swiveldoor);
+			GameAudioService.Play(Settings.SfxKeys.Swiveldoor);
 			string doorLayerName = WorldController.PinballMachine.GetPinballMachineAnimString(PinballMachineAnimationNames.DoorLayerName);
 			// The blurts are held at the door locators until the door animation reaches its
 			// full-open tag on the door layer. Reparenting them earlier would launch them through
@@ -170,7 +170,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			}
 			else
 			{
-				PlayDelayedSound(base.Settings.SfxKeys.Blurtemoteamazed, 0.5f);
+				PlayDelayedSound(Settings.SfxKeys.Blurtemoteamazed, 0.5f);
 			}
 			targetBlurt.SetParent(WorldController.WorldControllerTransform);
 			targetBlurt.SetTrigger(BlurtAnimationNames.ToLaunchTubeTrigger);
@@ -178,7 +178,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			WorldController.CameraToLaunch();
 			// A new set plays a louder, longer movement SFX for two blurts, and a single arrival
 			// plays a shorter one. Both branches pass 7 for the second argument.
-			GameCoroutineService.Run(BlurtMovementSFX(changedSet ? 1f : 2.25f, changedSet ? 7 : 7, changedSet ? 2 : 1, changedSet ? 0.5f : 0.25f), base.Settings.CoreGameCoroutineTag);
+			GameCoroutineService.Run(BlurtMovementSFX(changedSet ? 1f : 2.25f, changedSet ? 7 : 7, changedSet ? 2 : 1, changedSet ? 0.5f : 0.25f), Settings.CoreGameCoroutineTag);
 			// Layer 1 of the blurt animator carries the ReadyToLaunch tag. The lever unlocks only
 			// once the target has reached it, which prevents an early pull.
 			while (!targetBlurt.IsCurrentTag(BlurtAnimationNames.ReadyToLaunchTag, 1))
@@ -193,8 +193,8 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			// restart or stack the track.
 			if (PlayerDataService.CurrentRoundIndex == 0)
 			{
-				Debug.Log("Playing Music - " + base.Settings.SfxKeys.Bgmusic);
-				GameAudioService.Play(base.Settings.SfxKeys.Bgmusic);
+				Debug.Log("Playing Music - " + Settings.SfxKeys.Bgmusic);
+				GameAudioService.Play(Settings.SfxKeys.Bgmusic);
 			}
 			WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Spring_Pull);
 			yield return 0f;
@@ -208,11 +208,11 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			WorldController.PinballMachine.SetBool(PinballMachineAnimationNames.Sun_Out_Flag, true);
 			if (PlayerDataService.IsTutorialRound)
 			{
-				GameCoroutineService.Run(StartTutorial(), base.Settings.CoreGameCoroutineTag);
+				GameCoroutineService.Run(StartTutorial(), Settings.CoreGameCoroutineTag);
 			}
 			else
 			{
-				GameCoroutineService.Run(StartRoundIntro(), base.Settings.CoreGameCoroutineTag);
+				GameCoroutineService.Run(StartRoundIntro(), Settings.CoreGameCoroutineTag);
 			}
 			// Inactivity prompts are suspended while the intro plays. The intro coroutines set
 			// WA0Idle or other states once input opens.
@@ -235,7 +235,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			roundStartEvent.SetShownValue(GetStartingAnswersLevelOne());
 			LearningAnalyticsService.AddAnalyticsEvent(roundStartEvent);
 			_roundStartTime = Time.time;
-			yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Listen);
+			yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Listen);
 			WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperLeft);
 			// The right flipper light is only used when the trigger index has passed 3, meaning
 			// the next drop lands on the right lever.
@@ -255,13 +255,13 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			MakeAllBlurtsLookAt(WorldController.PinballMachine.GetSlimeFlipperTransform, 1.5f, 0.75f);
 			if (PlayerDataService.IsRhymingRound)
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Doesitrhyme);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Doesitrhyme);
 			}
 			else
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Samestartingsound);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Samestartingsound);
 			}
-			GameAudioService.Play(base.Settings.NarratorVoKeys.Orshouldweslime);
+			GameAudioService.Play(Settings.NarratorVoKeys.Orshouldweslime);
 			GameInactivityService.State = InactivityState.WA0Idle;
 			// The big colliders on the expected trigger and on shelf 1 make the drop areas more
 			// forgiving for young players.
@@ -304,8 +304,8 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			// gets an explicit "no" explanation with a fixed example before the drag.
 			if (PlayerDataService.CurrentWordMatches)
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theseblurtseachsayaword);
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Listen);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theseblurtseachsayaword);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Listen);
 				yield return GameCoroutineService.WaitUntilDone(WorldController.PinballMachine.BlurtsOnShelfReciteWords());
 				WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperLeft);
 				if (TriggerIndex > 3)
@@ -318,7 +318,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			}
 			else
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Listen);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Listen);
 				yield return GameCoroutineService.WaitUntilDone(WorldController.PinballMachine.BlurtsOnShelfReciteWords());
 				WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperLeft);
 				if (TriggerIndex > 3)
@@ -330,22 +330,22 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				WorldController.PinballMachine.TurnAttractOff(PinballMachine.LightAttracts.FlipperRight);
 				if (PlayerDataService.IsRhymingRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Dothesewordsallendwiththesamesound);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Dothesewordsallendwiththesamesound);
 				}
 				else
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Dothesewordsstartwiththesamesound);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Dothesewordsstartwiththesamesound);
 				}
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.No);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.No);
 				blurtToDrag.PlayExpression(BlurtExpression.Attraction);
 				if (PlayerDataService.IsRhymingRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Hidoesntendwiththesamesoundasgoandtoe);
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Soitdoesntrhyme);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Hidoesntendwiththesamesoundasgoandtoe);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Soitdoesntrhyme);
 				}
 				else if (PlayerDataService.IsAlliterationRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Vandoesntstartwiththesamesoundassayandsit);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Vandoesntstartwiththesamesoundassayandsit);
 				}
 			}
 			WorldController.PinballMachine.GetDropTargetByTriggerNumber(TriggerIndex).ColliderType = BlurtDropTarget.ColliderTypes.Big;
@@ -381,9 +381,9 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 					{
 						interrupted = true;
 						GameCoroutineService.KillAll("ST_Part1Interupt");
-						GameAudioService.Stop(base.Settings.NarratorVoKeys.Dotheyendwiththesamesound);
-						GameAudioService.Stop(base.Settings.NarratorVoKeys.Dotheystartwiththesamesound);
-						GameAudioService.Stop(base.Settings.NarratorVoKeys.Taponeachblurttocheck);
+						GameAudioService.Stop(Settings.NarratorVoKeys.Dotheyendwiththesamesound);
+						GameAudioService.Stop(Settings.NarratorVoKeys.Dotheystartwiththesamesound);
+						GameAudioService.Stop(Settings.NarratorVoKeys.Taponeachblurttocheck);
 						if (!anchorBlurt.TappedAtLeastOnce)
 						{
 							WorldController.HelpingHand.Show(anchorBlurt.CenterPosition);
@@ -456,15 +456,15 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			GameCoroutineService.KillAll("ST_DelayedBlurtAttract");
 			GameCoroutineService.KillAll("ST_Part1Interupt");
 			GameCoroutineService.KillAll("ST_DelayedFlipperAttract");
-			GameAudioService.Stop(base.Settings.NarratorVoKeys.Dragthiswordhere);
-			GameAudioService.Stop(base.Settings.NarratorVoKeys.Theydoendwiththesamesounds);
-			GameAudioService.Stop(base.Settings.NarratorVoKeys.Theydostartwiththesamesound);
-			GameAudioService.Stop(base.Settings.NarratorVoKeys.Sotheyrhyme);
-			GameAudioService.Stop(base.Settings.NarratorVoKeys.Dragthewordthatdoesntrhymetotheslime);
-			GameAudioService.Stop(base.Settings.NarratorVoKeys.Dragthewordthatdoesntstartwiththesamesoundtotheslimeseat);
-			GameAudioService.Stop(base.Settings.NarratorVoKeys.Dotheyendwiththesamesound);
-			GameAudioService.Stop(base.Settings.NarratorVoKeys.Dotheystartwiththesamesound);
-			GameAudioService.Stop(base.Settings.NarratorVoKeys.Taponeachblurttocheck);
+			GameAudioService.Stop(Settings.NarratorVoKeys.Dragthiswordhere);
+			GameAudioService.Stop(Settings.NarratorVoKeys.Theydoendwiththesamesounds);
+			GameAudioService.Stop(Settings.NarratorVoKeys.Theydostartwiththesamesound);
+			GameAudioService.Stop(Settings.NarratorVoKeys.Sotheyrhyme);
+			GameAudioService.Stop(Settings.NarratorVoKeys.Dragthewordthatdoesntrhymetotheslime);
+			GameAudioService.Stop(Settings.NarratorVoKeys.Dragthewordthatdoesntstartwiththesamesoundtotheslimeseat);
+			GameAudioService.Stop(Settings.NarratorVoKeys.Dotheyendwiththesamesound);
+			GameAudioService.Stop(Settings.NarratorVoKeys.Dotheystartwiththesamesound);
+			GameAudioService.Stop(Settings.NarratorVoKeys.Taponeachblurttocheck);
 			WorldController.PinballMachine.TurnAllAttractsOff();
 			blurtToDrag.SetToAcceptInput(false);
 			anchorBlurt.SetToAcceptInput(false);
@@ -478,7 +478,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				yield return GameCoroutineService.WaitUntilDone(WorldController.PinballMachine.BlurtsOnTriggerReciteWords());
 				yield return GameCoroutineService.WaitUntilDone(WorldController.PinballMachine.BlurtOnDunkReciteWord());
 			}
-			GameAudioService.Play(base.Settings.NarratorVoKeys.Tapthecheckmark);
+			GameAudioService.Play(Settings.NarratorVoKeys.Tapthecheckmark);
 			GameInactivityService.State = InactivityState.TapTheCheckMark;
 			DoneButtonLocked = false;
 			WorldController.PinballMachine.SetButtonEnabled(on: true);
@@ -490,11 +490,11 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 		{
 			if (PlayerDataService.IsRhymingRound)
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Dotheyendwiththesamesound);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Dotheyendwiththesamesound);
 			}
 			else if (PlayerDataService.IsAlliterationRound)
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Dotheystartwiththesamesound);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Dotheystartwiththesamesound);
 			}
 			yield return GameCoroutineService.WaitForSeconds(1f);
 			IBlurtController blurtToDrag = WorldController.GamePlayBlurts[BlurtGroupIndex * 5 + TargetBlurtIndex];
@@ -507,7 +507,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			{
 				WorldController.HelpingHand.Show(blurtToDrag.CenterPosition);
 			}
-			GameAudioService.Play(base.Settings.NarratorVoKeys.Taponeachblurttocheck);
+			GameAudioService.Play(Settings.NarratorVoKeys.Taponeachblurttocheck);
 		}
 
 		private IEnumerator<float> FinishLevelOneTutorialWithHelpingHandDrag(IBlurtController blurt, BlurtDropTarget target)
@@ -517,15 +517,15 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			{
 				if (PlayerDataService.CurrentWordMatches)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theydoendwiththesamesounds);
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Sotheyrhyme);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theydoendwiththesamesounds);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Sotheyrhyme);
 					GameCoroutineService.Run(DelayedBlurtAttract(blurt, 0.35f), "ST_DelayedBlurtAttract");
 					GameCoroutineService.Run(DelayedFlipperAttract(PinballMachine.LightAttracts.FlipperLeft), "ST_DelayedFlipperAttract");
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Dragthiswordhere);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Dragthiswordhere);
 				}
 				else
 				{
-					GameAudioService.Play(base.Settings.NarratorVoKeys.Dragthewordthatdoesntrhymetotheslime);
+					GameAudioService.Play(Settings.NarratorVoKeys.Dragthewordthatdoesntrhymetotheslime);
 					GameCoroutineService.Run(DelayedBlurtAttract(blurt, 0.35f), "ST_DelayedBlurtAttract");
 					GameCoroutineService.Run(DelayedFlipperAttract(PinballMachine.LightAttracts.SlimeSeat, 1.75f), "ST_DelayedFlipperAttract");
 				}
@@ -534,14 +534,14 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			{
 				if (PlayerDataService.CurrentWordMatches)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theydostartwiththesamesound);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theydostartwiththesamesound);
 					GameCoroutineService.Run(DelayedBlurtAttract(blurt, 0.35f), "ST_DelayedBlurtAttract");
 					GameCoroutineService.Run(DelayedFlipperAttract(PinballMachine.LightAttracts.FlipperLeft), "ST_DelayedFlipperAttract");
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Dragthiswordhere);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Dragthiswordhere);
 				}
 				else
 				{
-					GameAudioService.Play(base.Settings.NarratorVoKeys.Dragthewordthatdoesntstartwiththesamesoundtotheslimeseat);
+					GameAudioService.Play(Settings.NarratorVoKeys.Dragthewordthatdoesntstartwiththesamesoundtotheslimeseat);
 					GameCoroutineService.Run(DelayedBlurtAttract(blurt, 0.35f), "ST_DelayedBlurtAttract");
 					GameCoroutineService.Run(DelayedFlipperAttract(PinballMachine.LightAttracts.SlimeSeat, 2.25f), "ST_DelayedFlipperAttract");
 				}
@@ -572,11 +572,11 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			{
 				// The rhyme and alliteration idle prompts differ only in their question line. The
 				// lights come on left, then right, then slime after 1.5 seconds.
-				return PromiseUtilities.Sequence(() => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperLeft, null, 0.75f, false), () => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperRight, null, 0.75f, false), () => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.SlimeSeat, 1.5f, 0.75f, false), () => PlaySound(base.Settings.NarratorVoKeys.Doesitrhyme), () => PlaySound(base.Settings.NarratorVoKeys.Orshouldweslime));
+				return PromiseUtilities.Sequence(() => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperLeft, null, 0.75f, false), () => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperRight, null, 0.75f, false), () => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.SlimeSeat, 1.5f, 0.75f, false), () => PlaySound(Settings.NarratorVoKeys.Doesitrhyme), () => PlaySound(Settings.NarratorVoKeys.Orshouldweslime));
 			}
 			if (PlayerDataService.IsAlliterationRound)
 			{
-				return PromiseUtilities.Sequence(() => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperLeft, null, 0.75f, false), () => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperRight, null, 0.75f, false), () => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.SlimeSeat, 1.5f, 0.75f, false), () => PlaySound(base.Settings.NarratorVoKeys.Samestartingsound), () => PlaySound(base.Settings.NarratorVoKeys.Orshouldweslime));
+				return PromiseUtilities.Sequence(() => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperLeft, null, 0.75f, false), () => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperRight, null, 0.75f, false), () => WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.SlimeSeat, 1.5f, 0.75f, false), () => PlaySound(Settings.NarratorVoKeys.Samestartingsound), () => PlaySound(Settings.NarratorVoKeys.Orshouldweslime));
 			}
 			return Promise.Resolved();
 		}
@@ -585,11 +585,11 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 		{
 			if (PlayerDataService.IsRhymingRound)
 			{
-				return PromiseUtilities.Sequence(() => PlaySound(PlayerDataService.CurrentWordMatches ? base.Settings.NarratorVoKeys.Dragthiswordtotheflipper : base.Settings.NarratorVoKeys.Dragthewordthatdoesntrhymetotheslime));
+				return PromiseUtilities.Sequence(() => PlaySound(PlayerDataService.CurrentWordMatches ? Settings.NarratorVoKeys.Dragthiswordtotheflipper : Settings.NarratorVoKeys.Dragthewordthatdoesntrhymetotheslime));
 			}
 			if (PlayerDataService.IsAlliterationRound)
 			{
-				return PromiseUtilities.Sequence(() => PlaySound(PlayerDataService.CurrentWordMatches ? base.Settings.NarratorVoKeys.Dragthiswordtotheflipper : base.Settings.NarratorVoKeys.Dragthewordthatdoesntstartwiththesamesoundtotheslimeseat));
+				return PromiseUtilities.Sequence(() => PlaySound(PlayerDataService.CurrentWordMatches ? Settings.NarratorVoKeys.Dragthiswordtotheflipper : Settings.NarratorVoKeys.Dragthewordthatdoesntstartwiththesamesoundtotheslimeseat));
 			}
 			return Promise.Resolved();
 		}
@@ -598,11 +598,11 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 		{
 			if (PlayerDataService.IsRhymingRound)
 			{
-				return PromiseUtilities.Sequence(() => PlaySound(PlayerDataService.CurrentWordMatches ? base.Settings.NarratorVoKeys.Dragthiswordtotheflipper : base.Settings.NarratorVoKeys.Dragthewordthatdoesntrhymetotheslime));
+				return PromiseUtilities.Sequence(() => PlaySound(PlayerDataService.CurrentWordMatches ? Settings.NarratorVoKeys.Dragthiswordtotheflipper : Settings.NarratorVoKeys.Dragthewordthatdoesntrhymetotheslime));
 			}
 			if (PlayerDataService.IsAlliterationRound)
 			{
-				return PromiseUtilities.Sequence(() => PlaySound(PlayerDataService.CurrentWordMatches ? base.Settings.NarratorVoKeys.Dragthiswordtotheflipper : base.Settings.NarratorVoKeys.Dragthewordthatdoesntstartwiththesamesoundtotheslimeseat));
+				return PromiseUtilities.Sequence(() => PlaySound(PlayerDataService.CurrentWordMatches ? Settings.NarratorVoKeys.Dragthiswordtotheflipper : Settings.NarratorVoKeys.Dragthewordthatdoesntstartwiththesamesoundtotheslimeseat));
 			}
 			return Promise.Resolved();
 		}
@@ -623,7 +623,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 		/// </summary>
 		protected override void WA1Reset()
 		{
-			GameAudioService.Stop(base.Settings.NarratorVoKeys.Tapthecheckmark);
+			GameAudioService.Stop(Settings.NarratorVoKeys.Tapthecheckmark);
 			GameInactivityService.State = InactivityState.WA1Idle;
 		}
 
@@ -633,7 +633,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			// the dunk, compared with the trigger blurts, and then dragged to the flipper.
 			if (PlayerDataService.CurrentWordMatches)
 			{
-				string soundId = (PlayerDataService.IsRhymingRound ? base.Settings.NarratorVoKeys.Listentotheendingsoundswhisper : base.Settings.NarratorVoKeys.Listentothebeginningsoundswhisper);
+				string soundId = (PlayerDataService.IsRhymingRound ? Settings.NarratorVoKeys.Listentotheendingsoundswhisper : Settings.NarratorVoKeys.Listentothebeginningsoundswhisper);
 				FeedbackEvent feedbackEvent = new FeedbackEvent($"WAF_{soundId}", WALevel);
 				LearningAnalyticsService.AddAnalyticsEvent(feedbackEvent);
 				WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.SlimeSeat);
@@ -655,12 +655,12 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				}
 				if (PlayerDataService.IsRhymingRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theyendwiththesamesounds);
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Sotheyrhymebackup);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theyendwiththesamesounds);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Sotheyrhymebackup);
 				}
 				else if (PlayerDataService.IsAlliterationRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theydostartwiththesamesound);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theydostartwiththesamesound);
 				}
 				GameInactivityService.State = InactivityState.WA1Immediate;
 				// The telephone-style light marks the flipper the blurt must reach. Triggers below
@@ -692,12 +692,12 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				LockAllInput();
 				GameInactivityService.State = InactivityState.None;
 				WorldController.HelpingHand.Hide();
-				GameAudioService.Stop(base.Settings.NarratorVoKeys.Dragthiswordtotheflipper);
+				GameAudioService.Stop(Settings.NarratorVoKeys.Dragthiswordtotheflipper);
 				// The blurt joins the chain here because CorrectAnswerSequence adds it only when
 				// WALevel is 0.
 				WorldController.ChainedBlurts.Add(blurtToFollow);
 				yield return GameCoroutineService.WaitForSeconds(0.5f);
-				GameAudioService.Play(base.Settings.NarratorVoKeys.Tapthecheckmark);
+				GameAudioService.Play(Settings.NarratorVoKeys.Tapthecheckmark);
 				DoneButtonLocked = false;
 				WorldController.PinballMachine.SetButtonEnabled(on: true);
 				WorldController.HelpingHand.Show(WorldController.PinballMachine.DoneButtonLocator.position);
@@ -705,7 +705,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			}
 			else
 			{
-				string soundId = (PlayerDataService.IsRhymingRound ? base.Settings.NarratorVoKeys.Listentotheendingsoundswhisper : base.Settings.NarratorVoKeys.Listentothebeginningsoundswhisper);
+				string soundId = (PlayerDataService.IsRhymingRound ? Settings.NarratorVoKeys.Listentotheendingsoundswhisper : Settings.NarratorVoKeys.Listentothebeginningsoundswhisper);
 				FeedbackEvent feedbackEvent = new FeedbackEvent($"WAF_{soundId}", WALevel);
 				LearningAnalyticsService.AddAnalyticsEvent(feedbackEvent);
 				WorldController.PinballMachine.TurnAttractOn(PinballMachine.LightAttracts.FlipperLeft);
@@ -726,14 +726,14 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				yield return GameCoroutineService.WaitForSeconds(1f);
 				WorldController.PinballMachine.TurnAttractOff(PinballMachine.LightAttracts.FlipperLeft);
 				WorldController.PinballMachine.TurnAttractOff(PinballMachine.LightAttracts.FlipperRight);
-				yield return WaitUntilSoundDone(string.Format(base.Settings.NarratorVoKeys.Wordformat, blurtToFollow.SoundId));
+				yield return WaitUntilSoundDone(string.Format(Settings.NarratorVoKeys.Wordformat, blurtToFollow.SoundId));
 				if (PlayerDataService.IsRhymingRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Endswithdifferentsounds);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Endswithdifferentsounds);
 				}
 				else if (PlayerDataService.IsAlliterationRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Startswithadifferentsound);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Startswithadifferentsound);
 				}
 				foreach (IBlurtController chainedBlurt in WorldController.ChainedBlurts)
 				{
@@ -745,10 +745,10 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				blurtToFollow.SetTrigger(BlurtAnimationNames.WATrigger);
 				blurtToFollow.Transform.DOMove(blurtToFollow.Transform.position + Vector3.right * BlurtSeparateAmount, 0.25f);
 				blurtToFollow.LookAt(WorldController.ChainedBlurts[0].Transform);
-				GameAudioService.Play(base.Settings.SfxKeys.Blurtchorusemotegasp);
+				GameAudioService.Play(Settings.SfxKeys.Blurtchorusemotegasp);
 				if (PlayerDataService.IsRhymingRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Soitdoesntrhyme);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Soitdoesntrhyme);
 				}
 				else
 				{
@@ -775,10 +775,10 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				GameInactivityService.State = InactivityState.None;
 				LockAllInput();
 				WorldController.HelpingHand.Hide();
-				GameAudioService.Stop(base.Settings.NarratorVoKeys.Dragthewordthatdoesntrhymetotheslime);
-				GameAudioService.Stop(base.Settings.NarratorVoKeys.Dragthewordthatdoesntstartwiththesamesoundtotheslimeseat);
+				GameAudioService.Stop(Settings.NarratorVoKeys.Dragthewordthatdoesntrhymetotheslime);
+				GameAudioService.Stop(Settings.NarratorVoKeys.Dragthewordthatdoesntstartwiththesamesoundtotheslimeseat);
 				yield return GameCoroutineService.WaitForSeconds(1f);
-				GameAudioService.Play(base.Settings.NarratorVoKeys.Tapthecheckmark);
+				GameAudioService.Play(Settings.NarratorVoKeys.Tapthecheckmark);
 				DoneButtonLocked = false;
 				WorldController.PinballMachine.SetButtonEnabled(on: true);
 				WorldController.HelpingHand.Show(WorldController.PinballMachine.DoneButtonLocator.position);
@@ -826,31 +826,31 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			{
 				if (WALevel == 0)
 				{
-					yield return GameCoroutineService.WaitUntilDone(GameCoroutineService.Run(isSlimeRound ? RoundEndSlimeSequence() : RoundEndChimeSequence(), base.Settings.CoreGameCoroutineTag));
+					yield return GameCoroutineService.WaitUntilDone(GameCoroutineService.Run(isSlimeRound ? RoundEndSlimeSequence() : RoundEndChimeSequence(), Settings.CoreGameCoroutineTag));
 					// A total of exactly 1 sunray means this was the first earned beam, so the
 					// one-time sunbeam explanation plays.
 					if (WorldController.PinballMachine.GetTotalSunrays == 1)
 					{
 						MakeAllBlurtsLookAt(WorldController.PinballMachine.GetSunLocator());
 						WorldController.PinballMachine.LightExtraBright(0, isOn: true);
-						GameAudioService.Play(string.Format(base.Settings.SfxKeys.Sunbeamformat, 1));
-						yield return WaitUntilSoundDone(PlayerDataService.IsRhymingRound ? base.Settings.NarratorVoKeys.Youearnedyourfirstsunbeam : base.Settings.NarratorVoKeys.Youearnedyourfirstmoonbeam);
+						GameAudioService.Play(string.Format(Settings.SfxKeys.Sunbeamformat, 1));
+						yield return WaitUntilSoundDone(PlayerDataService.IsRhymingRound ? Settings.NarratorVoKeys.Youearnedyourfirstsunbeam : Settings.NarratorVoKeys.Youearnedyourfirstmoonbeam);
 						WorldController.PinballMachine.LightExtraBright(0, isOn: false);
 						WorldController.PinballMachine.RunTutorialLightShow();
-						yield return WaitUntilSoundDone(PlayerDataService.IsRhymingRound ? base.Settings.NarratorVoKeys.Everytimeyougetachimeyouearnasunbeam : base.Settings.NarratorVoKeys.Everytimeyougetachimeyouearnamoonbeam);
-						yield return WaitUntilSoundDone(base.Settings.SfxKeys.Allsunbeamsflash);
-						yield return WaitUntilSoundDone(PlayerDataService.IsRhymingRound ? base.Settings.NarratorVoKeys.Lightupallthesunbeamstowinthegame : base.Settings.NarratorVoKeys.Lightupallthemoonbeamstowinthegame);
+						yield return WaitUntilSoundDone(PlayerDataService.IsRhymingRound ? Settings.NarratorVoKeys.Everytimeyougetachimeyouearnasunbeam : Settings.NarratorVoKeys.Everytimeyougetachimeyouearnamoonbeam);
+						yield return WaitUntilSoundDone(Settings.SfxKeys.Allsunbeamsflash);
+						yield return WaitUntilSoundDone(PlayerDataService.IsRhymingRound ? Settings.NarratorVoKeys.Lightupallthesunbeamstowinthegame : Settings.NarratorVoKeys.Lightupallthemoonbeamstowinthegame);
 						ResetBlurtsLookAt();
 					}
 				}
 				else
 				{
-					yield return GameCoroutineService.WaitUntilDone(GameCoroutineService.Run(RoundEndNoPoints(), base.Settings.CoreGameCoroutineTag));
+					yield return GameCoroutineService.WaitUntilDone(GameCoroutineService.Run(RoundEndNoPoints(), Settings.CoreGameCoroutineTag));
 				}
 			}
 			else
 			{
-				yield return GameCoroutineService.WaitUntilDone(GameCoroutineService.Run(CorrectAnswerBonusSequence(), base.Settings.CoreGameCoroutineTag));
+				yield return GameCoroutineService.WaitUntilDone(GameCoroutineService.Run(CorrectAnswerBonusSequence(), Settings.CoreGameCoroutineTag));
 			}
 			// The duration is in milliseconds. A 12.5-second round is recorded as 12500.
 			long time = (long)((Time.time - _roundStartTime) * 1000f);
@@ -889,27 +889,27 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				yield return GameCoroutineService.WaitUntilDone(WorldController.PinballMachine.BlurtsOnTriggerReciteWords());
 				if (PlayerDataService.IsRhymingRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theyendwiththesamesoundssotheyrhyme);
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.But);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theyendwiththesamesoundssotheyrhyme);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.But);
 				}
 				else if (PlayerDataService.IsAlliterationRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theystartwiththesamesoundcomparisons);
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.But);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theystartwiththesamesoundcomparisons);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.But);
 				}
 				yield return GameCoroutineService.WaitUntilDone(WorldController.PinballMachine.BlurtOnDunkReciteWord(wa: false));
 				if (PlayerDataService.IsRhymingRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Doesntrhyme);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Doesntrhyme);
 				}
 				else if (PlayerDataService.IsAlliterationRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Doesntstartwiththesamesound);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Doesntstartwiththesamesound);
 				}
 				IBlurtController blurtOnSlime = WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Dunk).GetBlurtInUse();
 				MakeAllBlurtsLookAt(blurtOnSlime.FaceTransform, null, null, blurtOnSlime);
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Letsslimethiswordanothertime);
-				GameAudioService.Play(base.Settings.SfxKeys.Slimetimeflipperlift);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Letsslimethiswordanothertime);
+				GameAudioService.Play(Settings.SfxKeys.Slimetimeflipperlift);
 				WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Dunk_Flip_Up);
 				// blurtOnSlime has already been dereferenced just above, so this null check does
 				// not protect the look-at call.
@@ -917,7 +917,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				{
 					blurtOnSlime.CurrentTarget.RemoveBlurt();
 					blurtOnSlime.SetTrigger(BlurtAnimationNames.WA_Exit_Trigger);
-					GameAudioService.Play(base.Settings.SfxKeys.Slimeblurtflyoffwa);
+					GameAudioService.Play(Settings.SfxKeys.Slimeblurtflyoffwa);
 					yield return GameCoroutineService.WaitForSeconds(0.45f);
 					ResetBlurtsLookAt();
 					blurtOnSlime.SetBlurtHidden(true);
@@ -930,13 +930,13 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				UpdateBlurtAnimatorLinkPositions();
 				if (PlayerDataService.IsRhymingRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theydorhyme);
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Findthewordsthatrhymetheveryfirsttime);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theydorhyme);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Findthewordsthatrhymetheveryfirsttime);
 				}
 				else if (PlayerDataService.IsAlliterationRound)
 				{
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theydostartwiththesamesound);
-					yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Findthewordsthatstartwiththesamesoundtheveryfirsttime);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theydostartwiththesamesound);
+					yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Findthewordsthatstartwiththesamesoundtheveryfirsttime);
 				}
 			}
 			yield return 0f;
@@ -952,11 +952,11 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				WorldController.CameraSetSlimePan(start: true);
 				if (PlayerDataService.IsRhymingRound)
 				{
-					GameAudioService.Play(base.Settings.NarratorVoKeys.Timeforslime);
+					GameAudioService.Play(Settings.NarratorVoKeys.Timeforslime);
 				}
 				else if (PlayerDataService.IsAlliterationRound)
 				{
-					GameAudioService.Play(base.Settings.NarratorVoKeys.Slipperslimetimealt2);
+					GameAudioService.Play(Settings.NarratorVoKeys.Slipperslimetimealt2);
 				}
 				IBlurtController blurtOnSlime = WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Dunk).GetBlurtInUse();
 				if (blurtOnSlime != null)
@@ -971,28 +971,28 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 					{
 						yield return 0f;
 					}
-					GameAudioService.Play(base.Settings.SfxKeys.Slimetimeflipperlift);
+					GameAudioService.Play(Settings.SfxKeys.Slimetimeflipperlift);
 					WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.DunkShelf_Down);
 					while (!blurtOnSlime.IsCurrentTag(BlurtAnimationNames.HitPoolTag))
 					{
 						yield return 0f;
 					}
 					blurtOnSlime.EnableSlimeBits(true);
-					PlaySound(base.Settings.SfxKeys.Slimedrop);
+					PlaySound(Settings.SfxKeys.Slimedrop);
 					WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.DunkShelf_Up);
 					WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Pool_Shake);
 					WorldController.PinballMachine.PlayDunkSplashFX();
-					PlayDelayedSound(base.Settings.SfxKeys.Blurtreaction, 1f);
-					PlayDelayedSound(base.Settings.SfxKeys.Blurtmovement, 2.35f);
-					PlayDelayedSound(base.Settings.SfxKeys.Blurtmovement, 2.75f);
-					PlayDelayedSound(base.Settings.SfxKeys.Blurtshake, 3.15f);
+					PlayDelayedSound(Settings.SfxKeys.Blurtreaction, 1f);
+					PlayDelayedSound(Settings.SfxKeys.Blurtmovement, 2.35f);
+					PlayDelayedSound(Settings.SfxKeys.Blurtmovement, 2.75f);
+					PlayDelayedSound(Settings.SfxKeys.Blurtshake, 3.15f);
 					GameCoroutineService.Run(BlurtMovementSFX(4f, 5, 1), "ST_BlurtMovementSFX");
 					while (!blurtOnSlime.IsCurrentTag(BlurtAnimationNames.SlimeExitingTag))
 					{
 						yield return 0f;
 					}
 					WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Door_HalfOpen);
-					GameAudioService.Play(base.Settings.SfxKeys.Swiveldoor);
+					GameAudioService.Play(Settings.SfxKeys.Swiveldoor);
 					while (!blurtOnSlime.IsCurrentTag(BlurtAnimationNames.SlimePuddle1Tag))
 					{
 						yield return 0f;
@@ -1018,43 +1018,43 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				WorldController.CameraSetSlimePan(start: false);
 				ResetBlurtsLookAt();
 				WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Door_Close);
-				GameAudioService.Play(base.Settings.SfxKeys.Swiveldoor);
+				GameAudioService.Play(Settings.SfxKeys.Swiveldoor);
 				yield return GameCoroutineService.WaitUntilDone(TutorialSubsequentChimeSequence());
 				yield break;
 			}
 			yield return GameCoroutineService.WaitUntilDone(WorldController.PinballMachine.BlurtsOnTriggerReciteWords());
 			if (PlayerDataService.IsRhymingRound)
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theyrhyme);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theyrhyme);
 			}
 			else if (PlayerDataService.IsAlliterationRound)
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theystartwiththesamesoundfast);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theystartwiththesamesoundfast);
 			}
 			foreach (IBlurtController chainedBlurt in WorldController.ChainedBlurts)
 			{
 				chainedBlurt.SetTrigger(BlurtAnimationNames.CATrigger);
 			}
-			yield return WaitUntilSoundDone(base.Settings.SfxKeys.Blurtscheerinair);
-			yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.And);
+			yield return WaitUntilSoundDone(Settings.SfxKeys.Blurtscheerinair);
+			yield return WaitUntilSoundDone(Settings.NarratorVoKeys.And);
 			IBlurtController blurtOnSlime2 = WorldController.PinballMachine.GetDropTargetByName(PinballMachine.DropTargetNames.Dunk).GetBlurtInUse();
-			yield return WaitUntilSoundDone(string.Format(base.Settings.NarratorVoKeys.Wordformat, blurtOnSlime2.SoundId));
+			yield return WaitUntilSoundDone(string.Format(Settings.NarratorVoKeys.Wordformat, blurtOnSlime2.SoundId));
 			if (PlayerDataService.IsRhymingRound)
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Doesntrhyme);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Doesntrhyme);
 			}
 			else if (PlayerDataService.IsAlliterationRound)
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Startswithadifferentsound);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Startswithadifferentsound);
 			}
 			WorldController.CameraSetSlimePan(start: true);
 			if (PlayerDataService.IsRhymingRound)
 			{
-				GameAudioService.Play(base.Settings.NarratorVoKeys.Timeforslime);
+				GameAudioService.Play(Settings.NarratorVoKeys.Timeforslime);
 			}
 			else if (PlayerDataService.IsAlliterationRound)
 			{
-				GameAudioService.Play(base.Settings.NarratorVoKeys.Slipperslimetimealt2);
+				GameAudioService.Play(Settings.NarratorVoKeys.Slipperslimetimealt2);
 			}
 			if (blurtOnSlime2 != null)
 			{
@@ -1065,8 +1065,8 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				{
 					yield return 0f;
 				}
-				GameAudioService.Play(base.Settings.SfxKeys.Slimetimeflipperlift);
-				GameAudioService.Play(base.Settings.SfxKeys.Blurtgasp);
+				GameAudioService.Play(Settings.SfxKeys.Slimetimeflipperlift);
+				GameAudioService.Play(Settings.SfxKeys.Blurtgasp);
 				WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.DunkShelf_Down);
 				while (!blurtOnSlime2.IsCurrentTag(BlurtAnimationNames.HitPoolTag))
 				{
@@ -1074,11 +1074,11 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 				}
 				WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Pool_Shake);
 				WorldController.PinballMachine.PlayDunkSplashFX();
-				PlaySound(base.Settings.SfxKeys.Slimedrop);
-				PlayDelayedSound(base.Settings.SfxKeys.Blurtreaction, 1f);
-				PlayDelayedSound(base.Settings.SfxKeys.Blurtmovement, 2.35f);
-				PlayDelayedSound(base.Settings.SfxKeys.Blurtmovement, 2.75f);
-				PlayDelayedSound(base.Settings.SfxKeys.Blurtshake, 3.15f);
+				PlaySound(Settings.SfxKeys.Slimedrop);
+				PlayDelayedSound(Settings.SfxKeys.Blurtreaction, 1f);
+				PlayDelayedSound(Settings.SfxKeys.Blurtmovement, 2.35f);
+				PlayDelayedSound(Settings.SfxKeys.Blurtmovement, 2.75f);
+				PlayDelayedSound(Settings.SfxKeys.Blurtshake, 3.15f);
 				blurtOnSlime2.EnableSlimeBits(true);
 				GameCoroutineService.Run(BlurtMovementSFX(4f, 5, 1), "ST_BlurtMovementSFX");
 				while (!blurtOnSlime2.IsCurrentTag(BlurtAnimationNames.SlimeExitingTag))
@@ -1086,7 +1086,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 					yield return 0f;
 				}
 				WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Door_HalfOpen);
-				GameAudioService.Play(base.Settings.SfxKeys.Swiveldoor);
+				GameAudioService.Play(Settings.SfxKeys.Swiveldoor);
 				while (!blurtOnSlime2.IsCurrentTag(BlurtAnimationNames.SlimePuddle1Tag))
 				{
 					yield return 0f;
@@ -1111,7 +1111,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			}
 			WorldController.CameraSetSlimePan(start: false);
 			WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.Door_Close);
-			GameAudioService.Play(base.Settings.SfxKeys.Swiveldoor);
+			GameAudioService.Play(Settings.SfxKeys.Swiveldoor);
 			WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.DunkShelf_Up);
 			ResetBlurtsLookAt();
 			yield return WaitUntilSoundDone(GetNarratorCongratsAudio());
@@ -1125,27 +1125,27 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			UpdateBlurtAnimatorLinkPositions();
 			if (PlayerDataService.IsRhymingRound)
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theyrhyme);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theyrhyme);
 			}
 			else if (PlayerDataService.IsAlliterationRound)
 			{
-				yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Theystartwiththesamesoundfast);
+				yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Theystartwiththesamesoundfast);
 			}
-			yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Timeforachime);
+			yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Timeforachime);
 			yield return GameCoroutineService.WaitUntilDone(LaunchBlurtsToChime());
 			yield return WaitUntilSoundDone(GetNarratorCongratsAudio());
 		}
 
 		private IEnumerator<float> RoundEndSubsequentChimeSequence()
 		{
-			yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Andabonuschime);
+			yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Andabonuschime);
 			yield return GameCoroutineService.WaitUntilDone(LaunchBlurtsToChime());
 			yield return WaitUntilSoundDone(GetNarratorCongratsAudio());
 		}
 
 		private IEnumerator<float> TutorialSubsequentChimeSequence()
 		{
-			yield return WaitUntilSoundDone(base.Settings.NarratorVoKeys.Andabonuschime);
+			yield return WaitUntilSoundDone(Settings.NarratorVoKeys.Andabonuschime);
 			yield return GameCoroutineService.WaitUntilDone(LaunchBlurtsToChime());
 			yield return WaitUntilSoundDone(GetNarratorCongratsAudio());
 		}
@@ -1158,14 +1158,14 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			if (WorldController.ChainedBlurts.Count > 2)
 			{
 				WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.RightLeverFlipTrigger);
-				GameAudioService.Play(base.Settings.SfxKeys.Blurtsholdhands3);
+				GameAudioService.Play(Settings.SfxKeys.Blurtsholdhands3);
 			}
 			else
 			{
-				GameAudioService.Play(base.Settings.SfxKeys.Blurtsholdhands2);
+				GameAudioService.Play(Settings.SfxKeys.Blurtsholdhands2);
 			}
 			WorldController.SetCameraChimePan(start: true);
-			GameAudioService.Play(base.Settings.SfxKeys.Slimetimeflipperlift);
+			GameAudioService.Play(Settings.SfxKeys.Slimetimeflipperlift);
 			// With two chained blurts the animator positions are swapped for the launch: trigger 1
 			// gets 1 and trigger 2 gets 0. WaitForBlurtToFinishChiming swaps them back afterwards.
 			if (WorldController.ChainedBlurts.Count == 2)
@@ -1187,7 +1187,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			foreach (IBlurtController chainedBlurt in WorldController.ChainedBlurts)
 			{
 				chainedBlurt.SetInt(BlurtAnimationNames.ChimeLaunchInt, launchType);
-				GameCoroutineService.Run(WaitForBlurtToFinishChiming(chainedBlurt), base.Settings.CoreGameCoroutineTag);
+				GameCoroutineService.Run(WaitForBlurtToFinishChiming(chainedBlurt), Settings.CoreGameCoroutineTag);
 			}
 			// The last chained blurt is timed against, on the assumption that it reaches the chime
 			// last.
@@ -1196,10 +1196,10 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			{
 				yield return 0f;
 			}
-			GameAudioService.Play(base.Settings.SfxKeys.Slimetimechimehitding);
+			GameAudioService.Play(Settings.SfxKeys.Slimetimechimehitding);
 			// The sunbeam sound index is total sunrays divided by 2, plus 1, truncated. Three rays
 			// give index 2.
-			GameAudioService.Play(string.Format(base.Settings.SfxKeys.Sunbeamformat, (int)((float)WorldController.PinballMachine.GetTotalSunrays / 2f + 1f)));
+			GameAudioService.Play(string.Format(Settings.SfxKeys.Sunbeamformat, (int)((float)WorldController.PinballMachine.GetTotalSunrays / 2f + 1f)));
 			if (WorldController.ChainedBlurts.Count > 3)
 			{
 				WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.SunHit4blurtsTrigger);
