@@ -1199,7 +1199,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 			GameAudioService.Play(Settings.SfxKeys.Slimetimechimehitding);
 			// The sunbeam sound index is total sunrays divided by 2, plus 1, truncated. Three rays
 			// give index 2.
-			GameAudioService.Play(string.Format(Settings.SfxKeys.Sunbeamformat, (int)((float)WorldController.PinballMachine.GetTotalSunrays / 2f + 1f)));
+			GameAudioService.Play(string.Format(Settings.SfxKeys.Sunbeamformat, (int)(WorldController.PinballMachine.GetTotalSunrays / 2f + 1f)));
 			if (WorldController.ChainedBlurts.Count > 3)
 			{
 				WorldController.PinballMachine.SetTrigger(PinballMachineAnimationNames.SunHit4blurtsTrigger);

@@ -548,7 +548,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
                     if (WorldController.PinballMachine.IsDropTargetAMainFlipperTarget(blurt.PreviousTarget) || WorldController.PinballMachine.IsDropTargetASlimeTarget(blurt.PreviousTarget))
                     {
                         var eventEvent = new AnswerChangeEvent(AnswerChangeEvent.EventType.MoveBlurt, blurt.SoundId,
-                           PlayerDataService.IsBossGame ? (object)WorldController.SlimeTimeGameplayControllerBase.GetCurrentAnswerConfigurationBoss() : (object)WorldController.SlimeTimeGameplayControllerBase.GetCurrentAnswerConfigurationNonBoss());
+                           PlayerDataService.IsBossGame ? (object)WorldController.SlimeTimeGameplayControllerBase.GetCurrentAnswerConfigurationBoss() : WorldController.SlimeTimeGameplayControllerBase.GetCurrentAnswerConfigurationNonBoss());
 
                         eventEvent.SetAnswerDropzone("home");
                         
@@ -645,7 +645,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
             }
 
             // send analytics
-            var eventEvent = new SubmitEvent(isAnswerCorrect, type, PlayerDataService.IsBossGame ? (object)GetCurrentAnswerConfigurationBoss() : (object)GetCurrentAnswerConfigurationNonBoss(), PlayerDataService.IsBossGame ? (object)GetCorrectAnswerConfigurationBoss() : (object)GetCorrectAnswerConfigurationNonBoss());
+            var eventEvent = new SubmitEvent(isAnswerCorrect, type, PlayerDataService.IsBossGame ? (object)GetCurrentAnswerConfigurationBoss() : GetCurrentAnswerConfigurationNonBoss(), PlayerDataService.IsBossGame ? (object)GetCorrectAnswerConfigurationBoss() : GetCorrectAnswerConfigurationNonBoss());
             LearningAnalyticsService.AddAnalyticsEvent(eventEvent);
 
             if (isAnswerCorrect)
@@ -707,7 +707,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
 
             // The attempted configuration is taken from the board when this runs, which is just
             // after submit and before any wrong-answer sequence moves a blurt.
-            payload.AttemptedSet = PlayerDataService.IsBossGame ? (object)GetCurrentAnswerConfigurationBoss() : (object)GetCurrentAnswerConfigurationNonBoss();
+            payload.AttemptedSet = PlayerDataService.IsBossGame ? (object)GetCurrentAnswerConfigurationBoss() : GetCurrentAnswerConfigurationNonBoss();
 
             ScoreService.AddAnswered(payload);
 
