@@ -306,9 +306,9 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 			var roundEndEvent = new RoundEndEvent(
 				(long) (DateTime.Now - _roundStartTime).TotalMilliseconds,
 				ScoreService.IsPerfectAnswer() ? 1 : 0,
-				((AnalyticsUnitEvent)_roundStartEvent).UnitName,
-				((AnalyticsUnitEvent)_roundStartEvent).UnitUuid,
-				((AnalyticsUnitEvent)_roundStartEvent).UnitSequenceIndex
+				_roundStartEvent.UnitName,
+				_roundStartEvent.UnitUuid,
+				_roundStartEvent.UnitSequenceIndex
 			);
 			
 			// The field is cleared once the round end has been logged. A second outro without a
@@ -1042,7 +1042,7 @@ namespace  CYDAVIK.Mastery.Reading.ElkoninBoxes.SoundHound.Gameplay.SingleGuided
 				return Promise.Resolved();
 			});
 
-			_submitButtonInactivitySequence = Sequence((IEnumerable<Func<IPromise>>) sequence);
+			_submitButtonInactivitySequence = Sequence(sequence);
 			return _submitButtonInactivitySequence;
 		}
 
