@@ -559,7 +559,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
 				GameCoroutineService.Run(StartAttractFlash(attractLight, delay, leaveOn), "ST_LightAttractFlash");
 				if (turnOffAfter.HasValue)
 				{
-					var finalDelay = delay.HasValue ? (float)delay.Value : 0f;
+					var finalDelay = delay.HasValue ? delay.Value : 0f;
 					GameCoroutineService.Run(TurnLightOffAfterDelay(GetAttractObject(lightToTurnOn), turnOffAfter + finalDelay), "ST_LightAttract");
 				}
 			}
@@ -577,7 +577,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
 		{
 			if (waitDelay.HasValue)
 			{
-				yield return GameCoroutineService.WaitForSeconds((float)waitDelay.Value);
+				yield return GameCoroutineService.WaitForSeconds(waitDelay.Value);
 			}
 
 			light.SetActive(true);
@@ -597,7 +597,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
 		{
 			if (waitDelay.HasValue)
 			{
-				yield return GameCoroutineService.WaitForSeconds((float)waitDelay.Value);
+				yield return GameCoroutineService.WaitForSeconds(waitDelay.Value);
 			}
 
 			for (int attracCount = 0; attracCount < 2; attracCount++)
@@ -649,7 +649,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.PinballMachine
 		/// </summary>
 		private IEnumerator<float> TurnLightOffAfterDelay(GameObject light, float? delay)
 		{
-			yield return GameCoroutineService.WaitForSeconds((float)delay.Value);
+			yield return GameCoroutineService.WaitForSeconds(delay.Value);
 
 			light.SetActive(false);
 		}
