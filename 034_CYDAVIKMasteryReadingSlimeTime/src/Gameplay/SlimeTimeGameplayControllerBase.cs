@@ -411,9 +411,9 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Gameplay
                         return;
                     }
 
-                    var sound1 = new TapInteractionEvent(new Vector2(args.DragPosition[0], args.DragPosition[1]), "blurt", blurt.AcceptingInput);
-                    sound1.SetObjectValue(blurt.SoundId);
-                    LearningAnalyticsService.AddAnalyticsEvent(sound1);
+                    var tapEvent = new TapInteractionEvent(new Vector2(args.DragPosition[0], args.DragPosition[1]), "blurt", blurt.AcceptingInput);
+                    tapEvent.SetObjectValue(blurt.SoundId);
+                    LearningAnalyticsService.AddAnalyticsEvent(tapEvent);
 
                     if (blurt.OnlyAllowTapping)
                     {
