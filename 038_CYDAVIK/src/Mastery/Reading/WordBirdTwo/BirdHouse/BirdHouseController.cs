@@ -367,7 +367,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
 			Vector3 currPos = sliderTransform.position;
 			Vector3 endPos = new Vector3(View.SliderLeftExtremePos.position.x, currPos.y, currPos.z);
 			// Slides back to the left end over 0.2 seconds, changing only x.
-			_sliderTweener = sliderTransform.DOMove(endPos, 0.2f);
+			_sliderTweener = sliderTransform.DOMove(endPos, WordBirdConstants.SliderReturnDuration);
 		}
 
 		public void PlayTileMorphVfx()
@@ -597,7 +597,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
 			    _sliderInteractivityState == BirdhouseSliderInteractivityState.DraggableWithResponse)
 			{
 				Vector3 endPos = new Vector3(View.SliderLeftExtremePos.position.x, currPos.y, currPos.z);
-				_sliderTweener = sliderTransform.DOMove(endPos, 0.2f);
+				_sliderTweener = sliderTransform.DOMove(endPos, WordBirdConstants.SliderReturnDuration);
 			}
 		}
 	}

@@ -292,7 +292,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
             // update the tray spacing visually by changing tile local positions
             _trayTileLocalPositions = CalculateTileTrayXPositions(_traySpacingToUse);
             // DOTween the tile transforms to their updated positions now
-            TweenTilesToTrayPositions(0.2f, 0.5f);
+            TweenTilesToTrayPositions(WordBirdConstants.TileRepositionDuration, 0.5f);
             
             // determine if tray is full or not
             DetermineTrayFullness();
@@ -378,7 +378,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
                     _tilesInTray.RemoveAt(dragIndex);
                     _tilesInTray.Insert(dragIndex, tileToSwap);
                     
-                    tileToSwap.JumpToPosition(placementTracker.position, 0.02f, 0.5f);
+                    tileToSwap.JumpToPosition(placementTracker.position, WordBirdConstants.TileJumpPower, WordBirdConstants.TileJumpDuration);
                     placementIndex = dragIndex;
                     swapped = true;
                     
@@ -421,7 +421,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
             // move the tile to the appropriate slot
             draggedTransform.SetParent(View.TileParent);
             placementTracker.localPosition = new Vector3(snapToOffset, 0, 0);
-            tileController.JumpToPosition(placementTracker.position, 0.02f, 0.5f);
+            tileController.JumpToPosition(placementTracker.position, WordBirdConstants.TileJumpPower, WordBirdConstants.TileJumpDuration);
             
             // track tile drop
             var placementStringBuilder = _trayMode == ElkoninBoxTrayMode.Locked ? 
@@ -480,7 +480,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
             draggedTransform.SetParent(View.TileParent);
             var snapToOffset = _trayTileLocalPositions[indexToPlaceAt];
             placementTracker.localPosition = new Vector3(snapToOffset, 0, 0);
-            tileController.JumpToPosition(placementTracker.position, 0.02f, 0.5f);
+            tileController.JumpToPosition(placementTracker.position, WordBirdConstants.TileJumpPower, WordBirdConstants.TileJumpDuration);
 
             var trackedPlacementIndex =
                 _trayMode == ElkoninBoxTrayMode.Locked ? "answer_box" : $"answer_box_{indexToTrackPlacement}";
@@ -503,7 +503,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
             // update the tray spacing visually by changing tile local positions
             _trayTileLocalPositions = CalculateTileTrayXPositions(_traySpacingToUse);
             // DOTween the tile transforms to their updated positions now
-            TweenTilesToTrayPositions(0.2f, 0.5f);
+            TweenTilesToTrayPositions(WordBirdConstants.TileRepositionDuration, 0.5f);
             
             // determine if tray is full or not
             DetermineTrayFullness();
@@ -592,7 +592,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
             // update the tray spacing visually by changing tile local positions
             _trayTileLocalPositions = CalculateTileTrayXPositions(_traySpacingToUse);
             // DOTween the tile transforms to their updated positions now
-            TweenTilesToTrayPositions(0.2f, 0.5f);
+            TweenTilesToTrayPositions(WordBirdConstants.TileRepositionDuration, 0.5f);
         }
         
         /// <summary>
@@ -1351,7 +1351,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.BirdHouse
             
             if (_isTrayFull)
             {
-                TweenTilesToTrayPositions(0.2f);
+                TweenTilesToTrayPositions(WordBirdConstants.TileRepositionDuration);
             }
         }
 

@@ -1076,7 +1076,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             // first loop of SetupTiles.
             Transform desiredParent = _draggableTileParents[tileController.Model.Index];
             
-            tileController.JumpToPosition(desiredParent.position, 0.02f, 0.5f);
+            tileController.JumpToPosition(desiredParent.position, WordBirdConstants.TileJumpPower, WordBirdConstants.TileJumpDuration);
             tileController.View.RootObject.transform.SetParent(desiredParent);
         }
         
@@ -1106,7 +1106,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             // A press held for 0.25 seconds plays the phoneme while the finger is still down.
             // OnDragUp and OnDragBegin play it only for shorter presses, so one press produces one
             // sound.
-            while (data.ClickHoldTimer < 0.25f)
+            while (data.ClickHoldTimer < WordBirdConstants.ClickHoldTimeoutThreshold)
             {
                 data.ClickHoldTimer += Time.deltaTime;
                 yield return 0f;
@@ -1192,7 +1192,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 
                 // The press is released before the hold timer ran out, so the phoneme plays here
                 // instead of in the coroutine.
-                if (tileClickData.ClickHoldTimer < 0.25f && tileClickData.Interactable)
+                if (tileClickData.ClickHoldTimer < WordBirdConstants.ClickHoldTimeoutThreshold && tileClickData.Interactable)
                 {
                     PlayTilePhonemeSequence(tileController, true);
                 }
@@ -1217,7 +1217,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 
                 // If a drag starts within 0.25 seconds of the press, the sound plays without the
                 // jump animation because the tile is being carried.
-                if (tileClickData.ClickHoldTimer < 0.25f && tileClickData.Interactable)
+                if (tileClickData.ClickHoldTimer < WordBirdConstants.ClickHoldTimeoutThreshold && tileClickData.Interactable)
                 {
                     PlayTilePhonemeSequence(tileController, false);
                 }
@@ -1299,7 +1299,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 }
                 else if (tileController.Model.Interactable && _tileDragStarted[tileController])
                 {
-                    tileController.JumpToPosition(_draggableTileParents[tileController.Model.Index].position, 0.02f, 0.5f);
+                    tileController.JumpToPosition(_draggableTileParents[tileController.Model.Index].position, WordBirdConstants.TileJumpPower, WordBirdConstants.TileJumpDuration);
                 }
             }
             

@@ -578,7 +578,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                     // among the parents.
                     var draggableTileParentPosition =
                         _draggableTileParents[tileController.Model.Index].position;
-                    tileController.JumpToPosition(draggableTileParentPosition, 0.02f, 0.5f);
+                    tileController.JumpToPosition(draggableTileParentPosition, WordBirdConstants.TileJumpPower, WordBirdConstants.TileJumpDuration);
                 }
 
                 return;

@@ -207,7 +207,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                     _worldController.ToggleReadAloudUi(false);
                     _birdHouseController.ToggleSliderGlow(false);
                     _birdHouseController.ResetSliderPosition();
-                    _elkoninBoxController.TweenTilesToTrayPositions(0.2f, 0);
+                    _elkoninBoxController.TweenTilesToTrayPositions(WordBirdConstants.TileRepositionDuration, 0);
 
                     return _audioManager.Play(NarratorVo.WeGotIt);
                 },
@@ -336,7 +336,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                 if (tileController.Model.Interactable)
                 {
                     // A tile dropped outside the tray returns to its own start position.
-                    tileController.JumpToPosition(_draggableTileParents[tileController.Model.Index].position, 0.02f, 0.5f);
+                    tileController.JumpToPosition(_draggableTileParents[tileController.Model.Index].position, WordBirdConstants.TileJumpPower, WordBirdConstants.TileJumpDuration);
                 }
             }
 

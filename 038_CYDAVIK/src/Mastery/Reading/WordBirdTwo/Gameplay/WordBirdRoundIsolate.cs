@@ -256,7 +256,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             }
             ToggleDraggableTilesInteractivity(true);
             _birdHouseController.SetSliderInteractivityState(BirdhouseSliderInteractivityState.DraggableWithoutResponse);
-            _elkoninBoxController.TweenTilesToTrayPositions(0.2f, 0);
+            _elkoninBoxController.TweenTilesToTrayPositions(WordBirdConstants.TileRepositionDuration, 0);
             _elkoninBoxController.ToggleSliderTrayResponse(true);
             _elkoninBoxController.ToggleTrayTileInteractivity(true);
             _chickadeeController.ToggleChickadeeInteractivity(true);
@@ -612,7 +612,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                     if (tileController.Model.Interactable == true)
                     {
                         //Animate tile back
-                        tileController.JumpToPosition(_draggableTileParents[tileController.Model.Index].position, 0.02f, 0.5f);
+                        tileController.JumpToPosition(_draggableTileParents[tileController.Model.Index].position, WordBirdConstants.TileJumpPower, WordBirdConstants.TileJumpDuration);
                     }
                 }
             }

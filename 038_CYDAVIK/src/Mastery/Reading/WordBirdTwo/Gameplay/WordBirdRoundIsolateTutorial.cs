@@ -305,7 +305,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                     _birdHouseController.ResetSliderPosition();
                     // After the slider resets, tiles are tweened back over 0.2 s to their tray
                     // spots, undoing any displacement from tracking.
-                    _elkoninBoxController.TweenTilesToTrayPositions(0.2f);
+                    _elkoninBoxController.TweenTilesToTrayPositions(WordBirdConstants.TileRepositionDuration);
                     return _audioManager.Play(NarratorVo.WeGotIt);
                 },
                 () =>
@@ -336,7 +336,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
             // round-complete promise is returned, which ForceEnd resolves on a skip.
             if (this._skipBool == null)
             {
-                _elkoninBoxController.TweenTilesToTrayPositions(0.2f);
+                _elkoninBoxController.TweenTilesToTrayPositions(WordBirdConstants.TileRepositionDuration);
                 foreach (ITileController draggableTile in this._draggableTiles)
                 {
                     draggableTile.View.TileAnimator.SetTrigger(WordBirdAnimationData.WordBirdTileAnimationTriggers.Reset.ToString());
@@ -439,7 +439,7 @@ namespace CYDAVIK.Mastery.Reading.WordBirdTwo.Gameplay
                     // found by its model index.
                     var tileIdx = tileController.Model.Index;
                     var newTilePos = _draggableTileParents[tileIdx].position;
-                    tileController.JumpToPosition(newTilePos, 0.02f, 0.5f);
+                    tileController.JumpToPosition(newTilePos, WordBirdConstants.TileJumpPower, WordBirdConstants.TileJumpDuration);
                 }
             }
             // Called after every drop, so a placed tile moves the state from DragLetter to
