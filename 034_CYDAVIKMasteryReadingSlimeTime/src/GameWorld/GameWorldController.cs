@@ -720,13 +720,15 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.GameWorld
 
 		/// <summary>
 		/// Shows the play area by turning the main camera on and hiding the level-end area;
-		/// ShowLevelEndArea does the reverse.
+		/// ShowLevelEndArea does the reverse. _levelEndAreaGo is never assigned, so it is skipped
+		/// while unset.
 		/// </summary>
 		public void ShowMainArea()
 		{
 			_camera.enabled = true;
 
-			_levelEndAreaGo.SetActive(false);
+			if (_levelEndAreaGo != null)
+				_levelEndAreaGo.SetActive(false);
 		}
 
 		public void SetCameraChimePan(bool toOn)
@@ -743,7 +745,8 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.GameWorld
 		{
 			_camera.enabled = false;
 
-			_levelEndAreaGo.SetActive(true);
+			if (_levelEndAreaGo != null)
+				_levelEndAreaGo.SetActive(true);
 		}
 
 		/// <summary>
