@@ -161,7 +161,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Blurts
             string blurtcountint, string launchtrigger, string chimelaunchtrigger, string resettoemptytrigger,
             string resettoidletrigger, string tolaunchtubetrigger,
             string wordstrigger, string droprolltrigger, string dropreacttrigger, string chimeTag, string idleTag,
-            string targetHitTag, string readyToLaunchTag, string slimeFinishedTag, string endEntranceTag,
+            string targetHitTag, string slimePoolTag, string readyToLaunchTag, string slimeFinishedTag, string endEntranceTag,
             string endChimeTag, string hitPoolTag, string startFallingTag, string facePath, string faceAnchor,
             Vector3 faceOffset, string exitTrigger, string exitToFloorTrigger, string exitFromFloorTrigger,
             string slimeExitingTag, string waexittrigger,
@@ -221,6 +221,7 @@ namespace CYDAVIK.Mastery.Reading.SlimeTime.Blurts
             ChimeTag = chimeTag;
             IdleTag = idleTag;
             TargetHitTag = targetHitTag;
+            SlimePoolTag = slimePoolTag;
             ReadyToLaunchTag = readyToLaunchTag;
             SlimeFinishedTag = slimeFinishedTag;
             EndEntranceTag = endEntranceTag;
