@@ -255,5 +255,31 @@ namespace CYDAVIK.Tests
             Assert.Equal("123", started.GameData.ForcedPlayData.ForcePlayCID);
             Assert.DoesNotContain(CallsOf<IGameActivityService>(), c => c.StartsWith("Start"));
         }
+
+        [Fact]
+        public void WaitWhileWaitsAsLongAsThePredicateHolds()
+        {
+            var container = new Container();
+            container.Bind<ICoroutineService>(new CoroutineServices.V1.CoroutineService());
+            container.Bind<IGameCoroutineService>().To<GameCoroutineService>();
+            var coroutines = container.Resolve<IGameCoroutineService>();
+            var busy = true;
+            var done = false;
+            IEnumerator<float> Waiting()
+            {
+                yield return coroutines.WaitWhile(() => busy);
+                done = true;
+            }
+
+            coroutines.Run(Waiting());
+            EngineLoop.Tick();
+            EngineLoop.Tick();
+            Assert.False(done);
+
+            busy = false;
+            EngineLoop.Tick();
+            EngineLoop.Tick();
+            Assert.True(done);
+        }
     }
 }

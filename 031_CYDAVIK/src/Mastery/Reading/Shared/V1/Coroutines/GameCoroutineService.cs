@@ -145,12 +145,11 @@ namespace CYDAVIK.Mastery.Reading.Shared.V1.Coroutines
         }
 
         /// <summary>
-        /// Yields each step while the predicate is false and ends once it is true, despite the
-        /// name.
+        /// Yields each step while the predicate is true and ends once it is false.
         /// </summary>
         private static IEnumerator<float> WaitWhileAsync(Func<bool> predicate)
         {
-            while (!predicate())
+            while (predicate())
             {
                 yield return 0.0f;
             }
