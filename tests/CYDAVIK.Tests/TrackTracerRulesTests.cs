@@ -18,6 +18,7 @@ namespace CYDAVIK.Tests
     [Collection("EngineLoop")]
     public class TrackTracerRulesTests : IDisposable
     {
+        private readonly PaintCanvas _canvas;
         private readonly PointerPainter _painter;
         private readonly BlurtMover _blurt;
         private readonly List<TraceTracker> _gates = new List<TraceTracker>();
@@ -26,7 +27,7 @@ namespace CYDAVIK.Tests
         public TrackTracerRulesTests()
         {
             EngineLoop.Reset();
-            var canvas = new GameObject("PaintCanvas").AddComponent<PaintCanvas>();
+            var canvas = _canvas = new GameObject("PaintCanvas").AddComponent<PaintCanvas>();
             var blurtObject = new GameObject("Blurt");
             blurtObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
             _blurt = blurtObject.AddComponent<BlurtMover>();
@@ -105,6 +106,21 @@ namespace CYDAVIK.Tests
             MoveBlurtTo(0);
 
             Assert.Equal(3, _painter.CurrentPathPoints.Count);
+        }
+
+        [Fact]
+        public void EachLetterTransitionPutsANewNumeralFromItsPrefabAtTheCentre()
+        {
+            var centre = new GameObject("Centre").transform;
+            typeof(PaintCanvas).GetField("_centeredAttachPoint", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_canvas, centre);
+            typeof(PaintCanvas).GetField("_numeralPrefabs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_canvas, new List<PointerPainter> { _painter });
+
+            _canvas.TransitionToLetter(0);
+            _canvas.TransitionToLetter(0);
+            EngineLoop.Tick();
+
+            PointerPainter numeral = Assert.Single(centre.GetComponentsInChildren<PointerPainter>());
+            Assert.NotSame(_painter, numeral);
         }
 
         private static Transform Stroke(params float[] xs)

@@ -208,6 +208,8 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
 
         public Camera _mainCamera;
 
+        [SerializeField] private List<PointerPainter> _numeralPrefabs;
+
         private PointerPainter _activeNumeral;
 
         private HelpingHandTracer _activeHelpingHand;
@@ -250,6 +252,7 @@ namespace CYDAVIK.Mastery.Reading.TrackTracer.GameWorld
                 Destroy(_activeNumeral.gameObject);
             }
 
+            _activeNumeral = Instantiate(_numeralPrefabs[number], _centeredAttachPoint);
             _activeNumeral.TraceComplete += OnTraceComplete;
             _activeNumeral.TraceComplete += Complete;
             _activeNumeral.transform.position = _activeNumeral.transform.parent.position;
