@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using CYDAVIK.ActivityFramework;
 using CYDAVIK.ActivityServices.V1.Interfaces;
+using CYDAVIK.ActivityServices.V1.Payloads;
 using CYDAVIK.ApplicationStateLoader;
 using CYDAVIK.ApplicationStateLoader.Loading;
 using CYDAVIK.AudioServices.V1.Interfaces;
@@ -19,6 +20,7 @@ using CYDAVIK.JsonServices.V1.Interfaces;
 using CYDAVIK.KrakenIoc.Core.V1;
 using CYDAVIK.LogServices.Interfaces.V1.Interfaces;
 using CYDAVIK.Mastery.Reading.Activities;
+using CYDAVIK.Mastery.Reading.Activities.Mock;
 using CYDAVIK.Mastery.Reading.Activities.Payloads;
 using CYDAVIK.Mastery.Reading.ActivityErrorScreen;
 using CYDAVIK.Mastery.Reading.ApiServices;
@@ -280,6 +282,18 @@ namespace CYDAVIK.Tests
             EngineLoop.Tick();
             EngineLoop.Tick();
             Assert.True(done);
+        }
+
+        [Fact]
+        public void TheOfflineActivityServiceTellsItsListenersOfTheStart()
+        {
+            var service = new MockOfflineActivityService();
+            var told = new List<string>();
+            service.ActivityStarted += (sender, e) => told.Add("started " + e.Response.ActivityInfo.Id);
+
+            service.StartActivity<ActivityStartResponse>(new ActivityStartRequest("42"));
+
+            Assert.Equal(new[] { "started CID-42" }, told);
         }
     }
 }

@@ -56,8 +56,9 @@ namespace CYDAVIK.Mastery.Reading.Activities.Mock
             // can be cast to.
             workflowPromise.Resolve((T)response);
 
-            // The event is raised after the promise is already resolved.
+            // The events are raised after the promise is already resolved.
             ActivityStartRequested(this, new ActivityStartRequestedEventArgs(args));
+            ActivityStarted(this, new ActivityStartedEventArgs(args, response));
 
             return workflowPromise;
         }
