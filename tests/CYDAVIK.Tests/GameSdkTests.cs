@@ -285,15 +285,17 @@ namespace CYDAVIK.Tests
         }
 
         [Fact]
-        public void TheOfflineActivityServiceTellsItsListenersOfTheStart()
+        public void TheOfflineActivityServiceTellsItsListenersOfTheStartAndTheEnd()
         {
             var service = new MockOfflineActivityService();
             var told = new List<string>();
             service.ActivityStarted += (sender, e) => told.Add("started " + e.Response.ActivityInfo.Id);
+            service.ActivityEnded += (sender, e) => told.Add("ended " + e.Request.ActivityInstanceId);
 
             service.StartActivity<ActivityStartResponse>(new ActivityStartRequest("42"));
+            service.EndActivity<ActivityEndResponse>(new ActivityEndRequest("run-1"));
 
-            Assert.Equal(new[] { "started CID-42" }, told);
+            Assert.Equal(new[] { "started CID-42", "ended run-1" }, told);
         }
     }
 }

@@ -79,6 +79,7 @@ namespace CYDAVIK.Mastery.Reading.Activities.Mock
             workflowPromise.Resolve((T)response);
 
             ActivityEndRequested(this, new ActivityEndRequestedEventArgs(request));
+            ActivityEnded(this, new ActivityEndedEventArgs(request, response));
 
             return workflowPromise;
         }
