@@ -308,8 +308,10 @@ namespace CYDAVIK.Mastery.Reading.TwirlyWords
             }
 
             Tiles[ForcedTileIndex].IsDraggableEnabled = true;
-            // Handlers are added here without removing earlier ones; the correct-drop path removes
-            // them from the placed tile before it leaves Tiles.
+            // The pick-up handler is removed first, as in AllowDragTiles, so it does not stack on a
+            // tile that unguided play already made draggable; the correct-drop path removes the
+            // handlers from the placed tile before it leaves Tiles.
+            Tiles[ForcedTileIndex].TilePickedUpEvent -= OnTilePickedUp;
             Tiles[ForcedTileIndex].TilePickedUpEvent += OnTilePickedUp;
             Tiles[ForcedTileIndex].TileDroppedEvent += CheckIfAllTilesDragged;
             _showDragHelpingHand = true;

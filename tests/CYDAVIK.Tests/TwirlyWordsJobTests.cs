@@ -35,6 +35,19 @@ namespace CYDAVIK.Tests
         }
 
         /// <summary>
+        /// host/inputs/twirly-words-wrong-twice.txt: after a second wrong tile the hint guides the drag of the right one,
+        /// whose pick-up is logged once, though unguided play had already made it draggable.
+        /// </summary>
+        [Fact]
+        public void TheRightTileGuidedAfterTheSecondWrongOneIsPickedUpOnce()
+        {
+            Run("twirly-words-wrong-twice", out string log);
+
+            Assert.Contains("\"feedback_name\":\"WAF_2\"", log);
+            Assert.Single(log.Split('\n'), l => l.Contains("\"name\":\"drag_begin\"") && l.Contains("\"object_value\":\"up\""));
+        }
+
+        /// <summary>
         /// The identify-a-word round (CID 49761, host/inputs/twirly-words-identify.txt): a tap while "no" rides past is judged
         /// wrong with the first feedback and kept as the round's slip, four taps on "go" are right; the celebration, extended
         /// play and the photos lead to the end, once, then the wrap-up and the hub.
