@@ -182,7 +182,7 @@ namespace CYDAVIK.Template.WordLayouts
             int maxRetries = CalculateMaxRetries();
 
             // Trigger feedback
-            await _workspaceController.TriggerEvent("CorrectAnswerFeedback");
+            await _workspaceController.TriggerEvent("WrongAnswerFeedbackOne");
 
             _gameBlockEvent.RaiseEvent(false);
 
