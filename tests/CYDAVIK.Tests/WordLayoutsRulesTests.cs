@@ -1,14 +1,25 @@
 using System;
 using System.Linq;
+using CYDAVIK.Mastery.DragAndDrop.Code.Data;
+using CYDAVIK.Mastery.DragAndDrop.Code.DragAndDropSchemas.Implementations.DragAndDropRaycastSchema;
+using CYDAVIK.Mastery.DragAndDrop.Code.DragAndDropService;
+using CYDAVIK.Mastery.DragAndDrop.Code.DragItem;
+using CYDAVIK.Mastery.DragAndDrop.Code.DragItem.DragItemImplementations;
+using CYDAVIK.Mastery.DragAndDrop.Code.Installers;
+using CYDAVIK.WordLayouts.TileComponents.Anchors;
+using CYDAVIK.WordLayouts.TileComponents.DropZones;
+using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Server;
+using UnityEngine;
 using Xunit;
+using Zenject;
 
 namespace CYDAVIK.Tests
 {
     /// <summary>
     /// The word-layout rounds' rules of validity, retries and feedback choice, played through the app from the hub
-    /// (host/inputs/word-builder-three-wrong.txt).
+    /// (host/inputs/word-builder-three-wrong.txt), and the rules of the tile zones their rows are made of.
     /// </summary>
     [Collection("EngineLoop")]
     public class WordLayoutsRulesTests : HostJobTests
@@ -36,6 +47,43 @@ namespace CYDAVIK.Tests
             // The third feedback puts the right tiles in place and reads the merged word before moving on.
             Assert.True(log.IndexOf("audio WordLayouts_vo_cat" + Environment.NewLine, problem, StringComparison.Ordinal) is int word && word > problem && word < three);
             Assert.True(log.IndexOf("POST /Activity/End/ -> 200", StringComparison.Ordinal) > three);
+        }
+
+        /// <summary>
+        /// A tile pushed onto a zone that already holds one is turned away, and the zone still sends its own tile home.
+        /// </summary>
+        [Fact]
+        public void ATileZoneTurnsAwayASecondTileAndStillReturnsItsOwn()
+        {
+            TileDropzone zone = TileZoneWithTiles(out IDragItem held, out IDragItem other);
+            zone.AddDragItem(held);
+
+            Assert.Null(zone.AddDragItem(other));
+            zone.ReturnTile(true).Forget();
+
+            Assert.Empty(zone.GetDragItems());
+            Assert.Null(held.CurrentDropZone);
+        }
+
+        private static TileDropzone TileZoneWithTiles(out IDragItem first, out IDragItem second)
+        {
+            var container = new DiContainer();
+            DragAndDropInstaller.Install(container);
+            var service = container.Resolve<IDragAndDropService>();
+            service.RegisterDragAndDropSchema<DragAndDropRaycastSchema>(new GameObject("DragParent").transform);
+            var zone = new GameObject("Zone", typeof(RectTransform), typeof(BoxCollider2D));
+            zone.transform.position = new Vector3(3f, 1f, 0f);
+            first = TileInWell(service, "Well0", new Vector3(-3f, 0f, 0f));
+            second = TileInWell(service, "Well1", new Vector3(-3f, -2f, 0f));
+            return (TileDropzone)service.RegisterDropZone<TileDropzone>(zone, new DropZoneData());
+        }
+
+        private static IDragItem TileInWell(IDragAndDropService service, string well, Vector3 position)
+        {
+            var tile = new GameObject("Tile", typeof(RectTransform), typeof(WordTileAnchor));
+            tile.transform.SetParent(new GameObject(well).transform);
+            tile.transform.position = position;
+            return service.RegisterDragItem<DefaultDragItem>(tile, "a");
         }
     }
 }

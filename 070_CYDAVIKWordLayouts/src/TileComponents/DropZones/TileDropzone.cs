@@ -83,10 +83,6 @@ namespace CYDAVIK.WordLayouts.TileComponents.DropZones
 
         public override IDragItem? AddDragItem(IDragItem dragItem)
         {
-            // The anchor is read before the occupancy check, so even a rejected overlap overwrites
-            // TileAnchor with the incoming tile.
-            TileAnchor = dragItem.Transform.GetComponent<ITileAnchor>();
-
             // A leftover child counts as occupied too, covering a tile parented here but not yet
             // tracked as the current item.
             if (_currentDragItem != null || transform.childCount > 0)
@@ -99,6 +95,9 @@ namespace CYDAVIK.WordLayouts.TileComponents.DropZones
                     return null;
                 }
             }
+
+            // Read only once the item is taken, so a rejected overlap leaves the held tile's anchor.
+            TileAnchor = dragItem.Transform.GetComponent<ITileAnchor>();
 
             _currentDragItem = dragItem;
             _currentDragItem.SetCurrentDropZone(this);
