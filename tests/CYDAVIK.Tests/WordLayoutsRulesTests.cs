@@ -65,6 +65,21 @@ namespace CYDAVIK.Tests
             Assert.Null(held.CurrentDropZone);
         }
 
+        /// <summary>
+        /// A tile the round sets into a zone (the right word shown after the last wrong answer) travels from its well to it.
+        /// </summary>
+        [Fact]
+        public void ATileSetIntoAZoneTravelsFromItsWellToTheZone()
+        {
+            TileDropzone zone = TileZoneWithTiles(out IDragItem tile, out _);
+
+            zone.SetTile(tile, 1f).Forget();
+            for (int frame = 0; frame < 15; frame++)
+                EngineLoop.Tick();
+
+            Assert.InRange(tile.Transform.position.x, -2f, 2f);
+        }
+
         private static TileDropzone TileZoneWithTiles(out IDragItem first, out IDragItem second)
         {
             var container = new DiContainer();

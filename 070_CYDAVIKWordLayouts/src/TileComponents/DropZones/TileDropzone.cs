@@ -200,7 +200,7 @@ namespace CYDAVIK.WordLayouts.TileComponents.DropZones
             AddDragItem(dragItem);
 
             bool waitForTween = true;
-            dragItem.TweenTo(tweenDuration, dragItem.OriginParent, dragItem.OriginLocalOffset, () =>
+            dragItem.TweenTo(tweenDuration, GetDropTransform(dragItem), () =>
             {
                 // Parenting happens only after the tween, and the resulting child change triggers
                 // centring and resizing.
