@@ -66,6 +66,7 @@ namespace CYDAVIK.WordLayouts.TileComponents.Anchors
             // Registers on every call, so calling CreateTile repeatedly adds OnGameBlock to the
             // event more than once.
             _gameBlockEvent.Register(OnGameBlock);
+            _playAudioOnClick = playAudioOnClick;
             TileTextData = tileTextData;
 
             // create new tile
@@ -210,6 +211,7 @@ namespace CYDAVIK.WordLayouts.TileComponents.Anchors
 
         private bool _interactable = true;
         private bool _isDragging;
+        private bool _playAudioOnClick;
         private PhonemeType _phonemeAnimation = PhonemeType.Silent;
 
         /// <summary>
@@ -233,8 +235,8 @@ namespace CYDAVIK.WordLayouts.TileComponents.Anchors
 
         /// <summary>
         /// Pointer up closes a drag with drop sound and lower then idle animations; with no drag it
-        /// counts as a click. While blocked, a drag in progress is not closed and the flag stays
-        /// set.
+        /// counts as a click, which also plays the tile's audio when CreateTile asked for it. While
+        /// blocked, a drag in progress is not closed and the flag stays set.
         /// </summary>
         async void IPointerUpHandler.OnPointerUp(PointerEventData eventData)
         {
@@ -253,6 +255,10 @@ namespace CYDAVIK.WordLayouts.TileComponents.Anchors
                 return;
             }
             TileClickedEvent?.Invoke(this);
+
+            if (!_playAudioOnClick) { return; }
+
+            await PlayAudioClip(TilesAnimationType.Click);
         }
 
         void IPointerDownHandler.OnPointerDown(PointerEventData eventData)
