@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using CYDAVIK.Reading.BlurtService.Shared;
 using Newtonsoft.Json.Linq;
 using Server;
+using UnityEngine;
 using Xunit;
 
 namespace CYDAVIK.Tests
@@ -38,6 +42,27 @@ namespace CYDAVIK.Tests
                 "audio WordLayouts2_ph_t", "> drag CABlurt Box0", "audio WordLayouts2_ph_h", "audio WordLayouts2_ph_a", "audio WordLayouts2_ph_t",
                 "audio WordLayouts2_vo_hat", "audio SFXCorrectSubmit");
             AssertEndedOnceThenWrapUpAndHub(server, log, "7022");
+        }
+
+        [Fact]
+        public void ElkoninRightAnswerKeepsTheBlurtsHandsLinkedFromTheElongatedIntoTheNormalRead()
+        {
+            // Counts each blurt's link-up animations: the elongated and the normal read are one linked read.
+            var linkUps = new Dictionary<Blurt, int>();
+            var linkingUp = new Dictionary<Blurt, bool>();
+            FieldInfo animator = typeof(Blurt).GetField("_animator", BindingFlags.NonPublic | BindingFlags.Instance);
+            EngineLoop.Update += () =>
+            {
+                foreach (Blurt blurt in UnityEngine.Object.FindObjectsOfType<Blurt>())
+                {
+                    bool now = ((Animator)animator.GetValue(blurt)).GetCurrentAnimatorStateInfo(0).IsName("LinkUp");
+                    linkUps[blurt] = linkUps.GetValueOrDefault(blurt) + (now && !linkingUp.GetValueOrDefault(blurt) ? 1 : 0);
+                    linkingUp[blurt] = now;
+                }
+            };
+            Run("elkonin-layout", out _);
+
+            Assert.Equal(new[] { 1, 1, 1 }, linkUps.Values.Where(n => n > 0));
         }
 
         [Fact]

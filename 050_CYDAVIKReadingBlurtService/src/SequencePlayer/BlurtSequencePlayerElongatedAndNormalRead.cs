@@ -46,6 +46,10 @@ namespace CYDAVIK.Reading.BlurtService.SequencePlayer
         
         public override async UniTask PlaySequence(CancellationToken cancellationToken = default)
         {
+            // The hands stay linked from the elongated read into the normal read.
+            _blurtSequenceData.BlurtSequenceDataElongatedRead.SkipHandsOutro = true;
+            _blurtSequenceData.BlurtSequenceDataNormalRead.SkipHandsIntro = true;
+
             // Both players are created before either plays, so invalid data in either one throws
             // before any audio starts.
             var elongatedSequencePlayer = _blurtSequencePlayerFactory.CreateBlurtSequencePlayerElongatedRead(_blurtSequenceData.BlurtSequenceDataElongatedRead);
