@@ -1,7 +1,15 @@
 using System.Linq;
+using System.Reflection;
+using CYDAVIK.TemplatesBookPlayer;
+using CYDAVIK.TemplatesBookPlayer.PageFeatures;
+using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Server;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.UI;
 using Xunit;
+using Zenject;
 
 namespace CYDAVIK.Tests
 {
@@ -62,6 +70,39 @@ namespace CYDAVIK.Tests
                 "> drag ColorRed DropzonePanel", "[host] audio book-011_correct_sfx", "[host] audio book-011_you_did_it",
                 "[host] audio book-011_close_sfx", "> tap FinishBookButton");
             AssertWrapUpAfterTheEndThenTheHub(log);
+        }
+
+        [Fact]
+        public void CancellingAnAudioThinkAloudDuringItsFirstClipEndsIt()
+        {
+            var container = new DiContainer();
+            TemplateJobTests.TemplatesAudio(container);
+            var thinkAloud = new GameObject("ThinkAloud").AddComponent<AudioThinkAloud>();
+            void Set(System.Type owner, string field, object value) => owner.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(thinkAloud, value);
+            Set(typeof(InteractablePageFeature), "_button", new GameObject("ThinkAloudButton").AddComponent<Image>().gameObject.AddComponent<Button>());
+            Set(typeof(AudioThinkAloud), "_thinkAloud", new GameObject("Panel"));
+            Set(typeof(AudioThinkAloud), "_nanoListening", new GameObject("Listening").AddComponent<Image>());
+            Set(typeof(AudioThinkAloud), "_nanoSpeaking", new GameObject("Speaking").AddComponent<Image>());
+            Set(typeof(AudioThinkAloud), "_bars", new RectTransform[0]);
+            Set(typeof(AudioThinkAloud), "_audioClipA", new AssetReferenceT<AudioClip>("think_aloud_a"));
+            Set(typeof(AudioThinkAloud), "_audioClipB", new AssetReferenceT<AudioClip>("think_aloud_b"));
+            container.Inject(thinkAloud);
+            thinkAloud.Initialize();
+
+            UniTask running = thinkAloud.StartTask();
+            for (int frame = 0; frame < 15; frame++)
+            {
+                EngineLoop.Tick();
+                System.Threading.Thread.Sleep(1);
+            }
+            // Half a second in, the first clip plays; the stop that Cancel makes is no completion of that clip.
+            thinkAloud.Cancel();
+            for (int frame = 0; frame < 90 && running.Status == UniTaskStatus.Pending; frame++)
+            {
+                EngineLoop.Tick();
+                System.Threading.Thread.Sleep(1);
+            }
+            Assert.Equal(UniTaskStatus.Succeeded, running.Status);
         }
 
         [Fact]

@@ -2,10 +2,15 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using CYDAVIK.AddressableLoadingFramework.Installers;
+using CYDAVIK.AudioService;
+using CYDAVIK.TemplatesCommon.Services;
 using Newtonsoft.Json.Linq;
 using Server;
 using UnityEngine;
 using Xunit;
+using Zenject;
 
 namespace CYDAVIK.Tests
 {
@@ -33,6 +38,28 @@ namespace CYDAVIK.Tests
 
             Assert.Contains(server.LoggedEvents, e => (string)e["type"] == "activity.cancel" && (string)e["data"]["cancel_reason"] == "deserialization_error");
             Assert.Empty(server.ActivityEnds.Single()["scoring_summary"]);
+        }
+
+        /// <summary>The templates' audio service (059) on the given container, initialized.</summary>
+        internal static ITemplatesAudioService TemplatesAudio(DiContainer container)
+        {
+            EngineLoop.Tick();
+            AddressableLoadingFrameworkInstaller.Install(container);
+            AudioServiceInstaller.Install(container);
+            container.Bind<ITemplatesAudioService>().To<TemplatesAudioService>().AsSingle();
+            ITemplatesAudioService audio = container.Resolve<ITemplatesAudioService>();
+            Await(audio.Initialize());
+            return audio;
+        }
+
+        internal static void Await(Task task)
+        {
+            for (int frame = 0; frame < 300 && !task.IsCompleted; frame++)
+            {
+                EngineLoop.Tick();
+                Thread.Sleep(1);
+            }
+            task.GetAwaiter().GetResult();
         }
     }
 }

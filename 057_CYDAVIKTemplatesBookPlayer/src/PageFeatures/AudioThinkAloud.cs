@@ -85,7 +85,10 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
             }
             catch (Exception e)
             {
-                Debug.LogError(e);
+                if (e is not OperationCanceledException)
+                {
+                    Debug.LogError(e);
+                }
                 _audioService.TransitionToSnapshot(Snapshots.Normal, _backgroundMusicFadeTime);
                 await EndTask();
             }
@@ -155,7 +158,7 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
             float[] audioSamples = new float[64];
 
             bool soundComplete = false;
-            _soundplayInstance = await _templatesAudioService.PlayAudio(audioClip);
+            _soundplayInstance = await _templatesAudioService.PlayAudio(audioClip, cancellationToken: CancellationToken.Token);
             // If PlayAudio returns null, no listener is added and soundComplete never becomes
             // true. The loop below then exits after one pass.
             _soundplayInstance?.AddSoundCompleteListener((SoundPlayInstance soundInstance) =>
@@ -171,6 +174,7 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
                 UpdateMouthFlaps(average);
                 UpdateAudioBars(audioSamples);
                 await UniTask.Yield();
+                CancellationToken.Token.ThrowIfCancellationRequested();
             }
             while (!soundComplete && _soundplayInstance != null);
         }
@@ -180,8 +184,8 @@ namespace CYDAVIK.TemplatesBookPlayer.PageFeatures
             _nanoSpeaking.DOFade(0, _nanoTransitionSpeed);
             _nanoListening.DOFade(1, _nanoTransitionSpeed);
 
-            // A fixed 2 s pause that is not cancellable and ignores Pause.
-            await UniTask.Delay(_nanoWaitTimeInSeconds * 1000);
+            // A fixed 2 s pause that Cancel ends early; it ignores Pause.
+            await UniTask.Delay(_nanoWaitTimeInSeconds * 1000, cancellationToken: CancellationToken.Token);
 
             _nanoSpeaking.DOFade(1, _nanoTransitionSpeed);
             // Only the listening fade is awaited. The speaking fade has the same duration, so both
