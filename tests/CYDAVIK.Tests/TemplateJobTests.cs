@@ -16,7 +16,7 @@ namespace CYDAVIK.Tests
 {
     /// <summary>
     /// A multiple-choice template activity (062 on 061/063) started from the debug panel by the host's own start and
-    /// driven by its input scripts (host/inputs/mc-template*.txt).
+    /// driven by its input scripts (host/inputs/mc-template*.txt), and the templates' audio service it plays through.
     /// </summary>
     [Collection("EngineLoop")]
     public class TemplateJobTests : HostJobTests
@@ -60,6 +60,19 @@ namespace CYDAVIK.Tests
                 Thread.Sleep(1);
             }
             task.GetAwaiter().GetResult();
+        }
+
+        [Fact]
+        public void AWaitWhoseTokenIsAlreadyCancelledStopsTheSound()
+        {
+            ITemplatesAudioService audio = TemplatesAudio(new DiContainer());
+            Task<SoundPlayInstance> playing = audio.PlayAudio("mc_prompt");
+            Await(playing);
+            bool stopped = false;
+            playing.Result.AddSoundStoppedListener(_ => stopped = true);
+
+            Await(audio.WaitUntilAudioIsDone(playing.Result, new CancellationToken(true)));
+            Assert.True(stopped);
         }
     }
 }

@@ -99,7 +99,7 @@ namespace CYDAVIK.TemplatesCommon.Services
 
         /// <summary>
         /// Completes when the sound finishes or is stopped, and at once for a null instance.
-        /// Cancelling stops the sound and throws TaskCanceledException.
+        /// Cancelling stops the sound, which ends the wait.
         /// </summary>
         Task WaitUntilAudioIsDone(SoundPlayInstance soundInstance,
             CancellationToken cancellationToken = default);

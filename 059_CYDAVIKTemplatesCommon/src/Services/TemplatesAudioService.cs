@@ -198,7 +198,7 @@ namespace CYDAVIK.TemplatesCommon.Services
         {
             // A null instance from a failed play makes every UntilDone call finish at once without
             // error.
-            if (soundInstance == null || cancellationToken.IsCancellationRequested) return;
+            if (soundInstance == null) return;
 
             var completionSource = new TaskCompletionSource<bool>();
 
@@ -207,9 +207,10 @@ namespace CYDAVIK.TemplatesCommon.Services
             soundInstance.AddSoundCompleteListener(si => { completionSource.TrySetResult(true); });
             soundInstance.AddSoundStoppedListener(si => { completionSource.TrySetResult(true); });
 
-            // Cancelling stops the sound and faults the awaited task with TaskCanceledException.
-            // Disposing the registration keeps a later cancellation from stopping a sound that has
-            // already finished.
+            // Cancelling, also before this call, stops the sound; its stopped listener then ends the
+            // wait, and TaskCanceledException is raised only if the stop signals nothing. Disposing
+            // the registration keeps a later cancellation from stopping a sound that has already
+            // finished.
             using (cancellationToken.Register(() =>
                    {
                        soundInstance?.Stop();
