@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -73,6 +74,14 @@ namespace CYDAVIK.Tests
 
             Await(audio.WaitUntilAudioIsDone(playing.Result, new CancellationToken(true)));
             Assert.True(stopped);
+        }
+
+        [Fact]
+        public void ASoundConfigThatCannotBeLoadedGivesNoSound()
+        {
+            Task<SoundPlayInstance> playing = TemplatesAudio(new DiContainer()).PlaySoundConfig("NoSuchSoundConfig", new List<string> { "book" });
+            Await(playing);
+            Assert.Null(playing.Result);
         }
     }
 }

@@ -104,18 +104,17 @@ namespace CYDAVIK.TemplatesCommon.Services
         public async Task<SoundPlayInstance> PlaySoundConfig(string soundConfigAddressableKey, List<string> addressableLabels = null,
             CancellationToken cancellationToken = default)
         {
-            // Unlike the clip overloads, a failure while loading here is outside the try block and
-            // surfaces as a faulted task.
-            var soundConfig = await _addressableLoader.LoadAssetAsync<SoundConfig>(soundConfigAddressableKey, addressableLabels, Addressables.MergeMode.Intersection);
-
-            if (soundConfig == null || cancellationToken.IsCancellationRequested)
-            {
-                Debug.LogError($"No {nameof(SoundConfig)} with addressable key {soundConfigAddressableKey}");
-                return null;
-            }
-
             try
             {
+                // As in the clip overloads, a failure while loading is caught below and returns null.
+                var soundConfig = await _addressableLoader.LoadAssetAsync<SoundConfig>(soundConfigAddressableKey, addressableLabels, Addressables.MergeMode.Intersection);
+
+                if (soundConfig == null || cancellationToken.IsCancellationRequested)
+                {
+                    Debug.LogError($"No {nameof(SoundConfig)} with addressable key {soundConfigAddressableKey}");
+                    return null;
+                }
+
                 return _audioService.PlaySound(soundConfig);
             }
             catch (System.Exception e)
@@ -127,24 +126,23 @@ namespace CYDAVIK.TemplatesCommon.Services
 
         public async Task<SoundPlayInstance> PlaySoundConfig(AssetReference soundConfigReference, CancellationToken cancellationToken = default)
         {
-
-            // Reuses an asset the reference already holds; a load failure here also propagates
-            // instead of returning null.
-            SoundConfig soundConfig = soundConfigReference.Asset as SoundConfig;
-
-            if (soundConfig == null)
-            {
-                soundConfig = await soundConfigReference.LoadAssetAsync<SoundConfig>();
-            }
-
-            if (soundConfig == null || cancellationToken.IsCancellationRequested)
-            {
-                Debug.LogError($"Failed to load SoundConfig Reference");
-                return null;
-            }
-
             try
             {
+                // Reuses an asset the reference already holds; a load failure here also returns
+                // null.
+                SoundConfig soundConfig = soundConfigReference.Asset as SoundConfig;
+
+                if (soundConfig == null)
+                {
+                    soundConfig = await soundConfigReference.LoadAssetAsync<SoundConfig>();
+                }
+
+                if (soundConfig == null || cancellationToken.IsCancellationRequested)
+                {
+                    Debug.LogError($"Failed to load SoundConfig Reference");
+                    return null;
+                }
+
                 return _audioService.PlaySound(soundConfig);
             }
             catch (System.Exception e)
