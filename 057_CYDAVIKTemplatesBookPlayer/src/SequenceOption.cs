@@ -147,6 +147,7 @@ namespace CYDAVIK.TemplatesBookPlayer
 
         public void ShowHiddenColor(float fadeTime = .15f)
         {
+            _isInCorrectSlot = _lastKnownPositionInDropZone?.GetSlottedItem() == this && _lastKnownPositionInDropZone.IsSlottedItemCorrect();
             if (_isInCorrectSlot)
             {
                 SetImage(_correctBackgroundStateImage, fadeTime);

@@ -66,6 +66,25 @@ namespace CYDAVIK.Tests
             Assert.False(slots[0].IsAnswerOptionSlotted());
         }
 
+        /// <summary>The background state image an option shows once its colour is revealed.</summary>
+        private static string Revealed(SequenceOption option)
+        {
+            foreach (string state in new[] { "_correctBackgroundStateImage", "_incorrectBackgroundStateImage" })
+            {
+                Set(option, state, new GameObject(state).AddComponent<Image>());
+            }
+            option.ShowHiddenColor(0);
+            return ((Image)typeof(SequenceOption).GetField("_currentBackgroundStateImage", Private).GetValue(option)).name;
+        }
+
+        [Fact]
+        public void ARevealedItemShowsTheRightColourOnlyInItsOwnSlot()
+        {
+            var (_, slots) = Question(1, 3);
+            Assert.Equal("_correctBackgroundStateImage", Revealed(slots[0].GetSlottedItem()));
+            Assert.Equal("_incorrectBackgroundStateImage", Revealed(slots[1].GetSlottedItem()));
+        }
+
         [Fact]
         public void AWrongOrderKeepsItsCorrectLeadingRunAndClearsFromTheFirstMistakeOn()
         {
