@@ -25,7 +25,7 @@ namespace CYDAVIK.ApplicationStateLoader
             }
 
             // Stored before any loading starts, so it stays set even when a later step fails and
-            // the exception is only logged.
+            // the exception is logged and rethrown.
             _stateContainer.Configuration = configuration;
             try
             {
@@ -64,6 +64,7 @@ namespace CYDAVIK.ApplicationStateLoader
             catch (Exception e)
             {
                 Debug.LogException(e);
+                throw;
             }
         }
 

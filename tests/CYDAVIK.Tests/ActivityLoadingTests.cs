@@ -5,6 +5,10 @@ using System.Linq;
 using System.Threading;
 using CYDAVIK.ActivityRemoteLoader.Loader.Utils;
 using CYDAVIK.ApplicationContentLoading;
+using CYDAVIK.ApplicationFramework;
+using CYDAVIK.ApplicationStateLoader;
+using CYDAVIK.ApplicationStateLoader.Installers;
+using CYDAVIK.ApplicationStateLoader.Loading;
 using CYDAVIK.Core.Analytics.Client.Dispatcher;
 using CYDAVIK.Core.Analytics.Events.Mastery.Activity;
 using CYDAVIK.MasteryAnalyticsService.Activity;
@@ -12,6 +16,7 @@ using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using Xunit;
+using Zenject;
 
 namespace CYDAVIK.Tests
 {
@@ -74,6 +79,26 @@ namespace CYDAVIK.Tests
                 Run(loader.LoadCatalog(url));
                 Assert.True(registered());
             }
+        }
+
+        private sealed class PlainLoadingScreen : LoadingScreen
+        {
+            public override UniTask Show() => UniTask.CompletedTask;
+            public override UniTask Hide() => UniTask.CompletedTask;
+            public override void Report(float value) { }
+        }
+
+        [Fact]
+        public void ACanceledStateLoadEndsCanceledAndNotAsLoaded()
+        {
+            EngineLoop.Reset();
+            var container = new DiContainer();
+            ApplicationStateLoaderInstaller.Install(container, new GameObject("Loading").AddComponent<PlainLoadingScreen>());
+            ApplicationStateConfiguration hub = null;
+            Run(UniTask.Create(async () => hub = await Addressables.LoadAssetAsync<ApplicationStateConfiguration>("MasteryHub_HubStateConfiguration")));
+
+            UniTask load = container.Resolve<StateLoaderActions>().LoadState(hub, new CancellationToken(true));
+            Assert.ThrowsAny<OperationCanceledException>(() => Run(load));
         }
     }
 }
