@@ -293,9 +293,9 @@ namespace CYDAVIK.AudioService
 		/// Returns the volume of an Audio Mixer Channel as a percentage
 		/// </summary>
 		/// <param name="audioMixerGroup">Name of the Audio Mixer Channel</param>
-		public void GetMixerGroupVolume(MixerGroupNames audioMixerGroup)
+		public float GetMixerGroupVolume(MixerGroupNames audioMixerGroup)
 		{
-			_audioMixerHandler.GetMixerGroupVolume(audioMixerGroup);
+			return _audioMixerHandler.GetMixerGroupVolume(audioMixerGroup);
 		}
 
 		private void LoopThroughAllSounds(Action<SoundPlayInstance> callback)
