@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 namespace CYDAVIK.MasteryAnimationBehaviours
@@ -38,10 +39,11 @@ namespace CYDAVIK.MasteryAnimationBehaviours
                 // speed from 0.95 to 1.05.
                 animator.speed = UnityEngine.Random.Range(m_range.Min, m_range.Max);
 
-                // The lookup result is cached; once found it is never searched for again.
+                // The lookup result is cached; once found it is never searched for again. It asks
+                // the animator for the state's behaviours, so it finds one not yet entered.
                 if (m_syncBehaviour == null)
                 {
-                    m_syncBehaviour = FindBehaviourOnState<SyncAnimatorsBehaviour>(animator, stateInfo.fullPathHash);
+                    m_syncBehaviour = animator.GetBehaviours(stateInfo.fullPathHash, layerIndex).OfType<SyncAnimatorsBehaviour>().FirstOrDefault();
                 }
                 if (m_syncBehaviour != null)
                 {

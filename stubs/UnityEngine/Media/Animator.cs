@@ -246,6 +246,12 @@ namespace UnityEngine
             return behaviours.OfType<T>().ToArray();
         }
 
+        // The behaviours on the state of that hash; the stand-in's controller runs every behaviour on every state, so all of them.
+        public StateMachineBehaviour[] GetBehaviours(int fullPathHash, int layerIndex)
+        {
+            return runtimeAnimatorController._behaviours.ToArray();
+        }
+
         private float LengthOf(string stateName)
         {
             RuntimeAnimatorController.State state = runtimeAnimatorController.Find(stateName);
