@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Server;
 using UnityEngine;
@@ -35,6 +36,9 @@ namespace CYDAVIK.Tests
         {
             BackendServer server = Run("song-quit", out string log);
             Assert.Contains(server.LoggedEvents, e => (string)e["type"] == "activity.cancel");
+            // The back key pauses the intro a frame in; the pause is reported in milliseconds, as the end of a video is.
+            Match pause = Regex.Match(log, "\"trigger_type\":\"SystemEvent_VideoPause\",\"video_time_elapsed\":(\\d+)");
+            Assert.InRange(int.Parse(pause.Groups[1].Value), 1, 999);
             Assert.DoesNotContain(server.LoggedEvents, e => (string)e["type"] == "activity.complete");
             Assert.DoesNotContain("scene MasteryWrapUp loaded", log);
             Assert.True(log.IndexOf("scene MasteryHub loaded", log.IndexOf("> tap Yes_Button", StringComparison.Ordinal), StringComparison.Ordinal) > 0);

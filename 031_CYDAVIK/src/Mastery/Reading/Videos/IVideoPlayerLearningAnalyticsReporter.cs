@@ -36,19 +36,19 @@ namespace CYDAVIK.Mastery.Reading.Videos
         /// <summary>
         /// Video can be paused. This is behavior that is expected when a user/student pause the video while a video is being played.
         /// </summary>
-        /// <param name="videoTimeElapsed">Length of video in seconds before pausing</param>
+        /// <param name="videoTimeElapsed">Length of video in milliseconds before pausing</param>
         void LogSystemEventVideoPause(long videoTimeElapsed);
 
         /// <summary>
         /// Video can be unpaused. This is behavior that is expected when a user/student resumes the video while a video is being played.
         /// </summary>
-        /// <param name="videoTimeElapsed">Length of video in seconds before unpausing</param>
+        /// <param name="videoTimeElapsed">Length of video in milliseconds before unpausing</param>
         void LogSystemEventVideoUnPause(long videoTimeElapsed);
 
         /// <summary>
         /// Video can be skipped to skip to the end of a video before it completes. This is behavior that is expected when a user/student skips the video while a video is being played.
         /// </summary>
-        /// <param name="videoTimeElapsed">Length of video in seconds before skipping</param>
+        /// <param name="videoTimeElapsed">Length of video in milliseconds before skipping</param>
         void LogSystemEventVideoSkip(long videoTimeElapsed);
 
     }

@@ -468,8 +468,8 @@ namespace CYDAVIK.Mastery.Reading.Videos
         {
             if (_mediaPlayer) 
             {
-                // GetCurrentTime is cast straight to int, which drops the fractional part.
-                int resumeTimestampMs = (int)_mediaPlayer.Control.GetCurrentTime();
+                // Seconds are converted to milliseconds and truncated, as in ExitVideoPlayer.
+                int resumeTimestampMs = (int)(_mediaPlayer.Control.GetCurrentTime() * 1000d);
                 _analyticsReporter.LogSystemEventVideoPause(resumeTimestampMs);
                 _mediaPlayer.Pause();
                 
@@ -498,7 +498,7 @@ namespace CYDAVIK.Mastery.Reading.Videos
                 // paused.
                 if (control.IsPaused() && !_loadingNewVideo)
                 {
-                    int resumeTimestampMs = (int) control.GetCurrentTime();
+                    int resumeTimestampMs = (int) (control.GetCurrentTime() * 1000d);
                     _analyticsReporter.LogSystemEventVideoUnPause(resumeTimestampMs);
                 }
                 
@@ -535,7 +535,7 @@ namespace CYDAVIK.Mastery.Reading.Videos
         {
             if (_mediaPlayer)
             {
-                int resumeTimestampMs = (int) _mediaPlayer.Control.GetCurrentTime();
+                int resumeTimestampMs = (int) (_mediaPlayer.Control.GetCurrentTime() * 1000d);
                 _analyticsReporter.LogSystemEventVideoSkip(resumeTimestampMs);
                 HandleMediaPlayerFinishedPlaying();
             }
